@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using Melmevo.Core;
+
+namespace ZenveTec
+{
+    /// <summary>
+    /// Interaction logic for GraphControl.xaml
+    /// </summary>
+    public partial class GraphControl : UserControl
+    {
+        /// <summary>
+        /// Instantiate the <see cref="GraphControl"/> object
+        /// </summary>
+        public GraphControl()
+        {
+            // Loads the markup layout, which holds no content of its own.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows.Controls;
+using Xceed.Wpf.Toolkit;
+using System.Windows;
+using Racelogic.DataSource;
+using Racelogic.Utilities.KmlFormat;
+using ZenveTec.Properties;
+using static Racelogic.Support.RaceSettings;
+using Racelogic.Utilities;
+using Racelogic.WPF.Utilities;
+
+namespace ZenveTec
+{
+    /// <summary>
+    /// Interaction logic for LogSettingsControl.xaml
+    /// </summary>
+    public partial class LogSettingsControl : UserControl
+    {
+        /// <summary>
+        /// Builds the control from its XAML; it declares no bindings or state of its own.
+        /// </summary>
+        public LogSettingsControl()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

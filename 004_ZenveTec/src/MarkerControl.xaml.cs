@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using Melmevo.Core;
+
+namespace ZenveTec
+{
+    /// <summary>
+    /// Interaction logic for MarkerControl.xaml
+    /// </summary>
+    public partial class MarkerControl : UserControl
+    {
+        /// <summary>
+        /// Instantiate the <see cref="MarkerControl"/> object
+        /// </summary>
+        public MarkerControl()
+        {
+            // Loads the markup layout, which holds no content of its own.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenveTec
+{
+	/// <summary>
+	/// Application class. 
+	/// </summary>
+	internal static partial class VVBHD
+	{
+	}
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using CommunityToolkit.Mvvm.Messaging.Messages;
+using Melmevo.DataSource.CanFd;
+using Melmevo.FileRoutines.MelmevoDataFile.VbbFile;
+
+namespace VBoxVideo.Can.Messages;
+
+/// <summary>
+/// Request message whose reply is a record id together with the ID formats it supports.
+/// </summary>
+public class RequestSupportedIdFormatMessage
+    : RequestMessage<(RecordId type, List<IdFormatType> formats)>
+{
+    /// <summary>
+    /// The private constructor makes Create the only way to get an instance.
+    /// </summary>
+    private RequestSupportedIdFormatMessage()
+    {
+    }
+
+    public static RequestSupportedIdFormatMessage Create()
+    {
+        return new RequestSupportedIdFormatMessage();
+    }
+}

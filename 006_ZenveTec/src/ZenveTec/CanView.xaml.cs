@@ -1,0 +1,52 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+using GalaSoft.MvvmLight.Messaging;
+using VBoxVideo.Shared.Messages;
+
+namespace ZenveTec
+{
+    /// <summary>
+    /// Interaction logic for CanView.xaml
+    /// </summary>
+    public partial class CanView : UserControl
+    {
+        /// <summary>
+        /// The list box's DataContext is read right after InitializeComponent, so it must be a
+        /// CanSettings set in XAML; any other type throws here.
+        /// </summary>
+        public CanView()
+        {
+            InitializeComponent();
+            var cs = (CanSettings)canSignalsListBox.DataContext;
+            cs.PropertyChanged += (s, e1) =>
+            {
+                // Clears the list's highlight when the selected signal is not one of the
+                // selectable signals, so the list never shows a stale selection.
+                if (string.Equals(e1.PropertyName, "SelectedSignal") && !cs.SelectableSignals.Contains(cs.SelectedSignal))
+                {
+                    canSignalsListBox.SelectedItem = null;
+                }
+            };
+        }
+
+        /// <summary>
+        /// The properties panel needs to know whether to display this object based upon the mouse down event 
+        /// occuring on this user control
+        /// </summary>
+        private void UserControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var message = new MouseDownOnContainedElementMessage(this);
+            Messenger.Default.Send(message);
+        }
+
+        private void canSignalsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Only a single newly added item updates the settings; clearing the selection adds
+            // nothing, so it leaves SelectedSignal as it is.
+            if (e.AddedItems.Count == 1)
+            {
+                ((CanSettings)canSignalsListBox.DataContext).SelectedSignal = ((CanSignal)e.AddedItems[0]);
+            }
+        }
+    }
+}
