@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.Messaging;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings
@@ -12,7 +12,7 @@ namespace ZenveTec.Settings
     /// <summary>
     /// Describes the properties of an audio channel.
     /// </summary>
-    /// <seealso cref="Melmevo.Utilities.Win.BasePropertyChanged" />
+    /// <seealso cref="Racelogic.Utilities.Win.BasePropertyChanged" />
     public class AudioChannel : BasePropertyChanged
     {
         #region Fields

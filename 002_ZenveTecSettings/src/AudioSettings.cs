@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.Messaging;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings
@@ -11,7 +11,7 @@ namespace ZenveTec.Settings
     /// <summary>
     /// Describes the properties contained within the audio settings.
     /// </summary>
-    /// <seealso cref="Melmevo.Utilities.Win.BasePropertyChanged" />
+    /// <seealso cref="Racelogic.Utilities.Win.BasePropertyChanged" />
     /// <seealso cref="IRecipient{ProductTypeChangedMessage}" />
     public class AudioSettings : BasePropertyChanged, IRecipient<ProductTypeChangedMessage>
     {
@@ -73,7 +73,7 @@ namespace ZenveTec.Settings
             get
             {
                 // With channels off the bit rate always reads 128, whatever is stored.
-                if (this.channels == AudioChannelsType.off)
+                if (this.channels == AudioChannelsType.none)
                 {
                     return 128;
                 }

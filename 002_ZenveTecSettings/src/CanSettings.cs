@@ -1,4 +1,4 @@
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -6,9 +6,9 @@ using ZenveTec.Settings.Properties;
 using System.Text;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Threading;
-using Melmevo.CanPackage;
-using Melmevo.CanGateway;
-using Melmevo.DataSource;
+using Racelogic.CanPackage;
+using Racelogic.CanGateway;
+using Racelogic.DataSource;
 
 namespace ZenveTec.Settings
 {
@@ -661,7 +661,7 @@ namespace ZenveTec.Settings
         public bool IsCanOutputOK(ref bool result, StringBuilder sb)
         {
             // A disabled bus skips the check entirely and returns result unchanged.
-            if (Mode != CanModeType.Disabled)
+            if (Mode != CanModeType.Vci)
             {
                 // An identifier counts as a duplicate only if both its value and its extended flag
                 // match, so 0x301 standard and 0x301 extended do not clash.

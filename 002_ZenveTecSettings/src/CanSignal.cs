@@ -1,8 +1,7 @@
 using System;
-using Melmevo.Maths;
-using Melmevo.Utilities.Win;
-using Melmevo.DataSource.CanFd;
-using Melmevo.DataSource;
+using Racelogic.Utilities.Win;
+using Racelogic.DataSource.CanFd;
+using Racelogic.DataSource;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings

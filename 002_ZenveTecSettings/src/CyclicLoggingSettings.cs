@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Racelogic.Maths;
 using Racelogic.Utilities;
 using Racelogic.Utilities.Win;
 

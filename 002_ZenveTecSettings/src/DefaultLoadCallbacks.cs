@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Racelogic.CanPackage;
-using Racelogic.CanPackage.Win;
 using Racelogic.DataSource;
 using Racelogic.DataSource.CanFd;
-using ZenveTec.Enums;
-using ZenveTec.Video;
 
 namespace ZenveTec.Settings
 {

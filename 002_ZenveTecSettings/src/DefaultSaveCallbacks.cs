@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Xml;
 using Racelogic.DataSource;
-using ZenveTec.Enums;
-using ZenveTec.Video;
 
 namespace ZenveTec.Settings
 {

@@ -2,7 +2,7 @@ using System;
 
 namespace ZenveTec.Settings
 {
-  using Melmevo.Permissions;
+  using Racelogic.Permissions;
 
   /// <summary>
   /// Class used to queury enum display attributes

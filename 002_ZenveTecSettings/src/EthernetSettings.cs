@@ -1,14 +1,14 @@
 using System;
 using System.Runtime.CompilerServices;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings
 {
     /// <summary>
-    /// Describes settings for an ethernet connection. Implements the <see cref="Melmevo.Utilities.Win.BasePropertyChanged" />
+    /// Describes settings for an ethernet connection. Implements the <see cref="Racelogic.Utilities.Win.BasePropertyChanged" />
     /// </summary>
-    /// <seealso cref="Melmevo.Utilities.Win.BasePropertyChanged" />
+    /// <seealso cref="Racelogic.Utilities.Win.BasePropertyChanged" />
     public class EthernetSettings: BasePropertyChanged
     {
         #region Fields

@@ -1,11 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
-using OnboardHelp;
-using Melmevo.DataSource;
-using Melmevo.FileRoutines;
-using Melmevo.Messages;
-using Melmevo.Utilities;
-using Melmevo.Utilities.LapTiming.Beacon;
-using Melmevo.Utilities.LapTiming.Base;
+using Racelogic.DataSource;
+using Racelogic.FileRoutines;
+using Racelogic.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,9 +9,8 @@ using System.Linq;
 using System.Windows;
 using System.Xml;
 
-using VBoxType;
 
-using Melmevo.CanPackage;
+using Racelogic.CanPackage;
 
 using static ZenveTec.Settings.ISceneSettings;
 
@@ -76,7 +71,7 @@ namespace ZenveTec.Settings
                     writer.WriteStartElement("rloutput");
                     // The rloutput element is always written, but it gets the enabled attribute
                     // and messages only when a CAN mode is set.
-                    if (canSettings.Mode != CanMode.None)
+                    if (canSettings.Mode != CanModeType.Vci)
                     {
                         writer.WriteAttributeString("enabled", "true");
 
@@ -237,13 +232,13 @@ namespace ZenveTec.Settings
                     return;
                 }
 
-                if (channel.Signal.MultiplexorType != Melmevo.DataSource.MultiplexorType.None)
+                if (channel.Signal.MultiplexorType != Racelogic.DataSource.MultiplexorType.None)
                 {
                     // Bit 31 marks an extended identifier, e.g. extended 0x18FF0001 is matched as
                     // 0x98FF0001 (as a negative int).
                     var id = (int)(channel.Signal.IsExtended ? channel.Signal.Identifier | 0x80000000u : channel.Signal.Identifier);
                     var vciBin = vciBins.FirstOrDefault( v => v.Source == channel.SignalSource && v.Identifier == id && v.Bus == requiredBusNumber );
-                    if( channel.Signal.MultiplexorType == Melmevo.DataSource.MultiplexorType.Multiplexed )
+                    if( channel.Signal.MultiplexorType == Racelogic.DataSource.MultiplexorType.Multiplexed )
                     {
                         // Multiplexed signals need a bin with the same identifier, multiplexor
                         // signal attributes, multiplexor value and bus; source is not compared
@@ -341,7 +336,7 @@ namespace ZenveTec.Settings
                     }
                     string mplex()
                     {
-                        if (signal.Signal.MultiplexorType != Melmevo.DataSource.MultiplexorType.None)
+                        if (signal.Signal.MultiplexorType != Racelogic.DataSource.MultiplexorType.None)
                             return $"{(int)signal.Signal.MultiplexorType},{signal.Signal.Multiplexor}";
                         return $"{(int)signal.Signal.MultiplexorType}";
                     }
@@ -367,7 +362,7 @@ namespace ZenveTec.Settings
                     }
                     // Multiplexor signals have no mplex attribute; other signals give the type
                     // number, followed by the multiplexor value when multiplexed.
-                    if (signal.Signal.MultiplexorType != Melmevo.DataSource.MultiplexorType.Multiplexor)
+                    if (signal.Signal.MultiplexorType != Racelogic.DataSource.MultiplexorType.Multiplexor)
                     {
                         writer.WriteAttributeString("mplex", mplex());
                     }
@@ -414,11 +409,11 @@ namespace ZenveTec.Settings
                 {
                     // Non-multiplexed signals take their bus from a signal that uses them as
                     // multiplexor, so a multiplexor follows the bus of the signals it controls.
-                    foreach (var channel in elementOrGroupCanSignals.Where(c => c.MultiplexorType == Melmevo.DataSource.MultiplexorType.None))
+                    foreach (var channel in elementOrGroupCanSignals.Where(c => c.MultiplexorType == Racelogic.DataSource.MultiplexorType.None))
                     {
                         SaveHd1VciChannel(channel, MultiplexorBus(channel));
                     }
-                    foreach (var channel in elementOrGroupCanSignals.Where(c => c.MultiplexorType != Melmevo.DataSource.MultiplexorType.None))
+                    foreach (var channel in elementOrGroupCanSignals.Where(c => c.MultiplexorType != Racelogic.DataSource.MultiplexorType.None))
                     {
                         SaveHd1VciChannel(channel, ElementSignalBus(channel));
                     }
@@ -548,7 +543,7 @@ namespace ZenveTec.Settings
             {
                 // A disabled mode writes no dgps element at all, unlike an unknown mode, which
                 // writes "none".
-                if (dgpsMode != DgpsModeType.Disabled)
+                if (dgpsMode != DgpsModeType.None)
                 {
                     writer.WriteStartElement("dgps");
 
@@ -592,9 +587,11 @@ namespace ZenveTec.Settings
                 
                 writer.WriteEndElement(); // End of port
             }
-            private static void SaveUblox(XmlWriter writer, GnssSettings gnss)
+            private static void SaveHemisphere(XmlWriter writer, GnssSettings gnss) => SaveUblox(writer, gnss, "hemisphere");
+
+            private static void SaveUblox(XmlWriter writer, GnssSettings gnss, string engine = "ublox")
             {
-                writer.WriteStartElement("ublox");
+                writer.WriteStartElement(engine);
 
                 //===============================================================================
                 writer.WriteStartElement("defaults");

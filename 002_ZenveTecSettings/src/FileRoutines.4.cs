@@ -373,7 +373,7 @@ namespace ZenveTec.Settings
                                 // Units match when their factor equals the scale within 1e-11. If
                                 // several available units match, the last one wins, because each
                                 // match overwrites the one before.
-                                foreach(Tuple<ObdUnitTypes, double> unit in availableUnits.Where(unit => Maths.Compare(unit.Item2, scale, 1e-11) == ValueIs.Equal))
+                                foreach(Tuple<ObdUnitTypes, double> unit in availableUnits.Where(unit => Racelogic.Core.Maths.Compare(unit.Item2, scale, 1e-11) == ValueIs.Equal))
                                 {
                                     units = unit;
                                 }

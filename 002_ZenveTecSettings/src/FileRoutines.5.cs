@@ -1,12 +1,8 @@
-using Common;
 using Racelogic.CanPackage;
 using Racelogic.Core;
-using Racelogic.Csv;
-using Racelogic.CustomFunctions;
 using Racelogic.DataSource;
 using Racelogic.DataSource.CanFd;
 using Racelogic.LapTiming;
-using Racelogic.LapTiming.PltFiles;
 using Racelogic.Utilities;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,13 +11,6 @@ using System.Data;
 using System;
 using System.Xml.Linq;
 using Racelogic.CanGateway;
-using ZenveTec.Display;
-using ZenveTec.InputOutput;
-using ZenveTec.Processing;
-using ZenveTec.Processing.Compressers;
-using ZenveTec.Settings.LedCan;
-using ProductType = Racelogic.DataSource.ProductType;
-using Racelogic.Customiser;
 
 namespace ZenveTec.Settings
 {
@@ -151,11 +140,11 @@ namespace ZenveTec.Settings
                                         // the listed settings are applied (769..773 are
                                         // 0x301..0x305). Any message with no "setting" element
                                         // keeps that default with both flags false.
-                                        canSettings.RacelogicCanOutput0x301.Reset(769, false, false);
-                                        canSettings.RacelogicCanOutput0x302.Reset(770, false, false);
-                                        canSettings.RacelogicCanOutput0x303.Reset(771, false, false);
-                                        canSettings.RacelogicCanOutput0x304.Reset(772, false, false);
-                                        canSettings.RacelogicCanOutput0x305.Reset(773, false, false);
+                                        canSettings.MelmevoCanOutput0x301.Reset(769, false, false);
+                                        canSettings.MelmevoCanOutput0x302.Reset(770, false, false);
+                                        canSettings.MelmevoCanOutput0x303.Reset(771, false, false);
+                                        canSettings.MelmevoCanOutput0x304.Reset(772, false, false);
+                                        canSettings.MelmevoCanOutput0x305.Reset(773, false, false);
                                     }
                                     if (element.HasElements)
                                     {
@@ -200,7 +189,7 @@ namespace ZenveTec.Settings
                                 // are accepted.
                                 if (rlRate != null && int.TryParse(rlRate.Value, out baudRate) && Enum.IsDefined(typeof(CanBaudRateType), baudRate))
                                 {
-                                    canSettings.RacelogicBaudRate = (CanBaudRateType)baudRate;
+                                    canSettings.MelmevoBaudRate = (CanBaudRateType)baudRate;
                                 }
                                 XAttribute gwAck = element.Attributes().FirstOrDefault(p => p.Name.LocalName == "usechksum");
                                 if (gwAck != null && bool.TryParse(gwAck.Value, out flag))
@@ -245,31 +234,31 @@ namespace ZenveTec.Settings
                                 case "0":
                                     if (cs.IsRacleogicCanOutputConfigurationAllowed)
                                     {
-                                        cs.RacelogicCanOutput0x301.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
+                                        cs.MelmevoCanOutput0x301.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
                                     }
                                     break;
                                 case "1":
                                     if (cs.IsRacleogicCanOutputConfigurationAllowed)
                                     {
-                                        cs.RacelogicCanOutput0x302.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
+                                        cs.MelmevoCanOutput0x302.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
                                     }
                                     break;
                                 case "2":
                                     if (cs.IsRacleogicCanOutputConfigurationAllowed)
                                     {
-                                        cs.RacelogicCanOutput0x303.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
+                                        cs.MelmevoCanOutput0x303.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
                                     }
                                     break;
                                 case "3":
                                     if (cs.IsRacleogicCanOutputConfigurationAllowed)
                                     {
-                                        cs.RacelogicCanOutput0x304.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
+                                        cs.MelmevoCanOutput0x304.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
                                     }
                                     break;
                                 case "4":
                                     if (cs.IsRacleogicCanOutputConfigurationAllowed)
                                     {
-                                        cs.RacelogicCanOutput0x305.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
+                                        cs.MelmevoCanOutput0x305.Reset(parsedCanId & 0x7FFFFFFF, ((parsedCanId & 0x80000000) == 0x80000000), true);
                                     }
                                     break;
                                 case "5":
@@ -498,7 +487,7 @@ namespace ZenveTec.Settings
                 parsedMax = double.Parse(parsedMax.ToString());
                 parsedMin = double.Parse(parsedMin.ToString());
 
-                if (Maths.Compare(maximum, parsedMax) == ValueIs.Equal && Maths.Compare(minimum, parsedMin) == ValueIs.Equal)
+                if (Racelogic.Core.Maths.Compare(maximum, parsedMax) == ValueIs.Equal && Racelogic.Core.Maths.Compare(minimum, parsedMin) == ValueIs.Equal)
                 {
                     // They are the same value, so no range has been specified
                     maximum = 0;

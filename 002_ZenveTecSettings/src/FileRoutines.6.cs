@@ -9,15 +9,9 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using Microsoft.VisualBasic;
-using Melmevo.Communication;
-using Melmevo.Communication.CanPackage;
-using Melmevo.Core.Windows;
-using Melmevo.DataSource;
-using Melmevo.Maths;
-using Melmevo.MathsChannel;
-using Melmevo.Utilities;
-using VBox_Remote_Default_Scenes;
-using ZenveTec.ViewModel;
+using Racelogic.DataSource;
+using Racelogic.MathsChannel;
+using Racelogic.Utilities;
 
 namespace ZenveTec.Settings
 {
@@ -141,9 +135,9 @@ namespace ZenveTec.Settings
                 if (defaultsElement != null)
                 {
                     var generalSettings = sceneSettings.GeneralSettings;
-                    // Only "hemisphere" selects the VBox type. Every other engine name, here
-                    // "ublox", selects Video.
-                    generalSettings.Gnss.VideoVBox = string.Equals("hemisphere", engine) ? VideoVBoxType.VBox : VideoVBoxType.Video;
+                    // Only "hemisphere" selects the 20 Hz receiver. Every other engine name, here
+                    // "ublox", selects the 10 Hz one.
+                    generalSettings.Gnss.VideoVBox = string.Equals("hemisphere", engine) ? VideoVBoxType.Vvb20Hz_Hemisphere : VideoVBoxType.Vvb10Hz_UBlox;
                     var gnssSettings = generalSettings.Gnss.SatelliteSettings;
                     // These locals are shared scratch for every uint parse below. They carry no
                     // meaning between cases.

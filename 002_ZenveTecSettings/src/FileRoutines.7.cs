@@ -120,7 +120,7 @@ namespace ZenveTec.Settings
                 VideoImageFlip? LoadImageFlip(XElement mirrorElement, string name)
                 {
                     XAttribute flipAttribute = mirrorElement.Attributes().FirstOrDefault(e => string.Equals(e.Name.LocalName, name));
-                    return flipAttribute != null ? ParseVideoImageFlip(flipAttribute.Value) : default(VideoImageFlip?);
+                    return flipAttribute != null ? Load.LoadVideoImageFlip(flipAttribute.Value) : default(VideoImageFlip?);
                 }
             }
 

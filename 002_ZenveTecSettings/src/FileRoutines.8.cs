@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
 using Racelogic.DataSource;
 using Racelogic.FileRoutines;
 using System.Globalization;
@@ -230,7 +233,7 @@ public static partial class FileRoutines
                                                     if (unparsedString.StartsWith($"%Y{loggingSettings.Logging.FormatSeparator}") || unparsedString.StartsWith($"%y{loggingSettings.Logging.FormatSeparator}"))
                                                     {
                                                         timeAndDateFormat |= 1;
-                                                        loggingSettings.Logging.CurrentDateFormat = attribute.Value.StartsWith($"%Y{loggingSettings.Logging.FormatSeparator}") ? TimeStampDateFormat.Year : TimeStampDateFormat.ShortYear;
+                                                        loggingSettings.Logging.CurrentDateFormat = attribute.Value.StartsWith($"%Y{loggingSettings.Logging.FormatSeparator}") ? TimeStampDateFormat.YearMonthDay : TimeStampDateFormat.ShortYearMonthDay;
                                                         unparsedString = unparsedString.Remove(0, 6 + (3 * loggingSettings.Logging.FormatSeparator.Length));
                                                     }
                                                     else if (unparsedString.StartsWith($"%m{loggingSettings.Logging.FormatSeparator}"))
@@ -247,7 +250,7 @@ public static partial class FileRoutines
                                                     // gives hh:mm:ss.
                                                     if (unparsedString.EndsWith($"%M{loggingSettings.Logging.FormatSeparator}") || unparsedString.EndsWith($"%S{loggingSettings.Logging.FormatSeparator}"))
                                                     {
-                                                        loggingSettings.Logging.CurrentTimeFormat = unparsedString.EndsWith($"%M{loggingSettings.Logging.FormatSeparator}") ? TimeStampTimeFormat.Hhmm : TimeStampTimeFormat.HhmmSs;
+                                                        loggingSettings.Logging.CurrentTimeFormat = unparsedString.EndsWith($"%M{loggingSettings.Logging.FormatSeparator}") ? TimeStampTimeFormat.HourMinute : TimeStampTimeFormat.HourMinuteSecond;
                                                         timeAndDateFormat |= 2;
                                                     }
                                                 }

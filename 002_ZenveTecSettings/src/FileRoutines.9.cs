@@ -1,25 +1,16 @@
-using ControlGraphics.Legacy;
-using MfdClasses;
-using Needles;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using VideoVBox.Adorners;
 using ZenveTec;
-using ZenveTec.VideoEditor.Scene;
 using Racelogic.Compression;
 using Racelogic.Core;
 using Racelogic.DataSource;
 using Racelogic.Permissions;
-using Racelogic.Utilities.File;
 
-using SkinViewer.DataModel.Settings;
-using TrackView.Legacy;
 using Racelogic.Utilities;
-using VideoVBox.MfdClasses;
 
 namespace ZenveTec.Settings
 {
@@ -113,7 +104,7 @@ namespace ZenveTec.Settings
                                 // Gate kinds are tried in this order. Only the start and
                                 // start_finish gates overwrite the gate width, and the last one
                                 // read wins, replacing any dist_m set in settings.
-                                if (FileRoutines.Load.LoadGate(gateElement, "start", out splitPoint, out width))
+                                if (FileRoutines.Load.CheckLocalName(gateElement, "start", out splitPoint, out width))
                                 {
                                     finishLineData.Add(splitPoint);
                                     settings.GateWidthMetres = width;
@@ -121,16 +112,16 @@ namespace ZenveTec.Settings
                                     // even if a start_finish gate follows.
                                     settings.IsStartFinishStartOnly = true;
                                 }
-                                else if (FileRoutines.Load.LoadGate(gateElement, "start_finish", out splitPoint, out width))
+                                else if (FileRoutines.Load.CheckLocalName(gateElement, "start_finish", out splitPoint, out width))
                                 {
                                     finishLineData.Add(splitPoint);
                                     settings.GateWidthMetres = width;
                                 }
-                                else if (FileRoutines.Load.LoadGate(gateElement, "finish", out splitPoint, out width))
+                                else if (FileRoutines.Load.CheckLocalName(gateElement, "finish", out splitPoint, out width))
                                 {
                                     finishLineData.Add(splitPoint);
                                 }
-                                else if (FileRoutines.Load.LoadGate(gateElement, "split", out splitPoint, out width))
+                                else if (FileRoutines.Load.CheckLocalName(gateElement, "split", out splitPoint, out width))
                                 {
                                     finishLineData.Add(splitPoint);
                                 }
@@ -415,7 +406,7 @@ namespace ZenveTec.Settings
                         {
                             if (test.EndValue.Compare(60d, 1e-11) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo60REV : PerformanceTestType.ZeroTo60);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroToSixtyKmhOneFootRollout : PerformanceTestType.ZeroToSixtyKmh);
                                 // Compare is called with a tolerance of 1e-11, so only values that
                                 // stored 60 exactly match the named 0-60 test. The rollout flag
                                 // picks the REV variant.
@@ -423,17 +414,17 @@ namespace ZenveTec.Settings
                             }
                             else if (test.EndValue.Compare(100, 1e-11) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo100REV : PerformanceTestType.ZeroTo100);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroToOneHundredKmhOneFootRollout : PerformanceTestType.ZeroToOneHundredKmh);
                                 isUserDefined = false;
                             }
                             else if (test.EndValue.Compare(200, 1e-11) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo200REV : PerformanceTestType.ZeroTo200);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroToTwoHundredKmhOneFootRollout : PerformanceTestType.ZeroToTwoHundredKmh);
                                 isUserDefined = false;
                             }
                             else if (test.EndValue.Compare(300, 1e-11) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo300REV : PerformanceTestType.ZeroTo300);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroToThreeHundredKmhOneFootRollout : PerformanceTestType.ZeroToThreeHundredKmh);
                                 isUserDefined = false;
                             }
                             else if (test.EndValue.Compare(double.MaxValue, 1e-11) == 0)
@@ -466,12 +457,12 @@ namespace ZenveTec.Settings
                             // 402.336 m is a quarter mile.
                             if (test.EndValue.Compare(201.168d, 0.01d) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo125MREV : PerformanceTestType.ZeroTo125M);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.EigthOfAMileOneFootRollout : PerformanceTestType.EigthOfAMile);
                                 isUserDefined = false;
                             }
                             else if (test.EndValue.Compare(402.336d, 0.01d) == 0)
                             {
-                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.ZeroTo250YRev : PerformanceTestType.ZeroTo250Y);
+                                test.SetTestTypeQuietly(test.UseOneFootRollout ? PerformanceTestType.QuarterOfAMileOneFootRollout : PerformanceTestType.QuarterOfAMile);
                                 isUserDefined = false;
                             }
                         }

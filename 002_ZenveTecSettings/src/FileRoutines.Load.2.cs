@@ -5,10 +5,6 @@ using Racelogic.DataSource;
 
 using Racelogic.Compression;
 using Racelogic.DataSource.CanFd;
-using ZenveTec.Properties;
-using ZenveTec.Resources;
-using ZenveTec.VBoxActions;
-using ZenveTec.Video;
 using Timer = System.Timers.Timer;
 
 namespace ZenveTec.Settings

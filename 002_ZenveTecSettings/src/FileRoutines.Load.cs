@@ -871,11 +871,11 @@ namespace ZenveTec.Settings
                             break;
 
                         case "_needle_location":
-                            retVal.NeedleLocation = Helper.ParsePoint(gaugeAttribute.Value);
+                            retVal.NeedleLocation = Helper.ParsePoint(gaugeAttribute.Value, 0, 0);
                             break;
 
                         case "_crosshair_location":
-                            retVal.CrossHairLocation = Helper.ParsePoint(gaugeAttribute.Value);
+                            retVal.CrossHairLocation = Helper.ParsePoint(gaugeAttribute.Value, 0, 0);
                             break;
 
                         case "number_of_rotations":

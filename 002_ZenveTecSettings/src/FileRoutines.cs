@@ -12,7 +12,6 @@ using System.Xml;
 using Racelogic.Compression;
 using Racelogic.Core;
 using Racelogic.DataSource;
-using Racelogic.Maths;
 using Racelogic.WPF.Controls;
 
 namespace ZenveTec.Settings
@@ -211,22 +210,19 @@ namespace ZenveTec.Settings
 
                 return result;
 
-                // A recording CAN channel addresses signals by sample-rate group and position;
-                // otherwise the name is searched across all VCI bins. An empty string is returned
-                // when no name matches.
+                // A logging CAN channel addresses signals by sample-rate group (one group, 0) and
+                // position; otherwise the name is searched across all VCI bins. An empty string is
+                // returned when no name matches.
                 string GetChannel(int channelId, CanSettings settings)
                 {
-                    if (settings.IsRecording)
+                    if (settings.IsLogging)
                     {
-                        for (int i = 0; i < settings.SampleRates.Count; i++)
+                        for (int j = 0; j < settings.Signals.Count; j++)
                         {
-                            for (int j = 0; j < settings.Signals[i].Count; j++)
+                            if (item.InsertText == settings.Signals[j].Name)
                             {
-                                if (item.InsertText == settings.Signals[i][j].Name)
-                                {
-                                    found = true;
-                                    return $"can.channel[{channelId}].signal[{i},{j}]";
-                                }
+                                found = true;
+                                return $"can.channel[{channelId}].signal[0,{j}]";
                             }
                         }
                     }
@@ -915,7 +911,7 @@ namespace ZenveTec.Settings
             WriteVersionInformation(writer, softwareVersion, vehicleDatabaseVersion, circuitDatabaseVersion, isWebApp, product);
             // Targets receives null when both element and group are null, and an empty signal list
             // otherwise.
-            FileRoutines.Save.Targets(writer, element == null && group == null ? null : new List<Racelogic.CanPackage.CanSignal>(), product);
+            FileRoutines.Save.Targets(writer, element == null && group == null ? null : new List<CanSignal>(), product);
 
             // Open UnitCFG
             writer.WriteStartElement(unitCfgSectionName);
@@ -994,10 +990,13 @@ namespace ZenveTec.Settings
 
             string tarFilePath = Path.Combine(tempFolder, "VBOXHD.TAR");
 
-            // The handler is added to a static event on every call and never removed, so earlier
-            // handlers, and the output paths they hold, keep running on later compressions.
-            Tar.OnComplete += delegate (object sender, CompressionCompleteEventArgs args)
+            // The handler is removed after this compression, so a later one never writes to this
+            // output path.
+            EventHandler<CompressionCompleteEventArgs> onComplete = delegate (object sender, CompressionCompleteEventArgs args)
             {
+                // The tar is encrypted into the scene file that Load.UnpackageSceneFile reads back.
+                new TripleDESEncryption().Encrypt(tarFilePath, outputFilePath, ResolveEncryptionType(outputFilePath, product));
+
                 // Compress may return 'true' if the compress seemed to be successful, however
                 // this can be rejected, for example if the user does not have rights to write
                 // on a particular device. Therefore we must validate the file is present before
@@ -1008,7 +1007,9 @@ namespace ZenveTec.Settings
                 }
             };
 
+            Tar.OnComplete += onComplete;
             Tar.Compress(tempFolder, tarFilePath, TarCompressionMode.AppendOrCreate);
+            Tar.OnComplete -= onComplete;
             // fileCreated is set only if OnComplete has already fired during Compress; if it fires
             // later, this returns false.
             return fileCreated;

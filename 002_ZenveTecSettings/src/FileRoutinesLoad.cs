@@ -9,14 +9,8 @@ using System.Xml.Linq;
 using Racelogic.Core;
 using Racelogic.DataSource;
 using Racelogic.DataSource.CanFd;
-using Racelogic.Gps.Win.LapTiming;
-using Racelogic.Maths;
 using Racelogic.MathsChannel;
-using ZenveTec.DataSource;
-using ZenveTec.DataSource.OBD;
-using ZenveTec.Scene;
 using ZenveTec.Settings;
-using ZenveTec.Translations;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
@@ -410,7 +404,7 @@ namespace ZenveTec.Settings
             #region Text / Image / Shape / Bars/Gauges/Graphs (UI-agnostic results)
             public class LoadTextAlternateDisplayResult
             {
-                public Scene.AlternateDisplayTriggerEvent Trigger { get; set; }
+                public AlternateDisplayTriggerEvent Trigger { get; set; }
                 public double Period { get; set; }
                 public object Source { get; set; }
             }
@@ -426,7 +420,7 @@ namespace ZenveTec.Settings
                 public string FormatFunction { get; set; } = string.Empty;
                 public bool IsStaticLabel { get; set; } = false;
                 public int Flags { get; set; }
-                public Scene.TextAlignmentType Align { get; set; }
+                public TextAlignmentType Align { get; set; }
                 public LoadTextAlternateDisplayResult AlternateDisplay { get; set; }
             }
 
@@ -439,13 +433,13 @@ namespace ZenveTec.Settings
             public class LoadShapeResult
             {
                 public string Name { get; set; } = string.Empty;
-                public Scene.ShapeType Shape { get; set; } = Scene.ShapeElementDefaults.Shape;
-                public Color Colour { get; set; } = Scene.ShapeElementDefaults.Colour;
-                public Scene.AngleOfRotationType AngleOfRotation { get; set; } = Scene.ShapeElementDefaults.AngleOfRotation;
-                public int LineThickness { get; set; } = Scene.ShapeElementDefaults.LineThickness;
-                public int CornerRadius { get; set; } = Scene.ShapeElementDefaults.CornerRadius;
-                public Scene.FillDirectionType LineDirection { get; set; } = Scene.ShapeElementDefaults.LineDirection;
-                public bool IsFilled { get; set; } = Scene.ShapeElementDefaults.IsFilled;
+                public ShapeType Shape { get; set; } = ShapeElementDefaults.Shape;
+                public Color Colour { get; set; } = ShapeElementDefaults.Colour;
+                public AngleOfRotationType AngleOfRotation { get; set; } = ShapeElementDefaults.AngleOfRotation;
+                public int LineThickness { get; set; } = ShapeElementDefaults.LineThickness;
+                public int CornerRadius { get; set; } = ShapeElementDefaults.CornerRadius;
+                public FillDirectionType LineDirection { get; set; } = ShapeElementDefaults.LineDirection;
+                public bool IsFilled { get; set; } = ShapeElementDefaults.IsFilled;
             }
 
             public class LoadBarResult
@@ -460,7 +454,7 @@ namespace ZenveTec.Settings
 
             public class LoadBarGraphicResult
             {
-                public Scene.FillDirectionType FillDirection { get; set; }
+                public FillDirectionType FillDirection { get; set; }
                 public bool Inverted { get; set; }
                 public Color Colour { get; set; } = Colors.Red;
                 public Point Location { get; set; }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Melmevo.Core;
-using Melmevo.Utilities.Win;
+using Racelogic.Core;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings

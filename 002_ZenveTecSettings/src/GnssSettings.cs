@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.Messaging;
-using Melmevo.Core;
-using Melmevo.Core.BluetoothScanner;
-using Melmevo.Utilities.Win;
+using Racelogic.Core;
+using Racelogic.Utilities.Win;
 
 namespace ZenveTec.Settings
 {

@@ -1,7 +1,7 @@
 namespace ZenveTec.Settings
 {
     using System.Diagnostics.CodeAnalysis;
-    using Melmevo.Core;
+    using Racelogic.Core;
     using ZenveTec.Settings.Properties;
 
     /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using Racelogic.CanPackage;
 using Racelogic.Utilities;
 using Racelogic.Utilities.Win;
-using Racelogic.CanPackage.Win;
 using CommunityToolkit.Mvvm.Messaging;
 
 namespace ZenveTec.Settings

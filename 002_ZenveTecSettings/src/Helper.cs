@@ -9,12 +9,13 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Melmevo.Core;
-using Melmevo.DataSource;
-using Melmevo.DataSource.CanFd;
-using Melmevo.MathsChannel;
-using Melmevo.Utilities;
-using Melmevo.WPF.Controls;
+using Racelogic.Core;
+using Racelogic.DataSource;
+using Racelogic.DataSource.CanFd;
+using Racelogic.MathsChannel;
+using Racelogic.Utilities;
+using Racelogic.WPF.Controls;
+using DataFormat = Racelogic.DataSource.DataFormat;
 
 namespace ZenveTec.Settings
 {

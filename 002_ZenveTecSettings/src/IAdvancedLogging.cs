@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Melmevo.Maths;
 
 namespace ZenveTec.Settings
 {
@@ -73,7 +72,7 @@ namespace ZenveTec.Settings
         /// </summary>
         /// <param name="logEvent">The log event.</param>
         /// <returns>The minimum and maximum value</returns>
-        (double, double) GetMinMax(AdvancedLoggingEvent logEvent);
+        (double Minimum, double Maximum) GetMinMax(AdvancedLoggingEvent logEvent);
 
         /// <summary>
         /// Sets the datasource for the advanced logging event.

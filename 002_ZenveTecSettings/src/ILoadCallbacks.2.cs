@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Melmevo.DataSource;
-using Melmevo.DataSource.CanFd;
+using Racelogic.DataSource;
+using Racelogic.DataSource.CanFd;
 
 namespace ZenveTec.Settings
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Racelogic.DataSource;
 using Racelogic.DataSource.CanFd;
-using ZenveTec.Enums;
-using ZenveTec.Video;
 
 namespace ZenveTec.Settings
 {

@@ -1,8 +1,8 @@
 namespace ZenveTec.Settings
 {
     using System.Collections.ObjectModel;
-    using Melmevo.DataSource;
-    using Melmevo.WPF.Controls;
+    using Racelogic.DataSource;
+    using Racelogic.WPF.Controls;
 
     /// <summary>
     /// Holds the details of a math channel

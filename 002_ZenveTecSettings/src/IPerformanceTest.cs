@@ -1,6 +1,6 @@
 namespace ZenveTec.Settings
 {
-    using Melmevo.DataSource;
+    using Racelogic.DataSource;
 
     /// <summary>
     /// Interface for a Performance Test

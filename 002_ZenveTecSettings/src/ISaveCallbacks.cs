@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml;
 using Racelogic.DataSource;
-using ZenveTec.Enums;
-using ZenveTec.Video;
 using PixelFormat = System.Windows.Media.PixelFormat;
 
 namespace ZenveTec.Settings
@@ -39,7 +37,7 @@ namespace ZenveTec.Settings
         /// Renders the element's current visuals to an image file; a non-null <paramref name="size"/> writes a thumbnail scaled to that size (<paramref name="isThumbnail"/>
         /// selects the square-pixel thumbnail format, otherwise the full-size format)
         /// </summary>
-        void RenderElementImage(ISceneElement element, string fileName, Size? size, bool isThumbnail);
+        void RenderElementImage(ISceneElement element, string fileName, Size? size = null, bool isThumbnail = false);
 
         /// <summary>
         /// Renders a shape's visuals to an image file

@@ -2,7 +2,6 @@ namespace ZenveTec.Settings
 {
     using System.Windows;
     using System.Windows.Media;
-    using Melmevo.Maths;
 
     /// <summary>
     /// Read-only data for a track element

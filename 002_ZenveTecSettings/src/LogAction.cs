@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using Melmevo.Core;
+using Racelogic.Core;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings

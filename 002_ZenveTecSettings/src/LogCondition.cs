@@ -1,4 +1,4 @@
-using Melmevo.Core;
+using Racelogic.Core;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Settings

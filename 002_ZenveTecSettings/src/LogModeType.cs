@@ -1,6 +1,6 @@
 namespace ZenveTec.Settings
 {
-    using Melmevo.Core;
+    using Racelogic.Core;
     using ZenveTec.Settings.Properties;
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml;
 using CommunityToolkit.Mvvm.Messaging;
-using Racelogic.Maths;
 using Racelogic.Utilities;
 using Racelogic.Utilities.Win;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 
 namespace ZenveTec.Settings
 {

@@ -1,5 +1,5 @@
-using Melmevo.DataSource;
-using Melmevo.Utilities.Win;
+using Racelogic.DataSource;
+using Racelogic.Utilities.Win;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

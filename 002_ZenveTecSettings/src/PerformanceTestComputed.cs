@@ -1,4 +1,4 @@
-using Melmevo.DataSource;
+using Racelogic.DataSource;
 
 namespace ZenveTec.Settings
 {

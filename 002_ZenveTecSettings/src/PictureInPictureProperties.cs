@@ -1,4 +1,4 @@
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

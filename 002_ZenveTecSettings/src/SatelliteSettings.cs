@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
-using Melmevo.Core;
-using Melmevo.Utilities.Win;
+using Racelogic.Core;
+using Racelogic.Utilities.Win;
 
 namespace ZenveTec.Settings
 {

@@ -1,11 +1,6 @@
-using Melmevo.Core;
-using Melmevo.GaugeControls;
-using Melmevo.LapTiming.Laptime;
-using Melmevo.Maths;
-using Melmevo.MathsChannel;
-using Melmevo.Video.Plago;
-using Melmevo.Video.Shapes;
-using Melmevo.WPF.Controls;
+using Racelogic.Core;
+using Racelogic.MathsChannel;
+using Racelogic.WPF.Controls;
 
 using System;
 using System.Collections.Generic;
@@ -17,7 +12,6 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using System.Xml.Linq;
 
-using ZenveTec.EnumConverters;
 using ZenveTec.Settings;
 
 namespace ZenveTec.Settings
@@ -48,9 +42,9 @@ namespace ZenveTec.Settings
                 {
                     bool fullScreenSize = false;
 
-                    // In Dual mode only camera 2 gets a border image. If camera 2 is hidden the
+                    // In picture-in-picture mode only camera 2 gets a border image. If camera 2 is hidden the
                     // size stays null and nothing is written, even when camera 1 is visible.
-                    if (pipProperties.CameraMode == Melmevo.Video.Plago.Data.CameraMode.Dual)
+                    if (pipProperties.CameraMode == CameraModeType.PictureInPicture)
                     {
                         if (isCamera2Visible)
                         {
@@ -282,7 +276,7 @@ namespace ZenveTec.Settings
                     images.Add(Helper.PiPBorderImageName, new ImageLink(Helper.PiPBorderImageName, pipBorderSize.Value));
                 }
 
-                if (pipProperties.CameraMode == Melmevo.Video.Plago.Data.CameraMode.Dual && pipProperties.EnableCamera2)
+                if (pipProperties.CameraMode == CameraModeType.PictureInPicture && pipProperties.EnableCamera2)
                 {
                     foreach (IPictureInPicture pip in sceneSettings.AvailableElements.Where((e) => e.ElementType == ElementType.PiP).OfType<IPictureInPicture>().Where((p) => p.Index == 2))
                     {
@@ -356,7 +350,7 @@ namespace ZenveTec.Settings
                                 // because WPF visuals need their owning dispatcher.
                                 callbacks.DispatchToUiThread(() =>
                                 {
-                                    RenderTextAsImage(gBallElement.PositionIndicator.Text, gBallElement.PositionIndicator.FontSettings, gBallElement.PositionIndicator.FontColour, gBallElement.PositionIndicator.BackgroundColour, markerPath, true);
+                                    callbacks.RenderElementImage(gBallElement.PositionIndicator, markerPath);
                                 });
 
                                 images.Add(gBallElement.PositionIndicator.SaveName, new ImageLink(markerPath, gBallElement.PositionIndicator.Size));
@@ -420,7 +414,7 @@ namespace ZenveTec.Settings
                         case ITextElement textElement:
                             // Only static text is rendered to a bitmap. Data-driven text is drawn
                             // at run time and needs no image.
-                            if (textElement.Parameter.ParameterSource != TextElementSourceType.StaticText)
+                            if (textElement.Parameter.ParameterSource != ParameterSourceType.None)
                             {
                                 break;
                             }
@@ -465,7 +459,8 @@ namespace ZenveTec.Settings
                                 // The marker is rendered to a PNG in every case. Its returned
                                 // element is then used as the source when the position image is
                                 // user-defined.
-                                trackMarker = RenderTextAsImage(trackElement.PositionIndicatorText, trackElement.PositionIndicatorFontSettings, trackElement.PositionIndicatorFontColour, trackElement.PositionIndicatorBackgroundColour, trackMarkerPath, true);
+                                trackMarker = callbacks.CreateTrackMarker(trackElement);
+                                callbacks.RenderElementImage(trackMarker, trackMarkerPath);
                             });
 
                             if (trackElement.UserDefinedPositionImage)

@@ -1,17 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Xml;
 using Racelogic.FileRoutines;
 using Racelogic.Utilities;
-using ZenveTec.Settings.Helpers;
-using ZenveTec.Settings.ISceneDataTypes;
 
 namespace ZenveTec.Settings
 {
 	public static partial class FileRoutines
 	{
-		public static class Save
+		public static partial class Save
 		{
 			public static void SceneLayout(XmlWriter writer, ISceneSettings sceneSettings, ISceneElement element, IReadOnlyList<ISceneElement> group, Dictionary<string, ImageLink> images)
 			{
@@ -36,7 +38,7 @@ namespace ZenveTec.Settings
 				{
 					writer.WriteStartElement("graphic");
 					writer.WriteAttributeString("name", Helper.PiPBorderImageName);
-					if (pictureSettings.CameraMode == CameraModeType.DualPip && pictureSettings.EnableCamera2)
+					if (pictureSettings.CameraMode == CameraModeType.PictureInPicture && pictureSettings.EnableCamera2)
 					{
 						// When several second-camera PiP elements exist, each one writes
 						// screen_pos again. The last one decides pipLocation, which the background
@@ -62,7 +64,7 @@ namespace ZenveTec.Settings
 					break;
 				}
 
-				if (pictureSettings.CameraMode == CameraModeType.DualPip && pictureSettings.EnableCamera2)
+				if (pictureSettings.CameraMode == CameraModeType.PictureInPicture && pictureSettings.EnableCamera2)
 				{
 					foreach (var p in from e in sceneSettings.AvailableElements where e.ElementType == ElementType.PiP select e as IPictureInPicture into p where p is not null
 									  where p.Index == 2 select p)
@@ -122,7 +124,7 @@ namespace ZenveTec.Settings
 						var cameraElement = element2 as IPictureInPicture;
 
 						// Handle cameras
-						if (cameraElement is null || (!pictureSettings.IsCameraVisible(cameraElement.Index) && (cameraElement.Index != 1 || pictureSettings.CameraMode != CameraModeType.DualPip)))
+						if (cameraElement is null || (!pictureSettings.IsCameraVisible(cameraElement.Index) && (cameraElement.Index != 1 || pictureSettings.CameraMode != CameraModeType.PictureInPicture)))
 						{
 							continue;
 						}

@@ -1,12 +1,9 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
-using Melmevo.CanPackage;
-using Melmevo.Core;
-using Melmevo.DataSource;
-using Melmevo.DataSource.Can;
-using Melmevo.DataSource.Performance;
-using Melmevo.LapTiming;
-using Melmevo.Maths;
-using Melmevo.Maths.Obd;
+using Racelogic.CanPackage;
+using Racelogic.Core;
+using Racelogic.DataSource;
+using Racelogic.DataSource.Can;
+using Racelogic.LapTiming;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,13 +64,12 @@ namespace ZenveTec.Settings
                                     break;
                                 default:
                                     // Speed, GradientPercentage and VBoxSolutionType are formatted
-                                    // without a decimal point. NoSource and VBoxSolutionType also
-                                    // pass false for the third flag.
-                                    var containsDecimalPoint = gnssParameterSourceType != GpsParameterSourceType.NoSource &&
-                                                               gnssParameterSourceType != GpsParameterSourceType.Speed &&
+                                    // without a decimal point. VBoxSolutionType also passes false
+                                    // for the third flag.
+                                    var containsDecimalPoint = gnssParameterSourceType != GpsParameterSourceType.Speed &&
                                                                gnssParameterSourceType != GpsParameterSourceType.GradientPercentage &&
                                                                gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType;
-                                    GetDefaultFormatString(formatOptions, containsDecimalPoint, gnssParameterSourceType != GpsParameterSourceType.NoSource && gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType, out formatFunction, out formatString, requiredFormatFunction);
+                                    GetDefaultFormatString(formatOptions, containsDecimalPoint, gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType, out formatFunction, out formatString, requiredFormatFunction);
                                     break;
                             }
                         }
@@ -237,7 +233,7 @@ namespace ZenveTec.Settings
                 var useRelativeCoordinates = imageExists == null;
 
                 // MotorsportLabs - static images, i.e. those that do not change. Currently only text.
-                if (text.Parameter.ParameterSource == ParameterSourceType.NoSource)
+                if (text.Parameter.ParameterSource == ParameterSourceType.None)
                 {
                     if (useRelativeCoordinates)
                     {
@@ -285,7 +281,7 @@ namespace ZenveTec.Settings
 
                 writer.WriteAttributeString("font", Helper.GetFontName(text.TypeFaceOptions));
 
-                if (text.Parameter.ParameterSource != ParameterSourceType.NoSource)
+                if (text.Parameter.ParameterSource != ParameterSourceType.None)
                 {
                     callbacks.WriteDataSource(writer, text.Parameter, vciBins, useRelativeCoordinates);
                     if (IsUsingSecondStartLine())
@@ -651,7 +647,7 @@ namespace ZenveTec.Settings
                         var multiplexorName = item.MultiplexorType == MultiplexorType.Extended ? item.MultiplexorSignal.Name : "";
                         // Extended identifiers get bit 31 set so they stay separate from standard
                         // identifiers with the same number.
-                        var identifier = ((Melmevo.DataSource.CanSignal)item.Signal).IsExtended ? item.Signal.Identifier | 0x80000000 : item.Signal.Identifier;
+                        var identifier = ((Racelogic.DataSource.CanSignal)item.Signal).IsExtended ? item.Signal.Identifier | 0x80000000 : item.Signal.Identifier;
                         vciBins.Add(new VciBin(bus, (int)identifier, (int)item.Signal.DataLengthCode, item.SignalSource, multiplexorAttributes, multiplexorValue, multiplexorName));
                     }
                     else if (vciBin.Dlc != (long)item.Signal.DataLengthCode && vciBin.Dlc != -1)
@@ -681,10 +677,15 @@ namespace ZenveTec.Settings
                             // The bin is replaced rather than changed in place, so bins that are
                             // updated move to the end of the list.
                             vciBins.Remove(vciBin);
-                            vciBins.Add(new VciBin(bus, vciBin.Identifier, vciBin.Dlc, string.Join(",", splitSource.ToArray()), vciBin.MultiplexorSignalAttributes, vciBin.MultiplexorValue, vciBin.MultiplexorName));
+                            var mergedBin = new VciBin(bus, vciBin.Identifier, vciBin.Dlc, string.Join(",", splitSource.ToArray()), vciBin.MultiplexorSignalAttributes, vciBin.MultiplexorValue, vciBin.MultiplexorName);
+                            mergedBin.Signals.AddRange(vciBin.Signals);
+                            vciBins.Add(mergedBin);
                         }
                     }
                 }
+
+                // Each bin lists the signals it carries, in the order they were added.
+                Helper.GetVciBin(bus, item, vciBins, product)?.Signals.Add(item);
             }
 
             public static List<VciBin> GetVciBins(ISceneSettings sceneSettings, List<CanSignal> elementOrGroupCanSignals, ProductType product)
@@ -693,8 +694,8 @@ namespace ZenveTec.Settings
 
                 void GetVciBin(int bus, CanSettings canSettings)
                 {
-                    // Buses in MelmevoOutput mode contribute no bins.
-                    if (canSettings.Mode != CanModeType.MelmevoOutput)
+                    // Buses in RacelogicOutput mode contribute no bins.
+                    if (canSettings.Mode != CanModeType.RacelogicOutput)
                     {
                         if (elementOrGroupCanSignals == null)
                         {

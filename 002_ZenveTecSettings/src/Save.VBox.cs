@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Melmevo.DataSource;
-using ZenveTec.Connections.CAN;
+using Racelogic.DataSource;
 
 namespace ZenveTec.Settings
 {
@@ -152,7 +151,7 @@ namespace ZenveTec.Settings
                 if (vBox.GeoFencing.Regions.Count > 0)
                 {
                     writer.WriteAttributeString("sats_timeout", vBox.GeoFencing.SatelliteTimeout.ToString());
-                    foreach (Melmevo.FileRoutines.KmlData data in vBox.GeoFencing.Regions)
+                    foreach (Racelogic.FileRoutines.KmlData data in vBox.GeoFencing.Regions)
                     {
                         string[] coordinates = new string[data.Data.Count];
                         writer.WriteStartElement("region");
@@ -211,14 +210,14 @@ namespace ZenveTec.Settings
                     }
                     // Only the first split of each line type is used, and extra start or finish
                     // lines are dropped.
-                    SaveGate(writer, lapTiming.IsStartFinishStartOnly ? "start" : "start_finish", lapTiming.Splits.FirstOrDefault(s => s.Type == SplitType.StartLine), lapTiming.GateWidthMetres);
+                    SaveGate(writer, lapTiming.IsStartFinishStartOnly ? "start" : "start_finish", lapTiming.Splits.FirstOrDefault(s => s.Type == SplitType.Start), lapTiming.GateWidthMetres);
                     if (!lapTiming.UseSplitAsSecondStartLine)
                     {
-                        SaveGate(writer, "finish", lapTiming.Splits.FirstOrDefault(s => s.Type == SplitType.FinishLine), lapTiming.GateWidthMetres);
+                        SaveGate(writer, "finish", lapTiming.Splits.FirstOrDefault(s => s.Type == SplitType.Finish), lapTiming.GateWidthMetres);
                     }
                     // When a split is used as the second start line, only that one sector is
                     // written; otherwise every sector becomes a split gate.
-                    foreach (var Split in lapTiming.Splits.Where(s => s.Type == SplitType.Sector && (!lapTiming.UseSplitAsSecondStartLine || ReferenceEquals(s, lapTiming.SecondStartLine))))
+                    foreach (var Split in lapTiming.Splits.Where(s => s.Type == SplitType.SplitTime && (!lapTiming.UseSplitAsSecondStartLine || ReferenceEquals(s, lapTiming.SecondStartLine))))
                     {
                         SaveGate(writer, "split", Split, lapTiming.GateWidthMetres);
                     }

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Xml;
-using ZenveTec.Connections.CAN;
-using ZenveTec.Settings.LapTimingControls;
 
 namespace ZenveTec.Settings
 {
@@ -174,7 +172,7 @@ namespace ZenveTec.Settings
                 writer.WriteEndElement();
                 writer.WriteStartElement("drive");
                 writer.WriteAttributeString("drive_type", "card");
-                writer.WriteAttributeString("priority", (sceneSettings.GeneralSettings.Logging.LogTo == LogToType.CompactFlash) ? "10" : "5");
+                writer.WriteAttributeString("priority", (sceneSettings.GeneralSettings.Logging.LogTo == LogToType.SdCard) ? "10" : "5");
                 writer.WriteEndElement();
                 writer.WriteEndElement();        // End of drives
  

@@ -43,7 +43,7 @@ namespace ZenveTec.Settings
                     // This visibility test must stay the same as the one in SaveVideoMappings so
                     // that each video_map name matches a written video_mapping.
                     if (sceneSettings.PictureInPictureSettings.IsCameraVisible(pip.Index) ||
-                        ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == PictureInPictureCameraMode.SingleCamera)))
+                        ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == CameraModeType.PictureInPicture)))
                     {
                         writer.WriteStartElement("video_map");
                         writer.WriteAttributeString("name", $"Cam{pip.Index}");
@@ -63,7 +63,7 @@ namespace ZenveTec.Settings
             private static void SaveVideoMappings(XmlWriter writer, ISceneSettings sceneSettings, IPictureInPicture pip)
             {
                 if (sceneSettings.PictureInPictureSettings.IsCameraVisible(pip.Index) ||
-                    ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == PictureInPictureCameraMode.SingleCamera)))
+                    ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == CameraModeType.PictureInPicture)))
                 {
                     writer.WriteStartElement("video_mapping");
                     writer.WriteAttributeString("name", $"Cam{pip.Index}");
@@ -84,7 +84,7 @@ namespace ZenveTec.Settings
                     double height = pip.CameraHeight > 0 ? pip.CameraHeight : 0;
 
                     //Single camera - no PiP - so pip rectangle and control width are the same
-                    if ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == PictureInPictureCameraMode.SingleCamera))
+                    if ((pip.Index == 1) && (sceneSettings.PictureInPictureSettings.CameraMode == CameraModeType.PictureInPicture))
                     {
                         width = sceneSettings.CanvasSize.Width;
                         height = sceneSettings.CanvasSize.Height;

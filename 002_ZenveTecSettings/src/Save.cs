@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
-using Melmevo.DataSource;
+using Racelogic.DataSource;
 using ZenveTec.Settings.Properties;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
@@ -126,11 +126,11 @@ namespace ZenveTec.Settings
                 // For an anticlockwise needle, the maximum angle is written first. For example, a
                 // 30..270 needle saves arc (270,30) when anticlockwise and (30,270) when
                 // clockwise.
-                var minRotation = gauge.Needle.Rotation == GaugeNeedleRotationType.Clockwise ? gauge.Needle.MinimumRotationAngle : gauge.Needle.MaximumRotationAngle;
-                var maxRotation = gauge.Needle.Rotation == GaugeNeedleRotationType.Clockwise ? gauge.Needle.MaximumRotationAngle : gauge.Needle.MinimumRotationAngle;
+                var minRotation = gauge.Needle.Rotation == RotationType.Clockwise ? gauge.Needle.MinimumRotationAngle : gauge.Needle.MaximumRotationAngle;
+                var maxRotation = gauge.Needle.Rotation == RotationType.Clockwise ? gauge.Needle.MaximumRotationAngle : gauge.Needle.MinimumRotationAngle;
 
                 writer.WriteAttributeString("arc", $"({minRotation},{maxRotation})");
-                writer.WriteAttributeString("rotation", gauge.Needle.Rotation == GaugeNeedleRotationType.Clockwise ? "clockwise" : "anticlockwise");
+                writer.WriteAttributeString("rotation", gauge.Needle.Rotation == RotationType.Clockwise ? "clockwise" : "anticlockwise");
                 // The pivot is absolute: needle location plus its rotation point. For example,
                 // needle at (50,40) with a pivot at (10,10) saves (60,50).
                 writer.WriteAttributeString("rotate_point", $"({(int)(gauge.Needle.Location.X + gauge.Needle.RotationPoint.X)},{(int)(gauge.Needle.Location.Y + gauge.Needle.RotationPoint.Y)})");
@@ -307,7 +307,7 @@ namespace ZenveTec.Settings
             {
                 switch (audioChannel.AlcSensitivity)
                 {
-                    case AlcSensitivityType.Manual:
+                    case AlcSensitivityType.off:
                         // The cast truncates toward zero before formatting, for example 6.8 saves
                         // as "+6", -3.7 as "-3" and 0 as "+0".
                         writer.WriteAttributeString(attribName, ((int)audioChannel.AlcGain).ToString("+#;-#;+0"));
@@ -334,7 +334,7 @@ namespace ZenveTec.Settings
             {
                 foreach (var pip in pipProperties.PictureInPictureElements.Where(p => p.Index == cameraIndex))
                 {
-                    if (pipProperties.IsCameraVisible(cameraIndex) || (cameraIndex == 1 && pipProperties.CameraMode == PictureInPictureType.PipPip))
+                    if (pipProperties.IsCameraVisible(cameraIndex) || (cameraIndex == 1 && pipProperties.CameraMode == CameraModeType.PictureInPicture))
                     {
                         SaveCameraSetting(writer, $"cam{cameraIndex}", canvasSize, pip.FramesPerSecond);
                     }
@@ -431,11 +431,11 @@ namespace ZenveTec.Settings
                     writer.WriteStartElement("mirror");
                     var (horizontal, vertical) = cam.ImageFlip.Value.GetImageFlip();
 
-                    writer.WriteAttributeString("vertical", ToString(vertical));
+                    writer.WriteAttributeString("vertical", ImageFlipToString(vertical));
                     // The horizontal attribute is left out when vertical is On.
-                    if (vertical != VideoImageFlip.On) // On value indicates flip both vertical and horizontal
+                    if (vertical != VideoImageFlip.OneHundredAndEightyDegrees) // On value indicates flip both vertical and horizontal
                     {
-                        writer.WriteAttributeString("horizontal", ToString(horizontal));
+                        writer.WriteAttributeString("horizontal", ImageFlipToString(horizontal));
                     }
                     writer.WriteEndElement();
                 }
@@ -461,10 +461,10 @@ namespace ZenveTec.Settings
 
                     string Source()
                     {
-                        // The internal input belongs to mono output and the external input to
-                        // mono2. Mixed output includes both inputs. An input not included by the
+                        // The internal input belongs to audio_int output and the external input
+                        // to audio_ext. Mixed output includes both inputs. An input not included by the
                         // output is saved with type "None".
-                        var compatibleChannelType = isInternal ? AudioChannelsType.mono : AudioChannelsType.mono2;
+                        var compatibleChannelType = isInternal ? AudioChannelsType.audio_int : AudioChannelsType.audio_ext;
 
                         bool incorporated = output == compatibleChannelType || output == AudioChannelsType.mixed;
                         if (!incorporated) return "None";

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using Racelogic.Core;
 using Racelogic.CanPackage;
-using Racelogic.CanPackage.Win;
 using Racelogic.DataSource;
 using Racelogic.Permissions;
 using Racelogic.Utilities.Win;

@@ -13,7 +13,7 @@ namespace ZenveTec.Settings
         /// </summary>
         public readonly ProductType[] SupportedProducts;
 
-        public SupportedProductsAttribute(ProductType[] supportedProducts)
+        public SupportedProductsAttribute(params ProductType[] supportedProducts)
         {
             SupportedProducts = supportedProducts;
         }

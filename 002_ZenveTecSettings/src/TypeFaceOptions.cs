@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Media;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using System.Diagnostics.CodeAnalysis;
 
 namespace ZenveTec.Settings

@@ -7,7 +7,6 @@ using Racelogic.Utilities.Win;
 using Racelogic.DataSource;
 using Racelogic.CanGateway;
 using Racelogic.CanPackage;
-using Racelogic.Maths;
 using ZenveTec.Settings.Messages;
 
 namespace ZenveTec.Settings

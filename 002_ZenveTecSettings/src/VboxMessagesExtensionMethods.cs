@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using FileRoutines.Save;
+using static ZenveTec.Settings.FileRoutines.Save;
 
 namespace ZenveTec.Settings
 {

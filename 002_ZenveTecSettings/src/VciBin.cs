@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ZenveTec.Settings
 {
     /// <summary>
@@ -36,6 +38,8 @@ namespace ZenveTec.Settings
         /// Empty for entries built without a multiplexor.
         /// </summary>
         public readonly string MultiplexorName;
+
+        public readonly List<CanSignal> Signals = new List<CanSignal>();
 
         /// <summary>
         /// Creates an entry with multiplexor details.

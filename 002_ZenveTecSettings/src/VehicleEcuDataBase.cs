@@ -1,6 +1,5 @@
-using Melmevo.CanPackage;
-using Melmevo.CanPackage.Win;
-using Melmevo.Utilities.Win;
+using Racelogic.CanPackage;
+using Racelogic.Utilities.Win;
 using System;
 using System.Threading.Tasks;
 

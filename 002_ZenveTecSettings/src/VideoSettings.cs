@@ -1,5 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;

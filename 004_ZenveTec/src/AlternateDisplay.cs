@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 
 using ZenveTec.Settings;
 

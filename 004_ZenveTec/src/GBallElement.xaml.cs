@@ -7,8 +7,8 @@ using System.Windows.Media;
 using ZenveTec.Settings;
 using ZenveTec.Properties;
 using System.Windows.Controls;
-using Melmevo.Core;
-using Melmevo.Utilities;
+using Racelogic.Core;
+using Racelogic.Utilities;
 using System.Xml.Linq;
 
 namespace ZenveTec

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Melmevo.Utilities;
+using Racelogic.Utilities;
 
 namespace ZenveTec
 {

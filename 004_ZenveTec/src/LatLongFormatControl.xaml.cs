@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-using Melmevo.Utilities;
+using Racelogic.Utilities;
 
 namespace ZenveTec
 {

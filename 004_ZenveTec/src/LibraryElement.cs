@@ -1,6 +1,6 @@
-using Melmevo.Core;
-using Melmevo.Core.Win;
-using Melmevo.Utilities.Win;
+using Racelogic.Core;
+using Racelogic.Core.Win;
+using Racelogic.Utilities.Win;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,8 +14,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ZenveTec.Settings;
 using CommunityToolkit.Mvvm.Messaging;
-using MelmevoCommand = Melmevo.Core.Win.MelmevoCommand;
-using CoreCommand = Melmevo.Core.MelmevoCommand;
+using MelmevoCommand = Racelogic.Core.Win.MelmevoCommand;
+using CoreCommand = Racelogic.Core.MelmevoCommand;
 
 namespace ZenveTec
 {

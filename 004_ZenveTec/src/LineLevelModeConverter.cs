@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Melmevo.Core.Win;
+using Racelogic.Core.Win;
 
 namespace ZenveTec
 {

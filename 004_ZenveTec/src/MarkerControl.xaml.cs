@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Melmevo.Core;
+using Racelogic.Core;
 
 namespace ZenveTec
 {

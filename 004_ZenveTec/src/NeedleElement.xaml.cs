@@ -1,6 +1,6 @@
 using ActiproSoftware.Windows.Controls;
-using Melmevo.Core;
-using Melmevo.Core.Win;
+using Racelogic.Core;
+using Racelogic.Core.Win;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using ZenveTec.Properties;
 using ZenveTec.Settings;
-using MelmevoCommand = Melmevo.Core.Win.MelmevoCommand;
+using MelmevoCommand = Racelogic.Core.Win.MelmevoCommand;
 
 namespace ZenveTec
 {

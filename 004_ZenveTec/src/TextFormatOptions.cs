@@ -1,6 +1,6 @@
 using System;
 
-using Melmevo.Utilities.Win;
+using Racelogic.Utilities.Win;
 
 using ZenveTec.Settings;
 using ZenveTec.Settings.FileRoutines;

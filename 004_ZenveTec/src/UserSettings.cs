@@ -10,8 +10,8 @@ using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using Melmevo.Core;
-using Melmevo.Core.Win;
+using Racelogic.Core;
+using Racelogic.Core.Win;
 using ZenveTec.Properties;
 using ZenveTec.Settings;
 
@@ -130,7 +130,7 @@ public class UserSettings : INotifyPropertyChanged
         // Runs after LoadFromDisk because it compares against the loaded LastVersion.
         EnsureUpgrade();
 
-        CheckForUpdatesAutomatically = new Melmevo.Core.Win.MelmevoCommand(
+        CheckForUpdatesAutomatically = new Racelogic.Core.Win.MelmevoCommand(
             ExecuteCheckForUpdates,
             CanCheckForUpdates);
 

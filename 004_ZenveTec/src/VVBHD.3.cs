@@ -1,5 +1,5 @@
-using Melmevo.DataSource;
-using Melmevo.FileRoutines;
+using Racelogic.DataSource;
+using Racelogic.FileRoutines;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,8 +1,8 @@
-using Melmevo.DataSource;
-using Melmevo.FileRoutines;
-using Melmevo.Utilities.Colour;
-using Melmevo.Utilities.Geometry;
-using Melmevo.WPF.Utilities;
+using Racelogic.DataSource;
+using Racelogic.FileRoutines;
+using Racelogic.Utilities.Colour;
+using Racelogic.Utilities.Geometry;
+using Racelogic.WPF.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -1,6 +1,6 @@
 namespace ZenveTec
 {
-    using Melmevo.Core.Win;
+    using Racelogic.Core.Win;
     public partial class SceneView : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>

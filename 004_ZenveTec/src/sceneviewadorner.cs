@@ -1,6 +1,6 @@
 namespace ZenveTec
 {
-    using Melmevo.WPF.Utilities;
+    using Racelogic.WPF.Utilities;
 
     /// <summary>
     /// Draws the dashed rubber-band box on the scene canvas and drives temporary-group selection

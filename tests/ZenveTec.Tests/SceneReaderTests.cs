@@ -1,32 +1,33 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
-using Racelogic.Compression;
-using Racelogic.Core;
 using SceneReaderFramework;
+using ZenveTec.Settings;
 using Xunit;
 
 namespace ZenveTec.Tests
 {
+    // Packaging raises the process-wide Tar.OnComplete event, so scene-file tests run one at a time.
+    [Collection("scene files")]
     public class SceneReaderTests : IDisposable
     {
         private readonly string root = Directory.CreateTempSubdirectory("scenereader").FullName;
 
         public void Dispose() => Directory.Delete(root, true);
 
-        // A scene file as the editor makes one: the scene folder tarred, then encrypted.
-        internal static string MakeSceneFile(string root)
+        // A scene folder as the editor writes one, packaged by the editor's own routine.
+        internal static string MakeSceneFile(string root, string name = "test.VVHSN", ProductType product = ProductType.HD2)
         {
             string scene = Directory.CreateDirectory(Path.Combine(root, "scene")).FullName;
             new XElement("VBOXHD").Save(Path.Combine(scene, "VBOXHD.XML"));
             new XElement("SCENE", new XElement("Element", new XAttribute("Name", "gauge"))).Save(Path.Combine(scene, "SCENE.XML"));
-            File.WriteAllBytes(Path.Combine(scene, "IMAGE001.PNG"), new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
-            string tar = Path.Combine(scene, "VBOXHD.TAR");
-            Tar.Compress(scene, tar, TarCompressionMode.AppendOrCreate);
-            string sceneFile = Path.Combine(root, "test.scn");
-            new TripleDESEncryption().Encrypt(tar, sceneFile, TripleDESEncryption.UnitType.HD2);
+            File.WriteAllBytes(Path.Combine(scene, "IMAGE001.PNG"), Image);
+            string sceneFile = Path.Combine(root, name);
+            Assert.True(FileRoutines.PackageSceneFile(scene, sceneFile, product));
             return sceneFile;
         }
+
+        internal static readonly byte[] Image = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
 
         [Fact]
         public void ExtractsSceneAndImageButNotTheUnitConfig()
@@ -37,7 +38,7 @@ namespace ZenveTec.Tests
             Program.Main(new[] { sceneFile, output });
 
             Assert.Equal("gauge", XElement.Load(Path.Combine(output, "SCENE.XML")).Element("Element").Attribute("Name").Value);
-            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 }, File.ReadAllBytes(Path.Combine(output, "IMAGE001.PNG")));
+            Assert.Equal(Image, File.ReadAllBytes(Path.Combine(output, "IMAGE001.PNG")));
             Assert.False(File.Exists(Path.Combine(output, "VBOXHD.XML")));
             Assert.False(File.Exists(Path.Combine(output, "VBOXHD.TEMP")));
         }

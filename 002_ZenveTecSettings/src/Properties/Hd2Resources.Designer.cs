@@ -60,6 +60,18 @@ namespace ZenveTec.Settings.Properties {
             }
         }
         
+        public static string Auto {
+            get {
+                return ResourceManager.GetString("Auto", resourceCulture);
+            }
+        }
+        
+        public static string Space {
+            get {
+                return ResourceManager.GetString("Space", resourceCulture);
+            }
+        }
+        
         public static string AddRegion {
             get {
                 return ResourceManager.GetString("AddRegion", resourceCulture);

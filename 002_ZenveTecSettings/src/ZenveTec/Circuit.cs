@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Melmevo.DataSource;
+using Racelogic.DataSource;
 
 namespace ZenveTec
 {

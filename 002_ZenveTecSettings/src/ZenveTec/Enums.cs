@@ -620,7 +620,7 @@ namespace ZenveTec.Settings
         /// <summary>
         /// RacelogicModule source type.
         /// </summary>
-        [LocalizableDescription(nameof(Hd2Resources.RacelogicModule), typeof(Hd2Resources))]
+        [LocalizableDescription(nameof(Hd2Resources.MelmevoModule), typeof(Hd2Resources))]
         RacelogicModule = 0,
 
         /// <summary>
@@ -656,13 +656,13 @@ namespace ZenveTec.Settings
         /// <summary>
         /// Racelogic Output.
         /// </summary>
-        [LocalizableDescription(nameof(Hd2Resources.RacelogicOutput), typeof(Hd2Resources))]
+        [LocalizableDescription(nameof(Hd2Resources.MelmevoOutput), typeof(Hd2Resources))]
         RacelogicOutput,
 
         /// <summary>
         /// Racelogic Output with VCI output.
         /// </summary>
-        [LocalizableDescription(nameof(Hd2Resources.RacelogicAndVci), typeof(Hd2Resources))]
+        [LocalizableDescription(nameof(Hd2Resources.MelmevoAndVci), typeof(Hd2Resources))]
         RacelogicAndVci
     }
 

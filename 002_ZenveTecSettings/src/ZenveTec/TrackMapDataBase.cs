@@ -6,8 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
-using Melmevo.DataSource;
-using Melmevo.Utilities.Win;
+using Racelogic.DataSource;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings.Properties;
 
 namespace ZenveTec

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Melmevo.Utilities;
+using Racelogic.Utilities;
 
 namespace ZenveTec;
 /// <summary>

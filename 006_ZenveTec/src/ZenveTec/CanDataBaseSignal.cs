@@ -1,7 +1,7 @@
 using System;
 
-using Melmevo.DataSource;
-using Melmevo.Utilities.Win;
+using Racelogic.DataSource;
+using Racelogic.Utilities.Win;
 
 
 using ZenveTec.Settings;

@@ -1,13 +1,13 @@
 using GalaSoft.MvvmLight.Messaging;
-using Melmevo.CanGateway;
-using Melmevo.CanPackage;
-using Melmevo.Core;
-using Melmevo.Core.Win;
-using Melmevo.DataSource;
-using Melmevo.FileRoutines;
-using Melmevo.FileRoutines.Win;
-using Melmevo.Permissions;
-using Melmevo.Utilities;
+using Racelogic.CanGateway;
+using Racelogic.CanPackage;
+using Racelogic.Core;
+using Racelogic.Core.Win;
+using Racelogic.DataSource;
+using Racelogic.FileRoutines;
+using Racelogic.FileRoutines.Win;
+using Racelogic.Permissions;
+using Racelogic.Utilities;
 using VBoxVideo.Can.Messages;
 using VBoxVideo.FileRoutines;
 using VBoxVideo.Shared;
@@ -132,8 +132,8 @@ namespace ZenveTec
                 }
             };
             GetAvailableCanSource();
-            Melmevo.FileRoutines.CanDataBase.LoadComplete += SelreDorDriverInfoDataBase_LoadComplete;
-            Melmevo.FileRoutines.CanDataBase.Load("SelreDorDriverInfo.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.SelreDorDriverInfo));
+            Racelogic.FileRoutines.CanDataBase.LoadComplete += SelreDorDriverInfoDataBase_LoadComplete;
+            Racelogic.FileRoutines.CanDataBase.Load("SelreDorDriverInfo.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.SelreDorDriverInfo));
             Messenger.Default.Register<VerifyIsSignalNameOkRequestMessage>(this, true, VerifyIsNameOk);
             Messenger.Default.Register<ValidateSignalNamePropertyMessage>(this, ValidateSignalNameProperty);
         }
@@ -247,8 +247,8 @@ namespace ZenveTec
                         if (LidarDataBase == null)
                         {
                             isBusy = true;
-                            Melmevo.FileRoutines.CanDataBase.LoadComplete += LidarDbc_LoadComplete;
-                            Melmevo.FileRoutines.CanDataBase.Load("Lidar.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.Lidar));
+                            Racelogic.FileRoutines.CanDataBase.LoadComplete += LidarDbc_LoadComplete;
+                            Racelogic.FileRoutines.CanDataBase.Load("Lidar.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.Lidar));
                         }
 
                         break;
@@ -512,8 +512,8 @@ namespace ZenveTec
                 if (resource != null)
                 {
                     isBusy = true;
-                    Melmevo.FileRoutines.CanDataBase.LoadComplete += MelmevoModuleDbc_LoadComplete;
-                    Melmevo.FileRoutines.CanDataBase.Load(value.Value, new MemoryStream(resource));
+                    Racelogic.FileRoutines.CanDataBase.LoadComplete += MelmevoModuleDbc_LoadComplete;
+                    Racelogic.FileRoutines.CanDataBase.Load(value.Value, new MemoryStream(resource));
                 }
             }
         }
@@ -980,8 +980,8 @@ namespace ZenveTec
                 if (DriverInfoSignal == null)
                 {
                     isBusy = true;
-                    Melmevo.FileRoutines.CanDataBase.LoadComplete += SelreDorDriverInfoDataBase_LoadComplete;
-                    Melmevo.FileRoutines.CanDataBase.Load("SelreDorDriverInfo.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.SelreDorDriverInfo));
+                    Racelogic.FileRoutines.CanDataBase.LoadComplete += SelreDorDriverInfoDataBase_LoadComplete;
+                    Racelogic.FileRoutines.CanDataBase.Load("SelreDorDriverInfo.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.SelreDorDriverInfo));
                 }
                 else if (!Signals.Contains(DriverInfoSignal))
                 {
@@ -1115,9 +1115,9 @@ namespace ZenveTec
             return !string.IsNullOrEmpty(textSearch);
         }
 
-        private void CanDataBase_LoadComplete(object sender, Melmevo.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
+        private void CanDataBase_LoadComplete(object sender, Racelogic.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
         {
-            Melmevo.FileRoutines.CanDataBase.LoadComplete -= CanDataBase_LoadComplete;
+            Racelogic.FileRoutines.CanDataBase.LoadComplete -= CanDataBase_LoadComplete;
             if (e.CanSignals?.Count > 0)
             {
                 List<CanDataBaseSignal> canSignalColl = new List<CanDataBaseSignal>(e.CanSignals.Count);
@@ -1580,11 +1580,11 @@ namespace ZenveTec
                 Microsoft.Win32.SaveFileDialog saveDialog = new Microsoft.Win32.SaveFileDialog();
                 if (containsEncryptedData)
                 {
-                    saveDialog.Filter = Melmevo.FileRoutines.Resources.RefFilter;
+                    saveDialog.Filter = Racelogic.FileRoutines.Resources.RefFilter;
                 }
                 else
                 {
-                    saveDialog.Filter = Melmevo.FileRoutines.Resources.DbcFilter + "|" + Melmevo.FileRoutines.Resources.RefFilter;
+                    saveDialog.Filter = Racelogic.FileRoutines.Resources.DbcFilter + "|" + Racelogic.FileRoutines.Resources.RefFilter;
                 }
 
                 if (saveDialog.ShowDialog().Value)
@@ -1625,11 +1625,11 @@ namespace ZenveTec
                         switch (saveType)
                         {
                             case ".DBC":
-                                Melmevo.FileRoutines.CanDataBase.SaveDbc(saveSignals, saveDialog.FileName);
+                                Racelogic.FileRoutines.CanDataBase.SaveDbc(saveSignals, saveDialog.FileName);
                                 break;
 
                             case ".REF":
-                                Melmevo.FileRoutines.Win.CanDataBase.SaveRef(saveSignals, saveDialog.FileName, 0, true, Melmevo.FileRoutines.Win.CanDataBase.RefFileVersion.Ref3);
+                                Racelogic.FileRoutines.Win.CanDataBase.SaveRef(saveSignals, saveDialog.FileName, 0, true, Racelogic.FileRoutines.Win.CanDataBase.RefFileVersion.Ref3);
                                 break;
                         }
                     });
@@ -1639,7 +1639,7 @@ namespace ZenveTec
 
         private void ExportVehicleCanData(object param)
         {
-            Microsoft.Win32.SaveFileDialog saveDialog = new Microsoft.Win32.SaveFileDialog { Filter = Melmevo.FileRoutines.Resources.DbcFilter + "|" + Melmevo.FileRoutines.Resources.RefFilter };
+            Microsoft.Win32.SaveFileDialog saveDialog = new Microsoft.Win32.SaveFileDialog { Filter = Racelogic.FileRoutines.Resources.DbcFilter + "|" + Racelogic.FileRoutines.Resources.RefFilter };
 
             if (saveDialog.ShowDialog().Value)
             {
@@ -1650,7 +1650,7 @@ namespace ZenveTec
                    {
                        foreach (Model mod in man.Models)
                        {
-                           foreach (Melmevo.CanPackage.Signal sig in mod.Signals)
+                           foreach (Racelogic.CanPackage.Signal sig in mod.Signals)
                            {
                                CanFullSignal signal = new CanFullSignal();
                                signal.Copy(sig);
@@ -1675,7 +1675,7 @@ namespace ZenveTec
                        }
                    }
 
-                   Melmevo.FileRoutines.CanDataBase.SaveDbc(saveSignals, saveDialog.FileName);
+                   Racelogic.FileRoutines.CanDataBase.SaveDbc(saveSignals, saveDialog.FileName);
                });
             }
         }
@@ -1683,8 +1683,8 @@ namespace ZenveTec
         private void ExecuteLoadDatabase(object param)
         {
             IsBusy = true;
-            Melmevo.FileRoutines.CanDataBase.LoadComplete += CanDataBase_LoadComplete;
-            Melmevo.FileRoutines.Win.CanDataBase.Load(Melmevo.FileRoutines.CanDataBase.FileType.CanDbc, string.Empty, false);
+            Racelogic.FileRoutines.CanDataBase.LoadComplete += CanDataBase_LoadComplete;
+            Racelogic.FileRoutines.Win.CanDataBase.Load(Racelogic.FileRoutines.CanDataBase.FileType.CanDbc, string.Empty, false);
         }
 
         private void ExecuteLogAllSignals(object param)
@@ -1908,9 +1908,9 @@ namespace ZenveTec
             AvailableCanDataBaseSignals[0].Log = !AvailableCanDataBaseSignals[0].Log;
         }
 
-        private void LidarDbc_LoadComplete(object sender, Melmevo.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
+        private void LidarDbc_LoadComplete(object sender, Racelogic.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
         {
-            Melmevo.FileRoutines.CanDataBase.LoadComplete -= LidarDbc_LoadComplete;
+            Racelogic.FileRoutines.CanDataBase.LoadComplete -= LidarDbc_LoadComplete;
             if (e.CanSignals?.Count > 0)
             {
                 List<CanDataBaseSignal> canSignalColl = new List<CanDataBaseSignal>(e.CanSignals.Count);
@@ -1937,9 +1937,9 @@ namespace ZenveTec
             }
         }
 
-        private void SelreDorDriverInfoDataBase_LoadComplete(object sender, Melmevo.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
+        private void SelreDorDriverInfoDataBase_LoadComplete(object sender, Racelogic.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
         {
-            Melmevo.FileRoutines.CanDataBase.LoadComplete -= SelreDorDriverInfoDataBase_LoadComplete;
+            Racelogic.FileRoutines.CanDataBase.LoadComplete -= SelreDorDriverInfoDataBase_LoadComplete;
             if (e.CanSignals != null)
             {
                 // Only the VTM_DriverId signal is kept. If it is absent, DriverInfoSignal stays
@@ -1957,9 +1957,9 @@ namespace ZenveTec
             }
         }
 
-        private void MelmevoModuleDbc_LoadComplete(object sender, Melmevo.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
+        private void MelmevoModuleDbc_LoadComplete(object sender, Racelogic.FileRoutines.CanDataBase.LoadCompleteEventArgs e)
         {
-            Melmevo.FileRoutines.CanDataBase.LoadComplete -= MelmevoModuleDbc_LoadComplete;
+            Racelogic.FileRoutines.CanDataBase.LoadComplete -= MelmevoModuleDbc_LoadComplete;
 
             if (e.CanSignals != null && e.CanSignals.Count > 0)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using Melmevo.DataSource;
+using Racelogic.DataSource;
 using ZenveTec.Settings;
 using ZenveTec.Settings.Properties;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Messaging;
-using Melmevo.CanPackage;
+using Racelogic.CanPackage;
 
 namespace ZenveTec
 {

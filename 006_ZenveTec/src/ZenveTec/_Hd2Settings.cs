@@ -3,10 +3,10 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 
 namespace ZenveTec;
 
-using Melmevo.CanGateway;
-using Melmevo.DataSource.CanFd;
-using Melmevo.FileRoutines.MelmevoDataFile.VbbFile;
-using Melmevo.Utilities;
+using Racelogic.CanGateway;
+using Racelogic.DataSource.CanFd;
+using Racelogic.FileRoutines.MelmevoDataFile.VbbFile;
+using Racelogic.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Windows.Data;
@@ -187,7 +187,7 @@ public class UnhandledPackageVersionException : Exception
     /// <summary>
     /// Initializes a new instance of the exception for the given package version.
     /// </summary>
-    public UnhandledPackageVersionException(Melmevo.CanPackage.PackageVersion version)
+    public UnhandledPackageVersionException(Racelogic.CanPackage.PackageVersion version)
         : base($"SetVehicleDatabaseLocation() - unhandled package version: {version}. " +
                "Add a case for this version to SetVehicleDatabaseLocation().")
     {
@@ -197,5 +197,5 @@ public class UnhandledPackageVersionException : Exception
     /// <summary>
     /// The version of the unhandled package.
     /// </summary>
-    public Melmevo.CanPackage.PackageVersion Version { get; }
+    public Racelogic.CanPackage.PackageVersion Version { get; }
 }

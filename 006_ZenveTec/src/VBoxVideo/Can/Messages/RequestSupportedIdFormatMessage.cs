@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CommunityToolkit.Mvvm.Messaging.Messages;
-using Melmevo.DataSource.CanFd;
-using Melmevo.FileRoutines.MelmevoDataFile.VbbFile;
+using Racelogic.DataSource.CanFd;
+using Racelogic.FileRoutines.MelmevoDataFile.VbbFile;
 
 namespace VBoxVideo.Can.Messages;
 
