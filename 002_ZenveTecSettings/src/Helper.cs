@@ -312,7 +312,7 @@ namespace ZenveTec.Settings
                 long number = 0;
                 switch (signal.DataFormat)
                 {
-                    case DataFormat.Numeric:
+                    case DataFormat.OnesComplement:
                     case DataFormat.Signed:
                         // Signed Int
                         for (int index = 0; index < (signal.Length - 1); index++)
@@ -322,7 +322,7 @@ namespace ZenveTec.Settings
                         }
 
                         maximum = number;
-                        if (signal.DataFormat == DataFormat.Numeric)
+                        if (signal.DataFormat == DataFormat.Signed)
                         {
                             minimum = -(number + 1);
                         }
@@ -946,11 +946,11 @@ namespace ZenveTec.Settings
                     dataFormatInt |= 0x02;
                     break;
 
-                case DataFormat.Signed:
+                case DataFormat.OnesComplement:
                     dataFormatInt |= 0x20;
                     break;
 
-                case DataFormat.Numeric:
+                case DataFormat.Signed:
                     dataFormatInt |= 0x40;
                     break;
             }

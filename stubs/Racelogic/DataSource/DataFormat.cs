@@ -7,7 +7,6 @@ namespace Racelogic.DataSource
         Unsigned,
         Signed,
         OnesComplement,
-        Numeric,
         Float,
         Double,
         FloatingPoint = Float,
