@@ -40,9 +40,10 @@ public class RemoteConfiguration : BasePropertyChanged
 {
     /// <summary>
     /// The remote configuration port, this is hardcoded into the VBOX HD2
+    /// (ZENVETEC_LOGGER_PORT and ZENVETEC_LOGGER_ADDRESS point it elsewhere, e.g. at a stand-in)
     /// </summary>
-    private static readonly int ServerPort = 5717;
-    private static readonly IPAddress SocketUrl = IPAddress.Parse("192.168.0.1");
+    private static readonly int ServerPort = int.Parse(Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_PORT") ?? "5717");
+    private static readonly IPAddress SocketUrl = IPAddress.Parse(Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_ADDRESS") ?? "192.168.0.1");
 
     private Socket Client
     {
@@ -134,8 +135,10 @@ public class RemoteConfiguration : BasePropertyChanged
 
             IPEndPoint endPoint = new IPEndPoint(SocketUrl, ServerPort);
 
-            Client.BeginConnect(endPoint, new AsyncCallback(ConnectCallback), Client);
+            // Set before BeginConnect: a refused connect can run ConnectCallback before BeginConnect
+            // returns, and setting it afterwards would then keep the loop below waiting for ever.
             this.waitToConnect = true;
+            Client.BeginConnect(endPoint, new AsyncCallback(ConnectCallback), Client);
 
             this.ConnectDone.WaitOne(5000);
             this.ConnectDone.Reset();

@@ -1,4 +1,5 @@
 using ManagedNativeWifi;
+using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -32,9 +32,9 @@ namespace ZenveTec.Comms
         private const int MaxConnectivityProbeAttempts = 20;
         private const int MaxPlayRetryAttempts = 3;
         private const int ProbeTimeoutMs = 2000;
-        private const string RtspHost = "192.168.0.1";
+        private static readonly string RtspHost = Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_ADDRESS") ?? "192.168.0.1";
         private const string RtspPort = "8554";
-        private const string VideoUrl = "rtsp://192.168.0.1:8554/VBoxVideo";
+        private static readonly string VideoUrl = $"rtsp://{RtspHost}:{RtspPort}/VBoxVideo";
 
         private VBoxVideoNetwork? _connectedNetwork = null;
         private VBoxVideoNetwork? _selectedNetwork = null;
@@ -977,14 +977,14 @@ namespace ZenveTec.Comms
                 }
                 else
                 {
-                    Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot: TakeSnapshot succeeded but no file was written");
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot: TakeSnapshot succeeded but no file was written");
                 }
 
                 try { File.Delete(tempPath); } catch { }
             }
             else
             {
-                Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot: TakeSnapshot returned false (no frame available)");
+                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot: TakeSnapshot returned false (no frame available)");
             }
         }
 
@@ -1000,23 +1000,23 @@ namespace ZenveTec.Comms
 
             IsTakingSnapShot = true;
 
-            Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Get Snap Shot");
+            Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get Snap Shot");
             try
             {
                 if (Status == WiFiStatus.Connected)
                 {
-                    Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Get VLC snap shot");
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get VLC snap shot");
                     await GetVideotreamSnapShot();
                 }
                 else
                 {
-                    Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Get quick snapshot");
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get quick snapshot");
                     await GetQuickSnapShot();
                 }
             }
             catch (Exception ex)
             {
-                Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot failed: " + ex.GetType().Name + ": " + ex.Message);
+                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Snapshot failed: " + ex.GetType().Name + ": " + ex.Message);
             }
             finally
             {
@@ -1080,7 +1080,7 @@ namespace ZenveTec.Comms
 
             try
             {
-                Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Found FFMPEG");
+                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Found FFMPEG");
                 var psi = new ProcessStartInfo
                 {
                     FileName = ffmpegPath,
@@ -1095,7 +1095,7 @@ namespace ZenveTec.Comms
                 using var process = Process.Start(psi);
                 if (process == null)
                 {
-                    Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Process did not start");
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Process did not start");
                     return null;
                 }
 
@@ -1113,11 +1113,11 @@ namespace ZenveTec.Comms
                     bitmap.UriSource = new Uri(tempPath);
                     bitmap.EndInit();
                     bitmap.Freeze();
-                    Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Returm FFMPEG bitmap");
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Returm FFMPEG bitmap");
                     return bitmap;
                 }
 
-                Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage($"FFMEG capture failec (exit {process.ExitCode}): {stdErr}");
+                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage($"FFMEG capture failec (exit {process.ExitCode}): {stdErr}");
                 return null;
             }
             finally
@@ -1151,22 +1151,22 @@ namespace ZenveTec.Comms
                         var reachable = await WaitForRtspConnectivityAsync(cts.Token);
                         if (!reachable)
                         {
-                            Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Could not reach video server for quick snapshot");
+                            Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Could not reach video server for quick snapshot");
                             return;
                         }
 
                         BitmapImage? frame = null;
-                        Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Capture frame with FFMPEG");
+                        Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Capture frame with FFMPEG");
                         frame = await CaptureFrameWithFfmpegAsync(cts.Token);
                         if (frame != null)
                         {
-                            Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Set SnapShotImage");
+                            Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Set SnapShotImage");
                             SnapShotImage = frame;
                         }
                     }
                     else
                     {
-                        Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Failed to connect for quick snapshot");
+                        Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Failed to connect for quick snapshot");
                         return;
                     }
                 }
@@ -1181,7 +1181,7 @@ namespace ZenveTec.Comms
             }
             finally
             {
-                Melmevo.Utilities.RLLogger.GetLogger().LogShortMessage("Disconnect");
+                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Disconnect");
                 await DisconnectFromNetworkAsync();
             }
         }
@@ -1231,7 +1231,7 @@ namespace ZenveTec.Comms
         /// <returns>True if network is the specified type, otherwise false.</returns>
         private static bool IsTargetNetwork(string ssid, ProductType product)
         {
-            return IsProductNetwork("VVH", ProductType.HD1, ssid, product) || IsProductNetwork("HD1-", ProductType.HdStreamer, ssid, product);
+            return IsProductNetwork("VVH", ProductType.HD1, ssid, product) || IsProductNetwork("HD1-", ProductType.HD2, ssid, product);
         }
 
         /// <summary>
@@ -1239,7 +1239,7 @@ namespace ZenveTec.Comms
         /// Where XXXX is a number and VVH is the prefix.
         /// </summary>
         /// <param name="prefix">The SSID prefix.</param>
-        /// <param name="excluded">The inverse product that matches the prefix, so HD1 has ProductType HdStreamer and HD stream has prefix HD1.</param>
+        /// <param name="excluded">The other product, whose list hides this prefix: VVH (HD2 units) is hidden for HD1, HD1- for HD2.</param>
         /// <param name="ssid">The SSID to check.</param>
         /// <param name="product">The product type to check.</param>
         /// <returns>True if matched.</returns>
