@@ -55,6 +55,7 @@ namespace ZenveTec.Settings
         private bool motecI2SyncEnabled;
         private bool sendAcknowledge;
         private VehicleEcuDataBase vehicleDataBase;
+        private string busName;
 
         /// <summary>
         /// Contains the number of characters allowed for the driver info name.
@@ -103,9 +104,26 @@ namespace ZenveTec.Settings
             // Assigned through the property so a change notification is raised; only settings
             // built with a product get a Motec output.
             MotecOverCan = new MelmevoCanOutput(0x7D0, false, false);
+            BusName = busName;
         }
 
         #region Properties
+
+        /// <summary>
+        /// Gets or sets the name of the bus (<see cref="Bus1Name"/> or <see cref="Bus2Name"/>).
+        /// </summary>
+        public string BusName
+        {
+            get
+            {
+                return busName;
+            }
+            set
+            {
+                busName = value;
+                RaisePropertyChanged(nameof(BusName));
+            }
+        }
 
         /// <summary>
         /// Gets or sets the data rate of a non FD bus.

@@ -112,6 +112,23 @@ namespace ZenveTec.Settings
         }
 
         /// <summary>
+        /// Gets the index, in the bin list of the last save (FileRoutines.Save.GetVciBins), of the
+        /// VCI bin that carries this signal, as a scene's "can.bin[n]" source names it; -1 before
+        /// that.
+        /// </summary>
+        public int Bin { get; internal set; } = -1;
+
+        /// <summary>
+        /// Gets the frame identifier of the signal, without the extended flag.
+        /// </summary>
+        public uint Id => Signal.Identifier;
+
+        /// <summary>
+        /// Gets a value indicating whether the frame identifier is extended (29-bit).
+        /// </summary>
+        public bool IsExtended => Signal.IsExtended;
+
+        /// <summary>
         /// Gets the description of this instance.
         /// </summary>
         /// <value>The description of this instance.</value>

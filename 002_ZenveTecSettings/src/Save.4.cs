@@ -734,6 +734,16 @@ namespace ZenveTec.Settings
                     GetVciBin(0, sceneSettings.CanSettings);
                 }
 
+                // Each signal keeps the index of the bin that carries it, which a scene names as
+                // "can.bin[n]".
+                for (int bin = 0; bin < vciBins.Count; bin++)
+                {
+                    foreach (var signal in vciBins[bin].Signals)
+                    {
+                        signal.Bin = bin;
+                    }
+                }
+
                 return vciBins;
             }
         }

@@ -20,7 +20,7 @@ using System.Windows.Threading;
 using VBoxVideo.Shared;
 using VBoxVideo.Shared.Messages;
 using ZenveTec.Settings;
-using ZenveTec.Settings.FileRoutines.Save;
+using static ZenveTec.Settings.FileRoutines.Save;
 using static ZenveTec.Properties.Resources;
 using RacelogicCommand = Racelogic.Core.Win.RacelogicCommand;
 using Settings = ZenveTec.Settings;
@@ -322,7 +322,7 @@ namespace ZenveTec
             SceneCanvas sc = (SceneCanvas)App.Current.Resources[nameof(SceneCanvas)];
             Element element = sc.GetSelectedElement();
             ViewProperties vp = (ViewProperties)App.Current.Resources[nameof(ViewProperties)];
-            if (vp.ActiveView != View.Scene)
+            if (vp.ActiveView != ViewType.Scene)
             {
                 vp.SetActiveViewToScene.Execute(null);
                 sc.SelectedElement = element;
@@ -377,7 +377,7 @@ namespace ZenveTec
 
         private bool CanUpgradeUnit(object param)
         {
-            return UserSettings.SelectedProduct == Settings.ProductType.ElementV2;
+            return UserSettings.SelectedProduct == Settings.ProductType.HD1;
         }
 
         private void ExecuteCancel(object param)
@@ -418,13 +418,13 @@ namespace ZenveTec
                             // that does not already exist is used, so no user file can be
                             // overwritten or deleted.
                             string tempFileName = Path.Combine(SelectedDrive.Name, Path.GetRandomFileName());
-                            while (File.Exists(tempFileName))
+                            while (System.IO.File.Exists(tempFileName))
                             {
                                 tempFileName = Path.Combine(SelectedDrive.Name, Path.GetRandomFileName());
                             }
 
-                            File.WriteAllText(tempFileName, "write test");
-                            File.Delete(tempFileName);
+                            System.IO.File.WriteAllText(tempFileName, "write test");
+                            System.IO.File.Delete(tempFileName);
                         }
                         catch (UnauthorizedAccessException ex)
                         {
@@ -512,7 +512,7 @@ namespace ZenveTec
 
         private void ExecuteUpgradeUnit(object param)
         {
-            WeakReferenceMessenger.Default.Send(ShowHelpRequestMessage.Create(WillThisWorkWithMyUnit.UnpgradeUnitPage));
+            WeakReferenceMessenger.Default.Send(ShowHelpRequestMessage.Create(VBoxVideo.Shared.WillThisWorkWithMyUnit.UnpgradeUnitPage));
         }
 
         internal static bool CheckNameOk(string value, char[] invalidCharacters = null, bool checkForExtendedCharacters = true, bool allowDegreeSymbol = true)
@@ -534,7 +534,7 @@ namespace ZenveTec
             }
 
             CanSettings canSettings1 = (CanSettings)App.Current.Resources["CanSettings"];
-            CanSettings canSettings2 = UserSettings.SelectedProduct == Settings.ProductType.ElementV2
+            CanSettings canSettings2 = UserSettings.SelectedProduct == Settings.ProductType.HD1
                 ? (CanSettings)App.Current.Resources["CanSettings2"]
                 : null;
 
@@ -651,7 +651,7 @@ namespace ZenveTec
                 // Only the first lidar-sourced signal is looked at, because of the break below.
                 // The bus rules are the same for every such signal, so one report per bus is
                 // enough.
-                foreach (var item in can.Signals.Where(s => s.Source == Settings.CanOrBluetoothSourceType.IbeoLidar))
+                foreach (var item in can.Signals.Where(s => s.Source == Settings.CanOrBluetoothSourceType.Lidar))
                 {
                     StringBuilder sb = new StringBuilder();
                     sb.AppendLine(UnableToSaveScene);
@@ -680,7 +680,7 @@ namespace ZenveTec
                         sb.AppendLine(Tf099CannotBeEnabledWithLidar);
                     }
 
-                    if (can.Mode == Settings.CanModeType.Normal)
+                    if (can.Mode == Settings.CanModeType.RacelogicOutput)
                     {
                         sb.AppendLine(VciModeRequired);
                     }
@@ -702,7 +702,7 @@ namespace ZenveTec
             if (!((bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue) && App.Current != null)
             {
                 lidarOk = CheckCanBus((CanSettings)App.Current.Resources["CanSettings"]);
-                if (lidarOk && UserSettings.SelectedProduct == Settings.ProductType.ElementV2)
+                if (lidarOk && UserSettings.SelectedProduct == Settings.ProductType.HD1)
                 {
                     lidarOk = CheckCanBus((CanSettings)App.Current.Resources["CanSettings2"]);
                 }

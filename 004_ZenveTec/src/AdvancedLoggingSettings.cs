@@ -31,9 +31,9 @@ namespace ZenveTec
                 if (string.Equals(e.PropertyName, nameof(ParameterProperties.ParameterSource)) ||
                     string.Equals(e.PropertyName, nameof(ParameterProperties.Parameter))) { HasChanged = true; }
             };
-            // The action taken when the condition is true can only be None or Pause. Log appears
+            // The action taken when the condition is true can only be None or Stop. Start appears
             // only as an action for the false case.
-            AvailableTrueActions = new ReadOnlyCollection<LogAction>(new List<LogAction> { LogAction.None, LogAction.Pause });
+            AvailableTrueActions = new ReadOnlyCollection<LogAction>(new List<LogAction> { LogAction.None, LogAction.Stop });
             // AvailableFalseActions depends on TrueAction, so the list is raised again each time
             // TrueAction changes.
             PropertyChanged += (s, e) =>
@@ -59,15 +59,15 @@ namespace ZenveTec
         public ReadOnlyCollection<LogAction> AvailableFalseActions
         {
             // Reading this list has a side effect: if FalseAction is no longer in it, FalseAction
-            // is reset to Log. For example, if TrueAction is Pause, the list is Log and None, so a
-            // FalseAction of Pause becomes Log.
+            // is reset to Start. For example, if TrueAction is Stop, the list is Start and None, so a
+            // FalseAction of Stop becomes Start.
             get
             {
-                List<LogAction> availableFalseActions = new List<LogAction> { LogAction.Log };
-                // The false action never repeats the true action. Log is always offered.
+                List<LogAction> availableFalseActions = new List<LogAction> { LogAction.Start };
+                // The false action never repeats the true action. Start is always offered.
                 if (TrueAction != LogAction.None) { availableFalseActions.Add(LogAction.None); }
-                if (TrueAction != LogAction.Pause) { availableFalseActions.Add(LogAction.Pause); }
-                if (!availableFalseActions.Contains(FalseAction)) { FalseAction = LogAction.Log; }
+                if (TrueAction != LogAction.Stop) { availableFalseActions.Add(LogAction.Stop); }
+                if (!availableFalseActions.Contains(FalseAction)) { FalseAction = LogAction.Start; }
                 return new ReadOnlyCollection<LogAction>(availableFalseActions);
             }
         }
@@ -78,13 +78,15 @@ namespace ZenveTec
         {
             get
             {
-                // A false action of None or Pause gives None. A false action of Log gives False
-                // when TrueAction is not None, and True otherwise. The base value is not used when
+                // The function the unit uses for the action pair, as AdvancedLoggingComputed reads it
+                // back: start and stop on both edges toggle the state, a stop on the true edge is
+                // log_stop and anything else starts logging. The base value is not used when
                 // reading.
-                return FalseAction switch
+                return (TrueAction, FalseAction) switch
                 {
-                    LogAction.None or LogAction.Pause => LogChangeFunction.None,
-                    _ => TrueAction != LogAction.None ? LogChangeFunction.False : LogChangeFunction.True
+                    (LogAction.Start, LogAction.Stop) => LogChangeFunction.log_state,
+                    (LogAction.Stop, _) => LogChangeFunction.log_stop,
+                    _ => LogChangeFunction.log_start
                 };
             }
             set { base.ChangeFunction = value; }
@@ -169,7 +171,7 @@ namespace ZenveTec
         public override string GetDataSource(AdvancedLoggingEvent logEvent, List<VciBin> vciBins)
         {
             // Saves the data source of the start or stop parameter, depending on the event.
-            return VVBHD.SaveDataSource(logEvent == AdvancedLoggingEvent.Start ? startParameter : stopParameter,
+            return VVBHD.SaveDataSource(logEvent == AdvancedLoggingEvent.StartLogging ? startParameter : stopParameter,
                 vciBins, false, new object[0]);
         }
         /// <summary>
@@ -191,7 +193,7 @@ namespace ZenveTec
         /// <returns>The log condition to use as the log trigger for the specified event.</returns>
         public override LogCondition GetLogCondition(AdvancedLoggingEvent logEvent)
         {
-            return logEvent == AdvancedLoggingEvent.Start ? StartCondition : StopCondition;
+            return logEvent == AdvancedLoggingEvent.StartLogging ? StartCondition : StopCondition;
         }
         /// <summary>
         /// Gets the maximum and minimum values to use for the logging condition.
@@ -201,7 +203,7 @@ namespace ZenveTec
         public override (double, double) GetMinMax(AdvancedLoggingEvent logEvent)
         {
             // The tuple order is (minimum, maximum).
-            return logEvent == AdvancedLoggingEvent.Start ? (StartRange.Minimum, StartRange.Maximum) :
+            return logEvent == AdvancedLoggingEvent.StartLogging ? (StartRange.Minimum, StartRange.Maximum) :
                 (StopRange.Minimum, StopRange.Maximum);
         }
         /// <summary>
@@ -211,20 +213,20 @@ namespace ZenveTec
         /// <returns>The length of time that the condition for the specified event should be true before the action occurs.</returns>
         public override double GetTruePeriod(AdvancedLoggingEvent logEvent)
         {
-            return logEvent == AdvancedLoggingEvent.Start ? startTruePeriod : stopTruePeriod;
+            return logEvent == AdvancedLoggingEvent.StartLogging ? startTruePeriod : stopTruePeriod;
         }
         /// <summary>
         /// Reset the advanced logging to its default values.
         /// </summary>
         public override void Reset()
         {
-            // After the base defaults are restored, both triggers are set to the GPS Frequency
+            // After the base defaults are restored, both triggers are set to the GPS Speed
             // parameter. Each assignment can raise PropertyChanged and so set HasChanged.
             base.Reset();
-            StartParameter.ParameterSource = ParameterSourceType.Gps;
-            StartParameter.Parameter = GpsParameterSourceType.Frequency;
-            StopParameter.ParameterSource = ParameterSourceType.Gps;
-            StopParameter.Parameter = GpsParameterSourceType.Frequency;
+            StartParameter.ParameterSource = ParameterSourceType.Gnss;
+            StartParameter.Parameter = GpsParameterSourceType.Speed;
+            StopParameter.ParameterSource = ParameterSourceType.Gnss;
+            StopParameter.Parameter = GpsParameterSourceType.Speed;
         }
         /// <summary>
         /// Set the parameter source to use for the specified event.
@@ -237,7 +239,7 @@ namespace ZenveTec
             // If the string cannot be loaded, the parameter keeps its current values. Its change
             // flag is still cleared below.
             ParameterProperties logTrigger = VVBHD.LoadDataSource(dataSource, ElementType, vciBins, null);
-            ParameterProperties advancedLog = logEvent == AdvancedLoggingEvent.Start ? StartParameter : StopParameter;
+            ParameterProperties advancedLog = logEvent == AdvancedLoggingEvent.StartLogging ? StartParameter : StopParameter;
             if (logTrigger != null)
             {
                 // Source is copied before Parameter, so the parameter is set against the matching
@@ -266,15 +268,15 @@ namespace ZenveTec
                 out double maxValue, out LogAction trueAction, out LogAction falseAction))
             {
                 // TrueAction is set before FalseAction. Changing TrueAction raises
-                // AvailableFalseActions, and reading that list can reset FalseAction to Log.
+                // AvailableFalseActions, and reading that list can reset FalseAction to Start.
                 // Assigning FalseAction afterwards keeps the parsed value.
                 TrueAction = trueAction;
                 FalseAction = falseAction;
                 SetLogCondition(logEvent, condition);
                 // Only the minimum is taken from the string; the current maximum is kept. A parsed
-                // maximum is applied only for Changed, the one condition that uses both limits.
+                // maximum is applied only for between, the one condition that uses both limits.
                 SetMinMax(logEvent, minValue, GetMinMax(logEvent).Item2);
-                if (condition == LogCondition.Changed) { SetMinMax(logEvent, minValue, maxValue); }
+                if (condition == LogCondition.between) { SetMinMax(logEvent, minValue, maxValue); }
             }
         }
         /// <summary>
@@ -285,7 +287,7 @@ namespace ZenveTec
         public override void SetLogCondition(AdvancedLoggingEvent logEvent, LogCondition condition)
         {
             // Any event other than Start is treated as Stop.
-            if (logEvent == AdvancedLoggingEvent.Start) { StartCondition = condition; }
+            if (logEvent == AdvancedLoggingEvent.StartLogging) { StartCondition = condition; }
             else { StopCondition = condition; }
         }
         /// <summary>
@@ -297,7 +299,7 @@ namespace ZenveTec
         public override void SetMinMax(AdvancedLoggingEvent logEvent, double minimum, double maximum)
         {
             // Any event other than Start is treated as Stop.
-            if (logEvent == AdvancedLoggingEvent.Start)
+            if (logEvent == AdvancedLoggingEvent.StartLogging)
             {
                 StartRange.Minimum = minimum;
                 StartRange.Maximum = maximum;
@@ -316,7 +318,7 @@ namespace ZenveTec
         public override void SetTruePeriod(AdvancedLoggingEvent logEvent, double valueSeconds)
         {
             // Any event other than Start is treated as Stop.
-            if (logEvent == AdvancedLoggingEvent.Start) { StartTruePeriod = valueSeconds; }
+            if (logEvent == AdvancedLoggingEvent.StartLogging) { StartTruePeriod = valueSeconds; }
             else { StopTruePeriod = valueSeconds; }
         }
     }

@@ -16,10 +16,10 @@ namespace ZenveTec
         private bool isEnabled;
         private object source;
         /// <summary>
-        /// Time is the default trigger; it is offered only for lap timing sources, so
+        /// end_split is the default trigger; it is offered only for lap timing sources, so
         /// GetAvailableSources replaces it for any other source.
         /// </summary>
-        private AlternateDisplayTriggerEvent trigger = AlternateDisplayTriggerEvent.Time;
+        private AlternateDisplayTriggerEvent trigger = AlternateDisplayTriggerEvent.end_split;
         private double period = 3;
 
         /// <summary>
@@ -161,9 +161,9 @@ namespace ZenveTec
             {
                 case ParameterSourceType.LapTiming:
                     return (LapTimingParameterSourceType)Source;
-                case ParameterSourceType.GPS:
+                case ParameterSourceType.Gnss:
                     return (GpsParameterSourceType)Source;
-                case ParameterSourceType.PerformanceTestDisplay:
+                case ParameterSourceType.PerformanceTestAlternateDisplayType:
                     return (PerformanceTestDisplayType)Source;
                 default:
                     // Reached only if GetParameterSource gains a type that this switch does not
@@ -185,12 +185,12 @@ namespace ZenveTec
 
             if (Source is GpsParameterSourceType)
             {
-                return ParameterSourceType.GPS;
+                return ParameterSourceType.Gnss;
             }
 
             if (Source is PerformanceTestDisplayType)
             {
-                return ParameterSourceType.PerformanceTestDisplay;
+                return ParameterSourceType.PerformanceTestAlternateDisplayType;
             }
 
             // A null Source or one of any other type ends up here, so call this only after Source
@@ -216,74 +216,72 @@ namespace ZenveTec
         {
             AvailableTriggers = new ReadOnlyCollection<AlternateDisplayTriggerEvent>(
             [
-                AlternateDisplayTriggerEvent.Time,
-                AlternateDisplayTriggerEvent.Frequency
+                AlternateDisplayTriggerEvent.end_split,
+                AlternateDisplayTriggerEvent.end_lap
             ]);
 
             // Each case maps any member of a group to the whole group, so the alternate value can
             // only cycle among related lap values.
             switch (source)
             {
-                case LapTimingParameterSourceType.Lap:
-                case LapTimingParameterSourceType.LapDelta:
-                case LapTimingParameterSourceType.LapDistance:
-                case LapTimingParameterSourceType.LapTime:
-                case LapTimingParameterSourceType.Position:
-                case LapTimingParameterSourceType.TimeOfDay:
+                case LapTimingParameterSourceType.CurrentLap:
+                case LapTimingParameterSourceType.CurrentLapDistance:
+                case LapTimingParameterSourceType.CurrentLapTime:
+                case LapTimingParameterSourceType.LastLapTime:
+                case LapTimingParameterSourceType.CompletedLaps:
+                case LapTimingParameterSourceType.BestLapTime:
                     AvailableSources = new ReadOnlyCollection<object>(
                     [
-                        LapTimingParameterSourceType.Lap,
-                        LapTimingParameterSourceType.LapDistance,
-                        LapTimingParameterSourceType.LapTime,
-                        LapTimingParameterSourceType.LapDelta,
-                        LapTimingParameterSourceType.Position,
-                        LapTimingParameterSourceType.TimeOfDay
+                        LapTimingParameterSourceType.CurrentLap,
+                        LapTimingParameterSourceType.CurrentLapDistance,
+                        LapTimingParameterSourceType.CurrentLapTime,
+                        LapTimingParameterSourceType.LastLapTime,
+                        LapTimingParameterSourceType.CompletedLaps,
+                        LapTimingParameterSourceType.BestLapTime
                     ]);
                     break;
 
-                case LapTimingParameterSourceType.LapCounter:
-                case LapTimingParameterSourceType.LapTimer:
-                case LapTimingParameterSourceType.LapTimer1:
-                case LapTimingParameterSourceType.LapTimer2:
-                case LapTimingParameterSourceType.LapTimer3:
-                case LapTimingParameterSourceType.LapTimer4:
-                case LapTimingParameterSourceType.LapTimer5:
-                case LapTimingParameterSourceType.LapTimer6:
-                case LapTimingParameterSourceType.LapTimer7:
-                    // LapTimer comes after LapTimer3 in this list, and that order is the order
-                    // users see.
+                case LapTimingParameterSourceType.CurrentSplit:
+                case LapTimingParameterSourceType.CurrentSplitDistance:
+                case LapTimingParameterSourceType.CurrentSplitTime:
+                case LapTimingParameterSourceType.CurrentSplitLastSplitTime:
+                case LapTimingParameterSourceType.CurrentSplitBestSplitTime:
+                case LapTimingParameterSourceType.LastSplitLastSplitTime:
+                case LapTimingParameterSourceType.LastSplitBestSplitTime:
                     AvailableSources = new ReadOnlyCollection<object>(
                     [
-                        LapTimingParameterSourceType.LapCounter,
-                        LapTimingParameterSourceType.LapTimer1,
-                        LapTimingParameterSourceType.LapTimer2,
-                        LapTimingParameterSourceType.LapTimer3,
-                        LapTimingParameterSourceType.LapTimer, 
-                        LapTimingParameterSourceType.LapTimer4,
-                        LapTimingParameterSourceType.LapTimer5,
-                        LapTimingParameterSourceType.LapTimer6,
-                        LapTimingParameterSourceType.LapTimer7
+                        LapTimingParameterSourceType.CurrentSplit,
+                        LapTimingParameterSourceType.CurrentSplitDistance,
+                        LapTimingParameterSourceType.CurrentSplitTime,
+                        LapTimingParameterSourceType.CurrentSplitLastSplitTime,
+                        LapTimingParameterSourceType.CurrentSplitBestSplitTime,
+                        LapTimingParameterSourceType.LastSplitLastSplitTime,
+                        LapTimingParameterSourceType.LastSplitBestSplitTime
                     ]);
                     break;
 
-                case LapTimingParameterSourceType.LapAverageSpeed:
-                case LapTimingParameterSourceType.PreviousLapTime:
-                case LapTimingParameterSourceType.PreviousLapDistance:
+                case LapTimingParameterSourceType.LastSplitAverageSpeed:
+                case LapTimingParameterSourceType.LastSplitMinimumSpeed:
+                case LapTimingParameterSourceType.LastSplitMaximumSpeed:
                     AvailableSources = new ReadOnlyCollection<object>(
                     [
-                        LapTimingParameterSourceType.LapAverageSpeed,
-                        LapTimingParameterSourceType.PreviousLapDistance,
-                        LapTimingParameterSourceType.PreviousLapTime
+                        LapTimingParameterSourceType.LastSplitAverageSpeed,
+                        LapTimingParameterSourceType.LastSplitMinimumSpeed,
+                        LapTimingParameterSourceType.LastSplitMaximumSpeed
                     ]);
 
                     break;
 
-                case LapTimingParameterSourceType.TheoreticalBestLapTime:
-                case LapTimingParameterSourceType.TheoreticalBestLapToCurrentDistanceTime:
+                case LapTimingParameterSourceType.BestLap:
+                case LapTimingParameterSourceType.BestLapMediaReset:
+                case LapTimingParameterSourceType.BestLapTimeMediaReset:
+                case LapTimingParameterSourceType.CurrentLapMediaReset:
                     AvailableSources = new ReadOnlyCollection<object>(
                     [
-                        LapTimingParameterSourceType.TheoreticalBestLapTime,
-                        LapTimingParameterSourceType.TheoreticalBestLapToCurrentDistanceTime
+                        LapTimingParameterSourceType.BestLap,
+                        LapTimingParameterSourceType.BestLapMediaReset,
+                        LapTimingParameterSourceType.BestLapTimeMediaReset,
+                        LapTimingParameterSourceType.CurrentLapMediaReset
                     ]);
                     break;
             }
@@ -296,16 +294,16 @@ namespace ZenveTec
         {
             AvailableTriggers = new ReadOnlyCollection<AlternateDisplayTriggerEvent>(
             [
-                AlternateDisplayTriggerEvent.Sector, 
-                AlternateDisplayTriggerEvent.Split,
-                AlternateDisplayTriggerEvent.Lap
+                AlternateDisplayTriggerEvent.started,
+                AlternateDisplayTriggerEvent.completed,
+                AlternateDisplayTriggerEvent.reset
             ]);
 
             AvailableSources = new ReadOnlyCollection<object>(
             [
-                GpsParameterSourceType.SystemDateTime,
-                PerformanceTestDisplayType.BestSectorSpeed,
-                PerformanceTestDisplayType.BestSectorTime
+                GpsParameterSourceType.Speed,
+                PerformanceTestDisplayType.VelocityMax,
+                PerformanceTestDisplayType.VelocityEnd
             ]);
         }
     }

@@ -114,6 +114,9 @@ namespace ZenveTec
             // Pre-initialisation runs before themes and command-line handling, which both read
             // UserSettings.
             UserSettings.PreInitialize();
+            // App.xaml's resources, which the code below reads (the generated Main's own call then
+            // does nothing).
+            InitializeComponent();
             // Weak registration, so the messenger doesn't keep App alive.
             WeakReferenceMessenger.Default.Register<App, RegisteredFunctionCheckRequestMessage>(this, (app, message) => app.HandleMessage(message));
             WeakReferenceMessenger.Default.Register<App, RequestHostApplicationTypeMessage>(this, (app, message) => app.OnHostApplicationTypeRequested(message));
@@ -146,16 +149,16 @@ namespace ZenveTec
                 // Scene types other than these two leave CommandLineFile null, so startup
                 // continues as if no file had been passed.
                 ProductType type = FileRoutines.GetProductTypeFromSceneName(commandLineArgs[1]);
-                if (type == ProductType.VBOXVideoHD2)
+                if (type == ProductType.HD2)
                 {
                     CommandLineFile = commandLineArgs[1];
-                    productType = ProductType.VBOXVideoHD2;
+                    productType = ProductType.HD2;
                 }
 
-                if (type == ProductType.StopWatch)
+                if (type == ProductType.HD1)
                 {
                     CommandLineFile = commandLineArgs[1];
-                    productType = ProductType.StopWatch;
+                    productType = ProductType.HD1;
                 }
             }
 
@@ -190,7 +193,7 @@ namespace ZenveTec
         
         private void OnHostApplicationTypeRequested(RequestHostApplicationTypeMessage message)
         {
-            message.Reply(HostApplicationType.VBOXVideoHD);
+            message.Reply(HostApplicationType.HD2);
         }
 
         /// <summary>
@@ -265,7 +268,7 @@ namespace ZenveTec
             {
                 // Stop Watch counts as registered only while the VBOX Video HD2 product is
                 // selected and the function itself is registered.
-                isRegistered = (UserSettings.SelectedProduct == ProductType.VBOXVideoHD2) && RegisteredFunctions.IsRegistered(message.Function);
+                isRegistered = (UserSettings.SelectedProduct == ProductType.HD2) && RegisteredFunctions.IsRegistered(message.Function);
             }
             else
             {

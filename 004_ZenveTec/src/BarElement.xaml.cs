@@ -792,25 +792,25 @@ namespace ZenveTec
                     {
                         switch (lastBar.FillDirection)
                         {
-                            case FillDirectionType.Left:
+                            case FillDirectionType.LeftToRight:
                                 //Put the new bar to the right of the last one
                                 x = lastBar.Location.X + lastBar.Size.Width;
                                 y = lastBar.Location.Y;
                                 atMin = lastBar.MinimumPosition == MinimumValuePosition.Left;
                                 break;
-                            case FillDirectionType.Right:
+                            case FillDirectionType.RightToLeft:
                                 //Put the new bar to the left of the last one
                                 x = lastBar.Location.X - lastBar.Size.Width;
                                 y = lastBar.Location.Y;
                                 atMin = lastBar.MinimumPosition == MinimumValuePosition.Right;
                                 break;
-                            case FillDirectionType.Down:
+                            case FillDirectionType.TopToBottom:
                                 //Put the new bar below the last one
                                 x = lastBar.Location.X;
                                 y = lastBar.Location.Y + lastBar.Size.Height;
                                 atMin = lastBar.MinimumPosition == MinimumValuePosition.Bottom;
                                 break;
-                            case FillDirectionType.Up:
+                            case FillDirectionType.BottomToTop:
                                 //Put the new bar above the last one
                                 x = lastBar.Location.X;
                                 y = lastBar.Location.Y - lastBar.Size.Height;

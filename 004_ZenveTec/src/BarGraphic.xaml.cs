@@ -26,7 +26,7 @@ namespace ZenveTec
         /// the last choice made on any bar.
         /// </summary>
         private static Color defaultColour = Colors.Red;
-        private static FillDirectionType defaultFillDirection = FillDirectionType.LeftRight;
+        private static FillDirectionType defaultFillDirection = FillDirectionType.LeftToRight;
         private static MinimumValuePosition defaultMinimumPosition = MinimumValuePosition.Left;
         /// <summary>
         /// Updated by every bar's SizeChanged handler, so a new bar takes the size of the most
@@ -322,7 +322,7 @@ namespace ZenveTec
             myPen = new Pen(fillBrush, 1);
             switch (this.FillDirection)
             {
-                case FillDirectionType.LeftRight:
+                case FillDirectionType.LeftToRight:
                     {
                         if (this.minimumPosition != MinimumValuePosition.Left)
                         {
@@ -341,7 +341,7 @@ namespace ZenveTec
                         break;
                     }
 
-                case FillDirectionType.RightLeft:
+                case FillDirectionType.RightToLeft:
                     {
                         // Skips drawing when the computed fill would be empty: minimum Left with
                         // value 1, or minimum Right with value 0.
@@ -360,7 +360,7 @@ namespace ZenveTec
                         break;
                     }
 
-                case FillDirectionType.TopDown:
+                case FillDirectionType.TopToBottom:
                     {
                         if (this.minimumPosition != MinimumValuePosition.Top)
                         {
@@ -377,7 +377,7 @@ namespace ZenveTec
                         break;
                     }
 
-                case FillDirectionType.BottomUp:
+                case FillDirectionType.BottomToTop:
                     {
                         // Skips drawing when the fill would be empty: minimum Top with value 1, or
                         // minimum Bottom with value 0.
@@ -422,28 +422,28 @@ namespace ZenveTec
             var locations = new List<MinimumValuePosition>();
             switch (this.fillDirection)
             {
-                case FillDirectionType.TopDown:
+                case FillDirectionType.TopToBottom:
                 {
                     locations.Add(MinimumValuePosition.Top);
                     locations.Add(MinimumValuePosition.Bottom);
                     break;
                 }
 
-                case FillDirectionType.LeftRight:
+                case FillDirectionType.LeftToRight:
                 {
                     locations.Add(MinimumValuePosition.Left);
                     locations.Add(MinimumValuePosition.Right);
                     break;
                 }
 
-                case FillDirectionType.RightLeft:
+                case FillDirectionType.RightToLeft:
                 {
                     locations.Add(MinimumValuePosition.Right);
                     locations.Add(MinimumValuePosition.Left);
                     break;
                 }
 
-                case FillDirectionType.BottomUp:
+                case FillDirectionType.BottomToTop:
                 {
                     locations.Add(MinimumValuePosition.Bottom);
                     locations.Add(MinimumValuePosition.Top);

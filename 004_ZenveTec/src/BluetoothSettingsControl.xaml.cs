@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Navigation;
-using Racelogic.Core.Helpers;
 using Racelogic.Core.MindTouch;
 
 namespace ZenveTec

@@ -34,7 +34,7 @@ namespace ZenveTec
                 {
                     switch (setting)
                     {
-                        case AudioChannelsType.Stereo:
+                        case AudioChannelsType.stereo:
                             // The separator goes before every entry but the first, so for [Stereo,
                             // Mute] the result is StereoTip, a newline, a blank line, then
                             // MuteTip, with no leading blank line.
@@ -45,7 +45,7 @@ namespace ZenveTec
 
                             tip.AppendLine(Resources.StereoTip);
                             break;
-                        case AudioChannelsType.Mute:
+                        case AudioChannelsType.none:
                             if (tip.Length > 0)
                             {
                                 tip.AppendLine();
@@ -53,7 +53,7 @@ namespace ZenveTec
 
                             tip.AppendLine(Resources.MuteTip);
                             break;
-                        case AudioChannelsType.UserMono:
+                        case AudioChannelsType.mono:
                             if (tip.Length > 0)
                             {
                                 tip.AppendLine();
@@ -61,7 +61,7 @@ namespace ZenveTec
 
                             tip.AppendLine(Resources.MonoTip);
                             break;
-                        case AudioChannelsType.ExternalMic:
+                        case AudioChannelsType.audio_ext:
                             if (tip.Length > 0)
                             {
                                 tip.AppendLine();
@@ -69,7 +69,7 @@ namespace ZenveTec
 
                             tip.AppendLine(Resources.ExternalTip);
                             break;
-                        case AudioChannelsType.InternalMic:
+                        case AudioChannelsType.audio_int:
                             if (tip.Length > 0)
                             {
                                 tip.AppendLine();
@@ -77,7 +77,7 @@ namespace ZenveTec
 
                             tip.AppendLine(Resources.InternalTip);
                             break;
-                        case AudioChannelsType.Mixed:
+                        case AudioChannelsType.mixed:
                             if (tip.Length > 0)
                             {
                                 tip.AppendLine();

@@ -222,7 +222,7 @@ public class ImageNameConverter : IValueConverter
                 // Any other path that does not exist leaves the name empty.
                 if (string.Equals(path, "RedDot"))
                 {
-                    imageName = generalSettings.Video.Format == VideoFormatType.HD1080 ? "Red Dot 1080.png" : "Red Dot 720.png";
+                    imageName = generalSettings.Video.Format == VideoFormatType.Hd1920x1080 ? "Red Dot 1080.png" : "Red Dot 720.png";
                 }
             }
         }
@@ -238,7 +238,7 @@ public class ImageNameConverter : IValueConverter
                     imageBrush = Brushes.Red;
                     break;
                 case "RedDot":
-                    imageName = generalSettings.Video.Format != VideoFormatType.HD1080 ? "Red Dot 720.png" : "Red Dot 1080.png";
+                    imageName = generalSettings.Video.Format != VideoFormatType.Hd1920x1080 ? "Red Dot 720.png" : "Red Dot 1080.png";
                     break;
                 default:
                     imageName = Properties.Resources.Blank;
@@ -284,19 +284,19 @@ public class PerformanceTestUnitsConverter : IMultiValueConverter
             {
                 switch ((PerformanceTestDisplayType)values[1])
                 {
-                    case PerformanceTestDisplayType.Time:
-                    case PerformanceTestDisplayType.CanSignalExpectedSpeedTest:
+                    case PerformanceTestDisplayType.TimeTaken:
+                    case PerformanceTestDisplayType.BestTimeTaken:
                         returnValue = Properties.Resources.Seconds;
                         break;
-                    case PerformanceTestDisplayType.Speed:
-                    case PerformanceTestDisplayType.OverlaySpeedValue:
-                    case PerformanceTestDisplayType.CanSignalProcessedSpeedTest:
+                    case PerformanceTestDisplayType.VelocityMax:
+                    case PerformanceTestDisplayType.VelocityAverage:
+                    case PerformanceTestDisplayType.VelocityEnd:
                         returnValue = test.SpeedUnits.LocalisedString(false);
                         break;
                     case PerformanceTestDisplayType.Distance:
                         returnValue = test.DistanceUnits.LocalisedString(false);
                         break;
-                    case PerformanceTestDisplayType.Acceleration:
+                    case PerformanceTestDisplayType.PeakAcceleration:
                         // Acceleration is always shown in metres per second squared, whatever
                         // units the test uses.
                         returnValue = AccelerationUnit.MetresPerSecondSquared.LocalisedString(false);

@@ -44,7 +44,7 @@ public static class CustomerAttributeExtensionMethods
         return @this switch
         {
             CustomerLock.None => null,
-            CustomerLock.DodgeDemon => Properties.NotTranslated.GeneralSettingDodgeDemonOptions,
+            CustomerLock.DormevioDemon => Properties.NotTranslated.GeneralSettingDodgeDemonOptions,
             CustomerLock.GR => Properties.NotTranslated.GeneralSettingSelrozoGROptions,
             CustomerLock.RaldeToAutomotive => Properties.NotTranslated.GeneralSettingRaldeToAutomotive,
             CustomerLock.BAC=> Properties.NotTranslated.GeneralSettingPrinoviaAutomotiveCompany,
@@ -74,15 +74,15 @@ public class Customer
 {
     /// <summary>
     /// The checks run in a fixed order, so if several editions are licensed the first match wins,
-    /// for example DodgeDemon over GR. Any product other than ZenveTec always gets None.
+    /// for example DormevioDemon over GR. Any product other than HD2 always gets None.
     /// </summary>
     internal static CustomerLock GetSupportedCustomer( ProductType product, int[] supportedFunctions )
     {
-        if ( product == ProductType.ZenveTec )
+        if ( product == ProductType.HD2 )
         {
             if ( supportedFunctions.Contains( (int)Racelogic.Permissions.RegisteredFunction.DodgeHemiDemon ) )
             {
-                return CustomerLock.DodgeDemon;
+                return CustomerLock.DormevioDemon;
             }
                 
             if (supportedFunctions.Contains((int)Racelogic.Permissions.RegisteredFunction.ZenveTecSelrozoGr))

@@ -13,7 +13,6 @@ namespace ZenveTec
     using Racelogic.WPF.Utilities;
 
     using ZenveTec.Settings;
-    using ZenveTec.VideoCore;
 
     using Timer = System.Timers.Timer;
     using UserControl = System.Windows.Controls.UserControl;

@@ -102,7 +102,7 @@ namespace ZenveTec
             // A new element starts as a square sized for the current video format. A top-level
             // element is placed at the visible top-left of the scroll view, scaled back by the
             // zoom factor.
-            Width = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Video1080p ? (double)Application.Current.Resources["NewElementSize"] : (double)Application.Current.Resources["NewElementSize720"];
+            Width = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080 ? (double)Application.Current.Resources["NewElementSize"] : (double)Application.Current.Resources["NewElementSize720"];
             Height = Width;
             this.LayoutUpdated += new EventHandler(ElementLayoutUpdated);
 
@@ -138,7 +138,7 @@ namespace ZenveTec
                 Console.WriteLine($"PreviewMouseLeftButtonDown: {this.ElementType}, MouseCaptured={Mouse.Captured?.GetType().Name}");
                 if (!(ElementType == ElementType.Text && ((TextElement)this).IsEditable))
                 {
-                    if (!(ElementType == ElementType.PictureInPicture && ((PictureInPictureElement)this).IsCropping))
+                    if (!(ElementType == ElementType.PiP && ((PictureInPictureElement)this).IsCropping))
                     {
                         Mouse.Capture(this);
                         Console.WriteLine("  After Mouse.Capture(this): MouseCaptured=" + Mouse.Captured?.GetType().Name);
@@ -160,7 +160,7 @@ namespace ZenveTec
                 Console.WriteLine($"PreviewMouseLeftButtonUp: {this.ElementType}, HasMoved={this.HasMoved}, Parent={((FrameworkElement)this).Parent?.GetType().Name}, MouseCaptured={Mouse.Captured?.GetType().Name}");
                 if (!(ElementType == ElementType.Text && ((TextElement)this).IsEditable))
                 {
-                    if (!(ElementType == ElementType.PictureInPicture && ((PictureInPictureElement)this).IsCropping))
+                    if (!(ElementType == ElementType.PiP && ((PictureInPictureElement)this).IsCropping))
                     {
                         Mouse.Capture(null);
                         Console.WriteLine($"  After Mouse.Capture(null): MouseCaptured=" + Mouse.Captured?.GetType().Name);
@@ -359,7 +359,7 @@ namespace ZenveTec
         {
             get
             {
-                if (ElementType == ElementType.GaugeRotary)
+                if (ElementType == ElementType.Gauge)
                 {
                     return "dialgauge";
                 }
@@ -404,7 +404,7 @@ namespace ZenveTec
             }
             set
             {
-                if (value != isBackgroundTransparent || ElementType == ElementType.TrafficDisplay)
+                if (value != isBackgroundTransparent || ElementType == ElementType.Carousel)
                 {
                     isBackgroundTransparent = value;
                     RaisePropertyChanged();
@@ -415,7 +415,7 @@ namespace ZenveTec
                         ResizingBoxAdorner.SetWidthAndHeight(this, ActualWidth, ActualHeight, false);
 
                     BackgroundImageSource = GetImageSource(backgroundImage, isBackgroundTransparent);
-                    if (ElementType != ElementType.TrafficDisplay)
+                    if (ElementType != ElementType.Carousel)
                     {
                         HasChanged = true;
                     }
@@ -430,7 +430,7 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Range test bars and heart-rate displays can be saved without a background image. Other
+        /// Ranges and heart-rate displays can be saved without a background image. Other
         /// types need a transparent background or an existing image file.
         /// </summary>
         public virtual bool IsOkToSave
@@ -441,8 +441,8 @@ namespace ZenveTec
                     Parameter.IsOkToSave &&
                     (isBackgroundTransparent ||
                     File.Exists(backgroundImage) ||
-                    (ElementType == ElementType.RangeTestDisplayBar ||
-                    ElementType == ElementType.HeartRateDisplay));
+                    (ElementType == ElementType.Range ||
+                    ElementType == ElementType.HeartRate));
             }
         }
 
@@ -827,7 +827,7 @@ namespace ZenveTec
             }
             if (string.Equals(filename, "RedDot"))
             {
-                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.Video1080p)
+                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.Hd1920x1080)
                 {
                     return BitmapFrame.Create(new Uri(@"pack://application:,,,/VBOXVideo;component/Images/Red Dot 720.png"));
                 }
@@ -1134,8 +1134,8 @@ namespace ZenveTec
                     break;
                 case Key.C:
                     if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control &&
-                        ElementType != ElementType.TrackDisplay &&
-                        ElementType != ElementType.PictureInPicture)
+                        ElementType != ElementType.Track &&
+                        ElementType != ElementType.PiP)
                     {
                         Copy.Execute(null);
                         e.Handled = true;
@@ -1225,7 +1225,7 @@ namespace ZenveTec
         {
             if (!this.Size.Equals(OldSize))
             {
-                if (ElementType != ElementType.MapDisplay)
+                if (ElementType != ElementType.Track)
                     RaiseOnHasChanged(nameof(Size));
                 RaiseOnHasChanged(nameof(TemporarySize));
             }
@@ -1270,29 +1270,29 @@ namespace ZenveTec
             string imageName = "";
             switch (elementType)
             {
-                case ElementType.BarDisplay:
+                case ElementType.Bar:
                     element = param is bool ? new BarElement((bool)param) : new BarElement(true);
                     break;
-                case ElementType.GaugeRotary:
+                case ElementType.Gauge:
                     element = new GaugeElement("");
                     break;
-                case ElementType.PositionIndicator:
+                case ElementType.GBall:
                     element = new GBallElement("");
                     break;
-                case ElementType.GraphDisplay:
+                case ElementType.Graph:
                     element = new GraphElement();
                     break;
-                case ElementType.HeartRateDisplay:
+                case ElementType.HeartRate:
                     element = new HeartRateElement();
                     break;
-                case ElementType.ImageDisplay:
+                case ElementType.Image:
                     imageName = param as string;
                     if (File.Exists(imageName) || LoadBackgroundImage(Properties.Resources.SelectBackgroundImage, out imageName))
                     {
                         element = new ImageElement(imageName);
                     }
                     break;
-                case ElementType.PictureInPicture:
+                case ElementType.PiP:
                     if (param is int)
                     {
                         element = new PictureInPictureElement((int)param);
@@ -1302,23 +1302,23 @@ namespace ZenveTec
                         ActiproSoftware.Windows.Controls.ThemedMessageBox.Show("Pip element requires index.");
                     }
                     break;
-                case ElementType.RangeTestDisplayBox:
-                    element = new RangeElement(ElementType.RangeTestDisplayBox, null);
+                case ElementType.Range:
+                    element = new RangeElement(ElementType.Range, null);
                     break;
-                case ElementType.TrafficDisplay:
+                case ElementType.Carousel:
                     imageName = param as string;
                     if (File.Exists(imageName) || LoadBackgroundImage(Properties.Resources.SelectBackgroundImage, out imageName))
                     {
-                        element = new RangeElement(ElementType.TrafficDisplay, imageName);
+                        element = new RangeElement(ElementType.Carousel, imageName);
                     }
                     break;
-                case ElementType.ShapeDisplay:
+                case ElementType.Shape:
                     element = new ShapeElement(param);
                     break;
                 case ElementType.Text:
                     element = new TextElement();
                     break;
-                case ElementType.TrackDisplay:
+                case ElementType.Track:
                     element = new TrackElement();
                     break;
                 case ElementType.ColourBlock:
@@ -1329,7 +1329,7 @@ namespace ZenveTec
                     break;
             }
             if (!((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene &&
-                elementType != ElementType.PictureInPicture &&
+                elementType != ElementType.PiP &&
                 element != null &&
                 element.IsOkToSave)
             {
@@ -1827,7 +1827,7 @@ namespace ZenveTec
 
             ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).DeleteElement(element);
 
-            if (element.ElementType == ElementType.HeartRateDisplay)
+            if (element.ElementType == ElementType.HeartRate)
             {
                 ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).BlueTooth.IsHeartRateMonitorEnabled = false;
             }
@@ -1910,7 +1910,7 @@ namespace ZenveTec
         private bool CanReturnToOriginalSize(object param)
         {
             // We want to allow the heart rate element to be restored to its original size, even though it believes it's background is transparent
-            if ((!this.IsBackgroundTransparent || this.ElementType == ElementType.HeartRateDisplay) && OriginalSize.HasValue)
+            if ((!this.IsBackgroundTransparent || this.ElementType == ElementType.HeartRate) && OriginalSize.HasValue)
             {
                 return Size.Width != OriginalSize.Value.Width || Size.Height != OriginalSize.Value.Height;
             }
@@ -1948,7 +1948,7 @@ namespace ZenveTec
 
         private void ExecuteAddToLibrary(object param)
         {
-            ((AddToLibraryViewModel)Application.Current.Resources["AddToLibraryViewModel"]).Show(Properties.Resources.AddToLibrary, this);
+            ((AddToLibraryViewModel)Application.Current.Resources["AddToLibraryViewModel"]).Show(Properties.Resources.AddToLibrary, this, null, false);
         }
 
         private void ExecuteBringForward(object param)
@@ -2005,17 +2005,17 @@ namespace ZenveTec
                 }
             }
 
-            if (force || ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(string.Format(Properties.Resources.DeleteElementType, (groupToUse != null ? Racelogic.Core.Extensions.LocalisedString(ElementType.VideoSceneElement) : Racelogic.Core.Extensions.LocalisedString(this.ElementType))), Properties.Resources.Confirmation, System.Windows.MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            if (force || ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(string.Format(Properties.Resources.DeleteElementType, (groupToUse != null ? Racelogic.Core.Extensions.LocalisedString(ElementType.Group) : Racelogic.Core.Extensions.LocalisedString(this.ElementType))), Properties.Resources.Confirmation, System.Windows.MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
-                bool hideTrack = ElementType == ElementType.TrackDisplay;
-                bool isHeartRateMonitor = ElementType == ElementType.HeartRateDisplay;
+                bool hideTrack = ElementType == ElementType.Track;
+                bool isHeartRateMonitor = ElementType == ElementType.HeartRate;
 
                 List<Element> elementsToDelete = new List<Element>();
 
                 if (isHeartRateMonitor)
                 {
                     // Build list of elements using heart rate
-                    foreach (Element e in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.HeartRate && e.ElementType != ElementType.HeartRateDisplay))
+                    foreach (Element e in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.HeartRateMonitor && e.ElementType != ElementType.HeartRate))
                     {
                         elementsToDelete.Add(e);
                     }
@@ -2055,7 +2055,7 @@ namespace ZenveTec
                         // this loop will not end. A deleted track display also hides the track.
                         while (groupToUse.Count > 0)
                         {
-                            if (((Element)groupToUse[0].Target).ElementType == ElementType.TrackDisplay)
+                            if (((Element)groupToUse[0].Target).ElementType == ElementType.Track)
                                 hideTrack = true;
 
                             DeleteElementFromScene((Element)groupToUse[0].Target);
@@ -2108,10 +2108,9 @@ namespace ZenveTec
         {
             switch (this.ElementType)
             {
-                case ElementType.TrackDisplay:
-                case ElementType.PictureInPicture:
-                case ElementType.MapDisplay:
-                    ((ViewProperties)Application.Current.Resources["ViewProperties"]).ActiveView = this.ElementType == ElementType.TrackDisplay ? ViewType.LapTiming : ViewType.PictureInPicture;
+                case ElementType.Track:
+                case ElementType.PiP:
+                    ((ViewProperties)Application.Current.Resources["ViewProperties"]).ActiveView = this.ElementType == ElementType.Track ? ViewType.LapTiming : ViewType.PictureInPicture;
                     break;
                 default:
                     ((ViewProperties)Application.Current.Resources["ViewProperties"]).ActiveView = ViewType.Scene;

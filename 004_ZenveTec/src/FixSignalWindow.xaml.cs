@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Racelogic.Core;
 using Racelogic.Core.Win;
 using Racelogic.DataSource;
-using static Racelogic.Core.RacelogicCommand;
 using ActiproSoftware.Windows.Controls;
 using ActiproSoftware.Windows.Themes;
 

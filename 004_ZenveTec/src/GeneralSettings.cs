@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Threading;
 using ActiproSoftware.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
-using Racelogic.FileRoutines;
 using Racelogic.Permissions;
 using VBoxVideo.Shared.Messages;
 using ZenveTec.Properties;
@@ -37,7 +36,7 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
 
     public void Receive( RequestIsDemonEnabledMessage message )
     {
-        message.Reply( Customer == CustomerLock.DodgeDemon );
+        message.Reply( Customer == CustomerLock.DormevioDemon );
     }
     
     #region Properties
@@ -337,7 +336,7 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
         
         // Ethernet needs both the HD product and the Ethernet licence; otherwise its settings
         // object is dropped and is null.
-        this.SupportsEthernet = message.Value == ProductType.ZenveTec &&
+        this.SupportsEthernet = message.Value == ProductType.HD2 &&
                           RegisteredFunctions.IsRegistered(Racelogic.Permissions.RegisteredFunction.Ethernet);
         this.Ethernet = SupportsEthernet ? new EthernetSettings() : null;
 

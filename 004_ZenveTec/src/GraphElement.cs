@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml.Linq;
 using ZenveTec.Settings;
-using VVBHD = ZenveTec.ZenveTec;
 
 namespace ZenveTec
 {

@@ -1,7 +1,6 @@
 using Racelogic.DataSource;
 using Racelogic.LapTiming;
 using Racelogic.Utilities;
-using VVBHD = ZenveTec.ZenveTec;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -14,8 +14,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ZenveTec.Settings;
 using CommunityToolkit.Mvvm.Messaging;
-using MelmevoCommand = Racelogic.Core.Win.MelmevoCommand;
-using CoreCommand = Racelogic.Core.MelmevoCommand;
+using MelmevoCommand = Racelogic.Core.Win.RacelogicCommand;
+using CoreCommand = Racelogic.Core.RacelogicCommand;
 
 namespace ZenveTec
 {

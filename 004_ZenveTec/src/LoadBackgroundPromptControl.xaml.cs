@@ -3,7 +3,6 @@ using ActiproSoftware.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using ZenveTec.DataHandling;
 using ZenveTec.Settings;
 
 namespace ZenveTec

@@ -14,9 +14,9 @@ namespace ZenveTec
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Changed compares against a minimum, while every other condition compares against one
+            // between compares against a minimum, while every other condition compares against one
             // value. The cast throws if the bound value is not a LogCondition.
-            return (LogCondition)value == LogCondition.Changed ?
+            return (LogCondition)value == LogCondition.between ?
                 Resources.Minimum :
                 Resources.Value;
         }

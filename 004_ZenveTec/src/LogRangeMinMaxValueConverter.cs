@@ -8,7 +8,7 @@ namespace ZenveTec
 {
     /// <summary>
     /// Gives the lower or upper limit for a range input. The limit depends on the condition in
-    /// values[0], and for Changed on the number in values[1]. The ConverterParameter chooses which
+    /// values[0], and for between on the number in values[1]. The ConverterParameter chooses which
     /// limit is asked for, "Minimum" or "Maximum".
     /// </summary>
     public class LogRangeMinMaxValueConverter : IMultiValueConverter
@@ -21,15 +21,15 @@ namespace ZenveTec
             {
                 if (values[i] == DependencyProperty.UnsetValue) { return 0; }
             }
-            // For Equal, NotEqual and Within, asking for "Maximum" gives +infinity and any other
-            // parameter gives -infinity. For GreaterThan and GreaterThanOrEqual, asking for
-            // "Minimum" gives -infinity and any other parameter gives +infinity. Changed passes
-            // values[1] through. Any other condition throws.
+            // For equal, below and below_equal, asking for "Maximum" gives +infinity and any other
+            // parameter gives -infinity. For above and above_equal, asking for "Minimum" gives
+            // -infinity and any other parameter gives +infinity. between passes values[1] through.
+            // Any other condition throws.
             return ((LogCondition)values[0]) switch
             {
-                LogCondition.Equal or LogCondition.NotEqual or LogCondition.Within => string.Equals((string)parameter, "Maximum") ? Double.PositiveInfinity : Double.NegativeInfinity,
-                LogCondition.GreaterThan or LogCondition.GreaterThanOrEqual => string.Equals((string)parameter, "Minimum") ? Double.NegativeInfinity : Double.PositiveInfinity,
-                LogCondition.Changed => (double)values[1],
+                LogCondition.equal or LogCondition.below or LogCondition.below_equal => string.Equals((string)parameter, "Maximum") ? Double.PositiveInfinity : Double.NegativeInfinity,
+                LogCondition.above or LogCondition.above_equal => string.Equals((string)parameter, "Minimum") ? Double.NegativeInfinity : Double.PositiveInfinity,
+                LogCondition.between => (double)values[1],
                 _ => throw new NotImplementedException(),
             };
         }

@@ -2,9 +2,7 @@ using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
 using System.Windows;
 using Racelogic.DataSource;
-using Racelogic.Utilities.KmlFormat;
 using ZenveTec.Properties;
-using static Racelogic.Support.RaceSettings;
 using Racelogic.Utilities;
 using Racelogic.WPF.Utilities;
 

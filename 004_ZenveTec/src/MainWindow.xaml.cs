@@ -4,7 +4,6 @@ using Racelogic.CanGateway;
 using Racelogic.CanPackage;
 using Racelogic.Core;
 using Racelogic.Utilities.Win;
-using Racelogic.WPF.Controls.CAN;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -94,7 +93,7 @@ namespace ZenveTec
         {
             // Loading a scene also changes the logging state, so only changes the user makes while
             // editing update the bus speed.
-            if (!((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene && message.IsLogging && message.Signal.Source == CanOrBluetoothSourceType.CanBus)
+            if (!((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene && message.IsLogging && message.Signal.Source == CanOrBluetoothSourceType.VehicleDatabase)
             {
                 if (((SceneCanvas)Application.Current.Resources["SceneCanvas"]).SelectedCanSettings is CanSettings canSettings)
                 {
@@ -146,7 +145,7 @@ namespace ZenveTec
                 foreach (CanSignal canSignal in message.Signals)
                 {
                     // Might as well ignore old comma separated files, as they will be experimental mode comma separated files!
-                    if (canSignal.Source == CanOrBluetoothSourceType.CanBus)
+                    if (canSignal.Source == CanOrBluetoothSourceType.VehicleDatabase)
                     {
                         // SourceFile is expected to look like "Manufacturer->Model". If there is
                         // no "->", split[1] throws.
@@ -245,7 +244,7 @@ namespace ZenveTec
             {
                 case Key.Escape:
                     var vp = (ViewProperties)Application.Current.Resources["ViewProperties"];
-                    if (vp.ActiveView == View.AddToLibrary)
+                    if (((AddToLibraryViewModel)Application.Current.Resources["AddToLibraryViewModel"]).IsVisible)
                     {
                         // IgnoreEscapeKey skips one Escape press and is then cleared, so the next
                         // press goes back to the scene view.

@@ -17,6 +17,12 @@ namespace ZenveTec
     private static Dictionary<FrameworkElement, Point> elementsThatCanBeMovedNow = new Dictionary<FrameworkElement, Point>();
 
     /// <summary>
+    /// Checks a new position (element, left, top) and returns the one to use; the elements set
+    /// it, so that a moved element stays where the scene allows it.
+    /// </summary>
+    internal static System.Func<FrameworkElement, double, double, Point> CheckLocation { get; set; }
+
+    /// <summary>
     /// Identify the IsMovable property.
     /// </summary>
     public static readonly DependencyProperty IsMovableProperty =
@@ -151,6 +157,13 @@ namespace ZenveTec
           if (top > parentCanvas.ActualHeight - senderElement.ActualHeight)
           {
             top = parentCanvas.ActualHeight - senderElement.ActualHeight;
+          }
+
+          if (CheckLocation != null)
+          {
+            Point checkedLocation = CheckLocation(senderElement, left, top);
+            left = checkedLocation.X;
+            top = checkedLocation.Y;
           }
 
           Canvas.SetLeft(senderElement, left);

@@ -12,7 +12,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using ZenveTec.Properties;
 using ZenveTec.Settings;
-using MelmevoCommand = Racelogic.Core.Win.MelmevoCommand;
+using MelmevoCommand = Racelogic.Core.Win.RacelogicCommand;
 
 namespace ZenveTec
 {

@@ -32,7 +32,7 @@ namespace ZenveTec
                     List<Element> onlineSceneElements = new List<Element>();
                     StringBuilder error = new StringBuilder();
 
-                    if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Customer == CustomerLock.GarroVia)
+                    if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Customer == CustomerLock.DormevioDemon)
                     {
                         error.AppendLine("Cannot create scene with Demon settings enabled.");
                     }

@@ -1,4 +1,3 @@
-using Racelogic.Maths;
 using System.Windows;
 using System.Windows.Controls;
 using ZenveTec;

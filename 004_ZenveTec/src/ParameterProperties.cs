@@ -51,7 +51,7 @@ namespace ZenveTec
     private DistanceUnit distanceUnits = DefaultDistanceUnits;
     private bool hasChanged;
     private object parameter = GpsParameterSourceType.Speed;
-    private ParameterSourceType parameterSource = ParameterSourceType.Speed;
+    private ParameterSourceType parameterSource = ParameterSourceType.Gnss;
     private PerformanceTestDisplayType performanceTestDisplay = DefaultPerformanceTestDisplay;
     private SpeedUnit speedUnits = DefaultSpeedUnits;
 
@@ -226,7 +226,7 @@ namespace ZenveTec
             if (!ok)
               ErrorMessage = Resources.GeoFencingError;
           }
-          else if (ParameterSource == ParameterSourceType.CanChannel)
+          else if (ParameterSource == ParameterSourceType.Can)
           {
             // The cast to CanSignal throws if Parameter holds another type; the ParameterSource
             // setter only ever assigns a CanSignal or null here, and null was already rejected
@@ -243,7 +243,7 @@ namespace ZenveTec
             // string means the signal is both listed in the settings and valid.
             ok = string.IsNullOrWhiteSpace(ErrorMessage);
           }
-          else if (ParameterSource == ParameterSourceType.CanChannel2)
+          else if (ParameterSource == ParameterSourceType.CanBus2)
           {
             // Same check as the first CAN channel, but against the second set of CAN settings.
             if (((CanSettings)Current.Resources["CanSettings2"]).Signals.Contains(((CanSignal)Parameter)))
@@ -332,11 +332,11 @@ namespace ZenveTec
 
         switch (parameterSource)
         {
-          case ParameterSourceType.Speed:
+          case ParameterSourceType.Gnss:
             Parameter = GpsParameterSourceType.Speed;
             break;
           case ParameterSourceType.LapTiming:
-            Parameter = LapTimingParameterSourceType.LapElapsedTime;
+            Parameter = LapTimingParameterSourceType.CurrentLapTime;
             break;
           case ParameterSourceType.PerformanceTest:
             if (Current != null)
@@ -344,17 +344,17 @@ namespace ZenveTec
             else
               Parameter = null;
             break;
-          case ParameterSourceType.CanChannel:
+          case ParameterSourceType.Can:
             if (Current != null)
-              Parameter = ((CanSettings)Current.Resources["CanSettings"]).Signals.Count > 0 ? ((CanSettings)Current.Resources["CanSettings"]).Signals.FirstOrDefault(s => s.Source != CanOrBluetoothSourceType.Lambda) : null;
+              Parameter = ((CanSettings)Current.Resources["CanSettings"]).Signals.Count > 0 ? ((CanSettings)Current.Resources["CanSettings"]).Signals.FirstOrDefault(s => s.Source != CanOrBluetoothSourceType.DriverInfo) : null;
             else
               Parameter = null;
             break;
-          case ParameterSourceType.CanChannel2:
+          case ParameterSourceType.CanBus2:
             // The second CAN channel only gets a default signal when the selected product is
-            // Nano3, matching the rule used when listing sources.
-            if (Current != null && UserSettings.SelectedProduct == ProductType.Nano3)
-              Parameter = ((CanSettings)Current.Resources["CanSettings2"]).Signals.Count > 0 ? ((CanSettings)Current.Resources["CanSettings2"]).Signals.FirstOrDefault(s => s.Source != CanOrBluetoothSourceType.Lambda) : null;
+            // HD1, matching the rule used when listing sources.
+            if (Current != null && UserSettings.SelectedProduct == ProductType.HD1)
+              Parameter = ((CanSettings)Current.Resources["CanSettings2"]).Signals.Count > 0 ? ((CanSettings)Current.Resources["CanSettings2"]).Signals.FirstOrDefault(s => s.Source != CanOrBluetoothSourceType.DriverInfo) : null;
             else
               Parameter = null;
             break;
@@ -375,10 +375,10 @@ namespace ZenveTec
               Parameter = null;
             break;
           case ParameterSourceType.SystemInformation:
-            Parameter = SystemInformationParameterSourceType.SignalStrength;
+            Parameter = SystemInformationParameterSourceType.FreeSpacePercent;
             break;
           case ParameterSourceType.StaticTarget:
-            Parameter = StaticTargetSourceType.StaticSpeedTarget;
+            Parameter = StaticTargetSourceType.BearingToTarget;
             break;
           case ParameterSourceType.Obd:
             if (Current != null)
@@ -387,18 +387,18 @@ namespace ZenveTec
               Parameter = null;
             break;
           case ParameterSourceType.HdLite:
-            Parameter = HdLiteParameterSourceType.Throttle;
+            Parameter = HdLiteParameterSourceType.Ch0;
             break;
           case ParameterSourceType.HeartRateMonitor:
-            Parameter = HeartRateMonitorParameterSourceType.HeartRate;
+            Parameter = HeartRateMonitorParameterSourceType.BeatsPerMinute;
             break;
           case ParameterSourceType.StaticInformation:
-            Parameter = StaticInformationParameterSourceType.DateTime;
+            Parameter = StaticInformationParameterSourceType.FirmwareDateTime;
             break;
           case ParameterSourceType.Oled:
-            // Falls back to the first available OLED value when Speed is not offered; an empty
+            // Falls back to the first available OLED value when DeltaV is not offered; an empty
             // list throws here.
-            Parameter = AvailableOledParameterSource.Contains(OledParameterSourceType.Speed) ? OledParameterSourceType.Speed : AvailableOledParameterSource[0];
+            Parameter = AvailableOledParameterSource.Contains(OledParameterSourceType.DeltaV) ? OledParameterSourceType.DeltaV : AvailableOledParameterSource[0];
             break;
             
           default:
@@ -419,19 +419,9 @@ namespace ZenveTec
         var availablePerformanceTestDisplayType = new List<PerformanceTestDisplayType>();
         foreach (PerformanceTestDisplayType displayType in Enum.GetValues(typeof(PerformanceTestDisplayType)))
         {
-          // Canvas elements may show every display type; other elements only numeric ones.
-          if (ElementType == ElementType.SceneCanvas || displayType.IsNumericValue())
+          // Text elements may show every display type; other elements only numeric ones.
+          if (ElementType == ElementType.Text || displayType.IsNumericValue())
           {
-            //if display type is PowerToWeight then only show for distance tests
-            if (PerformanceTestDisplayType.PowerToWeightRatio == displayType)
-            {
-              var test = parameter as PerformanceTest;
-              // PowerToWeightRatio is left out unless the parameter is a test that ends on
-              // distance.
-              if (test == null || test.EndType != PerformanceTestEndType.Distance)
-                continue;
-            }
-
             availablePerformanceTestDisplayType.Add(displayType);
           }
         }
@@ -447,14 +437,6 @@ namespace ZenveTec
         // The stored choice is only a preference; the returned value is changed to fit the current
         // test and the types offered.
         var displayPerformanceTestDisplayType = performanceTestDisplay;
-        if (parameterSource == ParameterSourceType.PerformanceTest)
-        {
-          var test = Parameter as PerformanceTest;
-          // A VehicleSpeedAt0g test always shows Speed, overriding the stored display type.
-          if (test != null && test.TestType == PerformanceTestType.VehicleSpeedAt0g)
-            displayPerformanceTestDisplayType = PerformanceTestDisplayType.Speed;
-        }
-
         if (!AvailablePerformanceTestDisplayType.Contains(displayPerformanceTestDisplayType))
           displayPerformanceTestDisplayType = AvailablePerformanceTestDisplayType.Contains(PerformanceTestDisplayType.Distance) ? PerformanceTestDisplayType.Distance : AvailablePerformanceTestDisplayType[0];
 
@@ -560,19 +542,19 @@ namespace ZenveTec
         switch (sourceType)
         {
         case ParameterSourceType.None:
-          // Only canvas elements may be given no source.
-          if (ElementType == ElementType.SceneCanvas)
+          // Only text elements may be given no source (a static label).
+          if (ElementType == ElementType.Text)
             availableParameterSources.Add(sourceType);
           break;
 
-        case ParameterSourceType.CanChannel:
+        case ParameterSourceType.Can:
           if (Current == null || ((CanSettings)Current.Resources["CanSettings"]).SelectableSignals.Count <= 0)
             break;
           availableParameterSources.Add(sourceType);
           break;
 
-        case ParameterSourceType.CanChannel2:
-          if (Current == null || UserSettings.SelectedProduct != ProductType.Nano3 || ((CanSettings)Current.Resources["CanSettings2"]).SelectableSignals.Count <= 0)
+        case ParameterSourceType.CanBus2:
+          if (Current == null || UserSettings.SelectedProduct != ProductType.HD1 || ((CanSettings)Current.Resources["CanSettings2"]).SelectableSignals.Count <= 0)
             break;
           availableParameterSources.Add(sourceType);
           break;
@@ -581,15 +563,15 @@ namespace ZenveTec
           if (Current == null)
             break;
           var availableGeoFencingSources = new List<string>();
-          // The GeoFencing source is offered only to canvas elements that have at least one
-          // region; each region adds one entry per GeoFencingSourceType except None.
-          if ((ElementType == ElementType.SceneCanvas) && (generalSettings is { VBox.GeoFencing.Regions.Count: > 0 }))
+          // The GeoFencing source is offered only to text elements that have at least one
+          // region; each region adds one entry per GeoFencingSourceType.
+          if ((ElementType == ElementType.Text) && (generalSettings is { VBox.GeoFencing.Regions.Count: > 0 }))
           {
             availableParameterSources.Add(sourceType);
 
           foreach(var region in generalSettings.VBox.GeoFencing.Regions)
           {
-            foreach (var regionValue in Enum.GetValues(typeof(GeoFencingSourceType)).Cast<GeoFencingSourceType>().Where(s => s != GeoFencingSourceType.None))
+            foreach (var regionValue in Enum.GetValues(typeof(GeoFencingSourceType)).Cast<GeoFencingSourceType>())
             {
               // Each entry is the localised text for the source type with the region name
               // inserted, so IsOkToSave compares the stored string against this text.
@@ -603,7 +585,7 @@ namespace ZenveTec
           availableGeoFencingSources = null;
           break;
 
-        case ParameterSourceType.Speed:
+        case ParameterSourceType.Gnss:
           if (Current == null)
             break;
           AvailableGpsParameterSource = new (this.GetAvailableEnumValues(Enum.GetValues(typeof(GpsParameterSourceType)).Cast<GpsParameterSourceType>()));
@@ -650,7 +632,7 @@ namespace ZenveTec
           break;
 
         case ParameterSourceType.Oled:
-          if ((Current == null) || (generalSettings == null) || generalSettings.Serial.SerialApplication != SerialApplicationType.OLED)
+          if ((Current == null) || (generalSettings == null) || generalSettings.Serial.SerialApplication != SerialApplicationType.Oled)
             break;
           AvailableOledParameterSource = new (this.GetAvailableEnumValues(Enum.GetValues(typeof(OledParameterSourceType)).Cast<OledParameterSourceType>()));
 
@@ -660,8 +642,7 @@ namespace ZenveTec
           break;
 
         case ParameterSourceType.PerformanceTest:
-          // Performance test comparison elements never offer the performance test source.
-          if (ElementType == ElementType.PerformanceTestComparison || ((PerformanceTestSetup)Application.Current.Resources["PerformanceTestSettings"]).AvailablePerformanceTest.Count <= 0)
+          if (((PerformanceTestSetup)Application.Current.Resources["PerformanceTestSettings"]).AvailablePerformanceTest.Count <= 0)
             break;
           availableParameterSources.Add(sourceType);
           break;
@@ -686,7 +667,7 @@ namespace ZenveTec
           {
             // The source is added once, as soon as any target value can be shown by this element;
             // the inner break only leaves the loop.
-            if (ElementType == ElementType.SceneCanvas || targetValue.IsNumericValue())
+            if (ElementType == ElementType.Text || targetValue.IsNumericValue())
             {
               availableParameterSources.Add(sourceType);
               break;
@@ -699,9 +680,9 @@ namespace ZenveTec
             break;
           var availableSystemInformationSources = this.GetAvailableEnumValues(Enum.GetValues(typeof(SystemInformationParameterSourceType)).Cast<SystemInformationParameterSourceType>());
 
-          // LoggingStatus is only offered while the first CAN settings are logging.
-          if (!((CanSettings)Current.Resources["CanSettings"]).IsLogging && availableSystemInformationSources.Contains(SystemInformationParameterSourceType.LoggingStatus))
-            availableSystemInformationSources.Remove(SystemInformationParameterSourceType.LoggingStatus);
+          // LoggingActiveFlag is only offered while the first CAN settings are logging.
+          if (!((CanSettings)Current.Resources["CanSettings"]).IsLogging && availableSystemInformationSources.Contains(SystemInformationParameterSourceType.LoggingActiveFlag))
+            availableSystemInformationSources.Remove(SystemInformationParameterSourceType.LoggingActiveFlag);
 
           AvailableSystemInformation = new (availableSystemInformationSources);
           if (AvailableSystemInformation.Count > 0)
@@ -709,13 +690,9 @@ namespace ZenveTec
           availableSystemInformationSources = null;
           break;
 
-        // Telemetry is never offered.
-        case ParameterSourceType.Telemetry:
-          break;
-
         case ParameterSourceType.HdLite:
-          // HD-Lite values are not offered when the product is Nano3.
-          if ((Current == null) || UserSettings.SelectedProduct == ProductType.Nano3)
+          // HD-Lite values are not offered when the product is HD1.
+          if ((Current == null) || UserSettings.SelectedProduct == ProductType.HD1)
             break;
 
           AvailableHdLiteParameters = new (this.GetAvailableEnumValues(Enum.GetValues(typeof(HdLiteParameterSourceType)).Cast<HdLiteParameterSourceType>()));
@@ -726,8 +703,8 @@ namespace ZenveTec
           break;
 
         default:
-          // Any source type without its own case is offered to canvas elements only.
-          if (ElementType == ElementType.SceneCanvas)
+          // Any source type without its own case is offered to text elements only.
+          if (ElementType == ElementType.Text)
             availableParameterSources.Add(sourceType);
           break;
         }
@@ -738,228 +715,6 @@ namespace ZenveTec
 
       // If the current source is no longer offered, the parameter is cleared, but ParameterSource
       // keeps its value; IsOkToSave then fails on that source.
-      if (!AvailableParameterSource.Contains(ParameterSource))
-        Parameter = null;
-    }
-
-    /// <summary>
-    /// Gets available source for element.
-    /// </summary>
-    internal void _GetAvailableParameterSources()
-    {
-      var generalSettings = (GeneralSettings)Current.Resources["GeneralSettings"];
-      var availableParameterSources = new List<ParameterSourceType>();
-      if (ElementType == ElementType.SceneCanvas)
-        availableParameterSources.Add(ParameterSourceType.None);
-
-      foreach (var sourceType in Enum.GetValues(typeof(ParameterSourceType)).Cast<ParameterSourceType>().Where
-        (i => i != ParameterSourceType.None &&
-          (ElementType == ElementType.SceneCanvas ||
-            (ElementType == ElementType.Options &&
-              ((i == ParameterSourceType.Speed) || (i == ParameterSourceType.Oled))) ||
-            ((i != ParameterSourceType.LapTiming) && (i != ParameterSourceType.PerformanceTest) && (i != ParameterSourceType.SystemInformation) &&
-              (i != ParameterSourceType.StaticInformation) && (i != ParameterSourceType.Oled))))
-        )
-      {
-        switch (sourceType)
-        {
-          case ParameterSourceType.CanChannel:
-            if (Current == null || ((CanSettings)Current.Resources["CanSettings"]).SelectableSignals.Count <= 0)
-              break;
-            availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.CanChannel2:
-            if (Current == null || UserSettings.SelectedProduct != ProductType.Nano3 || ((CanSettings)Current.Resources["CanSettings2"]).SelectableSignals.Count <= 0)
-              break;
-            availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.Obd:
-            if (Current != null && ((ObdSettings)Current.Resources["ObdSettings"]).Signals.Count > 0)
-              availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.MathsChannel:
-            if (Current != null && ((MathsChannelSettings)Current.Resources["MathsChannelSettings"]).Equations.Count > 0)
-              availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.Speed:
-            if (Current == null)
-              break;
-            availableParameterSources.Add(sourceType);
-            var availableGpsSources = new List<GpsParameterSourceType>();
-            foreach (var gpsSource in Enum.GetValues(typeof(GpsParameterSourceType)).Cast<GpsParameterSourceType>())
-            {
-              //Don't list GPS filter parameters in scene manager if registration does not match.
-              if (gpsSource <= GpsParameterSourceType.CurrentWeather ||
-                  (gpsSource >= GpsParameterSourceType.VerticalAcceleration && gpsSource <= GpsParameterSourceType.YawRate))
-              {
-                availableGpsSources.Add(gpsSource);
-              }
-              else if (ElementType == ElementType.SceneCanvas && RegisteredFunctions.IsRegistered(RegisteredFunction.DataWorksVideo))
-              {
-                availableGpsSources.Add(gpsSource);
-              }
-            }
-
-            AvailableGpsParameterSource = new (availableGpsSources);
-            availableGpsSources = null;
-            break;
-
-          case ParameterSourceType.Oled:
-            if (Current == null || generalSettings == null || generalSettings.Serial.SerialApplication != SerialApplicationType.OLED)
-              break;
-            availableParameterSources.Add(sourceType);
-            var availableOledSources = new List<OledParameterSourceType>();
-            foreach (var value in Enum.GetValues(typeof(OledParameterSourceType)).Cast<OledParameterSourceType>())
-            {
-              if (value == OledParameterSourceType.Acceleration)
-              {
-                availableOledSources.Add(value);
-              }
-              else if (ElementType != ElementType.Options)
-              {
-                if (value == OledParameterSourceType.ElapsedTime && !RegisteredFunctions.IsRegistered(RegisteredFunction.DataWorksVideo))
-                  continue;
-
-                availableOledSources.Add(value);
-              }
-            }
-
-            AvailableOledParameterSource = new (availableOledSources);
-            availableOledSources = null;
-            break;
-
-          case ParameterSourceType.HeartRateMonitor:
-            if (Current == null || generalSettings == null || !generalSettings.BlueTooth.IsHeartRateMonitorEnabled)
-              break;
-            availableParameterSources.Add(sourceType);
-            var availableHrmValues = new List<HeartRateMonitorParameterSourceType>();
-            
-            foreach (var value in Enum.GetValues(typeof(HeartRateMonitorParameterSourceType)).Cast<HeartRateMonitorParameterSourceType>())
-              if (value == HeartRateMonitorParameterSourceType.HeartRate || RegisteredFunctions.IsRegistered(RegisteredFunction.BluetoothCarkit))
-                availableHrmValues.Add(value);
-            
-            AvailableHrmParameters = new (availableHrmValues);
-            availableHrmValues = null;
-            break;
-          
-          case ParameterSourceType.StaticInformation:
-            if (Current == null || !RegisteredFunctions.IsRegistered(RegisteredFunction.VideoStaticInformation))
-              break;
-
-            availableParameterSources.Add(sourceType);
-
-            var availableStaticInformationValues = new List<StaticInformationParameterSourceType>();
-            foreach (var value in Enum.GetValues(typeof(StaticInformationParameterSourceType)).Cast<StaticInformationParameterSourceType>())
-            {
-              if (value <= StaticInformationParameterSourceType.Stream1Filename || value == StaticInformationParameterSourceType.TicToc)
-                availableStaticInformationValues.Add(value);
-              else if (RegisteredFunctions.IsRegistered(RegisteredFunction.VideoStaticInformation))
-                availableStaticInformationValues.Add(value);
-            }
-
-            AvailableStaticInformation = new (availableStaticInformationValues);
-            availableStaticInformationValues = null;
-            break;
-
-          case ParameterSourceType.StaticTarget:
-            if ((generalSettings == null) || !generalSettings.VBox.IsStaticTargetEnabled || (generalSettings == null) || !generalSettings.VBox.StaticTarget.IsValid)
-              break;
-            availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.LapTiming:
-            availableParameterSources.Add(sourceType);
-
-            var availableLapTimingSources = new List<LapTimingParameterSourceType>();
-            foreach (var value in Enum.GetValues(typeof(LapTimingParameterSourceType)).Cast<LapTimingParameterSourceType>())
-            {
-              if (value != LapTimingParameterSourceType.CurrentLapInZone &&
-                (value != LapTimingParameterSourceType.LastLapInZone) &&
-                (value != LapTimingParameterSourceType.TotalTimeInZone) &&
-                (value != LapTimingParameterSourceType.SessionQuantityInZone) &&
-                (value != LapTimingParameterSourceType.FastestLapInZone) &&
-                (value != LapTimingParameterSourceType.SessionBestLapInZone) &&
-                (value != LapTimingParameterSourceType.PreviousLapInZone))
-
-              {
-                availableLapTimingSources.Add(value);
-              }
-            }
-            AvailableLapTimingSource = new (availableLapTimingSources);
-            availableLapTimingSources = null;
-            break;
-
-          case ParameterSourceType.SystemInformation:
-            if (Current == null)
-              break;
-            availableParameterSources.Add(sourceType);
-
-            var availableSystemInformationValues = new List<SystemInformationParameterSourceType>();
-
-            foreach (var value in Enum.GetValues(typeof(SystemInformationParameterSourceType)).Cast<SystemInformationParameterSourceType>())
-            {
-              if (value == SystemInformationParameterSourceType.LoggingStatus)
-              {
-                if (((CanSettings)Current.Resources["CanSettings"]).IsLogging)
-                  availableSystemInformationValues.Add(value);
-              }
-              else
-                availableSystemInformationValues.Add(value);
-            }
-
-            AvailableSystemInformation = new (availableSystemInformationValues);
-            availableSystemInformationValues = null;
-            break;
-
-          case ParameterSourceType.PerformanceTest:
-            if (((PerformanceTestSetup)Application.Current.Resources["PerformanceTestSettings"]).AvailablePerformanceTest.Count <= 0)
-              break;
-
-            availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.GeoFencing:
-            if (Current == null)
-              break;
-            var availableGeoFencingSources = new List<string>();
-            if (generalSettings is { VBox.GeoFencing.Regions.Count: > 0 })
-            {
-              availableParameterSources.Add(sourceType);
-
-              foreach (var region in generalSettings.VBox.GeoFencing.Regions)
-              {
-                foreach (var regionValue in Enum.GetValues(typeof(GeoFencingSourceType)).Cast<GeoFencingSourceType>().Where(s => s != GeoFencingSourceType.None))
-                  availableGeoFencingSources.Add(string.Format(((Enum)regionValue).LocalisedString(), region.Name));
-              }
-            }
-
-            AvailableGeoFencingParameterSource = new (availableGeoFencingSources);
-            availableGeoFencingSources = null;
-            break;
-
-          case ParameterSourceType.HdLite:
-            if (Current == null || UserSettings.SelectedProduct == ProductType.Nano3)
-              break;
-            availableParameterSources.Add(sourceType);
-            break;
-
-          case ParameterSourceType.Telemetry:
-            break;
-
-          default:
-            availableParameterSources.Add(sourceType);
-            break;
-        }
-      }
-
-      AvailableParameterSource = new (availableParameterSources);
-
-      RaisePropertyChanged(nameof(AvailableParameterSource));
-
       if (!AvailableParameterSource.Contains(ParameterSource))
         Parameter = null;
     }
@@ -980,10 +735,10 @@ namespace ZenveTec
         if (value.DoNotDisplay() || !value.RequiredPermissionAvailable(RegisteredFunctions.SupportedFunctions))
           continue;
 
-        // Non-numeric values are kept only for canvas elements.
+        // Non-numeric values are kept only for text elements.
         if (value.IsNumericValue())
           availableValues.Add(value);
-        else if (ElementType == ElementType.SceneCanvas)
+        else if (ElementType == ElementType.Text)
           availableValues.Add(value);
       }
 
@@ -1001,23 +756,14 @@ namespace ZenveTec
       // if we are using split lines then return the options specified
       if (useSplitAsSecondStartLine)
       {
-        // With the split used as a second start line, lap distance, lap number, no-gear-change
-        // time and all in-zone values are excluded.
-        return !(source == LapTimingParameterSourceType.LapDistance ||
-                 source == LapTimingParameterSourceType.LapNumber ||
-                 source == LapTimingParameterSourceType.NoGearChangeElapsedTime ||
-                 source == LapTimingParameterSourceType.CurrentLapInZone ||
-                 source == LapTimingParameterSourceType.LastLapInZone ||
-                 source == LapTimingParameterSourceType.TotalTimeInZone ||
-                 source == LapTimingParameterSourceType.SessionQuantityInZone ||
-                 source == LapTimingParameterSourceType.FastestLapInZone ||
-                 source == LapTimingParameterSourceType.SessionBestLapInZone ||
-                 source == LapTimingParameterSourceType.PreviousLapInZone);
+        // With the split used as a second start line, lap distance and lap number are excluded.
+        return !(source == LapTimingParameterSourceType.CurrentLapDistance ||
+                 source == LapTimingParameterSourceType.CurrentLap);
       }
 
-      // else return the default condition for typical laps
-      return (source != LapTimingParameterSourceType.SplitFinishTime &&
-              source != LapTimingParameterSourceType.TimetoDraw);
+      // else return the default condition for typical laps: the second start line values need it
+      return (source != LapTimingParameterSourceType.BravarexCurrentLapFromStartFinishLine &&
+              source != LapTimingParameterSourceType.BravarexCurrentLapFromSplitLine);
     }
 
     /// <summary>
@@ -1042,12 +788,11 @@ namespace ZenveTec
 
       switch (ParameterSource)
       {
-        case ParameterSourceType.Speed:
+        case ParameterSourceType.Gnss:
           if (parameter is GpsParameterSourceType type)
           {
             var temp = type;
-            isSigned = (temp == GpsParameterSourceType.Acceleration) || (temp == GpsParameterSourceType.PeakAcceleration) || (temp == GpsParameterSourceType.VerticalAcceleration) || (temp == GpsParameterSourceType.PeakVerticalAcceleration) || 
-                       (temp == GpsParameterSourceType.AccelerationNed) || (temp == GpsParameterSourceType.AccelerationMilliG) || (temp == GpsParameterSourceType.PeakAccelerationMilliG) || (temp == GpsParameterSourceType.AccelerationEcef) || (temp == GpsParameterSourceType.LateralJerk);
+            isSigned = (temp == GpsParameterSourceType.LongitudinalAcceleration) || (temp == GpsParameterSourceType.LateralAcceleration) || (temp == GpsParameterSourceType.VerticalSpeed);
           }
 
           break;
@@ -1055,11 +800,11 @@ namespace ZenveTec
         case ParameterSourceType.PerformanceTest:
           // This reads the stored display type, not the adjusted value from
           // PerformanceTestDisplay.
-          isSigned = performanceTestDisplay == PerformanceTestDisplayType.Acceleration;
+          isSigned = performanceTestDisplay == PerformanceTestDisplayType.PeakAcceleration;
           break;
 
-        case ParameterSourceType.CanChannel:
-        case ParameterSourceType.CanChannel2:
+        case ParameterSourceType.Can:
+        case ParameterSourceType.CanBus2:
         case ParameterSourceType.MathsChannel:
         case ParameterSourceType.Obd:
         case ParameterSourceType.StaticTarget:
@@ -1073,7 +818,7 @@ namespace ZenveTec
           if (parameter is OledParameterSourceType)
           {
             var temp = (OledParameterSourceType)parameter;
-            isSigned = temp == OledParameterSourceType.Acceleration || temp == OledParameterSourceType.LateralG;
+            isSigned = temp == OledParameterSourceType.DeltaT || temp == OledParameterSourceType.DeltaV;
           }
 
           break;

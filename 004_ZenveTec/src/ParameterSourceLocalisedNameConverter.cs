@@ -4,7 +4,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using ZenveTec.Utilities;
 
 namespace ZenveTec
 {

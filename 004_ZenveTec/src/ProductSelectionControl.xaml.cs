@@ -32,12 +32,12 @@ namespace ZenveTec
     {
       // Clicking a card only records the choice; nothing is saved until the confirm button is
       // clicked.
-      this.SelectedProduct = ProductType.ZenveTec2;
+      this.SelectedProduct = ProductType.HD2;
     }
 
     private void Hd1Card_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
     {
-      this.SelectedProduct = ProductType.ZenveTec1;
+      this.SelectedProduct = ProductType.HD1;
     }
 
     /// <summary>

@@ -396,7 +396,7 @@ namespace ZenveTec
 
         IParameterProperties IRangeElement.Parameter => Parameter;
 
-        TypeFaceOptions IRangeElement.TypeFaceOptions => TypeFaceOptions;
+        Settings.TypeFaceOptions IRangeElement.TypeFaceOptions => TypeFaceOptions;
 
         IReadOnlyList<IRangeChild> IRangeElement.AvailableRanges => AvailableRanges;
 

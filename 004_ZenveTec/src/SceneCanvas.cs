@@ -95,18 +95,18 @@ namespace ZenveTec
                         {
                             foreach (Element element in AvailableElements)
                             {
-                                if (!element.IsSelected && element.ElementType == ElementType.LapTiming)
+                                if (!element.IsSelected && element.ElementType == ElementType.Track)
                                 {
                                     SelectedElement = element;
                                     break;
                                 }
                             }
                         }
-                        else if (ViewProperties.ActiveView == ViewType.PictureInPicture && (SelectedElement == null || SelectedElement.ElementType != ElementType.PictureInPicture))
+                        else if (ViewProperties.ActiveView == ViewType.PictureInPicture && (SelectedElement == null || SelectedElement.ElementType != ElementType.PiP))
                         {
                             foreach (Element element in AvailableElements)
                             {
-                                if (!element.IsSelected && element.ElementType == ElementType.PictureInPicture && ((UIElement)element).IsVisible)
+                                if (!element.IsSelected && element.ElementType == ElementType.PiP && ((UIElement)element).IsVisible)
                                 {
                                     SelectedElement = element;
                                     break;
@@ -125,10 +125,10 @@ namespace ZenveTec
                     {
                         switch (GeneralSettings.Video.Format)
                         {
-                            case VideoFormatType.HD1080p_16_9:
+                            case VideoFormatType.Hd1920x1080:
                                 CanvasSize = new Size(1920, 1080);
                                 break;
-                            case VideoFormatType.HD720p_16_9:
+                            case VideoFormatType.Hd1280x720:
                                 CanvasSize = new Size(1280, 720);
                                 break;
                             default:
@@ -159,17 +159,17 @@ namespace ZenveTec
                     if (!IsLoadingScene)
                     {
                         VbControllerSettings controller = s as VbControllerSettings;
-                        // This branch requires the source to be VController, so the check inside
+                        // This branch requires the source to be Fia, so the check inside
                         // is always true and the else branch below is never reached.
-                        if (controller != null && string.Equals(e.PropertyName, "VBoxSource") && controller.VBoxSource == VboxSourceType.VController)
+                        if (controller != null && string.Equals(e.PropertyName, "VBoxSource") && controller.VBoxSource == VboxSourceType.Fia)
                         {
                             CanSettings applicationCan = (CanSettings)Application.Current.Resources["CanSettings"];
-                            if (controller.VBoxSource == VboxSourceType.VController)
+                            if (controller.VBoxSource == VboxSourceType.Fia)
                             {
                                 if (applicationCan.BaudRate != CanBaudRateType.NOMINAL_1000)
                                 {
                                     // The user is asked to switch the CAN bus to 1000 kbit/s.
-                                    // Declining reverts the controller source to Configurable so
+                                    // Declining reverts the controller source to GNSS so
                                     // the two settings never disagree.
                                     if (ThemedMessageBox.Show($"{string.Format(NotTranslated.FiaBaudRateRequired, CanBaudRateType.NOMINAL_1000.LocalisedString())}{Environment.NewLine}{Resources.ChangeNowQuery}", Resources.Confirmation, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                     {
@@ -177,7 +177,7 @@ namespace ZenveTec
                                     }
                                     else
                                     {
-                                        controller.VBoxSource = VboxSourceType.Configurable;
+                                        controller.VBoxSource = VboxSourceType.GNSS;
                                     }
                                 }
                             }
@@ -207,7 +207,7 @@ namespace ZenveTec
                                     }
                                     else
                                     {
-                                        controller.VBoxSource = VboxSourceType.Configurable;
+                                        controller.VBoxSource = VboxSourceType.GNSS;
                                     }
                                 }
                             }
@@ -402,12 +402,12 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Only VideoDash has two bus records. Any bus name other than "CAN Bus 2" maps to bus 1,
+        /// Only HD1 has two bus records. Any bus name other than "CAN Bus 2" maps to bus 1,
         /// and every other product uses the single configurable bus.
         /// </summary>
         private RecordId GetBusId(ProductType product, string busName)
         {
-            if (product == ProductType.VideoDash)
+            if (product == ProductType.HD1)
             {
                 if (!string.Equals(busName, "CAN Bus 2"))
                 {
@@ -419,11 +419,11 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// FD-specific and flexible ID formats are offered only on VideoDash with CAN FD enabled.
+        /// FD-specific and flexible ID formats are offered only on HD1 with CAN FD enabled.
         /// </summary>
         private List<IdFormatType> GetSupportedIdFormats(ProductType product, bool isFdEnabled)
         {
-            if (product == ProductType.VideoDash && isFdEnabled)
+            if (product == ProductType.HD1 && isFdEnabled)
             {
                 return new List<IdFormatType> { IdFormatType.Standard, IdFormatType.OBD2, IdFormatType.Extended, IdFormatType.J1939, IdFormatType.Flexible, IdFormatType.StandardFd, IdFormatType.ExtendedFd };
             }
@@ -470,7 +470,7 @@ namespace ZenveTec
         {
             get
             {
-                return ElementWithParameter(ParameterSourceType.Gps, GpsParameterSourceType.ComboG);
+                return ElementWithParameter(ParameterSourceType.Gnss, GpsParameterSourceType.ComboG);
             }
             set
             {
@@ -543,7 +543,7 @@ namespace ZenveTec
         {
             get
             {
-                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.HeartRateMonitor);
+                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.BeatsPerMinute);
             }
             set
             {
@@ -554,7 +554,7 @@ namespace ZenveTec
         {
             get
             {
-                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.FlagField);
+                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.Flags);
             }
             set
             {
@@ -565,7 +565,7 @@ namespace ZenveTec
         {
             get
             {
-                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.RrInterval);
+                return ElementWithParameter(ParameterSourceType.HeartRateMonitor, HeartRateMonitorParameterSourceType.EnergyUsedJoules);
             }
             set
             {
@@ -915,12 +915,12 @@ namespace ZenveTec
         /// </summary>
         internal void AddRemoveHeartRateMonitor(bool isHrmEnabled)
         {
-            Element heartRateMonitor = AvailableElements.FirstOrDefault(e => e.ElementType == ElementType.HeartRateMonitor);
+            Element heartRateMonitor = AvailableElements.FirstOrDefault(e => e.ElementType == ElementType.HeartRate);
             if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).BlueTooth.IsHeartRateMonitorEnabled)
             {
                 if (heartRateMonitor == null)
                 {
-                    AddNewElement(ElementType.HeartRateMonitor, null);
+                    AddNewElement(ElementType.HeartRate, null);
                 }
             }
             else if(heartRateMonitor != null)
@@ -973,7 +973,7 @@ namespace ZenveTec
             {
                 switch (parameterSource)
                 {
-                    case ParameterSourceType.Gps:
+                    case ParameterSourceType.Gnss:
                         alreadyExists = (GpsParameterSourceType)parameter == (GpsParameterSourceType)element.Parameter.Parameter;
                         break;
                     case ParameterSourceType.HeartRateMonitor:
@@ -1093,7 +1093,7 @@ namespace ZenveTec
                     element.SaveName= GetSaveName(element, saveName, addToAvailableElements, sceneElements);
                     // Adding anything other than a lap-timing element switches the view back to
                     // the scene view.
-                    if (elementType != ElementType.LapTiming)
+                    if (elementType != ElementType.Track)
                     {
                         ViewProperties.ActiveView = ViewType.Scene;
                     }
@@ -1109,9 +1109,9 @@ namespace ZenveTec
                             AvailableElements.Add(element);
                             // Adding a picture-in-picture element can change what sits at indices
                             // 0 and 1, so both camera properties are re-announced.
-                            if (elementType != ElementType.PictureInPicture)
+                            if (elementType != ElementType.PiP)
                             {
-                                if (element.ElementType == ElementType.LapTiming)
+                                if (element.ElementType == ElementType.Track)
                                 {
                                     SelectedElement = element;
                                 }
@@ -1266,40 +1266,40 @@ namespace ZenveTec
                 // copied.
                 switch (copiedElement.ElementType)
                 {
-                    case ElementType.BarElement:
+                    case ElementType.Bar:
                         AddNewElement(copiedElement.ElementType, false, false);
                         ((BarElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (BarElement)copiedElement, true);
                         break;
-                    case ElementType.GaugeElement:
+                    case ElementType.Gauge:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((GaugeElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (GaugeElement)copiedElement);
                         break;
-                    case ElementType.GBallElement:
+                    case ElementType.GBall:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((GBallElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (GBallElement)copiedElement);
                         break;
-                    case ElementType.GraphElement:
+                    case ElementType.Graph:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((GraphElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (GraphElement)copiedElement);
                         break;
-                    case ElementType.ImageElement:
+                    case ElementType.Image:
                         AddNewElement(copiedElement.ElementType, copiedElement.BackgroundImage, false);
                         ((ImageElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (ImageElement)copiedElement);
                         break;
-                    case ElementType.RangeElement:
+                    case ElementType.Range:
                     case ElementType.Carousel:
                         AddNewElement(copiedElement.ElementType, (copiedElement.ElementType == ElementType.Carousel) ? ((RangeElement)copiedElement).CarouselBackgroundImage : null, false);
                         ((RangeElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (RangeElement)copiedElement);
                         break;
-                    case ElementType.ShapeElement:
+                    case ElementType.Shape:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((ShapeElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (ShapeElement)copiedElement);
                         break;
-                    case ElementType.TextElement:
+                    case ElementType.Text:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((TextElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (TextElement)copiedElement, true);
                         break;
-                    case ElementType.ColourBlockElement:
+                    case ElementType.ColourBlock:
                         AddNewElement(copiedElement.ElementType, null, false);
                         ((ColourBlockElement)ClipBoardElements[ClipBoardElements.Count - 1]).Initialise(new Point(copiedElement.Location.X - point.X, copiedElement.Location.Y - point.Y), (ColourBlockElement)copiedElement);
                         break;
@@ -1464,8 +1464,8 @@ namespace ZenveTec
             }
             Reset();
             ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Reset();
-            ((CanSettings)Application.Current.Resources["CanSettings"]).Reset(true);
-            ((CanSettings)Application.Current.Resources["CanSettings2"]).Reset(true);
+            ((CanSettings)Application.Current.Resources["CanSettings"]).Reset();
+            ((CanSettings)Application.Current.Resources["CanSettings2"]).Reset();
             ((ObdSettings)Application.Current.Resources["ObdSettings"]).Reset();
             ((LapTimingProperties)Application.Current.Resources["LapTimingProperties"]).Reset();
             ((MathsChannelSettings)Application.Current.Resources["MathsChannelSettings"]).Reset();
@@ -1640,40 +1640,40 @@ namespace ZenveTec
                 int element_count = AvailableElements.Count;
                 switch (element.ElementType)
                 {
-                    case ElementType.BarElement:
+                    case ElementType.Bar:
                         AddNewElement(element.ElementType, false);
                         ((BarElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (BarElement)element, false);
                         break;
-                    case ElementType.GaugeElement:
+                    case ElementType.Gauge:
                         AddNewElement(element.ElementType, null);
                         ((GaugeElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (GaugeElement)element);
                         break;
-                    case ElementType.GBallElement:
+                    case ElementType.GBall:
                         AddNewElement(element.ElementType, null);
                         ((GBallElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (GBallElement)element);
                         break;
-                    case ElementType.GraphElement:
+                    case ElementType.Graph:
                         AddNewElement(element.ElementType, null);
                         ((GraphElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (GraphElement)element);
                         break;
-                    case ElementType.ImageElement:
+                    case ElementType.Image:
                         AddNewElement(element.ElementType, element.BackgroundImage);
                         ((ImageElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (ImageElement)element);
                         break;
-                    case ElementType.RangeElement:
+                    case ElementType.Range:
                     case ElementType.Carousel:
                         AddNewElement(element.ElementType, (element.ElementType == ElementType.Carousel) ? ((RangeElement)element).CarouselBackgroundImage : null);
                         ((RangeElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (RangeElement)element);
                         break;
-                    case ElementType.ShapeElement:
+                    case ElementType.Shape:
                         AddNewElement(element.ElementType, null);
                         ((ShapeElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (ShapeElement)element);
                         break;
-                    case ElementType.TextElement:
+                    case ElementType.Text:
                         AddNewElement(element.ElementType, null);
                         ((TextElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (TextElement)element, true);
                         break;
-                    case ElementType.ColourBlockElement:
+                    case ElementType.ColourBlock:
                         AddNewElement(element.ElementType, null);
                         ((ColourBlockElement)AvailableElements[AvailableElements.Count - 1]).Initialise(new Point(element.Location.X + newLocation.X, element.Location.Y + newLocation.Y), (ColourBlockElement)element);
                         break;
@@ -1691,9 +1691,9 @@ namespace ZenveTec
             Groups.Clear();
             TemporaryGroup.Clear();
             ResetZoom.Execute(null);
-            // VideoDash starts on the second CAN settings object and every other product on the
+            // HD1 starts on the second CAN settings object and every other product on the
             // first.
-            this.SelectedCanSettings = UserSettings.SelectedProduct == ProductType.VideoDash ? this.CanSettings2 : this.CanSettings;
+            this.SelectedCanSettings = UserSettings.SelectedProduct == ProductType.HD1 ? this.CanSettings2 : this.CanSettings;
         }
 
         internal void SetAvailableElements(List<Element> sceneElements, bool isScene)
@@ -1718,12 +1718,12 @@ namespace ZenveTec
         {
             bool canAdd = false;
             Element element = param as Element;
-            if (element != null && element.ElementType != ElementType.LapTiming && element.ElementType != ElementType.PictureInPicture)
+            if (element != null && element.ElementType != ElementType.Track && element.ElementType != ElementType.PiP)
             {
                 if (TemporaryGroup.Count(t =>
                 {
                     Element e = t.Target as Element;
-                    return e != null && e.ElementType != ElementType.LapTiming && e.ElementType != ElementType.PictureInPicture;
+                    return e != null && e.ElementType != ElementType.Track && e.ElementType != ElementType.PiP;
                 }) > 1)
                 {
                     for (int i = 0; i < TemporaryGroup.Count; i++)
@@ -1831,7 +1831,7 @@ namespace ZenveTec
             foreach (WeakReference item in removeExisting)
             {
                 Element element = item.Target as Element;                
-                if (element == null || element.ElementType != ElementType.LapTiming && element.ElementType != ElementType.PictureInPicture)
+                if (element == null || element.ElementType != ElementType.Track && element.ElementType != ElementType.PiP)
                 {
                     List<WeakReference> existingGroup = null;
                     foreach (List<WeakReference> groups in Groups)
@@ -1853,7 +1853,7 @@ namespace ZenveTec
                         foreach (WeakReference el in existingGroup.Where(i => !((Element)i.Target == (Element)item.Target)))
                         {
                             Element e = el.Target as Element;
-                            if (e == null || e.ElementType != ElementType.LapTiming && e.ElementType != ElementType.PictureInPicture)
+                            if (e == null || e.ElementType != ElementType.Track && e.ElementType != ElementType.PiP)
                             {
                                 foreach (WeakReference temp in TemporaryGroup.Where(a => (Element)a.Target == (Element)el.Target))
                                 {
@@ -1876,7 +1876,7 @@ namespace ZenveTec
             List<WeakReference> tempGouprem = new List<WeakReference>(TemporaryGroup.Where(a =>
             {
                 Element e = a.Target as Element;
-                return e == null || e.ElementType != ElementType.LapTiming && e.ElementType != ElementType.PictureInPicture;
+                return e == null || e.ElementType != ElementType.Track && e.ElementType != ElementType.PiP;
             }));
             Groups.Add(tempGouprem);
             // The selection is cleared and re-evaluated before the new group is highlighted and a
@@ -1922,36 +1922,32 @@ namespace ZenveTec
             {
                 switch (SelectedElement.ElementType)
                 {
-                    case ElementType.BarElement:
-                    case ElementType.Bar3D:
+                    case ElementType.Bar:
                         mtId = "VVBSetupBar";
                         wikiId = "11339";
                         break;
-                    case ElementType.GaugeElement:
-                    case ElementType.CircularGauge:
-                    case ElementType.Gauge3D:
+                    case ElementType.Gauge:
                         mtId = "VVBSetupGauge";
                         wikiId = "11341";
                         break;
-                    case ElementType.GBallElement:
+                    case ElementType.GBall:
                         mtId = "VVBSetupGBall";
                         wikiId = "11340";
                         break;
-                    case ElementType.GraphElement:
+                    case ElementType.Graph:
                         MessageBox.Show("Need content ID for Graph element");
                         mtId = "VVBSetupGraph";
                         wikiId = "";
                         break;
-                    case ElementType.ImageElement:
+                    case ElementType.Image:
                         mtId = "VVBSetupImage";
                         wikiId = "11345";
                         break;
-                    case ElementType.PictureInPicture:
+                    case ElementType.PiP:
                         mtId = "VVBSetupPiP";
                         wikiId = "11347";
                         break;
-                    case ElementType.RangeElement:
-                    case ElementType.HorSlider:
+                    case ElementType.Range:
                         mtId = "VVBSetupRange";
                         wikiId = "11348";
                         break;
@@ -1959,23 +1955,23 @@ namespace ZenveTec
                         mtId = "VVBSetupCarousel";
                         wikiId = "";
                         break;
-                    case ElementType.ShapeElement:
+                    case ElementType.Shape:
                         mtId = "VVBSetupShape";
                         wikiId = "11349";
                         break;
-                    case ElementType.TextElement:
+                    case ElementType.Text:
                         mtId = "VVBSetupText";
                         wikiId = "11350";
                         break;
-                    case ElementType.LapTiming:
+                    case ElementType.Track:
                         mtId = "VVBSetupTiming";
                         wikiId = "11377";
                         break;
-                    case ElementType.HeartRateMonitor:
+                    case ElementType.HeartRate:
                         mtId = "VVBSetupHeartRate";
                         wikiId = "11343";
                         break;
-                    case ElementType.ColourBlockElement:
+                    case ElementType.ColourBlock:
                         mtId = "VVBSetupHeatblock";
                         wikiId = "11344";
                         break;
@@ -2139,7 +2135,7 @@ namespace ZenveTec
         public void Receive(RequestElementsDependantOnSignalMessage message)
         {
             List<object> elementsRequiringAction = new List<object>();
-            foreach (Element element in AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can || e.Parameter.ParameterSource == ParameterSourceType.CanExtended))
+            foreach (Element element in AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can || e.Parameter.ParameterSource == ParameterSourceType.CanBus2))
             {
                 if (element.Parameter.Parameter is CanSignal)
                 {
@@ -2172,7 +2168,7 @@ namespace ZenveTec
 
         public void Receive(EnableCanFdRequestMessage message)
         {
-            if (UserSettings.SelectedProduct == ProductType.VideoDash && ThemedMessageBox.Show($"{Resources.CanFdSignalsOnlyAvailableWhenCanFdEnabled}" + Environment.NewLine + $"{Resources.DoYouWantToEnableCanFdOnThisBus}", Resources.Information, MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
+            if (UserSettings.SelectedProduct == ProductType.HD1 && ThemedMessageBox.Show($"{Resources.CanFdSignalsOnlyAvailableWhenCanFdEnabled}" + Environment.NewLine + $"{Resources.DoYouWantToEnableCanFdOnThisBus}", Resources.Information, MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
             {
                 this.SelectedCanSettings.IsFdEnabled = true;
             }
@@ -2185,25 +2181,16 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// CAN-extended elements are reset to plain CAN with no signal. Plain CAN elements on bus 1
-        /// are relinked to the selectable signal with the same source and name, and keep their old
-        /// signal if there is no match.
+        /// CAN elements on bus 1 are relinked to the selectable signal with the same source and
+        /// name, and keep their old signal if there is no match.
         /// </summary>
         public void ActOnMessage(object recipient, CanSettings cs)
         {
-            foreach (Element element in this.AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can || e.Parameter.ParameterSource == ParameterSourceType.CanExtended))
+            foreach (Element element in this.AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can))
             {
-                if (element.Parameter.ParameterSource == ParameterSourceType.CanExtended)
-                {
-                    element.Parameter.ParameterSource = ParameterSourceType.Can;
-                    element.Parameter.Parameter = null;                    
-                    continue;
-                }
-
-                //if its not a CAN Ext its a Can
                 if (element.Parameter.Parameter is not null && string.Equals(cs.BusName, "CAN Bus 1"))
                 {
-                    foreach (CanSignal source in cs.SelectableSignals.Where(s=>s.Source == CanOrBluetoothSourceType.CanBus1))
+                    foreach (CanSignal source in cs.SelectableSignals)
                     {
                         if (string.Equals(((CanSignal)element.Parameter.Parameter).SignalSource, source.SignalSource)
                             && string.Equals(((Racelogic.DataSource.CanSignal)((CanSignal)element.Parameter.Parameter).Signal).Name, ((Racelogic.DataSource.CanSignal)source.Signal).Name))
@@ -2227,7 +2214,7 @@ namespace ZenveTec
 
         private void UpdateShowElementExtraParameters()
         {
-            ShowElementExtraParameters = UserSettings.SelectedProduct == ProductType.VBOXVideoHD1 &&
+            ShowElementExtraParameters = UserSettings.SelectedProduct == ProductType.HD1 &&
                                          RegisteredFunctions.IsRegistered(RegisteredFunction.VboxVideoConfiguration);
             RaisePropertyChanged(nameof(ShowElementExtraParameters));
         }

@@ -35,7 +35,7 @@ namespace ZenveTec
 		{
             SaveName = GetUniqueSaveName();
             this.AvailableFillDirection = new ReadOnlyCollection<FillDirectionType>
-                (new List<FillDirectionType> { FillDirectionType.Left, FillDirectionType.Right });
+                (new List<FillDirectionType> { FillDirectionType.LeftToRight, FillDirectionType.RightToLeft });
             // Shapes may be stretched freely, so aspect ratio is not locked.
             MaintainAspectRatio = false;
 
@@ -60,7 +60,7 @@ namespace ZenveTec
                     break;
 
                 case "SemiCircle":
-                    this.shape = ShapeType.SemiCircle;
+                    this.shape = ShapeType.Semicircle;
                     break;
             }
 
@@ -342,7 +342,7 @@ namespace ZenveTec
                     // Left runs the line from the top-left to the bottom-right corner. The other
                     // direction runs from the top-right to the bottom-left. Each end is inset by
                     // half the thickness.
-                    if (lineDirection == FillDirectionType.Left)
+                    if (lineDirection == FillDirectionType.LeftToRight)
                     {
                         pointStart = new Point(LineThickness / 2, LineThickness / 2);
 
@@ -401,7 +401,7 @@ namespace ZenveTec
                         CornerRadius * 10, CornerRadius * 10);
                     break;
 
-                case ShapeType.SemiCircle:
+                case ShapeType.Semicircle:
                     drawingContext.DrawGeometry(isFilled ? fillColor : null,
                         new Pen(fillColor, LineThickness),
                         GetSemiCircleGeometry(this, location));
@@ -431,21 +431,21 @@ namespace ZenveTec
             pathGeometry.Figures.Add(pathFigure);
             switch (shape.angleOfRotation)
             {
-                case AngleOfRotationType.DegreesDown:
+                case AngleOfRotationType.ZeroDegrees:
                     pathFigure.StartPoint = new Point(location.X + shape.LineThickness / 2, location.Y + shape.ActualHeight - shape.LineThickness / 2);
                     // The arc's small-arc flag is false and its sweep is counterclockwise, which
                     // picks the half that bulges away from the flat edge.
                     pathFigure.Segments.Add(new ArcSegment(new Point(location.X + shape.ActualWidth - shape.LineThickness / 2, location.Y + shape.ActualHeight - shape.LineThickness / 2), new Size(shape.ActualWidth / 2d - shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness), 0, false, SweepDirection.Counterclockwise, true));
                     break;
-                case AngleOfRotationType.DegreesLeft:
+                case AngleOfRotationType.NinetyDegrees:
                     pathFigure.StartPoint = new Point(location.X + shape.LineThickness / 2, location.Y + shape.LineThickness / 2);
                     pathFigure.Segments.Add(new ArcSegment(new Point(location.X + shape.LineThickness / 2, location.Y + shape.ActualHeight - shape.LineThickness / 2), new Size(shape.ActualWidth - shape.LineThickness, shape.ActualHeight / 2d - shape.LineThickness / 2), 0, false, SweepDirection.Counterclockwise, true));
                     break;
-                case AngleOfRotationType.DegreesUp:
+                case AngleOfRotationType.OneHundredAndEightyDegrees:
                     pathFigure.StartPoint = new Point(location.X + shape.ActualWidth - shape.LineThickness / 2, location.Y + shape.LineThickness / 2);
                     pathFigure.Segments.Add(new ArcSegment(new Point(location.X + shape.LineThickness / 2, location.Y + shape.LineThickness / 2), new Size(shape.ActualWidth / 2d - shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness), 0, false, SweepDirection.Counterclockwise, true));
                     break;
-                case AngleOfRotationType.DegreesRight:
+                case AngleOfRotationType.TwoHundredAndSeventyDegrees:
                     pathFigure.StartPoint = new Point(location.X + shape.ActualWidth - shape.LineThickness / 2, location.Y + shape.ActualHeight - shape.LineThickness / 2);
                     pathFigure.Segments.Add(new ArcSegment(new Point(location.X + shape.ActualWidth - shape.LineThickness / 2, location.Y + shape.LineThickness / 2), new Size(shape.ActualWidth - shape.LineThickness, shape.ActualHeight / 2d - shape.LineThickness / 2), 0, false, SweepDirection.Counterclockwise, true));
                     break;
@@ -466,22 +466,22 @@ namespace ZenveTec
             // edge, all inset by half the stroke width.
             switch (shape.angleOfRotation)
             {
-                case AngleOfRotationType.DegreesDown:
+                case AngleOfRotationType.ZeroDegrees:
                     point1 = new Point(shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness / 2);
                     point2 = new Point(shape.ActualWidth / 2d, shape.LineThickness / 2);
                     point3 = new Point(shape.ActualWidth - shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness / 2);
                     break;
-                case AngleOfRotationType.DegreesLeft:
+                case AngleOfRotationType.NinetyDegrees:
                     point1 = new Point(shape.LineThickness / 2, shape.LineThickness / 2);
                     point2 = new Point(shape.ActualWidth - shape.LineThickness / 2, shape.ActualHeight / 2d);
                     point3 = new Point(shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness / 2);
                     break;
-                case AngleOfRotationType.DegreesUp:
+                case AngleOfRotationType.OneHundredAndEightyDegrees:
                     point1 = new Point(shape.LineThickness / 2, shape.LineThickness / 2);
                     point2 = new Point(shape.ActualWidth / 2d, shape.ActualHeight - shape.LineThickness / 2);
                     point3 = new Point(shape.ActualWidth - shape.LineThickness / 2, shape.LineThickness / 2);
                     break;
-                case AngleOfRotationType.DegreesRight:
+                case AngleOfRotationType.TwoHundredAndSeventyDegrees:
                     point1 = new Point(shape.ActualWidth - shape.LineThickness / 2, shape.LineThickness / 2);
                     point2 = new Point(shape.LineThickness / 2, shape.ActualHeight / 2d);
                     point3 = new Point(shape.ActualWidth - shape.LineThickness / 2, shape.ActualHeight - shape.LineThickness / 2);

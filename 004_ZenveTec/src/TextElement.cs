@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using VBoxVideo.Shared;
 using Racelogic.Core;
-using Racelogic.WPF.Controls.CAN;
 using ZenveTec.Settings;
 using static ZenveTec.Settings.Helper;
 
@@ -360,7 +359,7 @@ namespace ZenveTec
             Application.Current.Dispatcher.Invoke(() =>
             {
                 Settings.Helper.SetFont(font, TypeFaceOptions);
-                LoadDefaultProperties(location, backgroundImage, true, string.Empty, group);
+                LoadDefaultProperties(location, backgroundImage, true, string.Empty, group, null);
                 Parameter.ParameterSource = ParameterSourceType.None;
                 Text = text;
             });
@@ -384,7 +383,7 @@ namespace ZenveTec
                 Text = text;
                 // For performance testing, a "time_s" format function is cleared before the format
                 // options are applied.
-                if ((Parameter.ParameterSource == ParameterSourceType.PerformanceTesting) && string.Equals(formatFunction, "time_s"))
+                if ((Parameter.ParameterSource == ParameterSourceType.PerformanceTest) && string.Equals(formatFunction, "time_s"))
                     formatFunction = string.Empty;
                 FormatOptions.SetFormatOptions(formatString, formatFunction, align, flags);
                 bool useLapTimeProperties = (alternateDisplay != null) && (this.alternateDisplay != null);
@@ -408,7 +407,7 @@ namespace ZenveTec
                 {
                     this.alternateDisplay.Initialise(alternateDisplay);
                 }
-                else if (this.alternateDisplay != null && Parameter.ParameterSource == ParameterSourceType.LapTimes)
+                else if (this.alternateDisplay != null && Parameter.ParameterSource == ParameterSourceType.LapTiming)
                 {
                     this.alternateDisplay.IsEnabled = false;
                 }
@@ -445,13 +444,13 @@ namespace ZenveTec
             spaceWidth = 0;
             loggingRawCan = false;
             textToDisplay = GetTextToDisplay(textElement);
-            CanSettings canSettings = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings;
-            foreach (CanSignal signal in canSettings.Signals.Where(s => s.LogRawCan))
+            Settings.CanSettings canSettings = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings;
+            foreach (Settings.CanSignal signal in canSettings.Signals.Where(s => s.LogRawCan))
             {
                 loggingRawCan = true;
                 break;
             }
-            Font.GetFixedCharacterWidths(textElement.TypeFaceOptions, sizeOfFont, canSettings, ref spaceWidth, ref signWidth);
+            Font.GetFixedCharacterWidths(textElement.TypeFaceOptions, sizeOfFont, canSettings, out spaceWidth, out signWidth);
 
             size = Font.GetDynamicTextSize(textElement.TypeFaceOptions, sizeOfFont, textToDisplay, loggingRawCan, spaceWidth, signWidth);
         }
@@ -715,66 +714,60 @@ namespace ZenveTec
                 case GpsParameterSourceType.Longitude:
                     switch (formatOptions.LatLongFormat)
                     {
-                        case LatLongFormatType.DD_DDDDDDD:
+                        case LatLongFormatType.Deg:
                             result = $"+0000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000000°";
                             break;
-                        case LatLongFormatType.DD_DDDDD:
+                        case LatLongFormatType.DegMin:
                             result = $"+000°00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00000'";
                             break;
-                        case LatLongFormatType.DD_MM_MMMMMM:
+                        case LatLongFormatType.DegMinSec:
                             result = $"+000°00'00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000\"";
                             break;
-                        case LatLongFormatType.DDDDD_DDDDD:
+                        case LatLongFormatType.Min:
                             result = $"+00000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00000'";
                             break;
-                        case LatLongFormatType.DDDD_MM_MMMM:
+                        case LatLongFormatType.MinSec:
                             result = $"+0000'00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000\"";
                             break;
-                        case LatLongFormatType.PDD_DDDDDDD_N_E:
+                        case LatLongFormatType.DegHem:
                             result = $"0000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000000° {(gpsParam == GpsParameterSourceType.Latitude ? Properties.Resources.North : Properties.Resources.West)}";
                             break;
-                        case LatLongFormatType.PDD_DDDDD_N_E:
+                        case LatLongFormatType.DegMinHem:
                             result = $"000°00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00000' {(gpsParam == GpsParameterSourceType.Latitude ? Properties.Resources.North : Properties.Resources.West)}";
                             break;
-                        case LatLongFormatType.PDD_MM_MMMMMM_N_E:
+                        case LatLongFormatType.DegMinSecHem:
                             result = $"000°00'00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000\" {(gpsParam == GpsParameterSourceType.Latitude ? Properties.Resources.North : Properties.Resources.West)}";
                             break;
-                        case LatLongFormatType.PDDDD_MM_MMMM_N_E:
+                        case LatLongFormatType.MinSecHem:
                             result = $"0000'00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}0000\" {(gpsParam == GpsParameterSourceType.Latitude ? Properties.Resources.North : Properties.Resources.West)}";
                             break;
-                        case LatLongFormatType.PDDDDD_DDDDD_N_E:
+                        case LatLongFormatType.MinHem:
                             result = $"00000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00000' {(gpsParam == GpsParameterSourceType.Latitude ? Properties.Resources.North : Properties.Resources.West)}";
                             break;
                     }
 
                     break;
-                case GpsParameterSourceType.Time:
-                case GpsParameterSourceType.LocalTime_hh_mm_ss:
-                case GpsParameterSourceType.LocalTime_hh_mm:
-                case GpsParameterSourceType.LocalTime_hh_mm_ss_s:
+                case GpsParameterSourceType.UtcTime:
+                case GpsParameterSourceType.LocalTime:
                     result = GetTimeTextToDisplay(formatOptions.TimeFormat);
                     break;
-                case GpsParameterSourceType.LocalDate_dd:
-                case GpsParameterSourceType.LocalDate_mm:
+                case GpsParameterSourceType.DayOfMonth:
+                case GpsParameterSourceType.Month:
                     result = "00";
                     break;
-                case GpsParameterSourceType.LocalDate_yyyy:
+                case GpsParameterSourceType.Year:
                     result = "0000";
                     break;
                 default:
                     StringBuilder s = new StringBuilder();
-                    if ((gpsParam >= GpsParameterSourceType.Heading &&
-                         gpsParam <= GpsParameterSourceType.VerticalVelocity) ||
-                         (gpsParam == GpsParameterSourceType.AlternateVelocity ||
-                        gpsParam == GpsParameterSourceType.AlternateHeading))
+                    if (gpsParam >= GpsParameterSourceType.Heading &&
+                         gpsParam <= GpsParameterSourceType.VerticalSpeed)
                     {
                         if (formatOptions.AlwaysSigned)
                             s.Append('+');
                     }
                     GetIntegerTextToDisplay(s, formatOptions);
-                    if ((gpsParam >= GpsParameterSourceType.Altitude && gpsParam <= GpsParameterSourceType.VerticalVelocity) ||
-                        (gpsParam == GpsParameterSourceType.AlternateVelocity || gpsParam == GpsParameterSourceType.AlternateHeading) ||
-                        gpsParam == GpsParameterSourceType.Power || gpsParam == GpsParameterSourceType.PowerWithForcePlate)
+                    if (gpsParam >= GpsParameterSourceType.Height && gpsParam <= GpsParameterSourceType.VerticalSpeed)
                     {
                         GetDecimalTextToDisplay(s, formatOptions);
                     }
@@ -819,36 +812,32 @@ namespace ZenveTec
             string result = "";
             switch (lapTimingParam)
             {
-                case LapTimingParameterSourceType.LapNumber:
-                case LapTimingParameterSourceType.PickupedLaps:
-                case LapTimingParameterSourceType.LapCount:
-                case LapTimingParameterSourceType.LapDistance:
-                case LapTimingParameterSourceType.LapDistanceMiles:
-                case LapTimingParameterSourceType.TriggeredVelocity:
+                case LapTimingParameterSourceType.CurrentLap:
+                case LapTimingParameterSourceType.CompletedLaps:
+                case LapTimingParameterSourceType.BestLap:
+                case LapTimingParameterSourceType.CurrentLapDistance:
+                case LapTimingParameterSourceType.CurrentSplitDistance:
+                case LapTimingParameterSourceType.CurrentSplit:
                     StringBuilder s = new StringBuilder();
                     GetIntegerTextToDisplay(s, formatOptions);
                     result = s.ToString();
                     break;
-                case LapTimingParameterSourceType.LapTime:
+                case LapTimingParameterSourceType.CurrentLapTime:
                 case LapTimingParameterSourceType.BestLapTime:
-                case LapTimingParameterSourceType.TheoreticalBestLap:
-                case LapTimingParameterSourceType.PredictedTimeOnLap:
-                case LapTimingParameterSourceType.PredictedTimeOnLapW_ConstantColour:
-                case LapTimingParameterSourceType.SpeedTrapSplitTime:
-                case LapTimingParameterSourceType.LapTimeNoSplitCross:
-                case LapTimingParameterSourceType.LapTimeLessCoasting:
-                case LapTimingParameterSourceType.DeltaToBestLapTime:
-                case LapTimingParameterSourceType.ReactionTime:
-                case LapTimingParameterSourceType.StartToSplitTime:
+                case LapTimingParameterSourceType.BestLapTimeMediaReset:
+                case LapTimingParameterSourceType.CurrentSplitTime:
+                case LapTimingParameterSourceType.LastLapTime:
+                case LapTimingParameterSourceType.CurrentSplitLastSplitTime:
+                case LapTimingParameterSourceType.CurrentSplitBestSplitTime:
+                case LapTimingParameterSourceType.LastSplitLastSplitTime:
+                case LapTimingParameterSourceType.LastSplitBestSplitTime:
+                case LapTimingParameterSourceType.BravarexCurrentLapFromStartFinishLine:
+                case LapTimingParameterSourceType.BravarexCurrentLapFromSplitLine:
                     result = GetTimeTextToDisplay(formatOptions.TimeFormat);
                     break;
-                case LapTimingParameterSourceType.PredictedBestLapDelta:
-                case LapTimingParameterSourceType.PredictedBestLapDeltaNoSplitCross:
-                case LapTimingParameterSourceType.PredictedBestLapDeltaLessCoasting:
-                    result = $"000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00";
-                    break;
-                case LapTimingParameterSourceType.DistanceErrorAtFinish:
-                case LapTimingParameterSourceType.DistanceErrorAtFinishMiles:
+                case LapTimingParameterSourceType.LastSplitMinimumSpeed:
+                case LapTimingParameterSourceType.LastSplitMaximumSpeed:
+                case LapTimingParameterSourceType.LastSplitAverageSpeed:
                     result = GetDefaultTextToDisplay(formatOptions, false);
                     break;
             }
@@ -856,7 +845,7 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Track name and configuration are padded with spaces to 63 characters, on the right for
+        /// Track and scene names are padded with spaces to 63 characters, on the right for
         /// left alignment and on the left otherwise, to reserve room for the longest name. Names
         /// already 63 or longer are not padded.
         /// </summary>
@@ -868,34 +857,34 @@ namespace ZenveTec
                 case StaticInformationParameterSourceType.UnitSerialNumber:
                     result = "0000000";
                     break;
-                case StaticInformationParameterSourceType.CanDriverNumber:
-                case StaticInformationParameterSourceType.ParticipantID:
+                case StaticInformationParameterSourceType.SubType:
+                case StaticInformationParameterSourceType.UnitType:
                     result = "00";
                     break;
-                case StaticInformationParameterSourceType.DateSetupFileLastSaved:
+                case StaticInformationParameterSourceType.TrackmapDatabaseVersion:
                     result = "00.00.00000";
                     break;
-                case StaticInformationParameterSourceType.SpareOneLessDVSerialNumber:
-                case StaticInformationParameterSourceType.SpareTwoLessDVSerialNumber:
-                case StaticInformationParameterSourceType.CanLogFileName:
-                case StaticInformationParameterSourceType.VideoFileName:
+                case StaticInformationParameterSourceType.FpgaFirmware:
+                case StaticInformationParameterSourceType.FpgaHardware:
+                case StaticInformationParameterSourceType.GnssFirmware:
+                case StaticInformationParameterSourceType.GnssHardware:
                     result = "00.00.00";
                     break;
-                case StaticInformationParameterSourceType.SpareOneDVSerialNumber:
+                case StaticInformationParameterSourceType.FirmwareVersion:
                     result = "00.00.0000.0000";
                     break;
-                case StaticInformationParameterSourceType.GPSFileLastModified:
-                case StaticInformationParameterSourceType.LogFileDateAndTime:
+                case StaticInformationParameterSourceType.FirmwareDateTime:
+                case StaticInformationParameterSourceType.TrackmapDatabaseDateTime:
                     result = "00/00/0000 00:00:00";
                     break;
-                case StaticInformationParameterSourceType.CanChannel:
+                case StaticInformationParameterSourceType.GpsToUtcOffset:
                     result = "+000";
                     break;
-                case StaticInformationParameterSourceType.ExpandedIoHardwareRevision:
+                case StaticInformationParameterSourceType.MainPcb:
                     result = "PCB0000-0X-0 0.0x";
                     break;
-                case StaticInformationParameterSourceType.TrackName:
-                case StaticInformationParameterSourceType.TrackConfiguration:
+                case StaticInformationParameterSourceType.CurrentTrackName:
+                case StaticInformationParameterSourceType.CurrentSceneName:
                     result = staticInfoParameter.LocalisedString();
                     StringBuilder s = new StringBuilder();
                     for (int i = result.Length; i < MaximumStaticInformationTextLength; i++)
@@ -913,8 +902,8 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Temperatures always show a single digit. AvailableRAM adds decimal places, but memory
-        /// usage and storage do not.
+        /// Flags always show a single digit. FreeSpacePercent adds decimal places, but the byte
+        /// counts do not.
         /// </summary>
         private static string GetSystemInformationTextToDisplay(SystemInformationParameterSourceType systemInfoParameter, TextFormatOptions formatOptions)
         {
@@ -922,30 +911,30 @@ namespace ZenveTec
             StringBuilder s = new StringBuilder();
             switch (systemInfoParameter)
             {
-                case SystemInformationParameterSourceType.IOBoardTemperature:
-                case SystemInformationParameterSourceType.ExpIoBoardTemperature:
+                case SystemInformationParameterSourceType.LoggingActiveFlag:
+                case SystemInformationParameterSourceType.MediaAvailableFlag:
                     result = "0"; // We know the value so set this and break out
                     break;
-                case SystemInformationParameterSourceType.AvailableRAM:
-                case SystemInformationParameterSourceType.MemoryUsage:
-                case SystemInformationParameterSourceType.AvailableStorage:
+                case SystemInformationParameterSourceType.FreeSpacePercent:
+                case SystemInformationParameterSourceType.CapacityBytes:
+                case SystemInformationParameterSourceType.FreeSpaceBytes:
                     GetIntegerTextToDisplay(s, formatOptions);
 
-                    //NOTE: System Information parameter source has 1 decimal place as standard, the Memory Usage and Available Storage don"t have decimal places.
-                    if (systemInfoParameter == SystemInformationParameterSourceType.AvailableRAM)
+                    //NOTE: System Information parameter source has 1 decimal place as standard, the byte counts don"t have decimal places.
+                    if (systemInfoParameter == SystemInformationParameterSourceType.FreeSpacePercent)
                     {
                         GetDecimalTextToDisplay(s, formatOptions);
                     }
 
                     result = s.ToString();
                     break;
-                case SystemInformationParameterSourceType.CanDriverFileName:
+                case SystemInformationParameterSourceType.CanFileName:
                     result = GetFileName(".can");
                     break;
                 case SystemInformationParameterSourceType.VideoFileName:
                     result = GetFileName("_0001.mp4");
                     break;
-                case SystemInformationParameterSourceType.GpsDataFileName:
+                case SystemInformationParameterSourceType.VboFileName:
                     result = GetFileName(".vbo");
                     break;
             }
@@ -970,13 +959,13 @@ namespace ZenveTec
                 {
                     switch (loggingSettings.CurrentDateFormat)
                     {
-                        case TimeStampDateFormat.DDMMYY:
+                        case TimeStampDateFormat.MonthDay:
                             result.Append($"18{loggingSettings.FormatSeparator}05{loggingSettings.FormatSeparator}");
                             break;
-                        case TimeStampDateFormat.YYMMDD:
+                        case TimeStampDateFormat.ShortYearMonthDay:
                             result.Append($"74{loggingSettings.FormatSeparator}05{loggingSettings.FormatSeparator}18{loggingSettings.FormatSeparator}");
                             break;
-                        case TimeStampDateFormat.YYYYMMDD:
+                        case TimeStampDateFormat.YearMonthDay:
                             result.Append($"1974{loggingSettings.FormatSeparator}05{loggingSettings.FormatSeparator}18{loggingSettings.FormatSeparator}");
                             break;
                     }
@@ -985,10 +974,10 @@ namespace ZenveTec
                 {
                     switch (loggingSettings.CurrentTimeFormat)
                     {
-                        case TimeStampTimeFormat.HHMMSS:
+                        case TimeStampTimeFormat.HourMinuteSecond:
                             result.Append($"115959{loggingSettings.FormatSeparator}");
                             break;
-                        case TimeStampTimeFormat.HHMM:
+                        case TimeStampTimeFormat.HourMinute:
                             result.Append($"1159{loggingSettings.FormatSeparator}");
                             break;
                     }
@@ -1014,23 +1003,23 @@ namespace ZenveTec
                 case ParameterSourceType.None:
                     result = element.Text;
                     break;
-                case ParameterSourceType.GPS:
+                case ParameterSourceType.Gnss:
                     if (element.Parameter.Parameter != null)
                         result = GetGpsTextToDisplay((GpsParameterSourceType)element.Parameter.Parameter, element.FormatOptions);
                     break;
-                case ParameterSourceType.ExpIO:
-                case ParameterSourceType.Vci:
-                case ParameterSourceType.AccelerationCalculation:
-                case ParameterSourceType.IMU:
-                case ParameterSourceType.StaticTargetSpeed:
-                case ParameterSourceType.Temperature:
+                case ParameterSourceType.HdLite:
+                case ParameterSourceType.Can:
+                case ParameterSourceType.CanBus2:
+                case ParameterSourceType.MathsChannel:
+                case ParameterSourceType.StaticTarget:
+                case ParameterSourceType.Obd:
                     result = GetDefaultTextToDisplay(element.FormatOptions, true);
                     break;
                 case ParameterSourceType.SystemInformation:
                     if (element.Parameter.Parameter != null)
                         result = GetSystemInformationTextToDisplay((SystemInformationParameterSourceType)element.Parameter.Parameter, element.FormatOptions);
                     break;
-                case ParameterSourceType.LapTimes:
+                case ParameterSourceType.LapTiming:
                     if (element.Parameter.Parameter != null)
                         result = GetLapTimingTextToDisplay((LapTimingParameterSourceType)element.Parameter.Parameter, element.FormatOptions);
                     break;
@@ -1038,9 +1027,9 @@ namespace ZenveTec
                     if (element.Parameter.Parameter != null)
                         result = GetGeoFencingTextToDisplay((string)element.Parameter.Parameter, element.FormatOptions);
                     break;
-                case ParameterSourceType.PerformanceTesting:
+                case ParameterSourceType.PerformanceTest:
                     if (element.Parameter.Parameter != null)
-                        result = GetDefaultTextToDisplay(element.FormatOptions, element.Parameter.PerformanceTestDisplay == PerformanceTestDisplayType.PerformanceTreeDuration);
+                        result = GetDefaultTextToDisplay(element.FormatOptions, element.Parameter.PerformanceTestDisplay == PerformanceTestDisplayType.TimeTaken);
                     break;
                 case ParameterSourceType.HeartRateMonitor:
                     if (element.Parameter.Parameter != null)
@@ -1058,23 +1047,23 @@ namespace ZenveTec
                     }
 
                     break;
-                case ParameterSourceType.CurrentOLED:
+                case ParameterSourceType.Oled:
                     if (element.Parameter.Parameter != null)
                     {
                         switch ((OledParameterSourceType)element.Parameter.Parameter)
                         {
-                            case OledParameterSourceType.Time:
-                            case OledParameterSourceType.PerformanceTestTime:
+                            case OledParameterSourceType.CurrentLapTime:
+                            case OledParameterSourceType.ReferenceLapTime:
                                 result = GetTimeTextToDisplay(element.FormatOptions.TimeFormat);
                                 break;
-                            case OledParameterSourceType.Velocity:
+                            case OledParameterSourceType.DeltaV:
                                 result = GetDefaultTextToDisplay(element.FormatOptions, true);
                                 break;
-                            case OledParameterSourceType.PredictedOptima:
-                                result = GetGpsTextToDisplay(GpsParameterSourceType.Altitude, element.FormatOptions);
+                            case OledParameterSourceType.LapDistance:
+                                result = GetGpsTextToDisplay(GpsParameterSourceType.Height, element.FormatOptions);
                                 break;
-                            case OledParameterSourceType.DeltaOptima:
-                                result = GetGpsTextToDisplay(GpsParameterSourceType.AlternateVelocity, element.FormatOptions);
+                            case OledParameterSourceType.DeltaT:
+                                result = GetGpsTextToDisplay(GpsParameterSourceType.VerticalSpeed, element.FormatOptions);
                                 break;
                             default:
                                 // Any OLED parameter not listed here throws.
@@ -1111,16 +1100,16 @@ namespace ZenveTec
             string result = "";
             switch (timeFormat)
             {
-                case TimeFormatType.hh_mm_ss_s:
+                case TimeFormatType.HoursMinutesSeconds:
                     result = $"00:00:00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00";
                     break;
-                case TimeFormatType.m_ss:
+                case TimeFormatType.HoursMinutes:
                     result = "00:00";
                     break;
-                case TimeFormatType.m_ss_s:
+                case TimeFormatType.MinutesSeconds:
                     result = $"00:00{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00";
                     break;
-                case TimeFormatType.m_ss_ms:
+                case TimeFormatType.Seconds:
                     result = $"00000{System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}00";
                     break;
             }
@@ -1165,19 +1154,20 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Lap-time sources get an AlternateDisplay, except ReactionTime and StartToSplitTime.
+        /// Lap-time sources get an AlternateDisplay, except the two second-start-line
+        /// sources.
         /// Every other source drops it. The handler is detached before the display is released so
         /// it no longer raises change events for this element.
         /// </summary>
         internal void CheckIfAlternateDisplayRequired()
         {
             LapTimingProperties lapTimingProperties = (LapTimingProperties)Application.Current.Resources["LapTimingProperties"];
-            bool IsUsingSecondStartLine() => Parameter.ParameterSource == ParameterSourceType.LapTimes &&
+            bool IsUsingSecondStartLine() => Parameter.ParameterSource == ParameterSourceType.LapTiming &&
                 Parameter.Parameter != null &&
-                ((LapTimingParameterSourceType)Parameter.Parameter == LapTimingParameterSourceType.ReactionTime ||
-                (LapTimingParameterSourceType)Parameter.Parameter == LapTimingParameterSourceType.StartToSplitTime);
+                ((LapTimingParameterSourceType)Parameter.Parameter == LapTimingParameterSourceType.BravarexCurrentLapFromStartFinishLine ||
+                (LapTimingParameterSourceType)Parameter.Parameter == LapTimingParameterSourceType.BravarexCurrentLapFromSplitLine);
 
-            if (Parameter.ParameterSource == ParameterSourceType.LapTimes &&
+            if (Parameter.ParameterSource == ParameterSourceType.LapTiming &&
                 !IsUsingSecondStartLine())
             {
                 AlternateDisplay = new AlternateDisplay(Parameter.Parameter);
@@ -1192,7 +1182,7 @@ namespace ZenveTec
 
         /// <summary>
         /// Any change to the data source leaves edit mode. Format options are reset to defaults
-        /// unless both the old and new sources are Vci or AccelerationCalculation, so switching
+        /// unless both the old and new sources are Can or CanBus2, so switching
         /// between those two keeps the user's format. Resets are also skipped while initialising,
         /// so loaded formats survive.
         /// </summary>
@@ -1200,10 +1190,10 @@ namespace ZenveTec
         {
             IsEditable = false;
             bool clearSettings = false;
-            bool IsCanSource() => Parameter.ParameterSource == ParameterSourceType.Vci || 
-                                  Parameter.ParameterSource == ParameterSourceType.AccelerationCalculation;
-            bool WasCanSource() => _oldParameterSource == ParameterSourceType.Vci ||
-                                   _oldParameterSource == ParameterSourceType.AccelerationCalculation;
+            bool IsCanSource() => Parameter.ParameterSource == ParameterSourceType.Can || 
+                                  Parameter.ParameterSource == ParameterSourceType.CanBus2;
+            bool WasCanSource() => _oldParameterSource == ParameterSourceType.Can ||
+                                   _oldParameterSource == ParameterSourceType.CanBus2;
 
             if (String.Equals(e.PropertyName, "ParameterSource"))
             {
@@ -1236,15 +1226,15 @@ namespace ZenveTec
 
         /// <summary>
         /// Applies default formats for the chosen parameter. The defaults are 1 integer place, 2
-        /// decimal places, unsigned, with overrides per source below. Temperature sources and unset
-        /// parameters keep their current format. Change notifications are suppressed for the whole
+        /// decimal places, unsigned, with overrides per source below. Unset parameters keep their
+        /// current format. Change notifications are suppressed for the whole
         /// reset.
         /// </summary>
         private void SetFormatOptions()
         {
             bool supressIHasChanged = SetSupressIHasChanged(this);
             
-            if (Parameter.ParameterSource != ParameterSourceType.Temperature && Parameter.Parameter != null)
+            if (Parameter.Parameter != null)
             {
                 FormatOptions.IntegerPlaces = 1;
                 FormatOptions.DecimalPlaces = 2;
@@ -1252,18 +1242,18 @@ namespace ZenveTec
 
                 switch (Parameter.ParameterSource)
                 {
-                    case ParameterSourceType.GPS:
+                    case ParameterSourceType.Gnss:
                         switch ((GpsParameterSourceType)Parameter.Parameter)
                         {
-                            case GpsParameterSourceType.Time:
+                            case GpsParameterSourceType.UtcTime:
                             case GpsParameterSourceType.Latitude:
                             case GpsParameterSourceType.Longitude:
                                 break;
-                            case GpsParameterSourceType.Altitude:
+                            case GpsParameterSourceType.Height:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
-                            case GpsParameterSourceType.VerticalVelocity:
+                            case GpsParameterSourceType.VerticalSpeed:
                                 FormatOptions.AlwaysSigned = true;
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 0;
@@ -1272,39 +1262,34 @@ namespace ZenveTec
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
-                            case GpsParameterSourceType.SmoothedHeading:
-                                FormatOptions.IntegerPlaces = 4;
-                                FormatOptions.DecimalPlaces = 0;
-                                break;
-                            case GpsParameterSourceType.LonAcceleration:
-                            case GpsParameterSourceType.LatAcceleration:
-                            case GpsParameterSourceType.GForce:
+                            case GpsParameterSourceType.LongitudinalAcceleration:
+                            case GpsParameterSourceType.LateralAcceleration:
+                            case GpsParameterSourceType.ComboG:
                                 FormatOptions.AlwaysSigned = true;
                                 break;
                             case GpsParameterSourceType.Satellites:
-                            case GpsParameterSourceType.YawRate:
                                 FormatOptions.IntegerPlaces = 2;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
                         }
                         break;
-                    case ParameterSourceType.PerformanceTesting:
+                    case ParameterSourceType.PerformanceTest:
                         FormatOptions.IntegerPlaces = 2;
                         FormatOptions.DecimalPlaces = 2;
                         break;
-                    case ParameterSourceType.LapTimes:
+                    case ParameterSourceType.LapTiming:
                         switch ((LapTimingParameterSourceType)Parameter.Parameter)
                         {
-                            case LapTimingParameterSourceType.LapNumber:
-                            case LapTimingParameterSourceType.PickupedLaps:
-                            case LapTimingParameterSourceType.LapCount:
-                            case LapTimingParameterSourceType.LapDistance:
-                            case LapTimingParameterSourceType.LapDistanceMiles:
+                            case LapTimingParameterSourceType.CurrentLap:
+                            case LapTimingParameterSourceType.CompletedLaps:
+                            case LapTimingParameterSourceType.BestLap:
+                            case LapTimingParameterSourceType.CurrentLapDistance:
+                            case LapTimingParameterSourceType.CurrentSplitDistance:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
-                            case LapTimingParameterSourceType.DistanceErrorAtFinish:
-                            case LapTimingParameterSourceType.DistanceErrorAtFinishMiles:
+                            case LapTimingParameterSourceType.LastSplitMinimumSpeed:
+                            case LapTimingParameterSourceType.LastSplitMaximumSpeed:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 2;
                                 break;
@@ -1313,26 +1298,26 @@ namespace ZenveTec
                     case ParameterSourceType.SystemInformation:
                         switch ((SystemInformationParameterSourceType)Parameter.Parameter)
                         {
-                            case SystemInformationParameterSourceType.MemoryUsage:
-                            case SystemInformationParameterSourceType.AvailableStorage:
+                            case SystemInformationParameterSourceType.CapacityBytes:
+                            case SystemInformationParameterSourceType.FreeSpaceBytes:
                                 FormatOptions.IntegerPlaces = 9;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
-                            case SystemInformationParameterSourceType.AvailableRAM:
+                            case SystemInformationParameterSourceType.FreeSpacePercent:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 0;
                                 break;
                         }
                         break;
-                    case ParameterSourceType.StaticTargetSpeed:
+                    case ParameterSourceType.StaticTarget:
                         FormatOptions.AlwaysSigned = true;
                         switch ((StaticTargetSourceType)Parameter.Parameter)
                         {
-                            case StaticTargetSourceType.Speed:
+                            case StaticTargetSourceType.BearingToTarget:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 1;
                                 break;
-                            case StaticTargetSourceType.RunningDistance:
+                            case StaticTargetSourceType.RangeToTarget:
                                 FormatOptions.IntegerPlaces = 4;
                                 FormatOptions.DecimalPlaces = 3;
                                 break;
@@ -1341,24 +1326,24 @@ namespace ZenveTec
                     case ParameterSourceType.HeartRateMonitor:
                         switch ((HeartRateMonitorParameterSourceType)Parameter.Parameter)
                         {
-                            case HeartRateMonitorParameterSourceType.HeartRate:
-                            case HeartRateMonitorParameterSourceType.EstimatedCalories:
+                            case HeartRateMonitorParameterSourceType.BeatsPerMinute:
+                            case HeartRateMonitorParameterSourceType.EnergyUsedJoules:
                                 FormatOptions.IntegerPlaces = 3;
                                 break;
-                            case HeartRateMonitorParameterSourceType.HRZone:
+                            case HeartRateMonitorParameterSourceType.Flags:
                                 FormatOptions.IntegerPlaces = 1;
                                 break;
                         }
                         break;
                     case ParameterSourceType.GeoFencing:
-                        // The source is treated as distance-to when the text from its first ':'
-                        // onward, prefixed with "{0}", equals the localised GPSDistanceTo string.
+                        // The source is treated as a region status when the text from its first ':'
+                        // onward, prefixed with "{0}", equals the localised Status string.
                         // Those sources get a signed single digit; all others get 6 unsigned
                         // digits.
                         string geoFenSource = Parameter.Parameter as string;
                         if (geoFenSource.Contains(":") &&
                             string.Equals($"{{0}}{geoFenSource.Substring(geoFenSource.IndexOf(':'))}",
-                                          GeoFencingSourceType.GPSDistanceTo.LocalisedString()))
+                                          GeoFencingSourceType.Status.LocalisedString()))
                         {
                             FormatOptions.AlwaysSigned = true;
                             FormatOptions.IntegerPlaces = 1;
@@ -1370,17 +1355,17 @@ namespace ZenveTec
                         }
 
                         break;
-                    case ParameterSourceType.CurrentOLED:
+                    case ParameterSourceType.Oled:
                         switch ((OledParameterSourceType)Parameter.Parameter)
                         {
-                            case OledParameterSourceType.Velocity:
+                            case OledParameterSourceType.DeltaV:
                                 FormatOptions.AlwaysSigned = true;
                                 break;
-                            case OledParameterSourceType.DeltaOptima:
+                            case OledParameterSourceType.DeltaT:
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 2;
                                 break;
-                            case OledParameterSourceType.PredictedOptima:
+                            case OledParameterSourceType.LapDistance:
                                 FormatOptions.AlwaysSigned = true;
                                 FormatOptions.IntegerPlaces = 3;
                                 FormatOptions.DecimalPlaces = 2;

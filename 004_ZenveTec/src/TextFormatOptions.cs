@@ -3,7 +3,7 @@ using System;
 using Racelogic.Utilities.Win;
 
 using ZenveTec.Settings;
-using ZenveTec.Settings.FileRoutines;
+using static ZenveTec.Settings.FileRoutines;
 
 namespace ZenveTec
 {

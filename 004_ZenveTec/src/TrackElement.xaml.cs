@@ -19,6 +19,7 @@ using Racelogic.DataSource;
 using Racelogic.FileRoutines;
 using Racelogic.LapTiming;
 using Racelogic.Utilities;
+using Racelogic.Utilities.Win;
 using ZenveTec.Settings;
 using ZenveTec.Settings.Messages;
 using ZenveTec.Properties;

@@ -4,6 +4,7 @@ using Racelogic.Core.Updater;
 using Racelogic.Core.Win;
 using Racelogic.Licensing;
 using Racelogic.WPF.Controls;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;

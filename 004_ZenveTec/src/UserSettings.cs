@@ -130,7 +130,7 @@ public class UserSettings : INotifyPropertyChanged
         // Runs after LoadFromDisk because it compares against the loaded LastVersion.
         EnsureUpgrade();
 
-        CheckForUpdatesAutomatically = new Racelogic.Core.Win.MelmevoCommand(
+        CheckForUpdatesAutomatically = new Racelogic.Core.Win.RacelogicCommand(
             ExecuteCheckForUpdates,
             CanCheckForUpdates);
 

@@ -7,9 +7,8 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.IO;
-using ZenveTec.FileRoutines;
 using ZenveTec.Settings;
-using ZenveTec.Settings.FileRoutines;
+using static ZenveTec.Settings.FileRoutines;
 
 namespace ZenveTec
 {
@@ -24,31 +23,31 @@ namespace ZenveTec
             switch (sourceSplit[0])
             {
                 case "unit.id.serial":
-                    pp.Parameter = StaticInformationParameterSourceType.Serial;
+                    pp.Parameter = StaticInformationParameterSourceType.UnitSerialNumber;
                     break;
                 case "tracks.current_str":
-                    pp.Parameter = StaticInformationParameterSourceType.TracksFilename;
+                    pp.Parameter = StaticInformationParameterSourceType.CurrentTrackName;
                     break;
                 case "misc.scene_str":
-                    pp.Parameter = StaticInformationParameterSourceType.SceneName;
+                    pp.Parameter = StaticInformationParameterSourceType.CurrentSceneName;
                     break;
                 case "unit.id.type":
-                    pp.Parameter = StaticInformationParameterSourceType.Model;
+                    pp.Parameter = StaticInformationParameterSourceType.UnitType;
                     break;
                 case "unit.id.subtype":
-                    pp.Parameter = StaticInformationParameterSourceType.ModelNr;
+                    pp.Parameter = StaticInformationParameterSourceType.SubType;
                     break;
                 case "tracks.db.vers_str":
-                    pp.Parameter = StaticInformationParameterSourceType.TrackDatabaseVersion;
+                    pp.Parameter = StaticInformationParameterSourceType.TrackmapDatabaseVersion;
                     break;
                 case "tracks.db.date_str":
-                    pp.Parameter = StaticInformationParameterSourceType.TrackDatabaseDateTime;
+                    pp.Parameter = StaticInformationParameterSourceType.TrackmapDatabaseDateTime;
                     break;
                 case "gnss.utc_offset":
-                    pp.Parameter = StaticInformationParameterSourceType.UtcOffset;
+                    pp.Parameter = StaticInformationParameterSourceType.GpsToUtcOffset;
                     break;
                 case "unit.fw.vers_str":
-                    pp.Parameter = StaticInformationParameterSourceType.UnitFirmware;
+                    pp.Parameter = StaticInformationParameterSourceType.FirmwareVersion;
                     break;
                 case "fpga.fw_str":
                     pp.Parameter = StaticInformationParameterSourceType.FpgaFirmware;
@@ -57,10 +56,10 @@ namespace ZenveTec
                     pp.Parameter = StaticInformationParameterSourceType.FpgaHardware;
                     break;
                 case "unit.fw.date_str":
-                    pp.Parameter = StaticInformationParameterSourceType.UnitFirmwareDate;
+                    pp.Parameter = StaticInformationParameterSourceType.FirmwareDateTime;
                     break;
                 case "unit.hw.pcb_str":
-                    pp.Parameter = StaticInformationParameterSourceType.PcbNumber;
+                    pp.Parameter = StaticInformationParameterSourceType.MainPcb;
                     break;
                 case "gnss.fw_str":
                     pp.Parameter = StaticInformationParameterSourceType.GnssFirmware;
@@ -84,9 +83,9 @@ namespace ZenveTec
             // whether or not the name is recognised.
             if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).VBox.AllowStaticTargets)
             {
-                pp = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.StaticTargets };
+                pp = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.StaticTarget };
 
-                // Only target index 0 is matched. Any other source still returns a StaticTargets
+                // Only target index 0 is matched. Any other source still returns a StaticTarget
                 // object whose Parameter has not been set by this method.
                 if (source.StartsWith("target[0]."))
                 {
@@ -97,10 +96,10 @@ namespace ZenveTec
                     switch (sourceSplit[0])
                     {
                         case "bearing_deg":
-                            pp.Parameter = StaticTargetSourceType.Bearing;
+                            pp.Parameter = StaticTargetSourceType.BearingToTarget;
                             break;
                         case "range_m":
-                            pp.Parameter = StaticTargetSourceType.Range;
+                            pp.Parameter = StaticTargetSourceType.RangeToTarget;
                             // The trimmed source still carries the " scaling=" suffix, so the unit
                             // can be read from it.
                             pp.DistanceUnits = GetDistanceUnits(source);
@@ -118,42 +117,42 @@ namespace ZenveTec
             switch (sourceSplit[0])
             {
                 case "active_capacity_bytes":
-                    pp.Parameter = SystemInformationParameterSourceType.EthernetCaptureDiskSize;
+                    pp.Parameter = SystemInformationParameterSourceType.CapacityBytes;
                     break;
                 case "active_free_space_bytes":
-                    pp.Parameter = SystemInformationParameterSourceType.EthernetCaptureDiskBytesFreeSpace;
+                    pp.Parameter = SystemInformationParameterSourceType.FreeSpaceBytes;
                     break;
                 case "active_free_space_pc":
-                    pp.Parameter = SystemInformationParameterSourceType.EthernetCaptureDiskPercentageFreeSpace;
+                    pp.Parameter = SystemInformationParameterSourceType.FreeSpacePercent;
                     break;
                 case "status_logging":
-                    pp.Parameter = SystemInformationParameterSourceType.EthernetIsRecordActive;
+                    pp.Parameter = SystemInformationParameterSourceType.LoggingActiveFlag;
                     break;
                 case "status_media_ok":
-                    pp.Parameter = SystemInformationParameterSourceType.EthernetIsMediaOK;
+                    pp.Parameter = SystemInformationParameterSourceType.MediaAvailableFlag;
                     break;
                 // Date parts are listed under the system source but are served from GPS UTC data,
                 // so the source type is switched as well as the parameter.
                 case "day":
-                    pp.ParameterSource = ParameterSourceType.Gps;
-                    pp.Parameter = GpsParameterSourceType.UtcDayOfMonth;
+                    pp.ParameterSource = ParameterSourceType.Gnss;
+                    pp.Parameter = GpsParameterSourceType.DayOfMonth;
                     break;
                 case "month":
-                    pp.ParameterSource = ParameterSourceType.Gps;
-                    pp.Parameter = GpsParameterSourceType.UtcMonth;
+                    pp.ParameterSource = ParameterSourceType.Gnss;
+                    pp.Parameter = GpsParameterSourceType.Month;
                     break;
                 case "year":
-                    pp.ParameterSource = ParameterSourceType.Gps;
-                    pp.Parameter = GpsParameterSourceType.UtcYear;
+                    pp.ParameterSource = ParameterSourceType.Gnss;
+                    pp.Parameter = GpsParameterSourceType.Year;
                     break;
                 case "filename.datalogger":
-                    pp.Parameter = SystemInformationParameterSourceType.DataloggerFilename;
+                    pp.Parameter = SystemInformationParameterSourceType.VboFileName;
                     break;
                 case "filename.recorder":
-                    pp.Parameter = SystemInformationParameterSourceType.RecorderFilename;
+                    pp.Parameter = SystemInformationParameterSourceType.VideoFileName;
                     break;
                 case "filename.can":
-                    pp.Parameter = SystemInformationParameterSourceType.CanlogFilename;
+                    pp.Parameter = SystemInformationParameterSourceType.CanFileName;
                     break;
                 // Unknown names return null, which discards the SystemInformation object built
                 // above.
@@ -166,7 +165,7 @@ namespace ZenveTec
 
         private static ParameterProperties LoadVboxSource(string source, ElementType elementType)
         {
-            var pp = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.Gps };
+            var pp = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.Gnss };
             var sourceSplit = source.Split(' ');
             switch (sourceSplit[0])
             {
@@ -177,10 +176,10 @@ namespace ZenveTec
                 // channel loads.
                 case "tod_ms":
                 case "utc_ms":
-                    pp.Parameter = GpsParameterSourceType.UtcMs;
+                    pp.Parameter = GpsParameterSourceType.UtcTime;
                     break;
                 case "local_ms":
-                    pp.Parameter = GpsParameterSourceType.LocalMs;
+                    pp.Parameter = GpsParameterSourceType.LocalTime;
                     break;
                 case "lat_degE7":
                 case "latitude_degE7":
@@ -191,7 +190,7 @@ namespace ZenveTec
                     pp.Parameter = GpsParameterSourceType.Longitude;
                     break;
                 case "speed_gnd_mps":
-                    pp.Parameter = GpsParameterSourceType.SpeedOverGround;
+                    pp.Parameter = GpsParameterSourceType.Speed;
                     pp.SpeedUnits = GetSpeedUnits(source);
                     break;
                 // Heading takes its unit from the distance scaling table, not from a dedicated
@@ -201,7 +200,7 @@ namespace ZenveTec
                     pp.DistanceUnits = GetDistanceUnits(source);
                     break;
                 case "alt_msl_m":
-                    pp.Parameter = GpsParameterSourceType.Altitude;
+                    pp.Parameter = GpsParameterSourceType.Height;
                     pp.DistanceUnits = GetDistanceUnits(source);
                     break;
                 case "lng_acc_smth_mps2":
@@ -213,41 +212,41 @@ namespace ZenveTec
                     pp.AccelerationUnits = GetAccelUnits(source);
                     break;
                 case "combo_acc_smth_mps2":
-                    pp.Parameter = GpsParameterSourceType.CombinedAcceleration;
+                    pp.Parameter = GpsParameterSourceType.ComboG;
                     pp.AccelerationUnits = GetAccelUnits(source);
                     break;
                 case "turn_radius_smth_m":
-                    pp.Parameter = GpsParameterSourceType.TurnRadius;
+                    pp.Parameter = GpsParameterSourceType.RadiusOfTurn;
                     pp.DistanceUnits = GetDistanceUnits(source);
                     break;
                 case "speed_d_mps":
-                    pp.Parameter = GpsParameterSourceType.SpeedDownTrack;
+                    pp.Parameter = GpsParameterSourceType.VerticalSpeed;
                     pp.SpeedUnits = GetSpeedUnits(source);
                     break;
                 case "flags":
                     pp.Parameter = GpsParameterSourceType.Flags;
                     break;
                 case "hori_acc_mm":
-                    pp.Parameter = GpsParameterSourceType.HorizontalAccuracy;
+                    pp.Parameter = GpsParameterSourceType.Hori_acc_mm;
                     break;
                 case "vert_acc_mm":
-                    pp.Parameter = GpsParameterSourceType.VerticalAccuracy;
+                    pp.Parameter = GpsParameterSourceType.Vert_acc_mm;
                     break;
                 case "spd_acc_mm":
-                    pp.Parameter = GpsParameterSourceType.SpeedAccuracy;
+                    pp.Parameter = GpsParameterSourceType.Spd_acc_mm;
                     break;
                 case "hdg_acc_mm":
-                    pp.Parameter = GpsParameterSourceType.HeadingAccuracy;
+                    pp.Parameter = GpsParameterSourceType.Hdg_acc_mm;
                     break;
                 case "pos_dop":
-                    pp.Parameter = GpsParameterSourceType.PositionDop;
+                    pp.Parameter = GpsParameterSourceType.Pos_dop;
                     break;
                 case "dist_total_m":
-                    pp.Parameter = GpsParameterSourceType.DistanceFirst;
+                    pp.Parameter = GpsParameterSourceType.DistanceSincePowerup;
                     pp.DistanceUnits = GetDistanceUnits(source);
                     break;
                 case "dist_run_m":
-                    pp.Parameter = GpsParameterSourceType.DistanceSecond;
+                    pp.Parameter = GpsParameterSourceType.DistanceSinceStationary;
                     pp.DistanceUnits = GetDistanceUnits(source);
                     break;
                 case "period_stationary_ms":
@@ -258,10 +257,10 @@ namespace ZenveTec
                     pp.Parameter = GpsParameterSourceType.TimeMoving;
                     break;
                 case "gradient_ratio":
-                    pp.Parameter = GpsParameterSourceType.Gradient;
+                    pp.Parameter = GpsParameterSourceType.GradientPercentage;
                     break;
                 case "solution_type":
-                    pp.Parameter = GpsParameterSourceType.SolutionType;
+                    pp.Parameter = GpsParameterSourceType.VBoxSolutionType;
                     break;
                 // Unknown channel names return null so the caller can treat the source as
                 // unsupported.

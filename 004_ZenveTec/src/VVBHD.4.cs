@@ -7,8 +7,7 @@ using Racelogic.DataSource;
 using Racelogic.FileRoutines;
 using Racelogic.LapTiming;
 using ZenveTec.Settings;
-using ZenveTec.Settings.FileRoutines;
-using ZenveTec.Settings.MiniMonitor;
+using static ZenveTec.Settings.FileRoutines;
 using Path = System.IO.Path;
 
 namespace ZenveTec
@@ -132,7 +131,7 @@ namespace ZenveTec
                         {
                             // Only the first picture-in-picture element with Index 2 receives the
                             // background image. The break stops after one match.
-                            foreach (PictureInPictureElement pip in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.ElementType == ElementType.PictureInPicture && ((PictureInPictureElement)e).Index == 2).Cast<PictureInPictureElement>())
+                            foreach (PictureInPictureElement pip in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.ElementType == ElementType.PiP && ((PictureInPictureElement)e).Index == 2).Cast<PictureInPictureElement>())
                             {
                                 pip.PiPBackgroundImage = backgroundImage;
                                 break;
@@ -361,7 +360,7 @@ namespace ZenveTec
                 }
             }
 
-            Load.LoadHeartRateResult heartRateInfo = Load.ParseHeartRate(heartRate);
+            Settings.FileRoutines.Load.LoadHeartRateResult heartRateInfo = Settings.FileRoutines.Load.ParseHeartRate(heartRate);
 
             // There is only one heart rate element. If none exists and the product lacks monitor
             // support, a cross-product notice is recorded and the graphic is dropped.
@@ -416,7 +415,7 @@ namespace ZenveTec
 
             if (shape != null)
             {
-                Load.LoadShapeResult shapeInfo = Load.ParseShapeElement(imageElement);
+                Settings.FileRoutines.Load.LoadShapeResult shapeInfo = Settings.FileRoutines.Load.ParseShapeElement(imageElement);
                 ((ShapeElement)GetElement(ElementType.Shape, name, sceneElements, elementsInScene)).Initialise(location, backgroundImage, group, shapeInfo.Shape, shapeInfo.Colour, shapeInfo.AngleOfRotation, shapeInfo.LineThickness, shapeInfo.LineDirection, shapeInfo.IsFilled, shapeInfo.CornerRadius, size);
             }
             else if (label != null)
@@ -425,14 +424,14 @@ namespace ZenveTec
             }
             else
             {
-                Load.LoadImageResult imageInfo = Load.ParseImageElement(imageElement);
+                Settings.FileRoutines.Load.LoadImageResult imageInfo = Settings.FileRoutines.Load.ParseImageElement(imageElement);
                 ((ImageElement)GetElement(ElementType.Image, name, sceneElements, elementsInScene, backgroundImage)).Initialise(location, backgroundImage, group, size, imageInfo.MaintainAspectRatio);
             }
         }
 
         private static void LoadMultiBar(List<Element> sceneElements, List<string> elementsInScene, XElement multiBar, string name, Point location, string backgroundImage, XAttribute group, List<VciBin> vciBins)
         {
-            Load.LoadBarResult barInfo = Load.ParseMultiBar(multiBar);
+            Settings.FileRoutines.Load.LoadBarResult barInfo = Settings.FileRoutines.Load.ParseMultiBar(multiBar);
 
             XAttribute attribute = multiBar.Attribute("_screen_pos");
             if (attribute != null)
@@ -442,7 +441,7 @@ namespace ZenveTec
             string obdPid = ReadObdPid(multiBar, "datasource");
 
             List<BarGraphicHelper> bars = [];
-            foreach (Load.LoadBarGraphicResult bar in barInfo.Bars)
+            foreach (Settings.FileRoutines.Load.LoadBarGraphicResult bar in barInfo.Bars)
             {
                 bars.Add(new BarGraphicHelper(bar.Colour, bar.FillDirection, bar.Inverted, bar.Location, bar.Range, bar.Size));
             }
@@ -457,13 +456,13 @@ namespace ZenveTec
         private static void LoadSerial(XElement serialElement)
         {
             ISceneSettings sceneSettings = (ISceneSettings)Application.Current.Resources["SceneCanvas"];
-            Load.Serial(serialElement, sceneSettings);
+            Settings.FileRoutines.Load.Serial(serialElement, sceneSettings);
         }
 
         private static void LoadDynamicText(List<Element> sceneElements, List<string> elementsInScene, XElement textElement, Point location, XAttribute group, List<VciBin> vciBins)
         {
             WpfLoadCallbacks callbacks = new(false, null);
-            Load.LoadTextResult textInfo = Load.ParseDynamicText(textElement, vciBins, callbacks);
+            Settings.FileRoutines.Load.LoadTextResult textInfo = Settings.FileRoutines.Load.ParseDynamicText(textElement, vciBins, callbacks);
             foreach (XAttribute attribute in textElement.Attributes())
             {
                 if (string.Equals(attribute.Name.LocalName, "_screen_pos"))
@@ -485,7 +484,7 @@ namespace ZenveTec
 
         private static void LoadStaticText(List<Element> sceneElements, List<string> elementsInScene, XElement label, Point location, string backgroundImage, XAttribute group, string name = null)
         {
-            Load.LoadTextResult labelInfo = Load.ParseStaticText(label);
+            Settings.FileRoutines.Load.LoadTextResult labelInfo = Settings.FileRoutines.Load.ParseStaticText(label);
             ((TextElement)GetElement(ElementType.Text, name, sceneElements, elementsInScene)).Initialise(location, backgroundImage, group, labelInfo.Text, labelInfo.Font, "");
         }
 
@@ -509,7 +508,7 @@ namespace ZenveTec
                 }
             }
 
-            Load.LoadTrackResult track = Load.ParseTrack(map);
+            Settings.FileRoutines.Load.LoadTrackResult track = Settings.FileRoutines.Load.ParseTrack(map);
 
             // A track that cannot be parsed is skipped.
             if (track == null)
@@ -541,7 +540,7 @@ namespace ZenveTec
 
             switch (track.MapType)
             {
-                case Load.TrackMapType.GpsTrackMap:
+                case Settings.FileRoutines.Load.TrackMapType.Fixed:
                     BasePoint.Clear();
                     ltsp.ShowTrack = true;
                     // The GPS track element is taken from the canvas selection rather than looked
@@ -586,7 +585,7 @@ namespace ZenveTec
                     }
                     ltsp.SetSplits(oldSplits);
                     break;
-                case Load.TrackMapType.LocalTrackMap:
+                case Settings.FileRoutines.Load.TrackMapType.TracksDatabase:
                     ltsp.ShowTrack = true;
                     // First() throws if the canvas holds no track element, so a local track map
                     // needs one to be present.

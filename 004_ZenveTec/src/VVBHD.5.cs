@@ -1,7 +1,5 @@
 using Racelogic.DataSource;
 using Racelogic.FileRoutines;
-using Racelogic.Utilities.Colour;
-using Racelogic.Utilities.Geometry;
 using Racelogic.WPF.Utilities;
 using System;
 using System.Collections.Generic;
@@ -11,9 +9,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using ZenveTec.Controls;
 using ZenveTec.Settings;
-using ZenveTec.Views.Guages;
 using static ZenveTec.Settings.FileRoutines;
 using Application = System.Windows.Application;
 using Point = System.Windows.Point;
@@ -34,10 +30,10 @@ namespace ZenveTec
 
             switch (parameterProperties.ParameterSource)
             {
-                case ParameterSourceType.Gps:
+                case ParameterSourceType.Gnss:
                     switch ((GpsParameterSourceType)parameterProperties.Parameter)
                     {
-                        case GpsParameterSourceType.SPD_VBOX:
+                        case GpsParameterSourceType.Speed:
                             returnValue = GetVBoxSource(parameterProperties);
                             break;
                         default:
@@ -45,13 +41,13 @@ namespace ZenveTec
                     }
 
                     break;
-                case ParameterSourceType.PerformanceTestAlternateDisplaySource:
+                case ParameterSourceType.PerformanceTestAlternateDisplayType:
                     switch ((PerformanceTestDisplayType)parameterProperties.Parameter)
                     {
-                        case PerformanceTestDisplayType.TopSpeed:
+                        case PerformanceTestDisplayType.VelocityMax:
                             returnValue = $"perfdata.test[{performanceTestIndex}].spd_max_mps scaling={Helper.GetSpeedScaling(parameterProperties.SpeedUnits)}";
                             break;
-                        case PerformanceTestDisplayType.TrapSpeed:
+                        case PerformanceTestDisplayType.VelocityEnd:
                             returnValue = $"perfdata.test[{performanceTestIndex}].spd_tst_mps scaling={Helper.GetSpeedScaling(parameterProperties.SpeedUnits)}";
                             break;
                         default:
@@ -84,7 +80,7 @@ namespace ZenveTec
 
             switch (displayType)
             {
-                case PerformanceTestDisplayType.AverageSpeed:
+                case PerformanceTestDisplayType.VelocityAverage:
                     returnValue = $"perfdata.test[{performanceTestIndex}].spd_avg_mps scaling={Helper.GetSpeedScaling(performanceTest.SpeedUnits)}";
                     break;
                 case PerformanceTestDisplayType.Distance:
@@ -95,18 +91,18 @@ namespace ZenveTec
                 case PerformanceTestDisplayType.PeakAcceleration:
                     returnValue = $"perfdata.test[{performanceTestIndex}].lngacc_max_mps2 scaling={Helper.GetAccelScaling(AccelerationUnit.Metric)}";
                     break;
-                case PerformanceTestDisplayType.Time:
+                case PerformanceTestDisplayType.TimeTaken:
                     returnValue = $"perfdata.test[{performanceTestIndex}].time_ms";
                     break;
-                case PerformanceTestDisplayType.TimeSlip:
+                case PerformanceTestDisplayType.BestTimeTaken:
                     // Time slip reads from perfresults rather than perfdata, which is the only
                     // case here that does so.
                     returnValue = $"perfresults.test[{performanceTestIndex}].time_min_ms";
                     break;
-                case PerformanceTestDisplayType.TopSpeed:
+                case PerformanceTestDisplayType.VelocityMax:
                     returnValue = $"perfdata.test[{performanceTestIndex}].spd_max_mps scaling={Helper.GetSpeedScaling(performanceTest.SpeedUnits)}";
                     break;
-                case PerformanceTestDisplayType.TrapSpeed:
+                case PerformanceTestDisplayType.VelocityEnd:
                     returnValue = $"perfdata.test[{performanceTestIndex}].spd_tst_mps scaling={Helper.GetSpeedScaling(performanceTest.SpeedUnits)}";
                     break;
             }
@@ -127,7 +123,7 @@ namespace ZenveTec
             if (!isSnapShot)
             {
                 KeyValuePair<string, ImageLink> background = default;
-                if (!GetBackgroundImage(images, displayRange, ref background))
+                if (!Settings.FileRoutines.Save.GetBackgroundImage(images, displayRange, ref background))
                 {
                     throw new NotImplementedException("VVBHD.SaveDisplayRange - background image is not present in image dictionary");
                 }
@@ -156,7 +152,7 @@ namespace ZenveTec
 
                 rangeImages = list;
             }
-            Save.DisplayRange(writer, displayRange, backgroundImage, rangeImages, vciBins, isSnapShot, new WpfSaveCallbacks());
+            Settings.FileRoutines.Save.DisplayRange(writer, displayRange, backgroundImage, rangeImages, vciBins, isSnapShot, new WpfSaveCallbacks());
         }
 
         private static void SaveDisplayRangeRangeImages(XmlWriter writer, RangeElement rangeElement, string imageFolder, int displayRangeCount, ref Dictionary<string, ImageLink> images)
@@ -425,7 +421,7 @@ namespace ZenveTec
 
             if (images != null)
             {
-                if (GetBackgroundImage(images, gauge, ref background))
+                if (Settings.FileRoutines.Save.GetBackgroundImage(images, gauge, ref background))
                 {
                     var foundNeedle = false;
                     // One gauge entry is written for each needle whose path and size both match,
@@ -462,7 +458,7 @@ namespace ZenveTec
         /// <param name="vciBins">Available Vci bin layouts.</param>
         internal static void SaveGaugeProperties(XmlWriter writer, GaugeElement gauge, string backgroundImage, string needleImage, List<VciBin> vciBins, bool isSnapShot)
         {
-            Save.GaugeProperties(writer, gauge, backgroundImage, needleImage, vciBins, isSnapShot, new WpfSaveCallbacks());
+            Settings.FileRoutines.Save.GaugeProperties(writer, gauge, backgroundImage, needleImage, vciBins, isSnapShot, new WpfSaveCallbacks());
         }
 
         /// <summary>
@@ -483,7 +479,7 @@ namespace ZenveTec
             if (!isSnapShot)
             {
                 KeyValuePair<string, ImageLink> background = default;
-                if (!GetBackgroundImage(images, gBall, ref background))
+                if (!Settings.FileRoutines.Save.GetBackgroundImage(images, gBall, ref background))
                 {
                     throw new NotImplementedException("VVBHD.SaveGBall - background image is not present in image dictionary");
                 }
@@ -497,7 +493,7 @@ namespace ZenveTec
                 positionImage = indicator.Key;
             }
 
-            Save.GBall(writer, gBall, backgroundImage, positionImage, vciBins, isSnapShot, new WpfSaveCallbacks());
+            Settings.FileRoutines.Save.GBall(writer, gBall, backgroundImage, positionImage, vciBins, isSnapShot, new WpfSaveCallbacks());
         }
 
         [SuppressMessage("Maintainability", "S3776:Refactor this method to reduce its Cognitive Complexity from 18 to the 15 allowed.", Justification = "Use Xaml for Scene Appearance")]
@@ -538,7 +534,7 @@ namespace ZenveTec
                 graph.SaveName = $"Graph_{++GraphElement.Count}";
             }
 
-            Save.Graph(writer, graph, images == null, vciBins, new WpfSaveCallbacks());
+            Settings.FileRoutines.Save.Graph(writer, graph, images == null, vciBins, new WpfSaveCallbacks());
         }
 
         #region Snapshot snapshot functionality
@@ -560,7 +556,7 @@ namespace ZenveTec
                 SaveGraphics(writer, null, null, null, null, vciBins);
 
                 // Video Mappings
-                Save.VideoMappings(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"]);
+                Settings.FileRoutines.Save.VideoMappings(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"]);
 
                 CloseSceneXmlTags(writer);
             }
@@ -574,7 +570,7 @@ namespace ZenveTec
         /// <summary>
         /// Create a .vbv scene xml
         /// </summary>
-        private static void SaveSceneXml(string folder, ISceneSettings sceneSettings, Element element, List<WeakReference> group, List<VciBin> vciBins, bool isWebApp, ProductType product = ProductType.VBOX_Video_HD)
+        private static void SaveSceneXml(string folder, ISceneSettings sceneSettings, Element element, List<WeakReference> group, List<VciBin> vciBins, bool isWebApp, ProductType product = ProductType.HD1)
         {
             // Create Xml.
             var viewProperties = (ViewProperties)Application.Current.Resources["ViewProperties"];
@@ -589,7 +585,7 @@ namespace ZenveTec
                 SaveNeedles(writer, folder, element, group, out var needles);
 
                 viewProperties.Busy.BusyText = string.Format(Properties.Resources.SavingFile, Properties.Resources.Font);
-                Save.Fonts(writer, folder, RequiredFonts(element, group), sceneSettings.CanSettings, Application.Current.Dispatcher, null);
+                Settings.FileRoutines.Save.Fonts(writer, folder, RequiredFonts(element, group), sceneSettings.CanSettings, Application.Current.Dispatcher, null);
                 SaveGraphics(writer, images, needles, element, @group, vciBins);
 
                 // Video mappings belong to the whole scene, so they are written only when neither
@@ -597,7 +593,7 @@ namespace ZenveTec
                 if (element == null && group == null)
                 {
                     // Video Mappings
-                    Save.VideoMappings(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"]);
+                    Settings.FileRoutines.Save.VideoMappings(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"]);
                 }
 
                 SaveLayout(writer, element, group, images);
@@ -633,7 +629,7 @@ namespace ZenveTec
                 TextCount = TextElement.Count,
                 TrackCount = TrackElement.Count,
             };
-            Save.SceneImages(writer, sceneCanvas, folder, element, elements, new WpfSaveCallbacks(), imageLoadSaveParameters, out images);
+            Settings.FileRoutines.Save.SceneImages(writer, sceneCanvas, folder, element, elements, new WpfSaveCallbacks(), imageLoadSaveParameters, out images);
 
             BarElement.Count = imageLoadSaveParameters.BarCount;
             RangeElement.CarouselCount = imageLoadSaveParameters.CarouselCount;
@@ -657,7 +653,7 @@ namespace ZenveTec
         {
             var sceneCanvas = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
             var elements = group?.Select(w => w.Target as Element).Where(e => e != null).Cast<ISceneElement>().ToList();
-            Save.SceneNeedles(writer, sceneCanvas, folder, element, elements, new WpfSaveCallbacks(), out needles);
+            Settings.FileRoutines.Save.SceneNeedles(writer, sceneCanvas, folder, element, elements, new WpfSaveCallbacks(), out needles);
         }
         #endregion
     }

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.Runtime.ExceptionServices;
 using System.Windows.Controls;
 using Racelogic.WPF.Utilities;
-using VVBOnlineScene;
 using System.Windows.Threading;
 using Racelogic.FileRoutines.Win;
 
@@ -33,9 +32,9 @@ namespace ZenveTec
 			List<Element> elementsToRemove = new List<Element>();
 
 			// If generate kmh.mph set both kmh and mph elements removed
-			if ((options & SceneCreatorOptions.KM_MPH) == SceneCreatorOptions.KM_MPH)
+			if ((options & SceneCreatorOptions.Speed) == SceneCreatorOptions.Speed)
 			{
-				if ((options & SceneCreatorOptions.MPH) == SceneCreatorOptions.MPH)
+				if ((options & SceneCreatorOptions.SpeedKmh) == SceneCreatorOptions.SpeedKmh)
 				{
 					foreach (var element in mph)
 					{
@@ -62,86 +61,73 @@ namespace ZenveTec
 				}
 			}
 
-			if ((options & SceneCreatorOptions.STEERING_ANGLE) != SceneCreatorOptions.STEERING_ANGLE)
+			if ((options & SceneCreatorOptions.SteeringAngle) != SceneCreatorOptions.SteeringAngle)
 			{
 				// The cast to CanSignal is only reached after the source has been checked as
 				// CanSource1; elements from CanSource2 are never removed here.
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.CanSource1 && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Steering Angle")))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Steering Angle")))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.ENGINE_SPEED) != SceneCreatorOptions.ENGINE_SPEED)
+			if ((options & SceneCreatorOptions.EngineSpeed) != SceneCreatorOptions.EngineSpeed)
 			{
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.CanSource1 && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Engine Speed")))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Engine Speed")))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.GEAR) != SceneCreatorOptions.GEAR)
+			if ((options & SceneCreatorOptions.Gear) != SceneCreatorOptions.Gear)
 			{
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.CanSource1 && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Gear")))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Gear")))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.BRAKES) != SceneCreatorOptions.BRAKES)
+			if ((options & SceneCreatorOptions.Brake) != SceneCreatorOptions.Brake)
 			{
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.CanSource1 && (string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Brake Position") || string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Brake Pressure"))))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can && (string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Brake Position") || string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Brake Pressure"))))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.THROTTLE) != SceneCreatorOptions.THROTTLE)
+			if ((options & SceneCreatorOptions.Throttle) != SceneCreatorOptions.Throttle)
 			{
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.CanSource1 && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Throttle Position")))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Can && string.Equals(((Settings.CanSignal)e.Parameter.Parameter).Name, "Throttle Position")))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.LAPTIMING_ALTDISPLAY) != SceneCreatorOptions.LAPTIMING_ALTDISPLAY)
+			if ((options & SceneCreatorOptions.LapTiming) != SceneCreatorOptions.LapTiming)
 			{
 				// Alternate lap-timing displays are found by SaveName rather than by parameter, so
 				// renaming "LapTiming" would keep them in every image.
-				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.LapTiming || (e.ElementType == ElementType.AltPerfTestElement && string.Equals(e.SaveName, "LapTiming"))))
+				foreach (var element in allElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.LapTiming || (e.ElementType == ElementType.Text && string.Equals(e.SaveName, "LapTiming"))))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.PT_ALTDISPLAY_3PLACES) != SceneCreatorOptions.PT_ALTDISPLAY_3PLACES)
-			{
-				foreach (var element in allElements.Where(e => e.ElementType == ElementType.ThreePlacesElement))
-				{
-					elementsToRemove.Add(element);
-				}
-			}
-			if ((options & SceneCreatorOptions.LOGO) != SceneCreatorOptions.LOGO)
+			if ((options & SceneCreatorOptions.Logo) != SceneCreatorOptions.Logo)
 			{
 				foreach (var element in allElements.Where(e => string.Equals(e.SaveName, "logo")))
 				{
 					elementsToRemove.Add(element);
 				}
 			}
-			if ((options & SceneCreatorOptions.GPS) != SceneCreatorOptions.GPS)
+			if ((options & SceneCreatorOptions.GForce) != SceneCreatorOptions.GForce)
 			{
 				foreach (var element in allElements)
 				{
-					// Without GPS, only system time, a G-ball using both AccelX and AccelY, and
-					// the "GPS ComboG" display are removed; other GPS elements stay.
-					if (element.Parameter.ParameterSource == ParameterSourceType.GPSSource && (GpsParameterSourceType)element.Parameter.Parameter == GpsParameterSourceType.SystemTime ||
-						element.ElementType == ElementType.GBallElement && (GpsParameterSourceType)((GBallElement)element).XAxis.Parameter.Parameter == GpsParameterSourceType.AccelX &&
-						(GpsParameterSourceType)((GBallElement)element).YAxis.Parameter.Parameter == GpsParameterSourceType.AccelY ||
-						element.ElementType == ElementType.AltPerfTestElement && string.Equals(element.SaveName, "GPS ComboG"))
+					// Without the G-force option, only UTC time, a G-ball using both lateral and
+					// longitudinal acceleration, and the "GPS ComboG" text are removed; other GPS
+					// elements stay.
+					if (element.Parameter.ParameterSource == ParameterSourceType.Gnss && (GpsParameterSourceType)element.Parameter.Parameter == GpsParameterSourceType.UtcTime ||
+						element.ElementType == ElementType.GBall && (GpsParameterSourceType)((GBallElement)element).XAxis.Parameter.Parameter == GpsParameterSourceType.LateralAcceleration &&
+						(GpsParameterSourceType)((GBallElement)element).YAxis.Parameter.Parameter == GpsParameterSourceType.LongitudinalAcceleration ||
+						element.ElementType == ElementType.Text && string.Equals(element.SaveName, "GPS ComboG"))
 					{
 						elementsToRemove.Add(element);
 					}
-				}
-			}
-			if ((options & SceneCreatorOptions.OLED) != SceneCreatorOptions.OLED)
-			{
-				foreach (var element in allElements.Where(e => e.ElementType == ElementType.OledElement))
-				{
-					elementsToRemove.Add(element);
 				}
 			}
 
@@ -165,14 +151,14 @@ namespace ZenveTec
 
 			// With both units offered, a second image is made for the same options with MPH added,
 			// so each combination gets a km/h and an mph version.
-			if ((options & SceneCreatorOptions.KM_MPH) == SceneCreatorOptions.KM_MPH)
+			if ((options & SceneCreatorOptions.Speed) == SceneCreatorOptions.Speed)
 			{
 				// The MPH check ends the recursion: the recursive call has MPH set, so it renders
 				// once and goes no deeper.
-				if (isKmhRequired && (options & SceneCreatorOptions.MPH) != SceneCreatorOptions.MPH)
+				if (isKmhRequired && (options & SceneCreatorOptions.SpeedKmh) != SceneCreatorOptions.SpeedKmh)
 				{
-					options = options | SceneCreatorOptions.MPH;
-					GenerateOnlineSceneCreatorThumbnailImage(newName, rootDir, options, GetRequiredElements(options | SceneCreatorOptions.MPH, kmh, mph), kmh, mph, isKmhRequired);
+					options = options | SceneCreatorOptions.SpeedKmh;
+					GenerateOnlineSceneCreatorThumbnailImage(newName, rootDir, options, GetRequiredElements(options | SceneCreatorOptions.SpeedKmh, kmh, mph), kmh, mph, isKmhRequired);
 				}
 			}
 		}
@@ -182,8 +168,8 @@ namespace ZenveTec
 			// Every flag except NO_CHANGE and MPH is part of the combination space; MPH is added
 			// only through the km/h or mph split.
 			List<SceneCreatorOptions> options = new List<SceneCreatorOptions>(Enum.GetValues(typeof(SceneCreatorOptions)).Cast<SceneCreatorOptions>());
-			options.Remove(SceneCreatorOptions.NO_CHANGE);
-			options.Remove(SceneCreatorOptions.MPH);
+			options.Remove(SceneCreatorOptions.None);
+			options.Remove(SceneCreatorOptions.SpeedKmh);
 
 			// Counting starts at the first remaining enum value, so it should be the lowest flag
 			// for the loop to cover every combination.
@@ -191,9 +177,8 @@ namespace ZenveTec
 
 			List<Element> kmh = new List<Element>();
 			List<Element> mph = new List<Element>();
-			// Only GPS speed elements are split by unit. Performance-test displays that use speed
-			// are excluded, so they are never dropped for a unit choice.
-			List<Element> speed = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.ElementType != ElementType.AltPerfTestElement && e.Parameter.ParameterSource == ParameterSourceType.GPSSource && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.Speed).ToList();
+			// Only GPS speed elements are split by unit.
+			List<Element> speed = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(e => e.Parameter.ParameterSource == ParameterSourceType.Gnss && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.Speed).ToList();
 			foreach (var element in speed)
 			{
 				if (element.Parameter.SpeedUnits == Racelogic.DataSource.SpeedUnit.Kmh)
@@ -220,7 +205,7 @@ namespace ZenveTec
 			}
 
 			ViewProperties vp = (ViewProperties)Application.Current.Resources["ViewProperties"];
-			GenerateOnlineSceneCreatorThumbnailImage(newName, rootDir, SceneCreatorOptions.NO_CHANGE, GetRequiredElements(SceneCreatorOptions.NO_CHANGE, kmh, mph), kmh, mph, isKmhRequired);
+			GenerateOnlineSceneCreatorThumbnailImage(newName, rootDir, SceneCreatorOptions.None, GetRequiredElements(SceneCreatorOptions.None, kmh, mph), kmh, mph, isKmhRequired);
 
 			// Incrementing the enum walks every integer in the range, which covers each subset of
 			// the flags. Because the test is strict less-than, the all-flags value itself is never
@@ -313,7 +298,7 @@ namespace ZenveTec
 				KeyValuePair<string, ImageLink> bgImageLink = new KeyValuePair<string, ImageLink>();
 				// Each colour block must have a background image in the dictionary. If it is
 				// missing, the save stops with an exception.
-				if (!GetBackgroundImage(images, colourBlock, ref bgImageLink))
+				if (!Settings.FileRoutines.Save.GetBackgroundImage(images, colourBlock, ref bgImageLink))
 				{
 					throw new NotImplementedException("VVBHD.SaveColourBlock - background image is not present in image dictionary");
 				}
@@ -343,12 +328,12 @@ namespace ZenveTec
 		
 			switch (elementParameter.ParameterSource)
 			{
-				case (ParameterSourceType.CanSource1):
-				case (ParameterSourceType.CanSource2):
+				case (ParameterSourceType.Can):
+				case (ParameterSourceType.CanBus2):
 				{
 					// The ZenveTec2 addresses CAN channels by name only. Other products need
 					// the channel's index among the VCI bins.
-					if (UserSettings.SelectedProduct == ProductType.ZenveTec2)
+					if (UserSettings.SelectedProduct == ProductType.HD1)
 					{
 						CanSignal canSignal = (CanSignal)elementParameter.Parameter;
 						if (canSignal != null)
@@ -361,7 +346,7 @@ namespace ZenveTec
 						CanSignal canSignal = (CanSignal)elementParameter.Parameter;
 						if (canSignal != null)
 						{
-							Settings.VciBin bin = Settings.Helper.GetVciBin(elementParameter.ParameterSource == ParameterSourceType.CanSource1 ? 0 : 1, canSignal, vciBins, UserSettings.SelectedProduct);
+							Settings.VciBin bin = Settings.Helper.GetVciBin(elementParameter.ParameterSource == ParameterSourceType.Can ? 0 : 1, canSignal, vciBins, UserSettings.SelectedProduct);
 
 							if (bin != null)
 							{
@@ -385,17 +370,17 @@ namespace ZenveTec
 					break;
 				}
 				
-				case (ParameterSourceType.GPSSource):
+				case (ParameterSourceType.Gnss):
 				{
 					attributeValue = GetVBoxSource(elementParameter);
 					break;
 				}
-				case (ParameterSourceType.VBoxInternal):
+				case (ParameterSourceType.HdLite):
 				{
 					attributeValue = $"{elementParameter.Parameter}";
 					break;
 				}
-				case (ParameterSourceType.Hrms):
+				case (ParameterSourceType.HeartRateMonitor):
 				{
 					attributeValue = Settings.FileRoutines.Save.GetHeartRateMonitorSource(((HeartRateMonitorParameterSourceType)elementParameter.Parameter));
 					break;
@@ -410,7 +395,7 @@ namespace ZenveTec
                     attributeValue = GetMathsChannnelSource((MathsChannelEquation)elementParameter.Parameter, vciBins);
 					break;
 				}
-				case (ParameterSourceType.FuelEconomySource):
+				case (ParameterSourceType.Obd):
 				{
 					attributeValue = Settings.Helper.GetObdSource(((ObdSettings)Application.Current.Resources["ObdSettings"]).Signals, (Racelogic.DataSource.ObdSignal)elementParameter.Parameter);
 					break;
@@ -435,7 +420,7 @@ namespace ZenveTec
 					attributeValue = GetStaticInfoSource((StaticInformationParameterSourceType)elementParameter.Parameter);
 					break;
 				}
-				case (ParameterSourceType.OledSource):
+				case (ParameterSourceType.Oled):
 				{
 					attributeValue = GetOledInfoSource(elementParameter);
 					break;
@@ -445,7 +430,7 @@ namespace ZenveTec
 					attributeValue = GetGeoFencingSource((string)elementParameter.Parameter);
 					break;
 				}
-				case (ParameterSourceType.PerformanceTestAlternateDisplay):
+				case (ParameterSourceType.PerformanceTestAlternateDisplayType):
 				{
 					// Alternate displays need exactly one int parameter.
 					if (param != null && param.Length == 1 && param[0] is int)
@@ -469,7 +454,7 @@ namespace ZenveTec
 
 			// OBD sources also get a second attribute carrying the PID in two-digit hex, for
 			// example 0x0D.
-			if (elementParameter.ParameterSource == ParameterSourceType.FuelEconomySource)
+			if (elementParameter.ParameterSource == ParameterSourceType.Obd)
 			{
 				Racelogic.DataSource.ObdSignal obdSource = elementParameter.Parameter as Racelogic.DataSource.ObdSignal;
 				if (obdSource != null)
@@ -485,7 +470,7 @@ namespace ZenveTec
 
 			if (!String.IsNullOrWhiteSpace(geoFenceParam))
 			{
-				if (String.Equals(geoFenceParam, GeoFencingSourceType.Time.LocalisedString()))
+				if (String.Equals(geoFenceParam, GeoFencingSourceType.Timestamp.LocalisedString()))
 				{
 					attributeValue = "geofencing.timestamp";
 				}
@@ -506,13 +491,13 @@ namespace ZenveTec
 						{
 							switch (gs)
 							{
-								case (GeoFencingSourceType.State):
+								case (GeoFencingSourceType.Status):
 								{
 									attributeValue = $"geofencing.region[{settings.VBox.GeoFencing.Regions.IndexOf(region)}].state";
 									break;
 								}
 
-								case (GeoFencingSourceType.TimeInside):
+								case (GeoFencingSourceType.Period):
 								{
 									attributeValue = $"geofencing.region[{settings.VBox.GeoFencing.Regions.IndexOf(region)}].period_ms";
 									break;
@@ -531,38 +516,41 @@ namespace ZenveTec
 			string attributeValue = string.Empty;
 			switch ((LapTimingParameterSourceType)parameterProperties.Parameter)
 			{
-				case (LapTimingParameterSourceType.BestLapNumber):
+				case (LapTimingParameterSourceType.BestLap):
 				{
 					attributeValue = "lapresults.lap.best.lap_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.BestLapSession):
+				case (LapTimingParameterSourceType.BestLapMediaReset):
 				{
 					attributeValue = "lapresults.lap.session_best.lap_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.ElapsedTime):
+				case (LapTimingParameterSourceType.CurrentLap):
 				{
 					attributeValue = "laptiming.lap_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.ElapsedTimeSession):
+				case (LapTimingParameterSourceType.CurrentLapMediaReset):
 				{
 					attributeValue = "laptiming.session_lap_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.ElapsedTimeNumberFormat):
-				case (LapTimingParameterSourceType.LapTimeNumberFormat):
+				case (LapTimingParameterSourceType.CurrentLapTime):
+				// The second start line values are current lap times too; Save.SaveText adds their
+				// own name as "_datasource" and their alternate displays.
+				case (LapTimingParameterSourceType.BravarexCurrentLapFromStartFinishLine):
+				case (LapTimingParameterSourceType.BravarexCurrentLapFromSplitLine):
 				{
 					attributeValue = "laptiming.lap_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.LastLapNumber):
+				case (LapTimingParameterSourceType.CompletedLaps):
 				{
 					attributeValue = "lapresults.lap.previous.lap_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.LastLapTimeNumberFormat):
+				case (LapTimingParameterSourceType.LastLapTime):
 				{
 					attributeValue = "lapresults.lap.previous.lap_time_ms";
 					break;
@@ -572,72 +560,67 @@ namespace ZenveTec
 					attributeValue = "lapresults.lap.best.lap_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.BestSessionTime):
+				case (LapTimingParameterSourceType.BestLapTimeMediaReset):
 				{
 					attributeValue = "lapresults.lap.session_best.lap_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.SplitNumber):
+				case (LapTimingParameterSourceType.CurrentSplit):
 				{
 					attributeValue = "laptiming.split_number";
 					break;
 				}
-				case (LapTimingParameterSourceType.SplitTimeNumberFormat):
+				case (LapTimingParameterSourceType.CurrentSplitTime):
 				{
 					attributeValue = "laptiming.split_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.PreviousSplitTimeNumberFormat):
+				case (LapTimingParameterSourceType.CurrentSplitLastSplitTime):
 				{
 					attributeValue = "lapresults.splits.current_previous_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.BestSplitTimeNumberFormat):
+				case (LapTimingParameterSourceType.CurrentSplitBestSplitTime):
 				{
 					attributeValue = "lapresults.splits.current_best_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.PreviousLastSplitTimeNumberFormat):
+				case (LapTimingParameterSourceType.LastSplitLastSplitTime):
 				{
 					attributeValue = "lapresults.splits.previous_previous_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.BestLastSplitTimeNumberFormat):
+				case (LapTimingParameterSourceType.LastSplitBestSplitTime):
 				{
 					// Note the "lapresult" prefix here, unlike "lapresults" in the other entries.
 					attributeValue = "lapresult.splits.previous_best_time_ms";
 					break;
 				}
-				case (LapTimingParameterSourceType.MinSpeedPrevSplit):
+				case (LapTimingParameterSourceType.LastSplitMinimumSpeed):
 				{
 					// Speeds are sent in m/s with a scaling factor for the chosen units; distances
 					// use a factor the same way.
 					attributeValue = "lapresults.splits.previous_min_speed_mps scaling=" + Settings.Helper.GetSpeedScaling(parameterProperties.SpeedUnits);
 					break;
 				}
-				case (LapTimingParameterSourceType.MaxSpeedPrevSplit):
+				case (LapTimingParameterSourceType.LastSplitMaximumSpeed):
 				{
 					attributeValue = "lapresults.splits.previous_max_speed_mps scaling=" + Settings.Helper.GetSpeedScaling(parameterProperties.SpeedUnits);
 					break;
 				}
-				case (LapTimingParameterSourceType.AvgSpeedPrevSplit):
+				case (LapTimingParameterSourceType.LastSplitAverageSpeed):
 				{
 					attributeValue = "lapresults.splits.previous_avg_speed_mps scaling=" + Settings.Helper.GetSpeedScaling(parameterProperties.SpeedUnits);
 					break;
 				}
-				case (LapTimingParameterSourceType.DistanceTraveled):
+				case (LapTimingParameterSourceType.CurrentLapDistance):
 				{
 					attributeValue = "laptiming.lap_distance_m  scaling=" + Settings.Helper.GetDistanceScaling(parameterProperties.DistanceUnits, 1);
 					break;
 				}
-				case (LapTimingParameterSourceType.DistanceTraveledSplit):
+				case (LapTimingParameterSourceType.CurrentSplitDistance):
 				{
 					attributeValue = "laptiming.split_distance_m  scaling=" + Settings.Helper.GetDistanceScaling(parameterProperties.DistanceUnits, 1);
-					break;
-				}
-				case (LapTimingParameterSourceType.LastSplitTimeNumberFormat):
-				{
-					attributeValue = "lapresults.splits.previous_previous_time_ms";
 					break;
 				}
 			}
@@ -649,28 +632,28 @@ namespace ZenveTec
 			string attributeValue = string.Empty;
 			switch ((OledParameterSourceType)parameterProperties.Parameter)
 			{
-				case (OledParameterSourceType.Distance):
+				case (OledParameterSourceType.LapDistance):
 				{
 					attributeValue = "oled.plt_lap_dist_m scaling=" + Settings.Helper.GetDistanceScaling(parameterProperties.DistanceUnits, 1);
 					break;
 				}
-				case (OledParameterSourceType.Reference):
+				case (OledParameterSourceType.ReferenceLapTime):
 				{
 					attributeValue = "oled.plt_ref_ms";
 					break;
 				}
-				case (OledParameterSourceType.Delta):
+				case (OledParameterSourceType.DeltaT):
 				{
 					// A scaling of 0.001 turns the millisecond delta into seconds.
 					attributeValue = "oled.plt_delta_t_ms scaling=0.001";
 					break;
 				}
-				case (OledParameterSourceType.Time):
+				case (OledParameterSourceType.CurrentLapTime):
 				{
 					attributeValue = "oled.plt_lap_ms";
 					break;
 				}
-				case (OledParameterSourceType.Speed):
+				case (OledParameterSourceType.DeltaV):
 				{
 					attributeValue = "oled.plt_delta_v_mps scaling=" + Settings.Helper.GetSpeedScaling(parameterProperties.SpeedUnits);
 					break;
@@ -693,47 +676,47 @@ namespace ZenveTec
 			string attributeValue = string.Empty;
 			switch (staticInfoParameter)
 			{
-				case StaticInformationParameterSourceType.VciSerialNumber:
+				case StaticInformationParameterSourceType.UnitSerialNumber:
 					attributeValue = "staticinfo.unit.id.serial";
 					break;
-				case StaticInformationParameterSourceType.TrackDatabaseFileName:
+				case StaticInformationParameterSourceType.CurrentTrackName:
 					attributeValue = "staticinfo.tracks.current_str";
 					break;
-				case StaticInformationParameterSourceType.SceneFileName:
+				case StaticInformationParameterSourceType.CurrentSceneName:
 					attributeValue = "staticinfo.misc.scene_str";
 					break;
-				case StaticInformationParameterSourceType.HardwareType:
+				case StaticInformationParameterSourceType.UnitType:
 					attributeValue = "staticinfo.unit.id.type";
 					break;
-				case StaticInformationParameterSourceType.HardwareSubType:
+				case StaticInformationParameterSourceType.SubType:
 					{
 						attributeValue = "staticinfo.unit.id.subtype";
 						break;
 					}
-				case StaticInformationParameterSourceType.TrackDatabaseVersion:
+				case StaticInformationParameterSourceType.TrackmapDatabaseVersion:
 					attributeValue = "staticinfo.tracks.db.vers_str";
 					break;
-				case StaticInformationParameterSourceType.TrackDatabaseDate:
+				case StaticInformationParameterSourceType.TrackmapDatabaseDateTime:
 					attributeValue = "staticinfo.tracks.db.date_str";
 					break;
-				case StaticInformationParameterSourceType.GnssInfo:
+				case StaticInformationParameterSourceType.GpsToUtcOffset:
 					attributeValue = "staticinfo.gnss.utc_offset";
 					break;
-				case StaticInformationParameterSourceType.VbFirmwareInfo:
+				case StaticInformationParameterSourceType.FirmwareVersion:
 				{
 						attributeValue = "staticinfo.unit.fw.vers_str";
 						break;
 					}
-				case StaticInformationParameterSourceType.FpgaFirmwareInfo:
+				case StaticInformationParameterSourceType.FpgaFirmware:
 					attributeValue = "staticinfo.fpga.fw_str";
 					break;
-				case StaticInformationParameterSourceType.FpgaHardwareInfo:
+				case StaticInformationParameterSourceType.FpgaHardware:
 					attributeValue = "staticinfo.fpga.hw_str";
 					break;
-				case StaticInformationParameterSourceType.VciFirmware:
+				case StaticInformationParameterSourceType.FirmwareDateTime:
 					attributeValue = "staticinfo.unit.fw.date_str";
 					break;
-				case StaticInformationParameterSourceType.VciHardware:
+				case StaticInformationParameterSourceType.MainPcb:
 					attributeValue = "staticinfo.unit.hw.pcb_str";
 					break;
 				case StaticInformationParameterSourceType.GnssFirmware:
@@ -756,13 +739,13 @@ namespace ZenveTec
 			string attributeValue = String.Empty;
 			switch ((StaticTargetSourceType)parameterProperties.Parameter)
 			{
-				case StaticTargetSourceType.Bearing:
+				case StaticTargetSourceType.BearingToTarget:
 				{
 					// Only the first static target is ever referenced.
 					attributeValue = "static_targets.target[0].bearing_deg";
 					break;
 				}
-				case StaticTargetSourceType.Distance:
+				case StaticTargetSourceType.RangeToTarget:
 				{
 					attributeValue = "static_targets.target[0].range_m scaling=" + Settings.Helper.GetDistanceScaling(parameterProperties.DistanceUnits, 1);
 					break;
@@ -776,7 +759,7 @@ namespace ZenveTec
 			string attributeValue = string.Empty;
 			switch (systemInfoParameter)
 			{
-				case SystemInformationParameterSourceType.Capacity:
+				case SystemInformationParameterSourceType.CapacityBytes:
 					attributeValue = $"system.active_capacity_bytes";
 					break;
 				case SystemInformationParameterSourceType.FreeSpaceBytes:
@@ -785,19 +768,19 @@ namespace ZenveTec
 				case(SystemInformationParameterSourceType.FreeSpacePercent):
 					attributeValue = $"system.active_free_space_pc";
 					break;
-				case SystemInformationParameterSourceType.LoggingState:
+				case SystemInformationParameterSourceType.LoggingActiveFlag:
 					attributeValue = $"system.status_logging";
 					break;
-				case SystemInformationParameterSourceType.MediaOkState:
+				case SystemInformationParameterSourceType.MediaAvailableFlag:
 					attributeValue = $"system.status_media_ok";
 					break;
-				case SystemInformationParameterSourceType.VvFileNameDataLogger:
+				case SystemInformationParameterSourceType.VboFileName:
 					attributeValue = $"media.filename.datalogger";
 					break;
-				case SystemInformationParameterSourceType.VvFileNameVideo:
+				case SystemInformationParameterSourceType.VideoFileName:
 					attributeValue = $"media.filename.recorder";
 					break;
-				case SystemInformationParameterSourceType.VvFileNameCan:
+				case SystemInformationParameterSourceType.CanFileName:
 					attributeValue = $"media.filename.can";
 					break;
 			}

@@ -10,21 +10,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
-using Racelogic.Uss.Core;
 using CommunityToolkit.Mvvm.Input;
 using ZenveTec.Settings;
-using ZenveTec.Settings.Enum;
-using ZenveTec.Settings.Enum.LapTiming;
-using ZenveTec.Settings.FileRoutines;
-using Racelogic.Uss;
-using ZenveTec.Views.SettingsOverlayViews;
-using VbhdSupportUtilities;
-using ZenveTec.Settings.Basic;
-using VideoVBoxMenus;
-using ZenveTec.Settings.Interfaces;
-using VbhdSupportUtilities.Classes;
-using VbhdSupportUtilities.Enum;
-using VbhdSupportUtilities.Classes.Settings;
+using static ZenveTec.Settings.FileRoutines;
 
 namespace ZenveTec
 {
@@ -469,7 +457,7 @@ namespace ZenveTec
 
                         if (CrossProductNotices.Count > 0)
                         {
-                            var currentProduct = UserSettings.SelectedProduct == ProductType.Video2 ? "VBOX Video HD2" : "VBOX Video HD1";
+                            var currentProduct = UserSettings.SelectedProduct == ProductType.HD2 ? "VBOX Video HD2" : "VBOX Video HD1";
                             var notice = new StringBuilder(string.Format(Properties.Resources.CrossProductHeader, currentProduct));
                             foreach (var item in CrossProductNotices)
                             {
@@ -608,9 +596,9 @@ namespace ZenveTec
                                     // The customer is set from the file before the permission
                                     // check below, so it is updated even when that check then
                                     // rejects the scene.
-                                    if (string.Equals(user, CustomerLock.GarroVia.ConfigFileValue()))
+                                    if (string.Equals(user, CustomerLock.DormevioDemon.ConfigFileValue()))
                                     {
-                                        generalSettings.Customer = CustomerLock.GarroVia;
+                                        generalSettings.Customer = CustomerLock.DormevioDemon;
                                     }
 
                                     if (string.Equals(user, CustomerLock.GR.ConfigFileValue()))
@@ -838,7 +826,7 @@ namespace ZenveTec
             if (targetsElement.Elements().FirstOrDefault(a => string.Equals(a.Name.LocalName, "target")) is { } target &&
                 target.Attributes().FirstOrDefault(at => string.Equals(at.Name.LocalName, "filefmt")) is { } format)
             {
-                Version.TryParse(format.Value, out fileFormat);
+                System.Version.TryParse(format.Value, out fileFormat);
             }
         }
 

@@ -59,7 +59,7 @@ namespace ZenveTec
                             PictureInPictureElement element in
                                 ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.Where(
                                     p =>
-                                    p.ElementType == ElementType.VideoExtender &&
+                                    p.ElementType == ElementType.PiP &&
                                     ((PictureInPictureElement)p).Index == data.CameraIndex))
                         {
                             element.IsInitialising = true;
@@ -123,7 +123,7 @@ namespace ZenveTec
                             ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).DataLoggerExtraChannels,
                             null,
                             null,
-                            GetOledFlags(((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings.OledOverCan?.IsEnabled ?? false), ref vciBins, UserSettings.SelectedProduct);
+                            GetOledFlags(((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings.OledOverCan?.IsEnabled ?? false), out vciBins, UserSettings.SelectedProduct);
 
                 MemoryStream sceneXml = SaveSceneXmlSnapShot((SceneCanvas)Application.Current.Resources["SceneCanvas"], vciBins, UserSettings.SelectedProduct);
                 MemoryStream returnData = new MemoryStream();
@@ -196,17 +196,17 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// The AXL and AYL flags are always set; the two CAN flags depend on OLED over CAN or on
-        /// elements that use the CAN maxima.
+        /// The default flags are always set; the delta speed and lap distance flags depend on OLED
+        /// over CAN or on elements that show those values.
         /// </summary>
         private static ZenveTec.Settings.OledFlags GetOledFlags(bool isOledCanEnabled)
         {
-            ZenveTec.Settings.OledFlags returnValue = ZenveTec.Settings.OledFlags.IsVersion4 | ZenveTec.Settings.OledFlags.OledAXLEnabled | ZenveTec.Settings.OledFlags.OledAYLEnabled;
+            ZenveTec.Settings.OledFlags returnValue = ZenveTec.Settings.OledFlags.Default;
 
             if (isOledCanEnabled)
             {
-                returnValue |= ZenveTec.Settings.OledFlags.OledCanLongEnabled;
-                returnValue |= ZenveTec.Settings.OledFlags.OledCanLatEnabled;
+                returnValue |= ZenveTec.Settings.OledFlags.DeltaV;
+                returnValue |= ZenveTec.Settings.OledFlags.LapDistance;
             }
             else
             {
@@ -220,17 +220,14 @@ namespace ZenveTec
                     return false;
                 }))
                 {
-                    // A MaxCanLateral element sets the longitudinal flag and MaxCanLongitudinal
-                    // sets the lateral flag, so keep this pairing unless the flag meanings are
-                    // checked too.
-                    if ((OledParameterSourceType)oledElement.Parameter.Parameter == OledParameterSourceType.MaxCanLateral)
+                    if ((OledParameterSourceType)oledElement.Parameter.Parameter == OledParameterSourceType.DeltaV)
                     {
-                        returnValue |= ZenveTec.Settings.OledFlags.OledCanLongEnabled;
+                        returnValue |= ZenveTec.Settings.OledFlags.DeltaV;
 
                     }
-                    else if ((OledParameterSourceType)oledElement.Parameter.Parameter == OledParameterSourceType.MaxCanLongitudinal)
+                    else if ((OledParameterSourceType)oledElement.Parameter.Parameter == OledParameterSourceType.LapDistance)
                     {
-                        returnValue |= ZenveTec.Settings.OledFlags.OledCanLatEnabled;
+                        returnValue |= ZenveTec.Settings.OledFlags.LapDistance;
                     }
                 }
             }
@@ -334,7 +331,7 @@ namespace ZenveTec
                             ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).DataLoggerExtraChannels,
                             GetElementOrGroupCanSignals(element, group, UserSettings.SelectedProduct),
                             GetElementOrGroupMathsChannels(element, group),
-                            GetOledFlags(((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings.OledOverCan?.IsEnabled ?? false), ref vciBins, UserSettings.SelectedProduct);
+                            GetOledFlags(((SceneCanvas)Application.Current.Resources["SceneCanvas"]).CanSettings.OledOverCan?.IsEnabled ?? false), out vciBins, UserSettings.SelectedProduct);
 
                 SaveSceneXml(TempSaveFolder, (SceneCanvas)Application.Current.Resources["SceneCanvas"],
                             element, group, vciBins, false, UserSettings.SelectedProduct);
@@ -451,7 +448,7 @@ namespace ZenveTec
                         }
                     }
 
-                    foreach (PictureInPictureElement element2 in sceneInfo.AvailableElements.Where(i => i.ElementType == ElementType.VideoExtender).Cast<PictureInPictureElement>())
+                    foreach (PictureInPictureElement element2 in sceneInfo.AvailableElements.Where(i => i.ElementType == ElementType.PiP).Cast<PictureInPictureElement>())
                     {
                         element2.ClearHasChanged();
                     }
@@ -479,7 +476,7 @@ namespace ZenveTec
             return saveResult;
         }
 
-        private static void CreateCanGatewayConfigFile(CanSettings canSettings, List<VciBin> vciBins)
+        private static void CreateCanGatewayConfigFile(Settings.CanSettings canSettings, List<VciBin> vciBins)
         {
             string folder = null;
             string canGatewayFolder = null;
@@ -515,7 +512,7 @@ namespace ZenveTec
                     Directory.CreateDirectory(tempFolder);
                 }
 
-                var racelogicBusSettings = new DefaultRacelogicBusSettings(canSettings.RacelogicBaudRate);
+                var racelogicBusSettings = new DefaultRacelogicBusSettings(canSettings.MelmevoBaudRate);
                 var racelogicCanBusContentProvider = new DefaultRacelogicCanBusContentProvider(racelogicBusSettings);
                 var vehicleBusSettings = new VehicleBusSettings(canSettings.BaudRate, canSettings.SendAcknowledge, canSettings.IsTerminated, null);
                 var vehicleCanBusContentProvider = new VehicleCanBusContentProvider(vehicleBusSettings);
@@ -589,16 +586,16 @@ namespace ZenveTec
         /// Returns null for a whole scene; for an element or group it lists the signals used, each
         /// once.
         /// </summary>
-        private static List<CanSignal> GetElementOrGroupCanSignals(Element element, List<WeakReference> group, ProductType product)
+        private static List<Settings.CanSignal> GetElementOrGroupCanSignals(Element element, List<WeakReference> group, ProductType product)
         {
-            List<CanSignal> canSignalsInUse = null;
+            List<Settings.CanSignal> canSignalsInUse = null;
 
             if (element != null)
             {
-                canSignalsInUse = new List<CanSignal>();
-                if (element.Parameter.ParameterSource == ParameterSourceType.CanSignal || element.Parameter.ParameterSource == ParameterSourceType.CanSignalWithUnits)
+                canSignalsInUse = new List<Settings.CanSignal>();
+                if (element.Parameter.ParameterSource == ParameterSourceType.Can || element.Parameter.ParameterSource == ParameterSourceType.CanBus2)
                 {
-                    if (element.Parameter.Parameter != null) canSignalsInUse.Add((CanSignal)element.Parameter.Parameter);
+                    if (element.Parameter.Parameter != null) canSignalsInUse.Add((Settings.CanSignal)element.Parameter.Parameter);
                 }
                 else if (element.Parameter.ParameterSource == ParameterSourceType.MathsChannel)
                 {
@@ -607,12 +604,12 @@ namespace ZenveTec
             }
             else if (group != null)
             {
-                canSignalsInUse = new List<CanSignal>();
+                canSignalsInUse = new List<Settings.CanSignal>();
                 foreach (WeakReference memberElement in group)
                 {
-                    if (((Element)memberElement.Target).Parameter.ParameterSource == ParameterSourceType.CanSignal || ((Element)memberElement.Target).Parameter.ParameterSource == ParameterSourceType.CanSignalWithUnits)
+                    if (((Element)memberElement.Target).Parameter.ParameterSource == ParameterSourceType.Can || ((Element)memberElement.Target).Parameter.ParameterSource == ParameterSourceType.CanBus2)
                     {
-                        CanSignal canSignal = (CanSignal)((Element)memberElement.Target).Parameter.Parameter;
+                        Settings.CanSignal canSignal = (Settings.CanSignal)((Element)memberElement.Target).Parameter.Parameter;
                         if ((canSignal != null) && !canSignalsInUse.Contains(canSignal))
                             canSignalsInUse.Add(canSignal);
                     }
@@ -627,7 +624,7 @@ namespace ZenveTec
             {
                 // Multiplexed signals need their multiplexor signal too, or the decoded value
                 // cannot be selected; ToList lets the loop add to the list.
-                foreach (CanSignal canSignal in canSignalsInUse.Where(s => s.MultiplexorType == MultiplexorType.Signal && s.MultiplexorSignal != null).ToList())
+                foreach (Settings.CanSignal canSignal in canSignalsInUse.Where(s => s.MultiplexorType == MultiplexorType.Signal && s.MultiplexorSignal != null).ToList())
                 {
                     if (!canSignalsInUse.Contains(canSignal.MultiplexorSignal)) canSignalsInUse.Add(canSignal.MultiplexorSignal);
                 }
@@ -636,7 +633,7 @@ namespace ZenveTec
             return canSignalsInUse;
         }
 
-        private static void AddMathsCanChannels(List<CanSignal> canSignalsInUse, ParameterProperties parameter, ProductType product)
+        private static void AddMathsCanChannels(List<Settings.CanSignal> canSignalsInUse, ParameterProperties parameter, ProductType product)
         {
             SceneCanvas sceneCanvas = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
 
@@ -654,7 +651,7 @@ namespace ZenveTec
                     int bin = int.Parse(dataParameter.Remove(dataParameter.IndexOf(']')).Remove(0, 1));
                     string name = dataParameter.Remove(dataParameter.IndexOf(')'));
                     name = name.Remove(0, name.IndexOf('(') + 1);
-                    foreach (CanSignal canSignal in sceneCanvas.CanSettings.Signals.Where(i => i.Bin == bin && i.Name == name))
+                    foreach (Settings.CanSignal canSignal in sceneCanvas.CanSettings.Signals.Where(i => bin >= 0 && bin < vciBins.Count && Settings.Helper.GetVciBin(0, i, vciBins, product) == vciBins[bin] && i.Name == name))
                     {
                         if (!canSignalsInUse.Contains(canSignal)) canSignalsInUse.Add(canSignal);
                     }
@@ -678,6 +675,22 @@ namespace ZenveTec
                 {
                     AddCanChannels(sceneCanvas.CanSettings2, name);
                 }
+            }
+
+            // Adds the signals of that name on one bus; false when the bus has none (or no
+            // settings, as on single-bus products).
+            bool AddCanChannels(Settings.CanSettings canSettings, string channelName)
+            {
+                bool found = false;
+                if (canSettings != null)
+                {
+                    foreach (Settings.CanSignal canSignal in canSettings.Signals.Where(i => i.Name == channelName))
+                    {
+                        found = true;
+                        if (!canSignalsInUse.Contains(canSignal)) canSignalsInUse.Add(canSignal);
+                    }
+                }
+                return found;
             }
         }
 

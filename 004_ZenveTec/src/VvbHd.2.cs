@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenveTec.Global.Classes;
 using ZenveTec.Settings;
-using VBoxVideo.FileRoutines;
 using System.Xml.Linq;
 using Racelogic.Core;
 
@@ -102,8 +100,8 @@ namespace ZenveTec
                         CrossProductNotices.Add(string.Format(Properties.Resources.CrossProductCanDataSourceItem, ExtractCanChannelNames(source)));
                         parameterProperties = new ParameterProperties(elementType);
                         parameterProperties.ParameterSource = string.Equals(sourceType, "can")
-                            ? ParameterSourceType.CanBus1
-                            : ParameterSourceType.Maths;
+                            ? ParameterSourceType.Can
+                            : ParameterSourceType.MathsChannel;
                         parameterProperties.Parameter = null;
                         return parameterProperties;
                     }
@@ -116,7 +114,7 @@ namespace ZenveTec
                         parameterProperties = new ParameterProperties(elementType);
                         parameterProperties.ParameterSource = string.Equals(sourceType, "obd")
                             ? ParameterSourceType.Obd
-                            : ParameterSourceType.Maths;
+                            : ParameterSourceType.MathsChannel;
                         parameterProperties.Parameter = null;
                         return parameterProperties;
                     }
@@ -178,20 +176,20 @@ namespace ZenveTec
 
         internal static bool ContainsForeignCanFormat(string source)
         {
-            // Outside LiteWhiteStar the native CAN format is "can.bin[...]", so "can.channel(...)" is foreign.
-            if (UserSettings.SelectedProduct != ProductType.LiteWhiteStar)
+            // Outside HD1 the native CAN format is "can.bin[...]", so "can.channel(...)" is foreign.
+            if (UserSettings.SelectedProduct != ProductType.HD1)
                 return source.Contains("can.channel(");
 
-            // On LiteWhiteStar the logic is reversed: "can.bin[...]" is the foreign format.
+            // On HD1 the logic is reversed: "can.bin[...]" is the foreign format.
             return source.Contains("can.bin[");
         }
 
         /// <summary>
-        /// On LiteWhiteStar any obd.channel[N] reference is treated as unresolvable.
+        /// On HD1 any obd.channel[N] reference is treated as unresolvable.
         /// </summary>
         internal static bool IsUnresolvableObdReference(string source)
         {
-            return UserSettings.SelectedProduct == ProductType.LiteWhiteStar &&
+            return UserSettings.SelectedProduct == ProductType.HD1 &&
                    source.Contains("obd.channel[");
         }
 
@@ -222,20 +220,20 @@ namespace ZenveTec
         private static ParameterProperties LoadCanSource(string source, ElementType elementType, List<VciBin> binsList)
         {
             ParameterProperties newParameterProperties = new ParameterProperties(elementType);
-            if (UserSettings.SelectedProduct == ProductType.LiteWhiteStar)
+            if (UserSettings.SelectedProduct == ProductType.HD1)
             {
-                // On LiteWhiteStar a CAN reference is matched by signal name alone. Bus 1 is
+                // On HD1 a CAN reference is matched by signal name alone. Bus 1 is
                 // searched first, then bus 2, so a name on both buses resolves to bus 1.
                 if (source.StartsWith("channel(") && source.EndsWith(")"))
                 {
                     // For "channel(Speed)", splitting on the parentheses gives ["channel",
                     // "Speed", ""]; element 1 is the signal name.
                     string requiredSignalName = source.Split(new char[] { '(', ')' })[1];
-                    CanSignal requiredCanSignal = ((CanSettings)System.Windows.Application.Current.Resources["CanSettings"]).Signals.FirstOrDefault(x => x.Name == requiredSignalName);
+                    Settings.CanSignal requiredCanSignal = ((CanSettings)System.Windows.Application.Current.Resources["CanSettings"]).Signals.FirstOrDefault(x => x.Name == requiredSignalName);
 
                     if (requiredCanSignal != null)
                     {
-                        newParameterProperties.ParameterSource = ParameterSourceType.CanBus1;
+                        newParameterProperties.ParameterSource = ParameterSourceType.Can;
                         newParameterProperties.Parameter = requiredCanSignal;
                     }
                     else
@@ -271,17 +269,17 @@ namespace ZenveTec
                                 // 0x123, while 0x123 gives isExtended false.
                                 bool isExtended = (binsList[binId].Identifier & ~(0xFFFFFFFF >> 1)) == ~(0xFFFFFFFF >> 1);
                                 // The flag bit is masked off so the id compares directly with
-                                // CanSignal.Id, which holds the bare identifier without the flag.
+                                // the signal's Identifier, which holds the bare identifier without the flag.
                                 uint id = ((uint) binsList[binId].Identifier & (0xFFFFFFFF >> 1));
 
                                 // look up the id and channel
                                 CanSettings canSettings = ((CanSettings)System.Windows.Application.Current.Resources["CanSettings"]);
-                                ParameterSourceType parameterSourceType = ParameterSourceType.CanBus1;
+                                ParameterSourceType parameterSourceType = ParameterSourceType.Can;
 
                                 // This test is always false here, because the enclosing branch
-                                // runs only when the product is not LiteWhiteStar, so the bus 1 to
+                                // runs only when the product is not HD1, so the bus 1 to
                                 // CanBus2 switch never happens on this path.
-                                if (UserSettings.SelectedProduct == ProductType.LiteWhiteStar)
+                                if (UserSettings.SelectedProduct == ProductType.HD1)
                                 {
                                     if (binsList[binId].Bus == 1)
                                     {
@@ -293,10 +291,10 @@ namespace ZenveTec
                                 // A signal must match on source file text, frame type and id
                                 // together. The first match wins and the loop breaks, so a later
                                 // duplicate is never considered.
-                                foreach (CanSignal item in canSettings.Signals.Where(canBus => !string.IsNullOrWhiteSpace(canBus.SourceFile) &&
+                                foreach (Settings.CanSignal item in canSettings.Signals.Where(canBus => !string.IsNullOrWhiteSpace(canBus.SourceFile) &&
                                                                                                canBus.SourceFile.Contains(endText[1]) &&
-                                                                                               isExtended == canBus.IsExtended &&
-                                                                                               id == (uint) canBus.Id))
+                                                                                               isExtended == canBus.Signal.IsExtended &&
+                                                                                               id == (uint) canBus.Signal.Identifier))
                                 {
                                     newParameterProperties.ParameterSource = parameterSourceType;
                                     newParameterProperties.Parameter = item;
@@ -332,7 +330,7 @@ namespace ZenveTec
                             }
                             else if (binId == -1)
                             {
-                                newParameterProperties.ParameterSource = ParameterSourceType.CanBus1;
+                                newParameterProperties.ParameterSource = ParameterSourceType.Can;
                                 newParameterProperties.Parameter = null;
                             }
                         }
@@ -358,8 +356,8 @@ namespace ZenveTec
                 ParameterProperties newParameterProperties = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.HeartRateMonitor };
                 switch (source.Split(new char[] { ' ' })[0])
                 {
-                    case "rate": { newParameterProperties.Parameter = HeartRateMonitorParameterSourceType.HeartRateBpm; break; }
-                    case "energy": { newParameterProperties.Parameter = HeartRateMonitorParameterSourceType.EnergyKj; break; }
+                    case "rate": { newParameterProperties.Parameter = HeartRateMonitorParameterSourceType.BeatsPerMinute; break; }
+                    case "energy": { newParameterProperties.Parameter = HeartRateMonitorParameterSourceType.EnergyUsedJoules; break; }
                     case "flags": { newParameterProperties.Parameter = HeartRateMonitorParameterSourceType.Flags; break; }
                     // An unknown heart rate field still returns a HeartRateMonitor source with no
                     // Parameter, after the user is notified.
@@ -407,9 +405,9 @@ namespace ZenveTec
                     if (int.TryParse(id, out int regionIndex) && generalSettings.VBox.GeoFencing.Regions.Count > regionIndex)
                     {
                         if (splitSource[0].EndsWith(".state"))
-                            parameter = string.Format(GeoFencingSourceType.StateOf.LocalisedString(), generalSettings.VBox.GeoFencing.Regions[regionIndex].Name);
+                            parameter = string.Format(GeoFencingSourceType.Status.LocalisedString(), generalSettings.VBox.GeoFencing.Regions[regionIndex].Name);
                         else if (splitSource[0].EndsWith(".period_ms"))
-                            parameter = string.Format(GeoFencingSourceType.InsideOutside.LocalisedString(), generalSettings.VBox.GeoFencing.Regions[regionIndex].Name);
+                            parameter = string.Format(GeoFencingSourceType.Period.LocalisedString(), generalSettings.VBox.GeoFencing.Regions[regionIndex].Name);
                     }
                 }
 
@@ -435,35 +433,34 @@ namespace ZenveTec
             ParameterProperties newParameterProperties = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.LapTiming };
             switch (source.Split(new char[] { ' ' })[0])
             {
-                case "lap.best.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingBestLapNumber; break; }
-                case "lap.session_best.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSessionBestLapNumber; break; }
-                case "lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapNumber; break; }
-                case "session_lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.SessionBestLapNumber; break; }
-                case "lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimeMs; break; }
-                case "lap.previous.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingPreviousLapNumber; break; }
-                case "lap.previous.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingPreviousLapTimeMs; break; }
-                case "lap.best.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingBestLapTimeMs; break; }
-                case "lap.session_best.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSessionBestLapTimeMs; break; }
-                case "split_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitNumber; break; }
-                case "split_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitTimeMs; break; }
+                case "lap.best.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.BestLap; break; }
+                case "lap.session_best.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.BestLapMediaReset; break; }
+                case "lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentLap; break; }
+                case "session_lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentLapMediaReset; break; }
+                case "lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentLapTime; break; }
+                case "lap.previous.lap_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.CompletedLaps; break; }
+                case "lap.previous.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastLapTime; break; }
+                case "lap.best.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.BestLapTime; break; }
+                case "lap.session_best.lap_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.BestLapTimeMediaReset; break; }
+                case "split_number": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplit; break; }
+                case "split_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplitTime; break; }
                 // Both the dotted and underscore spellings of each split field are accepted, so
                 // files written in either form still load.
                 case "splits.current.previous_time_ms":
-                case "splits.current_previous_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitCurrentPreviousTimeMs; break; }
+                case "splits.current_previous_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplitLastSplitTime; break; }
                 case "splits.current.best_time_ms":
-                case "splits.current_best_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitCurrentBestTimeMs; break; }
+                case "splits.current_best_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplitBestSplitTime; break; }
                 case "splits.previous.previous_time_ms":
-                case "splits.previous_previous_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitPreviousPreviousTimeMs; break; }
+                case "splits.previous_previous_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitLastSplitTime; break; }
                 case "splits.previous.best_time_ms":
-                case "splits.previous_best_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitPreviousBestTimeMs; break; }
+                case "splits.previous_best_time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitBestSplitTime; break; }
                 case "splits.previous.min_speed_mps":
-                case "splits.previous_min_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitPreviousMinSpeedMps; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
+                case "splits.previous_min_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitMinimumSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
                 case "splits.previous.max_speed_mps":
-                case "splits.previous_max_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitPreviousMaxSpeedMps; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
-                case "splits.previous.avg_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapTimingSplitPreviousAvgSpeedMps; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
-                case "lap_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapDistanceM; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
-                case "split_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.SplitDistanceM; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
-                case "lap.previous.split[1].time_ms": { newParameterProperties.Parameter = LapTimingParameterSourceType.LapPreviousSplit1TimeMs; break; }
+                case "splits.previous_max_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitMaximumSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
+                case "splits.previous.avg_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitAverageSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
+                case "lap_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentLapDistance; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
+                case "split_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplitDistance; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
                 // An unknown lap field returns null, which lets LoadDataSource fall through to the
                 // HD-Lite enum parse.
                 default: { newParameterProperties = null; break; }
@@ -497,9 +494,9 @@ namespace ZenveTec
 
             bool alreadyExists = false;
             // An equation already present in the settings is reused and nothing is added.
-            foreach (MathsChannelEquation item in mathsChannels.Equations.Where(eq => string.Equals(eq.Equation, source)))
+            foreach (MathsChannelEquation item in mathsChannels.Equations.Where(eq => string.Equals(eq.Expression, source)))
             {
-                newParameterProperties.ParameterSource = ParameterSourceType.Maths;
+                newParameterProperties.ParameterSource = ParameterSourceType.MathsChannel;
                 newParameterProperties.Parameter = item;
 
                 alreadyExists = true;
@@ -509,14 +506,14 @@ namespace ZenveTec
             // if there is no matching equation in the list - create one
             if (!alreadyExists && !IsSceneLoad)
             {
-                foreach (MathsChannelEquation mathsChannel in MathsChannels.Equations.Where(eq => string.Equals(eq.Equation, source)))
+                foreach (MathsChannelEquation mathsChannel in MathsChannels.Equations.Where(eq => string.Equals(eq.Expression, source)))
                 {
                     ((System.Windows.Application.Current as App).Dispatcher).Invoke(() =>
                     {
                         mathsChannels.Equations.Add((MathsChannelEquation)mathsChannel.Clone());
                     });
 
-                    newParameterProperties.ParameterSource = ParameterSourceType.Maths;
+                    newParameterProperties.ParameterSource = ParameterSourceType.MathsChannel;
                     newParameterProperties.Parameter = mathsChannels.Equations[mathsChannels.Equations.Count - 1];
 
                     // Channels named by "add_<name>" markers in the equation are copied in as
@@ -666,11 +663,11 @@ namespace ZenveTec
             ParameterProperties newParameterProperties = new ParameterProperties(elementType) { ParameterSource = ParameterSourceType.Oled };
             switch (source.Split(new char[] { ' ' })[0])
             {
-                case "plt_ref_ms": { newParameterProperties.Parameter = OledParameterSourceType.ReferenceTimeMs; break; }
-                case "plt_delta_t_ms": { newParameterProperties.Parameter = OledParameterSourceType.DeltaTimeMs; break; }
-                case "plt_lap_ms": { newParameterProperties.Parameter = OledParameterSourceType.LapTimeMs; break; }
-                case "plt_delta_v_mps": { newParameterProperties.Parameter = OledParameterSourceType.DeltaSpeedMps; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
-                case "plt_lap_dist_m": { newParameterProperties.Parameter = OledParameterSourceType.LapDistanceM; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
+                case "plt_ref_ms": { newParameterProperties.Parameter = OledParameterSourceType.ReferenceLapTime; break; }
+                case "plt_delta_t_ms": { newParameterProperties.Parameter = OledParameterSourceType.DeltaT; break; }
+                case "plt_lap_ms": { newParameterProperties.Parameter = OledParameterSourceType.CurrentLapTime; break; }
+                case "plt_delta_v_mps": { newParameterProperties.Parameter = OledParameterSourceType.DeltaV; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
+                case "plt_lap_dist_m": { newParameterProperties.Parameter = OledParameterSourceType.LapDistance; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
                 // Unlike the other loaders, an unknown OLED field throws and aborts the load.
                 default: { throw new ArgumentException("LoadDataSource -> LoadOledSource() OLED source not handled"); }
             }
@@ -694,7 +691,7 @@ namespace ZenveTec
 
             if (performanceTestSetup.AllTests.Count > 0)
             {
-                newParameterProperties.ParameterSource = ParameterSourceType.PerformanceTests;
+                newParameterProperties.ParameterSource = ParameterSourceType.PerformanceTest;
 
                 // need to find test number
                 if (int.TryParse(source.Remove(source.IndexOf(']')).Remove(0, 5), out int testNumber) && testNumber < performanceTestSetup.AllTests.Count)
@@ -705,13 +702,13 @@ namespace ZenveTec
                     // but sets no display type.
                     switch (source.Remove(0, source.IndexOf(']') + 2).Split(new char[] { ' ' })[0])
                     {
-                        case "time_min_ms": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.ElapsedTime; break; }
+                        case "time_min_ms": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.BestTimeTaken; break; }
                         case "dist_mm": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.Distance; break; }
-                        case "lngacc_max_mps2": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.MaximumLongitudinalAcceleration; break; }
-                        case "time_ms": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.Time; break; }
-                        case "spd_avg_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.AverageSpeed; break; }
-                        case "spd_max_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.MaximumSpeed; break; }
-                        case "spd_tst_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.TestSpeed; break; }
+                        case "lngacc_max_mps2": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.PeakAcceleration; break; }
+                        case "time_ms": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.TimeTaken; break; }
+                        case "spd_avg_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.VelocityAverage; break; }
+                        case "spd_max_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.VelocityMax; break; }
+                        case "spd_tst_mps": { newParameterProperties.PerformanceTestDisplay = PerformanceTestDisplayType.VelocityEnd; break; }
                     }
                 }
             }

@@ -1,6 +1,7 @@
 namespace ZenveTec
 {
     using Racelogic.Core.Win;
+    using MelmevoCommand = Racelogic.Core.Win.RacelogicCommand;
     public partial class SceneView : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>

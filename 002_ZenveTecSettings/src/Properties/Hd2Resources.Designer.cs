@@ -72,6 +72,30 @@ namespace ZenveTec.Settings.Properties {
             }
         }
         
+        public static string CanAvailable {
+            get {
+                return ResourceManager.GetString("CanAvailable", resourceCulture);
+            }
+        }
+        
+        public static string CanClearAll {
+            get {
+                return ResourceManager.GetString("CanClearAll", resourceCulture);
+            }
+        }
+        
+        public static string CanExportCsv {
+            get {
+                return ResourceManager.GetString("CanExportCsv", resourceCulture);
+            }
+        }
+        
+        public static string CanSelected {
+            get {
+                return ResourceManager.GetString("CanSelected", resourceCulture);
+            }
+        }
+        
         public static string AddRegion {
             get {
                 return ResourceManager.GetString("AddRegion", resourceCulture);

@@ -1513,6 +1513,12 @@ namespace ZenveTec.Properties {
             }
         }
         
+        public static string Ethernet {
+            get {
+                return ResourceManager.GetString("Ethernet", resourceCulture);
+            }
+        }
+        
         public static string EventMarker {
             get {
                 return ResourceManager.GetString("EventMarker", resourceCulture);
@@ -2134,6 +2140,12 @@ namespace ZenveTec.Properties {
         public static string HdLiteOverlayUpgradeUnit {
             get {
                 return ResourceManager.GetString("HdLiteOverlayUpgradeUnit", resourceCulture);
+            }
+        }
+        
+        public static string Hdmi {
+            get {
+                return ResourceManager.GetString("Hdmi", resourceCulture);
             }
         }
         

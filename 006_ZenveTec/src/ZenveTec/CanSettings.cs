@@ -1,15 +1,16 @@
-using GalaSoft.MvvmLight.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
+using Messenger = CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger;
 using Racelogic.CanGateway;
 using Racelogic.CanPackage;
 using Racelogic.Core;
 using Racelogic.Core.Win;
+using MelmevoCommand = Racelogic.Core.Win.RacelogicCommand;
 using Racelogic.DataSource;
 using Racelogic.FileRoutines;
 using Racelogic.FileRoutines.Win;
 using Racelogic.Permissions;
 using Racelogic.Utilities;
 using VBoxVideo.Can.Messages;
-using VBoxVideo.FileRoutines;
 using VBoxVideo.Shared;
 using VBoxVideo.Shared.Messages;
 using System;
@@ -35,6 +36,16 @@ namespace ZenveTec
     {
         #region --> Fields
 
+        /// <summary>
+        /// The information sent on <see cref="Token"/> when the selected CAN bus changes.
+        /// </summary>
+        public static readonly string SelectedCanBusChanged = nameof(SelectedCanBusChanged);
+
+        /// <summary>
+        /// The messenger token on which information about the CAN buses is sent.
+        /// </summary>
+        public static readonly string Token = typeof(CanSettings).FullName;
+
         private static readonly uint MotecDefaultIdentifier = 2000;
         private CanInputSourceType canInputSource;
         private bool hasChanged;
@@ -53,6 +64,7 @@ namespace ZenveTec
         private int? maximumNumberOfMultiplexors = null;
         private ICommand sendHelpRequestCommand;
         private ICommand closeViewCommand;
+        private string baudRateWarningMessage = string.Empty;
 
         #endregion
 
@@ -95,7 +107,7 @@ namespace ZenveTec
             LapTimingOverCan.PropertyChanged += MelmevoCanOutput_PropertyChanged;
             LapBeaconOverCan.PropertyChanged += MelmevoCanOutput_PropertyChanged;
             VideoOverCan.PropertyChanged += MelmevoCanOutput_PropertyChanged;
-            MotecOverCan = new Settings.MelmevoCanOutput(MotecDefaultIdentifier);
+            MotecOverCan = new Settings.MelmevoCanOutput(MotecDefaultIdentifier, false, false);
             MotecOverCan.PropertyChanged += MelmevoCanOutput_PropertyChanged;
             IsRacleogicCanOutputConfigurationAllowed = CheckIsFunctionRegistered(RegisteredFunction.CanOutputUsesPlt);
             CanGatewaySupported = true;
@@ -105,7 +117,7 @@ namespace ZenveTec
             MultiplexorSignalsInUse = new ObservableCollection<Settings.CanSignal>();
             GetAvailableModes();
             List<CanBaudRateType> baudRates = new List<CanBaudRateType>();
-            foreach (CanBaudRateType item in Enum.GetValues(typeof(CanBaudRateType)).Cast<CanBaudRateType>())
+            foreach (CanBaudRateType item in Enum.GetValues(typeof(CanBaudRateType)).Cast<CanBaudRateType>().Distinct())
             {
                 if (item != CanBaudRateType.Auto || ShowExtraSettings)
                 {
@@ -134,8 +146,9 @@ namespace ZenveTec
             GetAvailableCanSource();
             Racelogic.FileRoutines.CanDataBase.LoadComplete += SelreDorDriverInfoDataBase_LoadComplete;
             Racelogic.FileRoutines.CanDataBase.Load("SelreDorDriverInfo.dbc", new MemoryStream(VBoxVideo.Can.Properties.Resources.SelreDorDriverInfo));
-            Messenger.Default.Register<VerifyIsSignalNameOkRequestMessage>(this, true, VerifyIsNameOk);
-            Messenger.Default.Register<ValidateSignalNamePropertyMessage>(this, ValidateSignalNameProperty);
+            Messenger.Default.Register<CanSettings, VerifyIsSignalNameOkRequestMessage>(this, (r, m) => r.VerifyIsNameOk(m));
+            Messenger.Default.Register<CanSettings, ValidateSignalNamePropertyMessage>(this, (r, m) => r.ValidateSignalNameProperty(m));
+            Messenger.Default.Register<CanSettings, UpdateCanBusTextMessage>(this, (r, m) => r.UpdateText(m));
         }
 
         private void MelmevoCanOutput_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -154,20 +167,20 @@ namespace ZenveTec
             // only offered with no signals. VCI mode is always offered.
             if (!PltOverCan.IsEnabled && !LapBeaconOverCan.IsEnabled && !LapTimingOverCan.IsEnabled && !VideoOverCan.IsEnabled && !(MotecOverCan?.IsEnabled ?? false))
             {
-                availableModes.Add(CanModeType.NormalMode);
+                availableModes.Add(CanModeType.Vci);
             }
             if (Signals.Count == 0)
             {
-                availableModes.Add(CanModeType.VehiclePassthroughVci);
+                availableModes.Add(CanModeType.RacelogicOutput);
             }
-            availableModes.Add(CanModeType.VciMode);
+            availableModes.Add(CanModeType.RacelogicAndVci);
             AvailableModes = new ReadOnlyCollection<CanModeType>(availableModes);
             availableModes = null;
             RaisePropertyChanged("AvailableModes");
             // If the current mode has been withdrawn, it falls back to Normal.
             if (!AvailableModes.Contains(Mode))
             {
-                Mode = CanModeType.NormalMode;
+                Mode = CanModeType.Vci;
             }
         }
 
@@ -217,9 +230,9 @@ namespace ZenveTec
                 // reply stays Unknown.
                 if (hostApplicationType == HostApplicationType.Unknown)
                 {
-                    RequestHostApplicationTypeMessage request = new RequestHostApplicationTypeMessage();
+                    RequestHostApplicationTypeMessage request = RequestHostApplicationTypeMessage.Create();
                     Messenger.Default.Send(request);
-                    hostApplicationType = request.HostApplicationType;
+                    hostApplicationType = request.HasReceivedResponse ? request.Response : HostApplicationType.Unknown;
                 }
 
                 return hostApplicationType;
@@ -236,10 +249,11 @@ namespace ZenveTec
                 canInputSource = value;
                 switch (value)
                 {
-                    case CanInputSourceType.VehicleDataBase:
+                    case CanInputSourceType.VehicleDatabase:
                         if (VehicleDataBase == null)
                         {
-                            VehicleDataBase = new VehicleEcuDataBase(this, null);
+                            vehicleDataBase = new VehicleEcuDataBase(this, null);
+                            RaisePropertyChanged("VehicleDataBase");
                         }
                         break;
 
@@ -271,9 +285,9 @@ namespace ZenveTec
         {
             get
             {
-                RequestIsDemonEnabledMessage request = new RequestIsDemonEnabledMessage();
+                RequestIsDemonEnabledMessage request = RequestIsDemonEnabledMessage.Create();
                 Messenger.Default.Send(request);
-                return request.IsDemonEnabled;
+                return request.HasReceivedResponse && request.Response;
             }
 
             set { }
@@ -433,11 +447,11 @@ namespace ZenveTec
                     RaisePropertyChanged("SendAcknowledgeEnabled");
                     // Termination is switched off on entering Normal mode. Entering passthrough
                     // resets the GPS CAN outputs.
-                    if (value == CanModeType.NormalMode)
+                    if (value == CanModeType.Vci)
                     {
                         IsTerminated = false;
                     }
-                    if (value == CanModeType.VehiclePassthroughVci)
+                    if (value == CanModeType.RacelogicOutput)
                     {
                         ResetGpsCanOutput();
                     }
@@ -445,11 +459,11 @@ namespace ZenveTec
             }
         }
 
-        public ObservableCollection<Settings.CanSignal> MultiplexorSignals { get; private set; }
+        public override ObservableCollection<Settings.CanSignal> MultiplexorSignals { get; protected set; }
 
         public ObservableCollection<Settings.CanSignal> MultiplexorSignalsNonVehicleCan { get; private set; }
 
-        public ObservableCollection<Settings.CanSignal> MultiplexorSignalsInUse { get; private set; }
+        public override ObservableCollection<Settings.CanSignal> MultiplexorSignalsInUse { get; protected set; }
 
         public ICommand Ok { get; private set; }
 
@@ -573,8 +587,7 @@ namespace ZenveTec
                             switch (value.Source)
                             {
                                 case CanOrBluetoothSourceType.User:
-                                case CanOrBluetoothSourceType.None:
-                                    CanInputSource = CanInputSourceType.Signals;
+                                    CanInputSource = CanInputSourceType.UserConfigurable;
                                     if (value.MultiplexorSignal != null)
                                     {
                                         foreach (Settings.CanSignal multiplexor in
@@ -591,8 +604,8 @@ namespace ZenveTec
                                     CanInputSource = CanInputSourceType.Lidar;
                                     break;
 
-                                case CanOrBluetoothSourceType.MelmevoModule:
-                                    CanInputSource = CanInputSourceType.MelmevoModule;
+                                case CanOrBluetoothSourceType.RlModule:
+                                    CanInputSource = CanInputSourceType.RacelogicModule;
                                     // The first module file whose file name starts with the
                                     // signal's source is selected. This reloads that module's
                                     // database.
@@ -606,8 +619,8 @@ namespace ZenveTec
 
                                     break;
 
-                                case CanOrBluetoothSourceType.VehicleDataBase:
-                                    CanInputSource = CanInputSourceType.VehicleDataBase;
+                                case CanOrBluetoothSourceType.VehicleDatabase:
+                                    CanInputSource = CanInputSourceType.VehicleDatabase;
                                     // SourceFile for vehicle signals has the form
                                     // "Manufacturer->Model". Any other shape leaves the vehicle
                                     // selection as it is.
@@ -652,11 +665,11 @@ namespace ZenveTec
             {
                 // Acknowledge is forced on outside Normal mode, with TF099, or when any module or
                 // lidar signal is logged. The stored flag only matters when none of these apply.
-                bool ack = sendAcknowledge || Mode != CanModeType.NormalMode || IsTf099Enabled;
+                bool ack = sendAcknowledge || Mode != CanModeType.Vci || IsTf099Enabled;
                 if (!ack)
                 {
                     foreach (Settings.CanSignal signal in Signals.Where(
-                        s => s.Source == CanOrBluetoothSourceType.MelmevoModule || s.Source == CanOrBluetoothSourceType.Lidar))
+                        s => s.Source == CanOrBluetoothSourceType.RlModule || s.Source == CanOrBluetoothSourceType.Lidar))
                     {
                         ack = true;
                         break;
@@ -695,11 +708,11 @@ namespace ZenveTec
             {
                 // Acknowledge is only user-editable in Normal mode with no module or lidar
                 // signals, because otherwise it is forced on.
-                bool enabled = Mode == CanModeType.NormalMode;
+                bool enabled = Mode == CanModeType.Vci;
                 if (enabled)
                 {
                     foreach (Settings.CanSignal signal in Signals.Where(
-                        s => s.Source == CanOrBluetoothSourceType.MelmevoModule || s.Source == CanOrBluetoothSourceType.Lidar))
+                        s => s.Source == CanOrBluetoothSourceType.RlModule || s.Source == CanOrBluetoothSourceType.Lidar))
                     {
                         enabled = false;
                         break;
@@ -709,11 +722,11 @@ namespace ZenveTec
             }
         }
 
-        public bool ShowMultiplexorSignals => MultiplexorSignals.Where(s => s.Source != CanOrBluetoothSourceType.VehicleDataBase).Count() > 0;
+        public bool ShowMultiplexorSignals => MultiplexorSignals.Where(s => s.Source != CanOrBluetoothSourceType.VehicleDatabase).Count() > 0;
 
         public bool ShowVehicleCanConnection
         {
-            get { return CanInputSource == CanInputSourceType.VehicleDataBase && (VehicleDataBase.SelectedModel != null); }
+            get { return CanInputSource == CanInputSourceType.VehicleDatabase && (VehicleDataBase.SelectedModel != null); }
         }
 
         public ObservableCollection<CanSignal> SelectableSignals
@@ -763,7 +776,7 @@ namespace ZenveTec
             }
         }
 
-        public bool ShowExtraSettings { get; private set; }
+        public override bool ShowExtraSettings { get; protected set; }
 
         public string TextSearch
         {
@@ -793,15 +806,7 @@ namespace ZenveTec
             }
         }
 
-        public VehicleEcuDataBase VehicleDataBase
-        {
-            get => vehicleDataBase;
-            private set
-            {
-                vehicleDataBase = value;
-                RaisePropertyChanged("VehicleDataBase");
-            }
-        }
+        public override VehicleEcuDataBase VehicleDataBase => vehicleDataBase;
 
         public bool HasChanged
         {
@@ -878,7 +883,7 @@ namespace ZenveTec
             {
                 CheckIsGnssSourceMessage message = new CheckIsGnssSourceMessage();
                 Messenger.Default.Send(message);
-                return message.IsGnssSource;
+                return message.HasReceivedResponse ? message.Response : null;
             }
         }
 
@@ -896,17 +901,17 @@ namespace ZenveTec
                 {
                     if (VehicleDataBase != null && VehicleDataBase.Data != null)
                     {
-                        availableSource.Add(CanInputSourceType.VehicleDataBase);
+                        availableSource.Add(CanInputSourceType.VehicleDatabase);
                     }
 
-                    availableSource.Add(CanInputSourceType.MelmevoModule);
+                    availableSource.Add(CanInputSourceType.RacelogicModule);
                     if (CheckIsFunctionRegistered(RegisteredFunction.ProcessLidarQPlus))
                     {
                         availableSource.Add(CanInputSourceType.Lidar);
                     }
                 }
 
-                availableSource.Add(CanInputSourceType.Signals);
+                availableSource.Add(CanInputSourceType.UserConfigurable);
             }
 
             AvailableCanInputSource = new ObservableCollection<CanInputSourceType>(availableSource);
@@ -940,7 +945,7 @@ namespace ZenveTec
         private void OnSendHelpRequest(object parameter)
         {
             string page = (string)parameter;
-            Messenger.Default.Send(new ShowHelpRequestMessage(page));
+            Messenger.Default.Send(ShowHelpRequestMessage.Create(page));
         }
 
         public ICommand CloseViewCommand
@@ -963,14 +968,14 @@ namespace ZenveTec
 
         private void OnCloseView(object parameter)
         {
-            Messenger.Default.Send(new CloseViewRequestMessage(this));
+            Messenger.Default.Send(CloseViewRequestMessage.Create(this));
         }
 
         private bool CheckIsFunctionRegistered(RegisteredFunction function)
         {
-            RegisteredFunctionCheckRequestMessage request = new RegisteredFunctionCheckRequestMessage(function);
+            RegisteredFunctionCheckRequestMessage request = RegisteredFunctionCheckRequestMessage.Create(function);
             Messenger.Default.Send(request);
-            return request.FunctionIsRegistered;
+            return request.HasReceivedResponse && request.Response;
         }
 
         public void HandleDriverInfoFromCan(bool includeDriverInfoFromCan)
@@ -1001,7 +1006,7 @@ namespace ZenveTec
             Signals.CollectionChanged -= SignalsCollectionChanged;
             BaudRate = CanBaudRateType.Baud500k;
             MelmevoBaudRate = CanBaudRateType.Baud500k;
-            Mode = CanModeType.NormalMode;
+            Mode = CanModeType.Vci;
             sendAcknowledge = false;
             IsLogging = false;
             IsTerminated = false;
@@ -1016,14 +1021,14 @@ namespace ZenveTec
             }
 
             // These are the default identifiers of the Melmevo CAN outputs.
-            PltOverCan.Reset(2016);
-            LapTimingOverCan.Reset(2017);
-            LapBeaconOverCan.Reset(2018);
-            VideoOverCan.Reset(2032);
+            PltOverCan.Reset(2016, false, false);
+            LapTimingOverCan.Reset(2017, false, false);
+            LapBeaconOverCan.Reset(2018, false, false);
+            VideoOverCan.Reset(2032, false, false);
             ResetGpsCanOutput();
             if(MotecOverCan != null)
             {
-                MotecOverCan.Reset(MotecDefaultIdentifier);
+                MotecOverCan.Reset(MotecDefaultIdentifier, false, false);
             }
             MotecI2SyncEnabled = false;
             RaisePropertyChanged("SendAcknowledge");
@@ -1031,6 +1036,57 @@ namespace ZenveTec
             GetAvailableModes();
             ClearHasChanged();
             Signals.CollectionChanged += SignalsCollectionChanged;
+        }
+
+        /// <summary>
+        /// Adds to <paramref name="errors"/> what stops this bus from being saved: CAN outputs that
+        /// share an identifier, and signals named like a channel of the other bus (spaces read as
+        /// underscores). <paramref name="otherBusChannelNames"/> is null when there is no other bus.
+        /// </summary>
+        public void CollectErrors(List<string> errors, HashSet<string> otherBusChannelNames)
+        {
+            bool valid = true;
+            StringBuilder outputErrors = new StringBuilder();
+            if (!IsCanOutputOK(ref valid, outputErrors))
+            {
+                errors.Add(outputErrors.ToString().TrimEnd());
+            }
+
+            if (otherBusChannelNames != null)
+            {
+                foreach (Settings.CanSignal signal in Signals.Where(s => otherBusChannelNames.Contains(s.Name.Replace(' ', '_'))))
+                {
+                    errors.Add($"{BusName}: {signal.Name} - {Hd2Resources.ValueAlreadyUsedByCanChannel}");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The warning about logged vehicle signals whose model needs another baud rate than this
+        /// bus's; empty when there is none. It is written through UpdateCanBusTextMessage.
+        /// </summary>
+        public string BaudRateWarningMessage
+        {
+            get => baudRateWarningMessage;
+            private set
+            {
+                baudRateWarningMessage = value ?? string.Empty;
+                RaisePropertyChanged(nameof(BaudRateWarningMessage));
+            }
+        }
+
+        /// <summary>
+        /// Asks through CheckCanBusBaudRateMessage whether the logged signals need another baud rate;
+        /// the answer comes back as <see cref="BaudRateWarningMessage"/>. With a warning the user
+        /// chooses whether to save anyway. Returns false when the save should stop.
+        /// </summary>
+        public bool CheckBaudRateWarning()
+        {
+            BaudRateWarningMessage = string.Empty;
+            Messenger.Default.Send(CheckCanBusBaudRateMessage.Create(this, BaudRate, Signals.OfType<CanSignal>(), VehicleDataBase));
+            return string.IsNullOrWhiteSpace(BaudRateWarningMessage)
+                || MessageBox.Show(BaudRateWarningMessage + Environment.NewLine + Hd2Resources.SaveChanges, Hd2Resources.Warning,
+                    MessageBoxButton.YesNo) == MessageBoxResult.Yes;
         }
 
         public bool IsOkToSave()
@@ -1048,7 +1104,7 @@ namespace ZenveTec
             return valid;
         }
 
-        public void SetMultiplexors(List<Settings.CanSignal> newMultiplexors)
+        public override void SetMultiplexors(List<Settings.CanSignal> newMultiplexors)
         {
             dispatcher.Invoke(new Action(() =>
             {
@@ -1057,7 +1113,7 @@ namespace ZenveTec
                 foreach (Settings.CanSignal multiplexor in newMultiplexors)
                 {
                     MultiplexorSignals.Add(multiplexor);
-                    if (multiplexor.Source != CanOrBluetoothSourceType.VehicleDataBase)
+                    if (multiplexor.Source != CanOrBluetoothSourceType.VehicleDatabase)
                     {
                         MultiplexorSignalsNonVehicleCan.Add(multiplexor);
                     }
@@ -1246,7 +1302,7 @@ namespace ZenveTec
             {
                 switch (CanInputSource)
                 {
-                    case CanInputSourceType.MelmevoModule:
+                    case CanInputSourceType.RacelogicModule:
                         KeyValuePair<string, string> dbc = SelectedMelmevoModuleDbcFile;
                         if (!string.IsNullOrEmpty(dbc.Key) && MelmevoModuleDataBase != null)
                         {
@@ -1260,7 +1316,7 @@ namespace ZenveTec
 
                         break;
 
-                    case CanInputSourceType.Signals:
+                    case CanInputSourceType.UserConfigurable:
                         if (CanDataBase != null && CanDataBase.Count > 0)
                         {
                             foreach (CanDataBaseSignal signal in
@@ -1286,7 +1342,7 @@ namespace ZenveTec
 
                         break;
 
-                    case CanInputSourceType.VehicleDataBase:
+                    case CanInputSourceType.VehicleDatabase:
                         if (VehicleDataBase != null && VehicleDataBase.Signals != null)
                         {
                             foreach (CanDataBaseSignal vehSignal in
@@ -1315,7 +1371,7 @@ namespace ZenveTec
                 foreach (Settings.CanSignal availableSignal in
                     Signals.Where(s => string.Equals(s.Signal.Name, signal.Signal.Name)))
                 {
-                    if (availableSignal.Source == CanOrBluetoothSourceType.VehicleDataBase && signal.Source == CanOrBluetoothSourceType.VehicleDataBase)
+                    if (availableSignal.Source == CanOrBluetoothSourceType.VehicleDatabase && signal.Source == CanOrBluetoothSourceType.VehicleDatabase)
                     {
                         ok = true;
                     }
@@ -1348,11 +1404,11 @@ namespace ZenveTec
             ReadOnlyCollection<CanDataBaseSignal> colToCheck = null;
             switch (CanInputSource)
             {
-                case CanInputSourceType.MelmevoModule:
+                case CanInputSourceType.RacelogicModule:
                     colToCheck = MelmevoModuleDataBase;
                     break;
 
-                case CanInputSourceType.Signals:
+                case CanInputSourceType.UserConfigurable:
                     colToCheck = AvailableCanDataBaseSignals;
                     break;
 
@@ -1360,7 +1416,7 @@ namespace ZenveTec
                     colToCheck = LidarDataBase;
                     break;
 
-                case CanInputSourceType.VehicleDataBase:
+                case CanInputSourceType.VehicleDatabase:
                     if (VehicleDataBase != null && VehicleDataBase.Signals != null)
                     {
                         colToCheck = VehicleDataBase.Signals;
@@ -1412,14 +1468,14 @@ namespace ZenveTec
                 }
             }
 
-            if (Mode == CanModeType.VehiclePassthroughVci)
+            if (Mode == CanModeType.RacelogicOutput)
             {
                 if (MessageBox.Show(
                     Hd2Resources.VciModeRequired + Environment.NewLine +
                         Hd2Resources.ChangeNowQuery,
                     Hd2Resources.Confirmation, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    Mode = CanModeType.NormalMode;
+                    Mode = CanModeType.Vci;
                 }
             }
         }
@@ -1427,7 +1483,7 @@ namespace ZenveTec
         private void ExecuteAddNewChannel(object param)
         {
             IsBusy = true;
-            Signals.Add(new CanSignal(CanOrBluetoothSourceType.None, ""));
+            Signals.Add(new CanSignal(CanOrBluetoothSourceType.User, ""));
             SelectedSignal = Signals[Signals.Count - 1] as CanSignal;
             IsBusy = false;
         }
@@ -1474,7 +1530,7 @@ namespace ZenveTec
             // multiplexors are never removed here.
             if (MultiplexorSignals.Contains(canSignal))
             {
-                if (canSignal.Source != CanOrBluetoothSourceType.VehicleDataBase)
+                if (canSignal.Source != CanOrBluetoothSourceType.VehicleDatabase)
                 {
                     if (MultiplexorSignalsInUse.Contains(canSignal))
                     {
@@ -1571,7 +1627,7 @@ namespace ZenveTec
             if (Signals.Count > 0)
             {
                 bool containsEncryptedData = false;
-                foreach (Settings.CanSignal signal in Signals.Where(s => s.Signal.IsEncrypted || s.Source == CanOrBluetoothSourceType.VehicleDataBase))
+                foreach (Settings.CanSignal signal in Signals.Where(s => s.Signal.IsEncrypted || s.Source == CanOrBluetoothSourceType.VehicleDatabase))
                 {
                     containsEncryptedData = true;
                     break;
@@ -1607,7 +1663,7 @@ namespace ZenveTec
                             // In a DBC export, encrypted and vehicle-database signals are skipped.
                             // In a REF export every valid signal is written.
                             if (string.Equals(saveType, ".REF") ||
-                                !(Signals[index].Signal.IsEncrypted || Signals[index].Source == CanOrBluetoothSourceType.VehicleDataBase))
+                                !(Signals[index].Signal.IsEncrypted || Signals[index].Source == CanOrBluetoothSourceType.VehicleDatabase))
                             {
                                 saveSignals.Add(Signals[index].Signal);
 
@@ -1693,11 +1749,11 @@ namespace ZenveTec
             ReadOnlyCollection<CanDataBaseSignal> col = null;
             switch (CanInputSource)
             {
-                case CanInputSourceType.MelmevoModule:
+                case CanInputSourceType.RacelogicModule:
                     col = MelmevoModuleDataBase;
                     break;
 
-                case CanInputSourceType.Signals:
+                case CanInputSourceType.UserConfigurable:
                     col = AvailableCanDataBaseSignals;
                     break;
 
@@ -1705,7 +1761,7 @@ namespace ZenveTec
                     col = LidarDataBase;
                     break;
 
-                case CanInputSourceType.VehicleDataBase:
+                case CanInputSourceType.VehicleDatabase:
                     if (VehicleDataBase != null && VehicleDataBase.Signals != null)
                     {
                         col = VehicleDataBase.Signals;
@@ -1761,11 +1817,11 @@ namespace ZenveTec
 
                 if (!nowAvailable)
                 {
-                    IsLoadingSceneRequestMessage request = new IsLoadingSceneRequestMessage();
+                    IsLoadingSceneRequestMessage request = IsLoadingSceneRequestMessage.Create();
                     Messenger.Default.Send(request);
 
                     Signals.Add(new CanSignal(signal.Source, signal.SourceFile, signal.Signal, signal.MultiplexorSignal));
-                    if (AutoSelectSignal && !request.Response)
+                    if (AutoSelectSignal && !(request.HasReceivedResponse && request.Response))
                     {
                         SelectedSignal = Signals[Signals.Count - 1] as CanSignal;
                     }
@@ -1971,7 +2027,7 @@ namespace ZenveTec
                 {
                     // The source name is the file name without its extension. SelectedSignal
                     // matches on this with StartsWith to find the module again.
-                    canSignalColl.Add(new CanDataBaseSignal(signal, CanOrBluetoothSourceType.MelmevoModule,
+                    canSignalColl.Add(new CanDataBaseSignal(signal, CanOrBluetoothSourceType.RlModule,
                         Path.GetFileNameWithoutExtension(SelectedMelmevoModuleDbcFile.Value)));
                     if (signal.MultiplexorType == MultiplexorType.Multiplexor)
                     {
@@ -1983,7 +2039,7 @@ namespace ZenveTec
                     }
 
                     foreach (Settings.CanSignal available in Signals.Where(s =>
-                        s.Signal.Equals(signal) && s.Source == CanOrBluetoothSourceType.MelmevoModule))
+                        s.Signal.Equals(signal) && s.Source == CanOrBluetoothSourceType.RlModule))
                     {
                         canSignalColl[canSignalColl.Count - 1].Log = true;
                         break;
@@ -2119,8 +2175,8 @@ namespace ZenveTec
         {
             bool SignalsBothFromVehicleDatabase(Settings.CanSignal signal0, Settings.CanSignal signal1)
             {
-                return signal0.Source == CanOrBluetoothSourceType.VehicleDataBase
-                    && signal1.Source == CanOrBluetoothSourceType.VehicleDataBase;
+                return signal0.Source == CanOrBluetoothSourceType.VehicleDatabase
+                    && signal1.Source == CanOrBluetoothSourceType.VehicleDatabase;
             }
             bool response = true;
             // Names clash when they match exactly or after spaces become underscores. For example,
@@ -2151,14 +2207,23 @@ namespace ZenveTec
 
                 if (!response)
                 {
-                    message.Responses.Add((response, Hd2Resources.ValueAlreadyUsedByCanChannel));
+                    message.Reply(new[] { (response, Hd2Resources.ValueAlreadyUsedByCanChannel) });
                     break;
                 }
             }
 
             if (response)
             {
-                message.Responses.Add((response, string.Empty));
+                message.Reply(new[] { (response, string.Empty) });
+            }
+        }
+
+        private void UpdateText(UpdateCanBusTextMessage message)
+        {
+            // Only this bus's text is taken; the baud-rate warning is the only text property.
+            if (string.Equals(message.BusName, BusName) && string.Equals(message.PropertyName, nameof(BaudRateWarningMessage)))
+            {
+                BaudRateWarningMessage = message.Value;
             }
         }
 
@@ -2168,7 +2233,7 @@ namespace ZenveTec
             {
                 foreach (Settings.CanSignal signal in Signals.Where(c => c != SelectedSignal && string.Equals(c.Name, message.Name)))
                 {
-                    message.Responses.Add(Hd2Resources.ValueAlreadyUsedByCanChannel);
+                    message.Reply(Hd2Resources.ValueAlreadyUsedByCanChannel);
                     break;
                 }
             }

@@ -4,11 +4,14 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
-using GalaSoft.MvvmLight.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
+using Messenger = CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger;
 using Racelogic.CanPackage;
 using Racelogic.Core;
 using Racelogic.Core.Win;
 using Racelogic.DataSource;
+using Racelogic.DataSource.CanFd;
+using Racelogic.Permissions;
 using Racelogic.Utilities.Win;
 using VBoxVideo.Shared;
 using VBoxVideo.Shared.Messages;
@@ -28,12 +31,13 @@ namespace ZenveTec
         private Tuple<ObdUnitTypes, double, double> selectedUnit;
 
         /// <summary>
-        /// Only virtual sources look up matching database signals, so AvailableUnits stays null for
-        /// every other source.
+        /// Only vehicle database sources look up matching database signals, so AvailableUnits stays
+        /// null for every other source.
         /// </summary>
-        public CanSignal(CanOrBluetoothSourceType source, string sourceFile, Racelogic.DataSource.CanFullSignal signal = null, Racelogic.DataSource.CanFullSignal multiplexorSignal = null) : base(source, sourceFile, signal, multiplexorSignal)
+        public CanSignal(CanOrBluetoothSourceType source, string sourceFile, Racelogic.DataSource.CanFullSignal signal = null, Racelogic.DataSource.CanFullSignal multiplexorSignal = null)
+            : base(source, sourceFile, AsCanFdSignal(signal), AsCanFdSignal(multiplexorSignal))
         {
-            if (source == CanOrBluetoothSourceType.Virtual)
+            if (source == CanOrBluetoothSourceType.VehicleDatabase)
             {
                 this.GetAvailableUnits();
             }
@@ -46,6 +50,23 @@ namespace ZenveTec
         internal CanSignal(Settings.CanSignal signal) : base(signal)
         {
             this.Signal.PropertyChanged += this.CanSignalPropertyChanged;
+        }
+
+        /// <summary>
+        /// The base class keeps its signal as a CanFdFullSignal (a copy of the one given), so a
+        /// plain CanFullSignal, as database files give, is copied into one first.
+        /// </summary>
+        private static CanFdFullSignal AsCanFdSignal(Racelogic.DataSource.CanFullSignal signal)
+        {
+            if (signal == null || signal is CanFdFullSignal)
+            {
+                return (CanFdFullSignal)signal;
+            }
+
+            var fdSignal = new CanFdFullSignal();
+            fdSignal.Copy(signal);
+            fdSignal.IdFormat = signal.IsExtended ? IdFormatType.Extended : IdFormatType.Standard;
+            return fdSignal;
         }
 
         /// <summary>
@@ -139,9 +160,9 @@ namespace ZenveTec
 
                 if (returnValue)
                 {
-                    var message = new VerifyIsSignalNameOkRequestMessage(this, this.Signal.Name);
+                    var message = VerifyIsSignalNameOkRequestMessage.Create(this, this.Signal.Name);
                     Messenger.Default.Send(message);
-                    returnValue = message.Responses.All(x => x.Item1);
+                    returnValue = message.Responses.All(response => response.All(x => x.isValid));
                 }
 
                 return returnValue;
@@ -149,14 +170,14 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// A virtual signal with an encrypted data segment is valid without further checks. Raw CAN
-        /// logging needs only a non-zero identifier. Otherwise every check must pass, and Bluetooth
-        /// signals may keep identifier 0.
+        /// A vehicle database signal with an encrypted data segment is valid without further checks.
+        /// Raw CAN logging needs only a non-zero identifier. Otherwise every check must pass, and
+        /// Bluetooth signals may keep identifier 0.
         /// </summary>
-        public override bool IsValid => (this.Source == CanOrBluetoothSourceType.Virtual && this.Signal.HasEncryptedDataSegment) ||
+        public override bool IsValid => (this.Source == CanOrBluetoothSourceType.VehicleDatabase && this.Signal.HasEncryptedDataSegment) ||
                                         (this.LogRawCan
                                             ? this.Signal.Identifier != 0
-                                            : this.IsNameOk && (this.Signal.Identifier != 0 || this.Source == CanOrBluetoothSourceType.Bluetooth) &&
+                                            : this.IsNameOk && (this.Signal.Identifier != 0 || this.Source == CanOrBluetoothSourceType.BluetoothObd) &&
                                               this.Signal.Length != 0 && this.IsMaxMinValid && this.IsMultiplexorValid &&
                                               (this.Signal.MultiplexorType != MultiplexorType.SignalValue || this.MultiplexorSignal != null));
 
@@ -171,17 +192,8 @@ namespace ZenveTec
             {
                 if (this.Signal.Maximum == 0 && this.Signal.Minimum == 0) return true;
 
+                // The helper gives the span already scaled, with min at or below max.
                 Helper.GetCanChannelMaxMinValues(this.Signal, 0, 0, out double max, out double min);
-                max = max * this.Signal.Scale + this.Signal.Offset;
-                min = min * this.Signal.Scale + this.Signal.Offset;
-                // A negative scale turns the span around, so the ends are swapped to keep min at
-                // or below max.
-                if (max < min)
-                {
-                    var temp = max;
-                    max = min;
-                    min = temp;
-                }
                 if ((this.Signal.Minimum < min && this.Signal.Maximum < min) || (this.Signal.Minimum > max && this.Signal.Maximum > max)) return false;
 
                 return true;
@@ -218,15 +230,8 @@ namespace ZenveTec
                 {
                     if (this.Multiplexor != null && this.MultiplexorSignal != null && !this.MultiplexorError)
                     {
+                        // The helper gives the span already scaled, with min at or below max.
                         Helper.GetCanChannelMaxMinValues(this.MultiplexorSignal.Signal, 0, 0, out double max, out double min);
-                        max = max * this.MultiplexorSignal.Signal.Scale + this.MultiplexorSignal.Signal.Offset;
-                        min = min * this.MultiplexorSignal.Signal.Scale + this.MultiplexorSignal.Signal.Offset;
-                        if (max < min)
-                        {
-                            var temp = max;
-                            max = min;
-                            min = temp;
-                        }
 
                         // Example: multiplexor value 3 on a signal with scale 2 and offset 1 gives
                         // 7, which must lie within the span.
@@ -286,8 +291,8 @@ namespace ZenveTec
                 this.RaisePropertyChanged(nameof(this.MultiplexorSignal));
                 this.RaisePropertyChanged(nameof(this.IsValid));
             }
-            else if (string.Equals(e.PropertyName, nameof(this.LogRawCan)) || string.Equals(e.PropertyName, nameof(this.Identifier)) ||
-                     string.Equals(e.PropertyName, nameof(this.Length)) || string.Equals(e.PropertyName, nameof(this.DataLengthCode)))
+            else if (string.Equals(e.PropertyName, nameof(this.LogRawCan)) || string.Equals(e.PropertyName, nameof(this.Signal.Identifier)) ||
+                     string.Equals(e.PropertyName, nameof(this.Signal.Length)) || string.Equals(e.PropertyName, nameof(this.Signal.DataLengthCode)))
             {
                 this.RaisePropertyChanged(nameof(this.IsValid));
             }
@@ -302,7 +307,7 @@ namespace ZenveTec
         /// </summary>
         private void GetAvailableUnits()
         {
-            if (this.Source == CanOrBluetoothSourceType.Virtual)
+            if (this.Source == CanOrBluetoothSourceType.VehicleDatabase)
             {
                 string[] sourcePath = this.SourceFile.Split(new[] { "->" }, StringSplitOptions.None);
                 var unitsList = new List<Tuple<ObdUnitTypes, double, double>>();
@@ -310,7 +315,7 @@ namespace ZenveTec
                 Messenger.Default.Send(message);
 
                 // Based on the source file and name we need to find the potential matching signals from the CAN DB
-                foreach (Racelogic.CanPackage.Signal match in message.MatchingSignals)
+                foreach (Racelogic.CanPackage.Signal match in message.MatchingSignals ?? new List<Racelogic.CanPackage.Signal>())
                 {
                     // Check the offset is zero
                     if (match.Offset == 0)
@@ -401,9 +406,9 @@ namespace ZenveTec
                                 // Unrecognised units are reported only when the licence check
                                 // registers this function. Otherwise they are silently ignored and
                                 // no list is built.
-                                var licenceManagerCheck = new RegisteredFunctionCheckRequestMessage(RegisteredFunction.RaceCheckUnknownCANUnits);
+                                var licenceManagerCheck = RegisteredFunctionCheckRequestMessage.Create(RegisteredFunction.RaceCheckUnknownCANUnits);
                                 Messenger.Default.Send(licenceManagerCheck);
-                                if (licenceManagerCheck.FunctionIsRegistered)
+                                if (licenceManagerCheck.HasReceivedResponse && licenceManagerCheck.Response)
                                 {
                                     MessageBox.Show("VehicleEcuDataBase.GetAvailableUnits() - unrecognised units (" + this.Signal.Units + ")");
                                 }
@@ -460,10 +465,10 @@ namespace ZenveTec
                     }
                 }
 
-                // Listeners fill the list to report name conflicts, and only the first error is
-                // shown.
-                var errors = new List<string>();
-                Messenger.Default.Send(new ValidateSignalNamePropertyMessage(property, errors));
+                // Listeners reply to report name conflicts (an empty reply is no conflict), and only
+                // the first error is shown.
+                var errors = Messenger.Default.Send(ValidateSignalNamePropertyMessage.Create(property)).Responses
+                    .Where(error => !string.IsNullOrEmpty(error)).ToList();
                 if (errors.Any())
                 {
                     return errors[0];

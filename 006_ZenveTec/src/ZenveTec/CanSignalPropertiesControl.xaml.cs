@@ -4,7 +4,6 @@ using Racelogic.Utilities;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
-using GalaSoft.MvvmLight.Messaging;
 using VBoxVideo.Shared.Messages;
 using ZenveTec.Settings;
 using Racelogic.Core;
@@ -23,7 +22,7 @@ namespace ZenveTec
     /// Broadcast when a signal is replaced. It carries the new signal and the objects that still
     /// refer to the old one, so receivers can update them.
     /// </summary>
-    public class CanSignalReplacedMessage : MessageBase
+    public class CanSignalReplacedMessage
     {
         public CanSignalReplacedMessage(CanSignal newSignal, List<object> elementsToBeUpdated)
         {

@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
+using Messenger = CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger;
 using VBoxVideo.Shared.Messages;
 
 namespace ZenveTec
@@ -35,7 +36,7 @@ namespace ZenveTec
         /// </summary>
         private void UserControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var message = new MouseDownOnContainedElementMessage(this);
+            var message = MouseDownOnContainedElementMessage.Create(this);
             Messenger.Default.Send(message);
         }
 

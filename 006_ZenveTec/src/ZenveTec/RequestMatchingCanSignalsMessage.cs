@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalaSoft.MvvmLight.Messaging;
 using Racelogic.CanPackage;
 
 namespace ZenveTec
@@ -8,7 +7,7 @@ namespace ZenveTec
     /// This message is used to ask for all CAN signals in the vehicle database that match the 
     /// manufacturer, model and signal names passed in.
     /// </summary>
-    public class RequestMatchingCanSignalsMessage : MessageBase
+    public class RequestMatchingCanSignalsMessage
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="RequestMatchingCanSignalsMessage"/> class.

@@ -19,7 +19,7 @@ namespace ZenveTec
             // Only the built-in MICIN01 file's Revs signal, matched in any case, uses Cylinders
             // instead of Scale.
             if (value is CanSignal signal &&
-                signal.Source == CanOrBluetoothSourceType.File &&
+                signal.Source == CanOrBluetoothSourceType.RlModule &&
                 string.Equals(signal.SourceFile, "MICIN01") &&
                 string.Equals("Revs", signal.Signal.Name, StringComparison.OrdinalIgnoreCase))
             {

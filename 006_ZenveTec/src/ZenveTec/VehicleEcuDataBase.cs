@@ -6,10 +6,12 @@ using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
+using Messenger = CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger;
 using Racelogic.CanPackage;
 using Racelogic.Core;
 using Racelogic.Core.Win;
+using Racelogic.DataSource;
 using VBoxVideo.Can.Messages;
 using ZenveTec.Settings;
 
@@ -39,7 +41,7 @@ namespace ZenveTec
             _canSettings = cansettings;
             // The registration holds this instance as recipient, so it keeps answering signal
             // lookups until it is unregistered.
-            Messenger.Default.Register<RequestMatchingCanSignalsMessage>(this, HandleMessage);
+            Messenger.Default.Register<VehicleEcuDataBase, RequestMatchingCanSignalsMessage>(this, (r, m) => r.HandleMessage(m));
         }
 
         /// <summary>
@@ -198,7 +200,7 @@ namespace ZenveTec
                             // The source key is made of the two names joined by "->", for example
                             // "Make->Model". SelectedSignalChanged splits on that separator and
                             // needs exactly two parts.
-                            multiplexors.Add(new CanSignal(CanOrBluetoothSourceType.CANVehicle, SelectedManufacturer.Name + "->" + SelectedModel.Name, dataBaseSignal, null));
+                            multiplexors.Add(new CanSignal(CanOrBluetoothSourceType.VehicleDatabase, SelectedManufacturer.Name + "->" + SelectedModel.Name, dataBaseSignal, null));
                         }
                         else
                         {
@@ -212,7 +214,7 @@ namespace ZenveTec
                             dataBaseSignal.Name = CanSettings.RemoveInvalidXmlCharacters(item.Type, false);
                             // The name is cleaned the same way as the logged signal names, so the
                             // match below compares like with like.
-                            data.Add(new CanDataBaseSignal(dataBaseSignal, CanOrBluetoothSourceType.CANVehicle, SelectedManufacturer.Name + "->" + SelectedModel.Name, false));
+                            data.Add(new CanDataBaseSignal(dataBaseSignal, CanOrBluetoothSourceType.VehicleDatabase, SelectedManufacturer.Name + "->" + SelectedModel.Name, false));
                             if (item.MultiplexorType == Racelogic.DataSource.MultiplexorType.Multiplexed)
                             {
                                 multiplexedSignals.Add(data[data.Count - 1]);
@@ -220,7 +222,7 @@ namespace ZenveTec
                         }
 
                         // Look to see if this signal is already being logged by a CAN Vehicle option
-                        foreach (var signalsMatch in _canSettings.Signals.Where(s => s.Source == CanOrBluetoothSourceType.CANVehicle &&
+                        foreach (var signalsMatch in _canSettings.Signals.Where(s => s.Source == CanOrBluetoothSourceType.VehicleDatabase &&
                             string.Equals(s.SourceFile, SelectedManufacturer.Name + "->" + SelectedModel.Name) &&
                             string.Equals(s.Name, CanSettings.RemoveInvalidXmlCharacters(item.Type, false)))) // check for match and mark database entry for logging
                         {
@@ -342,7 +344,7 @@ namespace ZenveTec
             // Stays empty when the signal is null, is not a CAN vehicle signal, has a malformed
             // source key, or has no database match.
             string notes = string.Empty;
-            if (signal != null && signal.Source == CanOrBluetoothSourceType.CANVehicle)
+            if (signal != null && signal.Source == CanOrBluetoothSourceType.VehicleDatabase)
             {
                 string[] details = signal.SourceFile.Split(new string[] { "->" }, StringSplitOptions.None);
                 if (details.Length == 2)

@@ -5,12 +5,11 @@ namespace ZenveTec;
 
 using Racelogic.CanGateway;
 using Racelogic.DataSource.CanFd;
-using Racelogic.FileRoutines.MelmevoDataFile.VbbFile;
+using Racelogic.FileRoutines.RacelogicDataFile.VbbFile;
 using Racelogic.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Windows.Data;
-using VBoxVideo.FileRoutines.MelmevoDataFile;
 using VBoxVideo.Shared.Messages;
 using ZenveTec.Settings.Properties;
 

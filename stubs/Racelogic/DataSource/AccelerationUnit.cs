@@ -1,4 +1,6 @@
 // Stand-in for the outside library's Racelogic.DataSource.AccelerationUnit (not served by any registry).
+// MetricGForce is another name for G, Metric and MetresPerSecondSquared for MetersSecondSecond, Imperial for
+// FeetSecondSecond.
 namespace Racelogic.DataSource
 {
     public enum AccelerationUnit
@@ -6,5 +8,9 @@ namespace Racelogic.DataSource
         G,
         MetersSecondSecond,
         FeetSecondSecond,
+        MetricGForce = G,
+        Metric = MetersSecondSecond,
+        MetresPerSecondSquared = MetersSecondSecond,
+        Imperial = FeetSecondSecond,
     }
 }

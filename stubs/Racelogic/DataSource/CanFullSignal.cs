@@ -7,6 +7,13 @@ namespace Racelogic.DataSource
 {
     public class CanFullSignal : CanSignal
     {
+        private uint length = 8;
+        private MultiplexorType multiplexorType = MultiplexorType.None;
+        private float? multiplexor;
+
+        /// <summary>The group the signal belongs to; a database file gives the name of its message.</summary>
+        public string Group { get; set; }
+
         public ByteOrder ByteOrder { get; set; } = ByteOrder.Intel;
 
         public DataFormat DataFormat { get; set; } = DataFormat.Unsigned;
@@ -15,7 +22,11 @@ namespace Racelogic.DataSource
         public uint StartBit { get; set; }
 
         /// <summary>Length of the signal in bits.</summary>
-        public uint Length { get; set; } = 8;
+        public uint Length
+        {
+            get => length;
+            set => Set(ref length, value);
+        }
 
         /// <summary>Value = raw * Scale + Offset.</summary>
         public double Scale { get; set; } = 1.0;
@@ -26,10 +37,18 @@ namespace Racelogic.DataSource
 
         public double Minimum { get; set; }
 
-        public MultiplexorType MultiplexorType { get; set; } = MultiplexorType.None;
+        public MultiplexorType MultiplexorType
+        {
+            get => multiplexorType;
+            set => Set(ref multiplexorType, value);
+        }
 
         /// <summary>For a multiplexed signal, the multiplexor value that selects it.</summary>
-        public float? Multiplexor { get; set; }
+        public float? Multiplexor
+        {
+            get => multiplexor;
+            set => Set(ref multiplexor, value);
+        }
 
         public bool IsEncrypted { get; set; }
 
@@ -41,6 +60,7 @@ namespace Racelogic.DataSource
             base.Copy(source);
             if (source is CanFullSignal full)
             {
+                Group = full.Group;
                 ByteOrder = full.ByteOrder;
                 DataFormat = full.DataFormat;
                 StartBit = full.StartBit;

@@ -1,15 +1,32 @@
 // Stand-in for the outside library's Racelogic.DataSource.CanSignal (not served by any registry).
-// The base of the CAN signal classes: a named value with units, carried in a CAN frame.
+// The base of the CAN signal classes: a named value with units, carried in a CAN frame. It tells when its
+// name, units or frame change (the signal classes below do the same for their layout and multiplexing).
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Racelogic.DataSource.Can;
 
 namespace Racelogic.DataSource
 {
-    public class CanSignal : ICloneable
+    public class CanSignal : ICloneable, INotifyPropertyChanged
     {
-        public string Name { get; set; }
+        private string name;
+        private string units;
 
-        public string Units { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Name
+        {
+            get => name;
+            set => Set(ref name, value);
+        }
+
+        public string Units
+        {
+            get => units;
+            set => Set(ref units, value);
+        }
 
         /// <summary>The frame that carries the signal.</summary>
         public DataFrame DataFrame { get; private set; } = new DataFrame();
@@ -18,21 +35,21 @@ namespace Racelogic.DataSource
         public uint Identifier
         {
             get => DataFrame.Identifier;
-            set => DataFrame.Identifier = value;
+            set => SetFrame(DataFrame.Identifier, value, v => DataFrame.Identifier = v);
         }
 
         /// <summary>True for a 29-bit frame identifier.</summary>
         public bool IsExtended
         {
             get => DataFrame.IsExtended;
-            set => DataFrame.IsExtended = value;
+            set => SetFrame(DataFrame.IsExtended, value, v => DataFrame.IsExtended = v);
         }
 
         /// <summary>Data bytes in the frame.</summary>
         public uint DataLengthCode
         {
             get => DataFrame.DataLengthCode;
-            set => DataFrame.DataLengthCode = value;
+            set => SetFrame(DataFrame.DataLengthCode, value, v => DataFrame.DataLengthCode = v);
         }
 
         /// <summary>Makes this signal the same as <paramref name="source"/> (as far as both types go).</summary>
@@ -45,6 +62,9 @@ namespace Racelogic.DataSource
 
             Name = source.Name;
             Units = source.Units;
+            Identifier = source.Identifier;
+            IsExtended = source.IsExtended;
+            DataLengthCode = source.DataLengthCode;
             DataFrame = (DataFrame)source.DataFrame.Clone();
         }
 
@@ -53,6 +73,8 @@ namespace Racelogic.DataSource
         {
             var clone = (CanSignal)MemberwiseClone();
             clone.DataFrame = (DataFrame)DataFrame.Clone();
+            // The copy starts with no listeners of its own.
+            clone.PropertyChanged = null;
             return clone;
         }
 
@@ -68,5 +90,24 @@ namespace Racelogic.DataSource
         public override int GetHashCode() => HashCode.Combine(Name, DataFrame);
 
         public override string ToString() => Name ?? string.Empty;
+
+        /// <summary>Stores the value and, when it differs from the old one, raises PropertyChanged.</summary>
+        protected void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (!EqualityComparer<T>.Default.Equals(field, value))
+            {
+                field = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        private void SetFrame<T>(T old, T value, Action<T> store, [CallerMemberName] string propertyName = null)
+        {
+            if (!EqualityComparer<T>.Default.Equals(old, value))
+            {
+                store(value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
     }
 }

@@ -19,6 +19,10 @@ namespace Racelogic.DataSource
 
         public static explicit operator double(LatitudeMinutes latitude) => latitude.minutes;
 
+        public static LatitudeMinutes operator -(LatitudeMinutes latitude) => new LatitudeMinutes(-latitude.minutes);
+
+        public static LatitudeMinutes operator *(LatitudeMinutes latitude, double factor) => new LatitudeMinutes(latitude.minutes * factor);
+
         public static bool operator ==(LatitudeMinutes a, LatitudeMinutes b) => a.Equals(b);
 
         public static bool operator !=(LatitudeMinutes a, LatitudeMinutes b) => !a.Equals(b);

@@ -11,6 +11,9 @@ namespace Racelogic.DataSource
         private const double MetresPerNauticalMile = 1852.0;
         private const double MetresPerFoot = 0.3048;
 
+        /// <summary>Miles in one metre.</summary>
+        public const double MetresToMiles = 1.0 / MetresPerMile;
+
         /// <summary>Converts a distance in the given unit into metres.</summary>
         public static double ConvertToDefaultDistanceUnit(double value, DistanceUnit unit)
         {

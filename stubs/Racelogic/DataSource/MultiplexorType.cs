@@ -1,6 +1,7 @@
 // Stand-in for the outside library's Racelogic.DataSource.MultiplexorType (not served by any registry).
-// A CAN signal's part in multiplexing. Normal and NotMultiplexed are other names for None, Extended for
-// Multiplexed. Zero is left for "not set": a signal is made with None.
+// A CAN signal's part in multiplexing. Normal, NotMultiplexed and NotAMultiplexor are other names for None,
+// Extended, MultiplexedSignal, SignalValue and Signal for Multiplexed. Zero is left for "not set": a signal is made
+// with None.
 namespace Racelogic.DataSource
 {
     public enum MultiplexorType
@@ -17,5 +18,9 @@ namespace Racelogic.DataSource
         Normal = None,
         NotMultiplexed = None,
         Extended = Multiplexed,
+        NotAMultiplexor = None,
+        MultiplexedSignal = Multiplexed,
+        SignalValue = Multiplexed,
+        Signal = Multiplexed,
     }
 }

@@ -1,12 +1,18 @@
 // Stand-in for the outside library's Racelogic.DataSource.ObdSignal (not served by any registry).
 // One OBD-II PID that can be logged: what it measures, its raw layout and the units it can be shown in.
+// It remembers whether its settings (priority, unit, decimal places, logging) changed since last cleared.
 using System;
 using Racelogic.Core;
 
 namespace Racelogic.DataSource
 {
-    public class ObdSignal
+    public class ObdSignal : ICloneable
     {
+        private byte priority;
+        private Tuple<ObdUnitTypes, double> units;
+        private uint decimalPlaces;
+        private bool log;
+
         /// <summary>Digits kept for the integer part when a value is written as text.</summary>
         public const int IntegerCount = 5;
 
@@ -37,11 +43,16 @@ namespace Racelogic.DataSource
             Formula = formula;
             Units = AvailableUnits[0];
             DecimalPlaces = 2;
+            HasChanged = false;
         }
 
         public ObdSignalDescription Description { get; }
 
-        public byte Priority { get; set; }
+        public byte Priority
+        {
+            get => priority;
+            set => Set(ref priority, value);
+        }
 
         public Tuple<ObdUnitTypes, double>[] AvailableUnits { get; }
 
@@ -56,16 +67,61 @@ namespace Racelogic.DataSource
         public string Formula { get; }
 
         /// <summary>The unit shown, with its factor from the reported value.</summary>
-        public Tuple<ObdUnitTypes, double> Units { get; set; }
+        public Tuple<ObdUnitTypes, double> Units
+        {
+            get => units;
+            set => Set(ref units, value);
+        }
 
-        public uint DecimalPlaces { get; set; }
+        public uint DecimalPlaces
+        {
+            get => decimalPlaces;
+            set => Set(ref decimalPlaces, value);
+        }
 
         /// <summary>Whether the signal is logged.</summary>
-        public bool Log { get; set; }
+        public bool Log
+        {
+            get => log;
+            set => Set(ref log, value);
+        }
+
+        /// <summary>True when a setting changed since the signal was made or last cleared.</summary>
+        public bool HasChanged { get; private set; }
+
+        public void ClearHasChanged()
+        {
+            HasChanged = false;
+        }
+
+        /// <summary>An independent copy (with the same change state).</summary>
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        /// <summary>Takes the settings of <paramref name="source"/> (a signal of the same PID), marking a change
+        /// where they differ.</summary>
+        public void Copy(ObdSignal source)
+        {
+            Priority = source.Priority;
+            Units = source.Units;
+            DecimalPlaces = source.DecimalPlaces;
+            Log = source.Log;
+        }
 
         public override string ToString()
         {
             return Description.LocalisedString();
+        }
+
+        private void Set<T>(ref T field, T value)
+        {
+            if (!Equals(field, value))
+            {
+                field = value;
+                HasChanged = true;
+            }
         }
     }
 }

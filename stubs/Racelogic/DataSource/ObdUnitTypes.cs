@@ -1,5 +1,7 @@
 // Stand-in for the outside library's Racelogic.DataSource.ObdUnitTypes (not served by any registry).
-// The units an OBD signal can be shown in; each carries its unit text (read by LocalisedString()).
+// The units an OBD (or vehicle CAN) signal can be shown in; each carries its unit text (read by
+// LocalisedString()). Psi, Bar, KiloPascal, Celsius, KilometresPerHour and MilesPerHour are other names of
+// the pressure, temperature and speed units above them; so are BarGauge, Kph, Mph, Millibar, Rpm and Percent.
 using System.ComponentModel;
 
 namespace Racelogic.DataSource
@@ -38,5 +40,65 @@ namespace Racelogic.DataSource
 
         [Description("mph")]
         SpeedMilesPerHour,
+
+        [Description("psi")]
+        Psi = PressurePsi,
+
+        [Description("bar")]
+        Bar = PressureBar,
+
+        [Description("kPa")]
+        KiloPascal = PressureKiloPascal,
+
+        [Description("°C")]
+        Celsius = Temperature,
+
+        [Description("km/h")]
+        KilometresPerHour = Speed,
+
+        [Description("mph")]
+        MilesPerHour = SpeedMilesPerHour,
+
+        [Description("mbar")]
+        MilliBar = SpeedMilesPerHour + 1,
+
+        [Description("°F")]
+        Fahrenheit,
+
+        [Description("°")]
+        Degrees,
+
+        [Description("rad")]
+        Radians,
+
+        [Description("km")]
+        KilometreMetric,
+
+        [Description("mi")]
+        MileImperial,
+
+        [Description("kW")]
+        KiloWatt,
+
+        [Description("N")]
+        Newton,
+
+        [Description("bar")]
+        BarGauge = PressureBar,
+
+        [Description("km/h")]
+        Kph = Speed,
+
+        [Description("mph")]
+        Mph = SpeedMilesPerHour,
+
+        [Description("mbar")]
+        Millibar = MilliBar,
+
+        [Description("rpm")]
+        Rpm = Rotation,
+
+        [Description("%")]
+        Percent = Percentage,
     }
 }

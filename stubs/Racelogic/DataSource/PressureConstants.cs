@@ -8,5 +8,9 @@ namespace Racelogic.DataSource
 
         /// <summary>Kilopascals in one psi.</summary>
         public const double DefaultPsiToKiloPascal = 6.89475729;
+
+        public const double PsiToBar = DefaultPsiToBar;
+
+        public const double PsiToKiloPascal = DefaultPsiToKiloPascal;
     }
 }

@@ -4,8 +4,16 @@ namespace Racelogic.DataSource
 {
     public enum SplitType
     {
-        Start,
-        Finish,
-        SplitTime,
+        Start = 0,
+        Finish = 1,
+
+        /// <summary>A gate that the track view shows like a start.</summary>
+        InOut = 2,
+
+        /// <summary>An intermediate split; its value is 3, as callers compare with (SplitType)3.</summary>
+        SplitTime = 3,
+
+        /// <summary>A gate that the track view shows like a finish.</summary>
+        OutIn = 4,
     }
 }

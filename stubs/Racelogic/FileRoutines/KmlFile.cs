@@ -13,6 +13,20 @@ namespace Racelogic.FileRoutines
 {
     public static class KmlFile
     {
+        /// <summary>The placemarks read from a KML file (null when it could not be read).</summary>
+        public class LoadCompleteEventArgs : EventArgs
+        {
+            public LoadCompleteEventArgs(List<KmlData> data, string fileName)
+            {
+                Data = data;
+                FileName = fileName;
+            }
+
+            public List<KmlData> Data { get; }
+
+            public string FileName { get; }
+        }
+
         /// <summary>
         /// Reads every Placemark of the file (in any KML namespace) that holds coordinates. KML gives
         /// "longitude,latitude[,altitude]" in degrees; they become latitude and longitude in minutes

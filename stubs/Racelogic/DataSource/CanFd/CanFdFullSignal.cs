@@ -7,6 +7,9 @@ namespace Racelogic.DataSource.CanFd
     {
         public IdFormatType IdFormat { get; set; } = IdFormatType.Standard;
 
+        /// <summary>True when part of the signal's definition is supplied encrypted (EncryptedData).</summary>
+        public bool HasEncryptedDataSegment => EncryptedData != null && EncryptedData.Length > 0;
+
         public override void Copy(CanSignal source)
         {
             base.Copy(source);

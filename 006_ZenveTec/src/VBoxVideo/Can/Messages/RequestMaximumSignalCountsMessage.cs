@@ -1,16 +1,17 @@
-using GalaSoft.MvvmLight.Messaging;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 
 namespace VBoxVideo.Can.Messages
 {
     /// <summary>
-    /// Carries the signal and multiplexor limits back to the sender, with a null maximum when there
-    /// is no value.
+    /// Asks for the signal and multiplexor limits. The reply carries them back to the sender, with a
+    /// null maximum when there is no value; with no reply there is no limit.
     /// </summary>
-    public class RequestMaximumSignalCountsMessage : MessageBase
+    public class RequestMaximumSignalCountsMessage
+        : RequestMessage<(bool HasCanSignalLimit, bool HasMultiplexorLimit, int? MaximumCanSignals, int? MaximumMultiplexors)>
     {
-        public bool HasCanSignalLimit;
-        public bool HasMultiplexorLimit;
-        public int? MaximumCanSignals;
-        public int? MaximumMultiplexors;
+        public bool HasCanSignalLimit => HasReceivedResponse && Response.HasCanSignalLimit;
+        public bool HasMultiplexorLimit => HasReceivedResponse && Response.HasMultiplexorLimit;
+        public int? MaximumCanSignals => HasReceivedResponse ? Response.MaximumCanSignals : null;
+        public int? MaximumMultiplexors => HasReceivedResponse ? Response.MaximumMultiplexors : null;
     }
 }

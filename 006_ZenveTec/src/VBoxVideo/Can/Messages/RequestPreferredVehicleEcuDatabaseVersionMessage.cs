@@ -1,11 +1,9 @@
-using GalaSoft.MvvmLight;
-
 namespace VBoxVideo.Can.Messages
 {
     /// <summary>
-    /// A view model used as a message, so its preferred version raises no change notice.
+    /// Asks for the vehicle ECU database format to load; it stays null when nobody answers.
     /// </summary>
-    public class RequestPreferredVehicleEcuDatabaseVersionMessage : ViewModelBase
+    public class RequestPreferredVehicleEcuDatabaseVersionMessage
     {
         public int? PreferredVersion { get; set; }
     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using Racelogic.DataSource.CanFd;
-using Racelogic.FileRoutines.MelmevoDataFile.VbbFile;
+using Racelogic.FileRoutines.RacelogicDataFile.VbbFile;
 
 namespace VBoxVideo.Can.Messages;
 
