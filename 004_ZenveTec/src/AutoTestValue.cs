@@ -192,7 +192,7 @@ namespace ZenveTec
             {
                 activeElements.Add(element as ISupportsAutoTestValue);
                 activeElements.Last().AutomaticTestValue.Deactivate();
-                activeElements.Last().ResetTestValue();
+                activeElements.Last().ResetTestValue(true);
             }
 
             // Polls off the UI thread until no deactivated element is mid-update, because updates

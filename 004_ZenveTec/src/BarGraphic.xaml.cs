@@ -2,6 +2,7 @@ namespace ZenveTec
 {
     using Racelogic.Core;
     using Racelogic.Utilities;
+    using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Windows;

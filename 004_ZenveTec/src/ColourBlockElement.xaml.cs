@@ -53,7 +53,7 @@ namespace ZenveTec
         {
             // The base size comes from the PAL or the 720 resource depending on the video format,
             // so this static constructor needs Application resources already loaded.
-            double mainSize = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.PAL ? (double)Application.Current.Resources["NewElementSize"] : (double)Application.Current.Resources["NewElementSize720"];
+            double mainSize = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080 ? (double)Application.Current.Resources["NewElementSize"] : (double)Application.Current.Resources["NewElementSize720"];
             // Default is a tall block, e.g. a base of 360 gives 60 wide by 120 high.
             DefaultSize = new Size(Convert.ToInt32(mainSize / 6), Convert.ToInt32(mainSize / 3));
         }

@@ -35,7 +35,7 @@ namespace ZenveTec
         /// <param name="child">Child element to show on parent.</param>
         /// <param name="horizontalAlignment">Horizontal pixel alignment.</param>
         /// <param name="verticalAlignment">Vertical pixel alignment.</param>
-        internal DynamicAdorner(UIElement element, Element child, uint horizontalAlignment, uint verticalAlignment)
+        internal DynamicAdorner(UIElement element, Element child, uint horizontalAlignment = 1, uint verticalAlignment = 1)
             : base(element)
         {
             // Layout, drawing and the mouse handlers all read Child, so a null child is rejected

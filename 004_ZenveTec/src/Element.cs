@@ -811,7 +811,7 @@ namespace ZenveTec
         /// The name "RedDot" maps to a built-in image chosen by video format. Any other name shows
         /// a placeholder image.
         /// </summary>
-        protected internal static ImageSource GetImageSource(string filename, bool isTransparent)
+        protected internal static ImageSource GetImageSource(string filename, bool isTransparent = false)
         {
             if (isTransparent)
             {
@@ -2268,7 +2268,7 @@ namespace ZenveTec
         /// and the element can be saved. A child walks up to its top-level ancestor and records
         /// when that ancestor qualifies.
         /// </summary>
-        protected void RaiseOnHasChanged(string propertyName)
+        protected void RaiseOnHasChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             if (this is IUndo && !this.SupressIHasChanged)
             {

@@ -20,12 +20,12 @@ namespace ZenveTec
             {
                 switch (fov)
                 {
-                    case FieldOfView._90:
+                    case FieldOfView.Medium:
                         {
                             multiplier = 1.33;
                             break;
                         }
-                    case FieldOfView._120:
+                    case FieldOfView.Narrow:
                         {
                             multiplier = 1.82;
                             break;

@@ -42,7 +42,7 @@ namespace ZenveTec
 
             // The X axis defaults to sideways acceleration over -2 to 2 and may only fill left to
             // right or right to left.
-            xAxis = new GBallAxis(Resources.XAxis, ParameterSourceType.Gps, GpsParameterSourceType.Acc_Across, -2, 2, new List<FillDirectionType>() { FillDirectionType.LeftToRight, FillDirectionType.RightToLeft });
+            xAxis = new GBallAxis(Properties.Resources.XAxis, ParameterSourceType.Gnss, GpsParameterSourceType.LateralAcceleration, -2, 2, new List<FillDirectionType>() { FillDirectionType.LeftToRight, FillDirectionType.RightToLeft });
             xAxis.PropertyChanged += (s, e) =>
             {
                 if (string.Equals(e.PropertyName, nameof(GBallAxis.IncreaseDirection)))
@@ -59,7 +59,7 @@ namespace ZenveTec
                 // Every range change moves the marker, but only non-test-value changes mark the
                 // element as changed, so test animation never makes the element dirty.
                 SetMarkerLocation();
-                if (!string.Equals(e.PropertyName, nameof(AxisRange.TestValue)))
+                if (!string.Equals(e.PropertyName, nameof(MinMaxTestValue.TestValue)))
                 {
                     RaiseOnHasChanged("X-Axis.Range");
                 }
@@ -73,7 +73,7 @@ namespace ZenveTec
             };
             // The Y axis defaults to forward acceleration over -2 to 2 and may only fill bottom to
             // top or top to bottom.
-            yAxis = new GBallAxis(Resources.YAxis, ParameterSourceType.Gps, GpsParameterSourceType.Acc_Forward, -2, 2, new List<FillDirectionType>() { FillDirectionType.BottomToTop, FillDirectionType.TopToBottom });
+            yAxis = new GBallAxis(Properties.Resources.YAxis, ParameterSourceType.Gnss, GpsParameterSourceType.LongitudinalAcceleration, -2, 2, new List<FillDirectionType>() { FillDirectionType.BottomToTop, FillDirectionType.TopToBottom });
             yAxis.PropertyChanged += (s, e) =>
             {
                 if (string.Equals(e.PropertyName, nameof(GBallAxis.IncreaseDirection)))
@@ -86,7 +86,7 @@ namespace ZenveTec
             yAxis.Range.PropertyChanged += (s, e) =>
             {
                 SetMarkerLocation();
-                if (!string.Equals(e.PropertyName, nameof(AxisRange.TestValue)))
+                if (!string.Equals(e.PropertyName, nameof(MinMaxTestValue.TestValue)))
                 {
                     RaiseOnHasChanged("Y-Axis.Range");
                 }
@@ -100,7 +100,7 @@ namespace ZenveTec
             };
             // Sets the element's own parameter to sideways acceleration to match the X axis
             // default.
-            Parameter.Parameter = GpsParameterSourceType.Acc_Across;
+            Parameter.Parameter = GpsParameterSourceType.LateralAcceleration;
 
             //Set up the marker
             positionIndicator = new MarkerElement(this, positionMarkerImage);
@@ -444,7 +444,7 @@ namespace ZenveTec
             {
                 // Only forward acceleration keeps the saved sign. Any other Y source has its range
                 // negated and swapped, so -2 to 3 becomes -3 to 2.
-                if (axis.Parameter.ParameterSource != ParameterSourceType.Gps || (GpsParameterSourceType)axis.Parameter.Parameter != GpsParameterSourceType.Acc_Forward)
+                if (axis.Parameter.ParameterSource != ParameterSourceType.Gnss || (GpsParameterSourceType)axis.Parameter.Parameter != GpsParameterSourceType.LongitudinalAcceleration)
                 {
                     var minValue = axis.Range.Minimum;
                     axis.Range.Minimum = -axis.Range.Maximum;

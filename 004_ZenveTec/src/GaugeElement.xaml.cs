@@ -393,8 +393,8 @@ namespace ZenveTec
                 case nameof(this.needle.MinimumRotationAngle):
                 case nameof(this.needle.MaximumRotationAngle):
                     // Changes to rotation count or angles are reported as a change of
-                    // NeedleRotation.
-                    this.RaiseOnHasChanged(nameof(this.needle.NeedleRotation));
+                    // Rotation.
+                    this.RaiseOnHasChanged(nameof(this.needle.Rotation));
                     break;
             }
         }

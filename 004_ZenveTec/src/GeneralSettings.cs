@@ -137,9 +137,9 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
     {
         get
         {
-            // The plain VideoVBOX has no Bluetooth section, so it cannot use the heart-rate
+            // HD1 has no Bluetooth section, so it cannot use the heart-rate
             // monitor.
-            return UserSettings.SelectedProduct != ProductType.VideoVBOX;
+            return UserSettings.SelectedProduct != ProductType.HD1;
         }
     }
 
@@ -270,8 +270,8 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
         var availableSections = new List<GeneralSettingSection>();
 
         // Sections are added in alphabetical order of their names, and only a product other than
-        // the plain VideoVBOX gets Audio and Bluetooth.
-        if (SelectedProduct != ProductType.VideoVBOX)
+        // HD1 gets Audio and Bluetooth.
+        if (SelectedProduct != ProductType.HD1)
         {
             availableSections.Add(GeneralSettingSection.Audio);
             availableSections.Add(GeneralSettingSection.Bluetooth);
@@ -318,7 +318,7 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
             availableSections.Add(GeneralSettingSection.StaticTarget);
         }
 
-        if (SelectedProduct != ProductType.VideoVBOX && (VbController.IsDataSourceEditable || showSatellites))
+        if (SelectedProduct != ProductType.HD1 && (VbController.IsDataSourceEditable || showSatellites))
         {
             availableSections.Add(GeneralSettingSection.VbController);
         }
@@ -359,6 +359,6 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
 
     public void Receive(CheckIsGnssSourceMessage message)
     {
-        message.Reply( VbController.VBoxSource == VboxSourceType.Gnss );
+        message.Reply( VbController.VBoxSource == VboxSourceType.GNSS );
     }
 }

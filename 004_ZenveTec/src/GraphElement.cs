@@ -54,7 +54,7 @@ namespace ZenveTec
         /// </summary>
         static GraphElement()
         {
-            double size = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Video_1920_1080
+            double size = ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080
                 ? (double)Application.Current.Resources["NewElementSize"]
                 : (double)Application.Current.Resources["NewElementSize720"];
             // Default graph is twice as wide as high; for example a size of 300 gives 300 x 150.

@@ -58,7 +58,7 @@ namespace ZenveTec
             Width = width;
             Height = height;
             Parameter.ParameterSource = ParameterSourceType.HeartRateMonitor;
-            Parameter.Parameter = HeartRateMonitorParameterSourceType.Heart_Rate;
+            Parameter.Parameter = HeartRateMonitorParameterSourceType.BeatsPerMinute;
             IsBackgroundTransparent = true;
             BackgroundImageSource = BitmapFrame.Create(new Uri("pack://application:,,,/VBOXVideo;component/Images/Heart.png"));
             GeneralSettings generalSettings = (GeneralSettings)Application.Current.Resources["GeneralSettings"];

@@ -309,7 +309,7 @@ namespace ZenveTec
     {
       // Needs both the HD2 product and registered function 51; a product change re-evaluates this
       // and resets all settings.
-      this.CanUseMultipleStartFinishLines_LansaLia = UserSettings.SelectedProduct == Settings.ProductType.RLVideoVBoxVideoHD2 && RegisteredFunctions.IsRegistered((Racelogic.Permissions.RegisteredFunction) 51);
+      this.CanUseMultipleStartFinishLines_LansaLia = UserSettings.SelectedProduct == Settings.ProductType.HD2 && RegisteredFunctions.IsRegistered((Racelogic.Permissions.RegisteredFunction) 51);
       this.RaisePropertyChanged("CanUseMultipleStartFinishLines_LansaLia");
       if ((bool) DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof (DependencyObject)).DefaultValue)
         return;

@@ -140,9 +140,7 @@ namespace ZenveTec
             OpenLibrary = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteOpenLibrary), new CoreCommand.ICommandOnCanExecute(CanOpenLibrary));
             SelectAvailableItem = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteSelectAvailableItem), new CoreCommand.ICommandOnCanExecute(CanSelectAvailableItem));
 
-            // These four categories have no library folders; every other type gets a folder under
-            // both resolutions.
-            if (elementType != ElementType.Display && elementType != ElementType.Customisation && elementType != ElementType.AMGData && elementType != ElementType.ExternalComms)
+            // Every type gets a folder under both resolutions.
             {
                 // Folder is resolved under an English UI culture, so the folder name is the same
                 // whatever language the UI shows.
@@ -238,7 +236,7 @@ namespace ZenveTec
         internal static string VideoFormatFolder
         {
             // Any format other than HD1920x1080 maps to the 1280x720 folder.
-            get { return ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.HD1920x1080 ? "1280x720" : "1920x1080"; }
+            get { return ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.Hd1920x1080 ? "1280x720" : "1920x1080"; }
         }
 
         #endregion
@@ -566,10 +564,9 @@ namespace ZenveTec
             {
                 SceneCanvas sceneCanvas = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
                 double zoom = sceneCanvas.CurrentZoomScale;
-                // AMG elements are always placed at the origin; other elements go to the top-left
-                // of the visible area, with the scroll offset converted from zoomed to canvas
-                // units. For example, an offset of 400 at zoom 2 gives 200.
-                Point location = ElementType == ElementType.AMG ? new Point(0, 0) : new Point(sceneCanvas.ScrollViewerOffset.X / zoom, sceneCanvas.ScrollViewerOffset.Y / zoom);
+                // Elements go to the top-left of the visible area, with the scroll offset converted
+                // from zoomed to canvas units. For example, an offset of 400 at zoom 2 gives 200.
+                Point location = new Point(sceneCanvas.ScrollViewerOffset.X / zoom, sceneCanvas.ScrollViewerOffset.Y / zoom);
                 VVBHD.LoadElement(file, location);
             }
         }

@@ -21,7 +21,7 @@ namespace ZenveTec
         /// An empty image name means the marker draws a coloured dot at the default red dot size
         /// for the current video format.
         /// </summary>
-        public MarkerElement(Element parent, string image) : base(ElementType.Marker)
+        public MarkerElement(Element parent, string image) : base(ElementType.None)
         {
             if (string.IsNullOrEmpty(image))
             {
@@ -183,7 +183,7 @@ namespace ZenveTec
         {
             get
             {
-                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.VBox1080)
+                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format != VideoFormatType.Hd1920x1080)
                 {
                     return RedDot720Size;
                 }
@@ -200,7 +200,7 @@ namespace ZenveTec
             double width;
             double height;
 
-            if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.VBox1080)
+            if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080)
             {
                 Helper.GetImageSize(new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png"), out width, out height);
             }
@@ -223,7 +223,7 @@ namespace ZenveTec
             // from application resources.
             if (string.Equals(BackgroundImage, "RedDot"))
             {
-                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.VBox1080)
+                if (((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080)
                 {
                     Helper.GetImageSize(new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png"), out width, out height);
                     ctx.DrawImage(BitmapFrame.Create(new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png")), new Rect(location, new Size(width, height)));

@@ -46,7 +46,7 @@ namespace ZenveTec
                     {
                         colour = track.PositionColour;
                     }
-                    Helper.GetImageSize(new Uri(((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.VBox1080 ? "pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png" : "pack://application:,,,/VBOXVideo;component/Images/Red Dot 720.png"), out double width, out double height);
+                    Helper.GetImageSize(new Uri(((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080 ? "pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png" : "pack://application:,,,/VBOXVideo;component/Images/Red Dot 720.png"), out double width, out double height);
                     Ellipse ellipse = new Ellipse() { Fill = new SolidColorBrush(colour), Width = width, Height = height };
                     // Measure and Arrange are called by hand so the ellipse has a size before it
                     // is placed in any visual tree.

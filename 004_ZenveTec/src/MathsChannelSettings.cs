@@ -182,21 +182,14 @@ namespace ZenveTec
             {
                 switch (type)
                 {
-                    case GpsParameterSourceType.Time: StandardChannels.Add(new ChannelSelection(VBoxChannel.Timestamp)); break;
-                    case GpsParameterSourceType.Time_UTC: StandardChannels.Add(new ChannelSelection(Properties.Resources.UtcTime, Properties.NotTranslated.milliseconds)); break;
-                    case GpsParameterSourceType.Speed_Horizontal: StandardChannels.Add(new ChannelSelection(VBoxChannel.Speed_Horizontal)); break;
-                    case GpsParameterSourceType.Acceleration_Longitudinal: StandardChannels.Add(new ChannelSelection(VBoxChannel.Acceleration_Longitudinal)); break;
-                    case GpsParameterSourceType.Acceleration_Lateral: StandardChannels.Add(new ChannelSelection(VBoxChannel.Acceleration_Lateral)); break;
-                    case GpsParameterSourceType.Acceleration_Vertical: StandardChannels.Add(new ChannelSelection(VBoxChannel.Acceleration_Vertical)); break;
-                    case GpsParameterSourceType.Yaw_Rate: StandardChannels.Add(new ChannelSelection(VBoxChannel.Yaw_Rate)); break;
+                    case GpsParameterSourceType.UtcTime: StandardChannels.Add(new ChannelSelection(VBoxChannel.Timestamp)); break;
+                    case GpsParameterSourceType.Speed: StandardChannels.Add(new ChannelSelection(VBoxChannel.Speed_Horizontal)); break;
+                    case GpsParameterSourceType.LongitudinalAcceleration: StandardChannels.Add(new ChannelSelection(VBoxChannel.Acceleration_Longitudinal)); break;
+                    case GpsParameterSourceType.LateralAcceleration: StandardChannels.Add(new ChannelSelection(VBoxChannel.Acceleration_Lateral)); break;
                     case GpsParameterSourceType.Height: StandardChannels.Add(new ChannelSelection(VBoxChannel.Height)); break;
-                    case GpsParameterSourceType.Slip_Angle: StandardChannels.Add(new ChannelSelection(VBoxChannel.Slip_Angle)); break;
-                    case GpsParameterSourceType.Dgps_Age: StandardChannels.Add(new ChannelSelection(VBoxChannel.DGPS_Age)); break;
                 }
             }
 
-            StandardChannels.Add(new ChannelSelection(GpsParameterSourceType.InertialDistance.LocalisedString(false), ""));
-            StandardChannels.Add(new ChannelSelection(GpsParameterSourceType.AccCalculateAcceleration.LocalisedString(false), ""));
 
             WeakReferenceMessenger.Default.RegisterAll(this);
         }
@@ -510,7 +503,7 @@ namespace ZenveTec
         #region Checking Functions
 
         /// <summary>
-        /// Every CAN element must name a signal from CAN settings (also CanSettings2 on L550), OBD
+        /// Every CAN element must name a signal from CAN settings (also CanSettings2 on HD1), OBD
         /// settings or another equation; a null element list fails. Checking stops at the first
         /// failure.
         /// </summary>
@@ -524,7 +517,7 @@ namespace ZenveTec
                     if (isEquationOk)
                     {
                         //Check for can elements
-                        if (element.Type == ExpressionElementType.CanChannel)
+                        if (element.Type == ExpressionElementType.CanSignalStandard)
                         {
                             isEquationOk = false;
 
@@ -538,7 +531,7 @@ namespace ZenveTec
 
                             if (!isEquationOk)
                             {
-                                if (UserSettings.SelectedProduct == ProductType.L550)
+                                if (UserSettings.SelectedProduct == ProductType.HD1)
                                 {
                                     foreach (CanSignal signal in ((CanSettings)Application.Current.Resources["CanSettings2"]).Signals.Where(c => string.Equals(c.Name.Replace(' ', '_'), element.ChannelName.Replace(' ', '_'))))
                                     {

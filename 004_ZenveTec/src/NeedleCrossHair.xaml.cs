@@ -13,7 +13,7 @@ namespace ZenveTec
     public partial class NeedleCrossHair : Element
     {
         public NeedleCrossHair(NeedleElement parent)
-            : base(ElementType.CrossHair)
+            : base(ElementType.NeedleCrossHair)
         {
             // Holds its parent needle through a WeakReference; key handling casts Target and
             // assumes the needle is still alive.

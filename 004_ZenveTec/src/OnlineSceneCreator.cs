@@ -140,7 +140,7 @@ namespace ZenveTec
 
                 // Sets canChannelsAreCorrect false on the first signal from another source. The
                 // break stops after one.
-                foreach (CanSignal signal in canSettings.Signals.Where((CanSignal c) => { return !string.Equals(c.SignalSource, "VehicleDatabase->AiM->ECU Bridge"); }))
+                foreach (Settings.CanSignal signal in canSettings.Signals.Where((Settings.CanSignal c) => { return !string.Equals(c.SignalSource, "VehicleDatabase->AiM->ECU Bridge"); }))
                 {
                     canChannelsAreCorrect = false;
                     error.Append("Only signals from AiM ECU Bridge are allowed");
@@ -293,7 +293,7 @@ namespace ZenveTec
             bool foundGForce = false;
             // The parameter is cast only after the GPS source test, because && short-circuits. Any
             // GPS Combined element satisfies the check.
-            IEnumerable<Element> gBallElements = availableElements.Where((Element e) => { return e.Parameter.ParameterSource == ParameterSourceType.Gps && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.Combined; });
+            IEnumerable<Element> gBallElements = availableElements.Where((Element e) => { return e.Parameter.ParameterSource == ParameterSourceType.Gnss && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.ComboG; });
 
             foreach (Element element in gBallElements)
             {
@@ -305,8 +305,8 @@ namespace ZenveTec
             {
                 // The alternative is a G-ball outline whose X axis uses CombinedAccelY and whose Y
                 // axis uses CombinedAccelX. These elements must be GBallElement for the casts.
-                return e.ElementType == ElementType.GBallOutLine && (GpsParameterSourceType)((GBallElement)e).XAxis.Parameter.Parameter == GpsParameterSourceType.CombinedAccelY
-                && (GpsParameterSourceType)((GBallElement)e).YAxis.Parameter.Parameter == GpsParameterSourceType.CombinedAccelX;
+                return e.ElementType == ElementType.GBall && (GpsParameterSourceType)((GBallElement)e).XAxis.Parameter.Parameter == GpsParameterSourceType.LongitudinalAcceleration
+                && (GpsParameterSourceType)((GBallElement)e).YAxis.Parameter.Parameter == GpsParameterSourceType.LateralAcceleration;
             });
 
             foreach (Element element in gBallOutlineElements)
@@ -332,16 +332,10 @@ namespace ZenveTec
             bool errorsFound = false;
             List<ElementType> kilometersPerHourElements = new List<ElementType>();
             List<ElementType> milesPerHourElements = new List<ElementType>();
-            IEnumerable<Element> gpsSpeedElements = availableElements.Where((Element e) => { return e.Parameter.ParameterSource == ParameterSourceType.Gps && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.Speed; });
+            IEnumerable<Element> gpsSpeedElements = availableElements.Where((Element e) => { return e.Parameter.ParameterSource == ParameterSourceType.Gnss && (GpsParameterSourceType)e.Parameter.Parameter == GpsParameterSourceType.Speed; });
 
             foreach (Element element in gpsSpeedElements)
             {
-                // Odometers also use GPS speed but are neither counted nor accepted here.
-                if (element.ElementType == ElementType.Odometer)
-                {
-                    continue;
-                }
-
                 // Speed units other than km/h and mph are neither counted nor accepted.
                 if (element.Parameter.SpeedUnits == Racelogic.DataSource.SpeedUnit.Kilometer)
                 {
@@ -500,7 +494,7 @@ namespace ZenveTec
                         // can still associate the image after the error.
                         switch (element.Parameter.ParameterSource)
                         {
-                            case ParameterSourceType.Gps:
+                            case ParameterSourceType.Gnss:
                                 image.SaveName = "GPS " + element.Parameter.Parameter.ToString();
                                 onlineSceneElements.Add(image);
                                 isAssociatedWithParameter = true;
@@ -594,7 +588,7 @@ namespace ZenveTec
             bool foundMoreThanOnePiP = false;
             // The loop variable casts each element, so every Pip element must be a
             // PictureInPictureElement.
-            foreach (PictureInPictureElement pipElement in availableElements.Where((Element p) => { return p.ElementType == ElementType.Pip; }))
+            foreach (PictureInPictureElement pipElement in availableElements.Where((Element p) => { return p.ElementType == ElementType.PiP; }))
             {
                 // Every PiP element is accepted, including those that trigger the error.
                 onlineSceneElements.Add(pipElement);

@@ -28,7 +28,7 @@ namespace ZenveTec
 
             switch (element.Parameter.ParameterSource)
             {
-                case ParameterSourceType.GPS:
+                case ParameterSourceType.Gnss:
                     return element.Parameter.AvailableGpsParameterSource;
                 case ParameterSourceType.LapTiming:
                     return element.Parameter.AvailableLapTimingSource;

@@ -17,13 +17,13 @@ namespace ZenveTec
 
                 switch (source)
                 {
-                    case Settings.ParameterSourceType.CAN:
-                        // Only the Flex product shows the configured bus name for the first bus;
+                    case Settings.ParameterSourceType.Can:
+                        // Only HD1 shows the configured bus name for the first bus;
                         // every other product shows the localised enum name.
-                        return UserSettings.SelectedProduct != Settings.ProductType.VideoVBoxFlex ? source.LocalisedString() : ((Settings.CanSettings)Application.Current.Resources["CanSettings"]).BusName;
-                    case Settings.ParameterSourceType.CAN2:
+                        return UserSettings.SelectedProduct != Settings.ProductType.HD1 ? source.LocalisedString() : ((CanSettings)Application.Current.Resources["CanSettings"]).BusName;
+                    case Settings.ParameterSourceType.CanBus2:
                         // The second bus always shows its configured name, whatever the product.
-                        return ((Settings.CanSettings)Application.Current.Resources["CanSettings2"]).BusName;
+                        return ((CanSettings)Application.Current.Resources["CanSettings2"]).BusName;
                     default:
                         return source.LocalisedString();
                 }

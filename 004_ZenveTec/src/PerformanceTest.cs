@@ -248,9 +248,9 @@ namespace ZenveTec
             {
                 // The mid speed fills slot {5}; for example 0.0 mph - 30.0 mph - 60.0 mph, or 0.0
                 // mph - 60.0 mph when no mid speed is used.
-                return string.Format("{0} {1} -{5} {2} {3}{4}", this.StartSpeed.ToString("0.0"), this.speedUnits.LocalisedString(), this.endValue.ToString("0.0"), this.EndType == PerformanceTestEndType.Velocity ? this.speedUnits.LocalisedString() : this.DistanceUnits.LocalisedString(), this.UseOneFootRollout ? " " + Resources.UseOneFootRollOutAbbreviated : string.Empty, this.useMidSpeed ? $" {this.midSpeed.ToString("0.0")} {this.speedUnits.LocalisedString()} -" : string.Empty);
+                return string.Format("{0} {1} -{5} {2} {3}{4}", this.StartSpeed.ToString("0.0"), this.speedUnits.LocalisedString(), this.endValue.ToString("0.0"), this.EndType == PerformanceTestEndType.Speed ? this.speedUnits.LocalisedString() : this.DistanceUnits.LocalisedString(), this.UseOneFootRollout ? " " + Resources.UseOneFootRollOutAbbreviated : string.Empty, this.useMidSpeed ? $" {this.midSpeed.ToString("0.0")} {this.speedUnits.LocalisedString()} -" : string.Empty);
             }
-            else if (this.TestType == PerformanceTestType.Manual)
+            else if (this.TestType == PerformanceTestType.VMax)
             {
                 return this.TestType.LocalisedString() + " " + this.SpeedUnits.LocalisedString();
             }

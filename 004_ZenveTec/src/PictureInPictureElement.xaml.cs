@@ -22,7 +22,7 @@ namespace ZenveTec
     /// </summary>
     public partial class PictureInPictureElement : Element, IPictureInPicture, IUndo
     {
-        private VideoSettings VideoSettings { get; } = ((GeneralSettings)(Application.Current.Resources["GeneralSettings"] as GeneralSettings)).Video;
+        private VideoSettings VideoSettings { get; } = (VideoSettings)((GeneralSettings)(Application.Current.Resources["GeneralSettings"] as GeneralSettings)).Video;
 
         private bool canResize = true;
 
@@ -34,7 +34,7 @@ namespace ZenveTec
 
         private bool isCropping;
 
-        private VideoFormatType format = VideoFormatType._1080P;
+        private VideoFormatType format = VideoFormatType.Hd1920x1080;
 
         private ImageFlipOption? imageFlip;
 
@@ -51,19 +51,19 @@ namespace ZenveTec
         /// </summary>
         /// <param name="index">PiP Camera Index.</param>
         public PictureInPictureElement(int index)
-            : base(ElementType.PictureInPicture)
+            : base(ElementType.PiP)
         {
             this.Index = index;
             // Camera 1 takes its format and frame rate from the global settings; other cameras
             // start at 1080P with no frame rate.
-            this.format = index == 1 ? this.VideoSettings.Format : VideoFormatType._1080P;
+            this.format = index == 1 ? this.VideoSettings.Format : VideoFormatType.Hd1920x1080;
             this.framesPerSecond = index == 1 ? this.VideoSettings.FramesPerSecond : this.framesPerSecond;
             this.Pip = Application.Current.Resources["PictureInPictureProperties"] as PictureInPictureProperties;
             // A weak event manager is used so the shared properties object does not keep this
             // element alive.
             PropertyChangedEventManager.AddHandler(this.Pip, this.PictureInPictureElementPropertyChanged, string.Empty);
             this.SceneCanvas = Application.Current.Resources["SceneCanvas"] as SceneCanvas;
-            this.Parameter.ParameterSource = ParameterSourceType.Biased;
+            this.Parameter.ParameterSource = ParameterSourceType.None;
             this.IsBackgroundTransparent = true;
             this.CancelCrop = new RacelogicCommand(this.ExecuteCancelCrop, this.CanCancelCrop);
             this.CropPip = new RacelogicCommand(this.ExecuteCropPip, this.CanCropPip);
@@ -437,22 +437,22 @@ namespace ZenveTec
         {
             get
             {
-                // Full and CropNonProgMotion are always offered. CropHdtv is offered at every rate
+                // Wide and Narrow are always offered. Medium is offered at every rate
                 // except Sixty, and null counts as not Sixty.
-                List<FieldOfView> fovOptions = [ZenveTec.Settings.FieldOfView.Full, ZenveTec.Settings.FieldOfView.CropNonProgMotion];
+                List<FieldOfView> fovOptions = [ZenveTec.Settings.FieldOfView.Wide, ZenveTec.Settings.FieldOfView.Narrow];
 
                 if (this.FramesPerSecond != FramesPerSecondType.Sixty)
                 {
-                    fovOptions.Add(ZenveTec.Settings.FieldOfView.CropHdtv);
+                    fovOptions.Add(ZenveTec.Settings.FieldOfView.Medium);
                 }
 
                 // Reading this list also corrects the current field of view: a value no longer
-                // offered falls back to CropNonProgMotion.
+                // offered falls back to Narrow.
                 if (this.FieldOfView.HasValue)
                 {
                     if (!fovOptions.Contains(this.FieldOfView.Value))
                     {
-                        this.FieldOfView = ZenveTec.Settings.FieldOfView.CropNonProgMotion;
+                        this.FieldOfView = ZenveTec.Settings.FieldOfView.Narrow;
                     }
                 }
 
@@ -587,7 +587,7 @@ namespace ZenveTec
 
                 // The element cannot be moved in side-by-side mode or while cropping. The cursor
                 // is updated here as a side effect of reading this.
-                bool ret = this.Pip.CameraMode != CameraModeType.SideBySide && this.isCropping == false;
+                bool ret = this.Pip.CameraMode != CameraModeType.TwoCamera && this.isCropping == false;
                 this.Cursor = ret ? System.Windows.Input.Cursors.SizeAll : null;
                 return ret;
             }
@@ -685,13 +685,13 @@ namespace ZenveTec
                     case Key.Back:
                         var pip = (PictureInPictureProperties)Application.Current.Resources["PictureInPictureProperties"];
                         // Cameras cannot be removed in side-by-side mode. In other modes camera 1
-                        // can be removed only in dual camera mode, and camera 2 always.
-                        if (pip.CameraMode != CameraModeType.SideBySide)
+                        // can be removed only in floating camera mode, and camera 2 always.
+                        if (pip.CameraMode != CameraModeType.TwoCamera)
                         {
                             switch (this.Index)
                             {
                                 case 1:
-                                    if (pip.CameraMode == CameraModeType.DualCamera)
+                                    if (pip.CameraMode == CameraModeType.FloatingCamera)
                                     {
                                         (Application.Current.Resources["PictureInPictureProperties"] as PictureInPictureProperties).EnableCamera1 = false;
                                     }
@@ -980,7 +980,7 @@ namespace ZenveTec
                 drawingContext.DrawLine(outlinePen, bottomLeft.Value, bottomRight.Value);
             }
 
-            Helper.GetVerticalBorder(this, this.SceneCanvas.CanvasSize, this.Pip.BorderThickness, ref topLeft, ref topRight, ref bottomLeft, ref bottomRight, location);
+            Helper.GetVerticalBorder(this, this.SceneCanvas.CanvasSize, this.Pip.BorderThickness, out topLeft, out topRight, out bottomLeft, out bottomRight, location);
 
             if (topLeft.HasValue && topRight.HasValue)
             {
@@ -1051,7 +1051,7 @@ namespace ZenveTec
         {
             // The same rule as IsMoveable applies. On a change the element is deselected, so
             // selection adorners are rebuilt with the new resize ability.
-            var newValue = this.Pip.CameraMode != CameraModeType.SideBySide && !this.isCropping;
+            var newValue = this.Pip.CameraMode != CameraModeType.TwoCamera && !this.isCropping;
             if (newValue != this.canResize)
             {
                 this.canResize = newValue;
@@ -1132,7 +1132,7 @@ namespace ZenveTec
                         case 1:
                             if (this.Pip.EnableCamera1)
                             {
-                                if (this.Pip.CameraMode == CameraModeType.DualCamera)
+                                if (this.Pip.CameraMode == CameraModeType.FloatingCamera)
                                 {
                                     this.SceneCanvas.SelectedElement = this;
                                 }
@@ -1184,14 +1184,14 @@ namespace ZenveTec
 
                     break;
                 case nameof(this.Pip.Camera1Location):
-                    if (this.Pip.CameraMode == CameraModeType.SideBySide && this.Index == 1)
+                    if (this.Pip.CameraMode == CameraModeType.TwoCamera && this.Index == 1)
                     {
                         this.SetLocation(this.Pip.Camera1Location);
                     }
 
                     break;
                 case nameof(this.Pip.Camera2Location):
-                    if (this.Pip.CameraMode == CameraModeType.SideBySide && this.Index == 2)
+                    if (this.Pip.CameraMode == CameraModeType.TwoCamera && this.Index == 2)
                     {
                         this.SetLocation(this.Pip.Camera2Location);
                     }
@@ -1268,7 +1268,7 @@ namespace ZenveTec
         /// <param name="cameraLocation">Location base don <see cref="CameraLocationType"/>.</param>
         private void SetLocation(CameraLocationType cameraLocation)
         {
-            // The size is set before the position, because side-by-side and dual positions are
+            // The size is set before the position, because side-by-side and floating positions are
             // derived from the new Width and Height.
             var size = PictureInPictureDefaults.GetCameraSize(this.Index, this.Pip.CameraMode, this.SceneCanvas.CanvasSize);
             this.Width = size.Width;
@@ -1280,7 +1280,7 @@ namespace ZenveTec
                     // Always at 0, 0.
                     this.SetLocation(new Point(0, 0));
                     break;
-                case CameraModeType.SideBySide:
+                case CameraModeType.TwoCamera:
                     switch (cameraLocation)
                     {
                         case CameraLocationType.TopLeft:
@@ -1301,7 +1301,7 @@ namespace ZenveTec
                     }
 
                     break;
-                case CameraModeType.DualCamera:
+                case CameraModeType.FloatingCamera:
                     if (this.Index == 1)
                     {
                         // Camera 1 on top left

@@ -25,7 +25,7 @@ namespace ZenveTec
             // The list is rebuilt from the scene canvas on every read, so it always reflects the
             // currently loaded elements and never holds its own copy.
             get => ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements
-                                                                              .Where(e => e.ElementType == ElementType.PictureInPicture)
+                                                                              .Where(e => e.ElementType == ElementType.PiP)
                                                                               .Select(e => (IPictureInPicture)e)
                                                                               .ToList();
             // Assignments are ignored because the getter always derives the list from the scene
@@ -48,15 +48,15 @@ namespace ZenveTec
         /// </summary>
         internal void Reset()
         {
-            // Restores the default picture-in-picture settings: single camera mode, only camera 1
-            // enabled, camera 1 on the left and camera 2 on the right.
+            // Restores the default picture-in-picture settings: picture-in-picture mode, only camera 1
+            // enabled, camera 1 top left and camera 2 top right.
             BorderColour = DefaultBorderColour;
             BorderThickness = 1;
-            CameraMode = CameraModeType.Single;
+            CameraMode = CameraModeType.PictureInPicture;
             EnableCamera1 = true;
             EnableCamera2 = false;
-            Camera1Location = CameraLocationType.Left;
-            Camera2Location = CameraLocationType.Right;
+            Camera1Location = CameraLocationType.TopLeft;
+            Camera2Location = CameraLocationType.TopRight;
 
             ((ViewProperties)Application.Current.Resources["ViewProperties"]).PropertyChanged += ViewPropertiesPropertyChanged;
             // Cleared last, so the default values assigned above do not count as user changes.

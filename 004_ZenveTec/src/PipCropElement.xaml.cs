@@ -75,7 +75,7 @@ namespace ZenveTec
         /// </summary>
         /// <param name="parent"><see cref="PictureInPictureElement"/> of this instance</param>
         public PipCropElement(PictureInPictureElement parent)
-            : base(ElementType.CropPip)
+            : base(ElementType.PiPCrop)
         {
             // The parent is held by a weak reference, so the crop element does not keep the
             // picture-in-picture element alive.

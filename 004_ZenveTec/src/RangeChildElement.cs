@@ -30,7 +30,7 @@ namespace ZenveTec
         private bool CanSetImage(object param)
         {
             // The command can run only while this range shows a picture.
-            return displayType == RangeDisplayType.Picture;
+            return displayType == RangeDisplayType.Image;
         }
 
         /// <summary>
@@ -146,9 +146,9 @@ namespace ZenveTec
             Location = new Point(range.Location.X, range.Location.Y);
             Size = new Size(range.Size.Width, range.Size.Height);
             // A carousel child always shows a picture, whatever the source range used.
-            displayType = IsCarousel ? RangeDisplayType.Picture : range.displayType;
+            displayType = IsCarousel ? RangeDisplayType.Image : range.displayType;
 
-            if (displayType == RangeDisplayType.Picture)
+            if (displayType == RangeDisplayType.Image)
             {
                 // OriginalSize is taken from the image file only when that file exists and its
                 // size can be read. Otherwise it falls back to Size.
@@ -186,12 +186,12 @@ namespace ZenveTec
 
             if (IsCarousel)
             {
-                displayType = RangeDisplayType.Picture;
+                displayType = RangeDisplayType.Image;
             }
 
             // The && operators bind tighter than ||. A default range always prompts for an image.
             // Any other child prompts only when it shows a picture and has a parent.
-            if (displayType == RangeDisplayType.Picture && !isDefaultRange && parent != null || isDefaultRange)
+            if (displayType == RangeDisplayType.Image && !isDefaultRange && parent != null || isDefaultRange)
             {
                 SetBackgroundImage.Execute(backgroundImage);
             }
@@ -245,7 +245,7 @@ namespace ZenveTec
         public RangeDisplayType DisplayType
         {
             // A carousel always reports Picture, whatever is stored.
-            get => IsCarousel ? RangeDisplayType.Picture : displayType;
+            get => IsCarousel ? RangeDisplayType.Image : displayType;
             set
             {
                 if (!IsCarousel)
@@ -255,7 +255,7 @@ namespace ZenveTec
                         displayType = value;
                         DefaultDisplayType = value;
                         RaisePropertyChanged(@"DisplayType");
-                        if (value == RangeDisplayType.Picture) // Picture
+                        if (value == RangeDisplayType.Image) // Picture
                         {
                             // Switching to Picture prompts for an image when none exists.
                             // Otherwise the size is taken from the existing image.
@@ -367,7 +367,7 @@ namespace ZenveTec
                 // The range errors come first, followed by any content error.
                 var error = new System.Text.StringBuilder(Range.ErrorString);
 
-                if (displayType == RangeDisplayType.Picture)
+                if (displayType == RangeDisplayType.Image)
                 {
                     if (!File.Exists(BackgroundImage))
                     {

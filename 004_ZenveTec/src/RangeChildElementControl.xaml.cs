@@ -21,7 +21,7 @@ namespace ZenveTec
         /// Determines whether this instance [can select background image].
         /// </summary>
         /// <value><c>true</c> if this instance [can select background image]; otherwise, <c>false</c>.</value>
-        protected override bool CanSelectBackgroundImage => ((RangeElement)ParentElement.Target).SelectedRange.DisplayType == RangeDisplayType.Picture;
+        protected override bool CanSelectBackgroundImage => ((RangeElement)ParentElement.Target).SelectedRange.DisplayType == RangeDisplayType.Image;
 
         /// <summary>
         /// Gets a value indicating whether this instance can resize.
@@ -66,7 +66,7 @@ namespace ZenveTec
         {
             ParentElement = new WeakReference(parent);
             // Resizing is allowed only while the selected range exists and shows a picture.
-            _canResize = ((RangeElement)ParentElement.Target).SelectedRange != null && ((RangeElement)ParentElement.Target).SelectedRange.DisplayType == RangeDisplayType.Picture;
+            _canResize = ((RangeElement)ParentElement.Target).SelectedRange != null && ((RangeElement)ParentElement.Target).SelectedRange.DisplayType == RangeDisplayType.Image;
             InitializeComponent();
         }
 

@@ -139,11 +139,11 @@ namespace ZenveTec
 
             // Picture-in-picture always keeps proportions; other elements do so only when not a
             // parent, unless set again below.
-            bool maintainAspectRatio = element.ElementType == ElementType.PictureInPicture || (!element.IsParentElement && element.MaintainAspectRatio);
+            bool maintainAspectRatio = element.ElementType == ElementType.PiP || (!element.IsParentElement && element.MaintainAspectRatio);
 
             if (!double.IsNaN(element.MaximumSize.Width) || !double.IsNaN(element.MaximumSize.Height))
             {
-                if (element.ElementType == ElementType.PictureInPicture)
+                if (element.ElementType == ElementType.PiP)
                 {
                     // If either maximum is set, picture-in-picture is capped at 1280 by 720
                     // instead of its own maximum.
@@ -227,7 +227,7 @@ namespace ZenveTec
                 }
             }
 
-            if (element.ElementType == ElementType.PictureInPicture)
+            if (element.ElementType == ElementType.PiP)
             {
                 // THe Video renderer only accepts size aligned to the 16 element math
                 newWidth = newWidth - (newWidth % 16);
@@ -329,24 +329,8 @@ namespace ZenveTec
             cornerThumb.PreviewMouseLeftButtonDown += CornerThumb_PreviewMouseLeftButtonDown;
             cornerThumb.PreviewMouseLeftButtonUp += CornerThumb_PreviewMouseLeftButtonUp;
 
-            if (elementType == ElementType.Watermark)
-            {
-                var visualBrush = new VisualBrush();
-                var resizeImage = new System.Windows.Controls.Image()
-                {
-                    Source = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/VBOXVideo;component/Images/resize.png", UriKind.RelativeOrAbsolute))
-                };
-                visualBrush.Visual = resizeImage;
-                cornerThumb.Background = visualBrush;
-                cornerThumb.Height = cornerThumb.Width = 30;
-            }
-            else
-            {
-                // Scale elements get a 5 unit thumb, others 10; watermarks use a 30 unit image
-                // above.
-                cornerThumb.Height = cornerThumb.Width = (elementType == ElementType.Scale) ? 5 : 10;
-                cornerThumb.Background = (SolidColorBrush)Application.Current.Resources["ImagesMainColourBrush"];
-            }
+            cornerThumb.Height = cornerThumb.Width = 10;
+            cornerThumb.Background = (SolidColorBrush)Application.Current.Resources["ImagesMainColourBrush"];
 
             VisualChildren.Add(cornerThumb);
         }
@@ -428,7 +412,7 @@ namespace ZenveTec
             EnforceSize(adornedElement);
 
             var adornerElement = AdornedElement as Element;
-            if (adornerElement.ElementType == ElementType.Lines)
+            if (adornerElement.ElementType == ElementType.Shape)
             {
                 var desiredHeight = Math.Max((int)cornerThumb.DesiredSize.Width, ((ShapeElement)AdornedElement).LineThickness);
                 var desidedWidth = Math.Max((int)cornerThumb.DesiredSize.Height, ((ShapeElement)AdornedElement).LineThickness);

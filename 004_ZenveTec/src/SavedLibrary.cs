@@ -43,18 +43,18 @@ namespace ZenveTec
             if (!(bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
             {
                 carousel = new LibraryElement(ElementType.Carousel);
-                displayRange = new LibraryElement(ElementType.DisplayRange);
+                displayRange = new LibraryElement(ElementType.Range);
                 gauge = new LibraryElement(ElementType.Gauge);
-                gPlot = new LibraryElement(ElementType.GPlot);
+                gPlot = new LibraryElement(ElementType.GBall);
                 graph = new LibraryElement(ElementType.Graph);
                 group = new LibraryElement(ElementType.Group);
                 image = new LibraryElement(ElementType.Image);
-                multiBar = new LibraryElement(ElementType.MultiBar);
+                multiBar = new LibraryElement(ElementType.Bar);
                 scene = new LibraryElement(ElementType.Scene);
                 shape = new LibraryElement(ElementType.Shape);
                 text = new LibraryElement(ElementType.Text);
                 track = new LibraryElement(ElementType.Track);
-                pictureInPicture = new LibraryElement(ElementType.PictureInPicture);
+                pictureInPicture = new LibraryElement(ElementType.PiP);
                 colourBlock = new LibraryElement(ElementType.ColourBlock);
 
                 // The command receives a KeyValuePair of file path and preview image, as the
@@ -125,13 +125,13 @@ namespace ZenveTec
         {
             return elementType switch
             {
-                ElementType.MultiBar => MultiBar,
+                ElementType.Bar => MultiBar,
                 ElementType.Gauge => Gauge,
-                ElementType.GPlot => GPlot,
+                ElementType.GBall => GPlot,
                 ElementType.Graph => Graph,
                 ElementType.Group => Group,
                 ElementType.Image => Image,
-                ElementType.DisplayRange => DisplayRange,
+                ElementType.Range => DisplayRange,
                 ElementType.Scene => Scene,
                 ElementType.ColourBlock => ColourBlock,
                 ElementType.Carousel => Carousel,

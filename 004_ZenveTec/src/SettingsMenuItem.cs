@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using Racelogic.WPF.Utilities;
 using ZenveTec.Settings;
 
 namespace ZenveTec
@@ -84,6 +85,9 @@ namespace ZenveTec
             }
         }
 
+        // The manager is a resource of the language panel, so the generated code has no field for it.
+        private LocalizationManager LocalizationManager => (LocalizationManager)LanguageComboBox.FindResource(nameof(LocalizationManager));
+
         internal void SetInitialLanguage()
         {
             // Replacing the list resets the combo box items, so the saved culture has to be
@@ -153,9 +157,9 @@ namespace ZenveTec
             {
                 switch (productType)
                 {
-                    case ProductType.ZenveTec2:
+                    case ProductType.HD2:
                         return (BitmapFrame.Create(new Uri("pack://application:,,,/VBOXVideo;component/Images/HD2.png")));
-                    case ProductType.ZenveTec:
+                    case ProductType.HD1:
                         return (BitmapFrame.Create(new Uri("pack://application:,,,/VBOXVideo;component/Images/HD1.png")));
                 }
             }

@@ -31,7 +31,7 @@ namespace ZenveTec
             if ((bool) values[2])
             {
               int num = readOnlyCollection.IndexOf(splitPoint) + 1;
-              str = string.Format("{0} {1} ( {2}, {3} )", (object) Racelogic.DataSource.Resources.SplitType_StartFinish, (object) num, (object) splitPoint.LatitudeMinutes, (object) splitPoint.LongitudeMinutes);
+              str = string.Format("{0} {1} ( {2}, {3} )", (object) Properties.Resources.SplitType_StartFinish, (object) num, (object) splitPoint.LatitudeMinutes, (object) splitPoint.LongitudeMinutes);
             }
             else
               str = splitPoint.Description;

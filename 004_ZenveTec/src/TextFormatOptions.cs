@@ -88,14 +88,14 @@ namespace ZenveTec
             {
                 switch (Parameter.ParameterSource)
                 {
-                    case ParameterSourceType.CAN1:
-                    case ParameterSourceType.CAN2:
+                    case ParameterSourceType.Can:
+                    case ParameterSourceType.CanBus2:
                         return canAlwaysSigned;
                     case ParameterSourceType.MathsChannel:
                         return mathsChannelAlwaysSigned;
                     case ParameterSourceType.PerformanceTest:
                         return performanceTestAlwaysSigned;
-                    case ParameterSourceType.HDLiteInc:
+                    case ParameterSourceType.HdLite:
                         return hdLiteAlwaysSigned;
                     default:
                         return alwaysSigned;
@@ -109,8 +109,8 @@ namespace ZenveTec
                 {
                     switch (Parameter.ParameterSource)
                     {
-                        case ParameterSourceType.CAN1:
-                        case ParameterSourceType.CAN2:
+                        case ParameterSourceType.Can:
+                        case ParameterSourceType.CanBus2:
                             canAlwaysSigned = value;
                             // Writing the static default too means new elements created later
                             // start with the user's last choice for this group.
@@ -124,7 +124,7 @@ namespace ZenveTec
                             performanceTestAlwaysSigned = value;
                             DefaultPerformanceTestAlwaysSigned = value;
                             break;
-                        case ParameterSourceType.HDLiteInc:
+                        case ParameterSourceType.HdLite:
                             hdLiteAlwaysSigned = value;
                             DefaultHdLiteAlwaysSigned = value;
                             break;
@@ -171,10 +171,10 @@ namespace ZenveTec
             {
                 switch (Parameter.ParameterSource)
                 {
-                    case ParameterSourceType.CAN1:
-                    case ParameterSourceType.CAN2:
+                    case ParameterSourceType.Can:
+                    case ParameterSourceType.CanBus2:
                         return canDecimalPlaces;
-                    case ParameterSourceType.HDLiteInc:
+                    case ParameterSourceType.HdLite:
                         return hdLiteDecimalPlaces;
                     case ParameterSourceType.MathsChannel:
                         return mathsChannelDecimalPlaces;
@@ -191,12 +191,12 @@ namespace ZenveTec
                 {
                     switch (Parameter.ParameterSource)
                     {
-                        case ParameterSourceType.CAN1:
-                        case ParameterSourceType.CAN2:
+                        case ParameterSourceType.Can:
+                        case ParameterSourceType.CanBus2:
                             canDecimalPlaces = value;
                             DefaultCanDecimalPlaces = value;
                             break;
-                        case ParameterSourceType.HDLiteInc:
+                        case ParameterSourceType.HdLite:
                             hdLiteDecimalPlaces = value;
                             DefaultHdLiteDecimalPlaces = value;
                             break;
@@ -251,10 +251,10 @@ namespace ZenveTec
             {
                 switch (Parameter.ParameterSource)
                 {
-                    case ParameterSourceType.CAN1:
-                    case ParameterSourceType.CAN2:
+                    case ParameterSourceType.Can:
+                    case ParameterSourceType.CanBus2:
                         return canIntegerPlaces;
-                    case ParameterSourceType.HDLiteInc:
+                    case ParameterSourceType.HdLite:
                         return hdLiteIntegerPlaces;
                     case ParameterSourceType.LapTiming:
                         return lapTimingIntegerPlaces;
@@ -265,9 +265,9 @@ namespace ZenveTec
                         // checking for null.
                         if (Parameter.Parameter is not null)
                         {
-                            // Version uses its own width (default 3) and every other system value
+                            // FreeSpacePercent uses its own width (default 3) and every other system value
                             // uses the Kb width (default 7).
-                            return (SystemInformationParameterSourceType)Parameter.Parameter == SystemInformationParameterSourceType.Version ?         
+                            return (SystemInformationParameterSourceType)Parameter.Parameter == SystemInformationParameterSourceType.FreeSpacePercent ?         
                                 systemInfoIntegerPlaces : 
                                 systemInfoKbIntegerPlaces;
                         }
@@ -286,12 +286,12 @@ namespace ZenveTec
                 {
                     switch (Parameter.ParameterSource)
                     {
-                        case ParameterSourceType.CAN1:
-                        case ParameterSourceType.CAN2:
+                        case ParameterSourceType.Can:
+                        case ParameterSourceType.CanBus2:
                             canIntegerPlaces = value;
                             DefaultCanIntegerPlaces = value;
                             break;
-                        case ParameterSourceType.HDLiteInc:
+                        case ParameterSourceType.HdLite:
                             hdLiteIntegerPlaces = value;
                             DefaultHdLiteIntegerPlaces = value;
                             break;
@@ -306,7 +306,7 @@ namespace ZenveTec
                         case ParameterSourceType.SystemInformation:
                             // Casting a null Parameter here throws, which differs from the
                             // getter's null check.
-                            if ((SystemInformationParameterSourceType)Parameter.Parameter == SystemInformationParameterSourceType.Version)
+                            if ((SystemInformationParameterSourceType)Parameter.Parameter == SystemInformationParameterSourceType.FreeSpacePercent)
                             {
                                 systemInfoIntegerPlaces = value;                             
                                 DefaultSystemInfoIntegerPlaces = value;
@@ -487,7 +487,7 @@ namespace ZenveTec
         private static int DefaultDecimalPlaces = 2;
         private static int DefaultIntegerPlaces = 1;
         private static int DefaultLapTimingIntegerPlaces = 3;
-        private static LatLongFormatType DefaultLatLongFormat = LatLongFormatType.DegreesMinutesSeconds;
+        private static LatLongFormatType DefaultLatLongFormat = LatLongFormatType.DegMinSec;
         private static bool DefaultMathsChannelAlwaysSigned = true;
         private static int DefaultMathsChannelDecimalPlaces = 5;
         private static int DefaultMathsChannelIntegerPlaces = 3;

@@ -175,7 +175,7 @@ namespace ZenveTec
             }
 
             this.IsBackgroundTransparent = true;
-            this.Parameter.ParameterSource = ParameterSourceType.Driver;
+            this.Parameter.ParameterSource = ParameterSourceType.None;
 
             this.LoadUserTrack = new Racelogic.Core.Win.RacelogicCommand(this.ExecuteLoadUserTrack, this.CanLoadUserTrack);
 
@@ -418,10 +418,10 @@ namespace ZenveTec
                 // other case the circuit message is returned, whatever the state.
                 if (this.userDefinedPositionImage && !File.Exists(this.PositionIndicatorImage))
                 {
-                    return Resources.PositionIndicatorNotSet;
+                    return Properties.Resources.PositionIndicatorNotSet;
                 }
 
-                return Resources.CircuitInformationNotSet;
+                return Properties.Resources.CircuitInformationNotSet;
             }
         }
 
@@ -693,7 +693,7 @@ namespace ZenveTec
 
                             if (width > maxSize.Width || height > maxSize.Height)
                             {
-                                ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, string.Format(Resources.ImageExceedsMaximumSizeResizingToFit, maxSize.Width, maxSize.Height) ?? "");
+                                ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, string.Format(Properties.Resources.ImageExceedsMaximumSizeResizingToFit, maxSize.Width, maxSize.Height) ?? "");
                             }
 
                             this.positionIndicatorImage = value;
@@ -702,7 +702,7 @@ namespace ZenveTec
                         {
                             // On a read failure the stored path is kept as it was, but change
                             // notifications still fire below.
-                            ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, Resources.ErrorOccuredReadingFile + Environment.NewLine + Resources.UnableToSetAsMarkerImage);
+                            ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, Properties.Resources.ErrorOccuredReadingFile + Environment.NewLine + Properties.Resources.UnableToSetAsMarkerImage);
 
                         }
                     }
@@ -729,7 +729,7 @@ namespace ZenveTec
 
                 if (!this.UserDefinedPositionImage || string.IsNullOrEmpty(this.PositionIndicatorImage))
                 {
-                    Helper.GetImageSize((((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.HD1080P60 ? new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png") : new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 720.png")), out width, out height);
+                    Helper.GetImageSize((((GeneralSettings)Application.Current.Resources["GeneralSettings"]).Video.Format == VideoFormatType.Hd1920x1080 ? new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 1080.png") : new Uri("pack://application:,,,/VBOXVideo;component/Images/Red Dot 720.png")), out width, out height);
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace ZenveTec
                             // Cancelling the picker turns the option back off through this same
                             // setter. That inner call does nothing, because
                             // UserDefinedPositionImage is already false.
-                            if (Element.LoadBackgroundImage(Resources.SelectPositionIndicatorImage, out fileName))
+                            if (Element.LoadBackgroundImage(Properties.Resources.SelectPositionIndicatorImage, out fileName))
                             {
                                 this.PositionIndicatorImage = fileName;
                             }
@@ -1083,7 +1083,7 @@ namespace ZenveTec
 
         private void Initialise(Point location, Color? positionColour, string image)
         {
-            this.LoadDefaultProperties(location);
+            this.LoadDefaultProperties(location, null, true, string.Empty, null, null);
 
             this.IsInitialising = true;
 
@@ -1199,7 +1199,7 @@ namespace ZenveTec
         {
             OpenFileDialog openFileDialog = new OpenFileDialog()
             {
-                Filter = Resources.CircuitFilesFilter
+                Filter = Properties.Resources.CircuitFilesFilter
             };
 
             // Cancelling the dialog turns user track mode back off, which redisplays the database
@@ -1234,7 +1234,7 @@ namespace ZenveTec
             {
                 string fileName;
 
-                if (Element.LoadBackgroundImage(Resources.SelectPositionIndicatorImage, out fileName))
+                if (Element.LoadBackgroundImage(Properties.Resources.SelectPositionIndicatorImage, out fileName))
                 {
                     this.PositionIndicatorImage = fileName;
                 }
@@ -1953,7 +1953,7 @@ namespace ZenveTec
                         brush = Brushes.Red;
                         break;
 
-                    case SplitType.Split:
+                    case SplitType.SplitTime:
                         brush = Brushes.Blue;
                         break;
 

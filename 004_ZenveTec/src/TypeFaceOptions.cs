@@ -67,9 +67,9 @@ public class TypeFaceOptions : Settings.TypeFaceOptions
 
   public override bool IsItalic
   {
-    // Italic is reported only for Custom sources, while the stored flag is kept for when the
-    // source becomes Custom again.
-    get => base.IsItalic && ((ParameterProperties) this.Parameter.Target).ParameterSource == Settings.ParameterSourceType.Custom;
+    // Italic is reported only for labels (no source), while the stored flag is kept for when the
+    // source becomes None again.
+    get => base.IsItalic && ((ParameterProperties) this.Parameter.Target).ParameterSource == Settings.ParameterSourceType.None;
     set
     {
       if (value != base.IsItalic)
@@ -83,9 +83,9 @@ public class TypeFaceOptions : Settings.TypeFaceOptions
 
   public override bool IsMonospaced
   {
-    // Monospaced for any non-Custom source, and for a Custom source only when it has no label
+    // Monospaced for any data source, and for a label only when it has no label
     // text.
-    get => ((ParameterProperties) this.Parameter.Target).ParameterSource != Settings.ParameterSourceType.Custom || string.IsNullOrWhiteSpace(this.LabelText);
+    get => ((ParameterProperties) this.Parameter.Target).ParameterSource != Settings.ParameterSourceType.None || string.IsNullOrWhiteSpace(this.LabelText);
   }
 
   public override int Size

@@ -66,7 +66,7 @@ namespace ZenveTec
 
                 string undoFile = Path.Combine(folder, $"VBoxVideo_{this.Files.Count}.tmp");
                 TripleDESEncryption tripleDESEncryption = new();
-                tripleDESEncryption.Encrypt(VVBHD.SaveSnapShot(), undoFile, UserSettings.SelectedProduct == Settings.ProductType.Race ? TripleDESEncryption.UnitType.Race : TripleDESEncryption.UnitType.Pro);
+                tripleDESEncryption.Encrypt(VVBHD.SaveSnapShot(), undoFile, UserSettings.SelectedProduct == Settings.ProductType.HD1 ? TripleDESEncryption.UnitType.Race : TripleDESEncryption.UnitType.Pro);
                 this.Files.Add(undoFile);
                 ++this.Index;
             }
@@ -235,7 +235,7 @@ namespace ZenveTec
                 {
                     using MemoryStream decryptedStructuredStream = new();
                     TripleDESEncryption tripleDESEncryption = new();
-                    tripleDESEncryption.Decrypt(fileName, decryptedStructuredStream, UserSettings.SelectedProduct == Settings.ProductType.Race ? TripleDESEncryption.UnitType.Race : TripleDESEncryption.UnitType.Pro);
+                    tripleDESEncryption.Decrypt(fileName, decryptedStructuredStream, UserSettings.SelectedProduct == Settings.ProductType.HD1 ? TripleDESEncryption.UnitType.Race : TripleDESEncryption.UnitType.Pro);
                     decryptedStructuredStream.Position = 0;
 
                     int fileSize = 0;

@@ -107,7 +107,7 @@ namespace ZenveTec
 
             TrackElement track;
             SceneCanvas sceneCanvas = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
-            track = (TrackElement)sceneCanvas.AvailableElements.FirstOrDefault((Element elm) => { return elm.ElementType == ElementType.MapAndTrack; });
+            track = (TrackElement)sceneCanvas.AvailableElements.FirstOrDefault((Element elm) => { return elm.ElementType == ElementType.Track; });
             country = track?.Country;
             circuit = track?.Circuit;
 
@@ -202,7 +202,7 @@ namespace ZenveTec
 
                 if (wasManualCheck)
                 {
-                    Application.Current.Dispatcher.Invoke(() => ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, (Helper.CheckForInternetConnection() ? ZenveTec.Properties.NotTranslated.ApplicationIsUpToDate : ZenveTec.Properties.NotTranslated.UnableToConnectToInternet + Environment.NewLine + ZenveTec.Properties.NotTranslated.PleaseCheckYourConnection), ZenveTec.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information));
+                    Application.Current.Dispatcher.Invoke(() => ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, (System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? ZenveTec.Properties.NotTranslated.ApplicationIsUpToDate : ZenveTec.Properties.NotTranslated.UnableToConnectToInternet + Environment.NewLine + ZenveTec.Properties.NotTranslated.PleaseCheckYourConnection), ZenveTec.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information));
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace ZenveTec
                 return null;
             }
             // Only intermediate splits are listed; the finish line is left out
-            return splits.Where(s => s.Type == SplitType.Split).ToList();
+            return splits.Where(s => s.Type == SplitType.SplitTime).ToList();
         }
 
         /// <summary>

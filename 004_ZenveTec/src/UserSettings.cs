@@ -584,7 +584,7 @@ internal class UserSettingsData
     public bool SnapToGrid { get; set; }
     public SceneLeftMouseButtonActionType SceneLeftMouseButtonAction { get; set; }
     public SceneMouseWheelActionType SceneMouseWheelAction { get; set; }
-    public ProductType SelectedProduct { get; set; } = ProductType.ZenveTec1;
+    public ProductType SelectedProduct { get; set; } = ProductType.HD1;
     public bool ShowProductSelectionOnStartup { get; set; } = true;
     public bool ShowTransparentElements { get; set; }
     public bool CallUpgrade { get; set; } = true;

@@ -331,7 +331,7 @@ namespace ZenveTec
 				case (ParameterSourceType.Can):
 				case (ParameterSourceType.CanBus2):
 				{
-					// The ZenveTec2 addresses CAN channels by name only. Other products need
+					// HD1 addresses CAN channels by name only. Other products need
 					// the channel's index among the VCI bins.
 					if (UserSettings.SelectedProduct == ProductType.HD1)
 					{

@@ -23,14 +23,14 @@ namespace ZenveTec
         public override void IsOkToSave(IBluetoothSettings bluetooth, SerialSettings serial, bool obdSignalsInUse, CanBaudRateType baudRate, bool isCanAcknowledgeChecked, bool isCanTerminationChecked, ref bool result, ref StringBuilder error)
         {
             StringBuilder localError = new StringBuilder();
-            if (VBoxSource == VboxSourceType.CAN_FIA)
+            if (VBoxSource == VboxSourceType.Fia)
             {
                 // FIA CAN requires a 1M CAN baud rate.
                 if (baudRate != CanBaudRateType.BAUD_1M)
                 {
-                    localError.AppendLine(VBoxSource == VboxSourceType.CAN_FIA ? string.Format(NotTranslated.FiaBaudRateRequired, CanBaudRateType.BAUD_1M.LocalisedString()) : string.Format(NotTranslated.VBoxCanBaudRateRequired, CanBaudRateType.BAUD_1M.LocalisedString()));
+                    localError.AppendLine(VBoxSource == VboxSourceType.Fia ? string.Format(NotTranslated.FiaBaudRateRequired, CanBaudRateType.BAUD_1M.LocalisedString()) : string.Format(NotTranslated.VBoxCanBaudRateRequired, CanBaudRateType.BAUD_1M.LocalisedString()));
                 }
-                if (VBoxSource == VboxSourceType.CAN_FIA)
+                if (VBoxSource == VboxSourceType.Fia)
                 {
                     if (bluetooth.IsButtonEnabled)
                     {
@@ -53,7 +53,7 @@ namespace ZenveTec
                 result = false;
                 // Headers are inserted at index 0 in reverse order, so the controller error line
                 // ends up first and the source line second.
-                localError.Insert(0, VBoxSource == VboxSourceType.CAN_FIA ? NotTranslated.UnableToSetFiaCanAsVBoxDataSource + Environment.NewLine : NotTranslated.UnableToSetVBoxCanAsVBoxDataSource + Environment.NewLine);
+                localError.Insert(0, VBoxSource == VboxSourceType.Fia ? NotTranslated.UnableToSetFiaCanAsVBoxDataSource + Environment.NewLine : NotTranslated.UnableToSetVBoxCanAsVBoxDataSource + Environment.NewLine);
                 localError.Insert(0, NotTranslated.VBoxControllerError + Environment.NewLine);
                 // A blank line separates this block from errors already added by other settings.
                 if (error.Length > 0)

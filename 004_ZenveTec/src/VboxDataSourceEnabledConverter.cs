@@ -31,7 +31,7 @@ namespace ZenveTec
 
                     // One signal with a source other than CAN or Bluetooth is enough to lock the
                     // source, so the loop stops at the first match.
-                    foreach (CanSignal signal in signals.Where(s => s.Source != CanOrBluetoothSourceType.CAN && s.Source != CanOrBluetoothSourceType.Bluetooth))
+                    foreach (CanSignal signal in signals.Where(s => s.Source != CanOrBluetoothSourceType.CanDatabase && s.Source != CanOrBluetoothSourceType.BluetoothObd))
                     {
                         enabled = false;
                         break;

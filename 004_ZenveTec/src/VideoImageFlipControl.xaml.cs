@@ -11,7 +11,7 @@ namespace ZenveTec;
 
 public partial class VideoImageFlipControl : UserControl
 {
-    public static VideoImageFlip[] HorizontalImageFlipValues { get; } = new[] { VideoImageFlip.Normal, VideoImageFlip.Reversed };
+    public static VideoImageFlip[] HorizontalImageFlipValues { get; } = new[] { VideoImageFlip.ZeroDegrees, VideoImageFlip.OneHundredAndEightyDegrees };
 
     public static readonly DependencyProperty CameraProperty =
         DependencyProperty.Register(nameof(Camera), typeof(IPictureInPicture), typeof(VideoImageFlipControl),
@@ -63,12 +63,12 @@ public partial class VideoImageFlipControl : UserControl
 
     private void UpdateFlipTransform(IPictureInPicture camera, bool animate)
     {
-        (VideoImageFlip flipHorizontal, VideoImageFlip flipVertical) = (camera.ImageFlip ?? ImageFlipOption.None).GetImageFlip();
+        (VideoImageFlip flipHorizontal, VideoImageFlip flipVertical) = (camera.ImageFlip ?? ImageFlipOption.Standard).GetImageFlip();
 
         // A scale of -1 mirrors the image about its centre, because the render transform origin is
         // 0.5,0.5; 1 leaves it unchanged.
-        double targetScaleX = flipHorizontal == VideoImageFlip.Reversed ? -1 : 1;
-        double targetScaleY = flipVertical == VideoImageFlip.Reversed ? -1 : 1;
+        double targetScaleX = flipHorizontal == VideoImageFlip.OneHundredAndEightyDegrees ? -1 : 1;
+        double targetScaleY = flipVertical == VideoImageFlip.OneHundredAndEightyDegrees ? -1 : 1;
 
         if (animate)
         {

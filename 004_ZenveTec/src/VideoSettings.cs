@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using System.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using ZenveTec.Properties;
@@ -10,7 +12,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
 {
     internal VideoSettings(bool isEditable, bool canChangeUpdateRate) : base(isEditable, canChangeUpdateRate)
     {
-        DefaultFramesPerSecond = FramesPerSecondType.Rate30;
+        DefaultFramesPerSecond = FramesPerSecondType.Thirty;
         WeakReferenceMessenger.Default.RegisterAll(this);
     }
 
@@ -32,7 +34,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
                     SceneCanvas scene = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
                     PictureInPictureProperties pictureInPictureProperties = (PictureInPictureProperties)Application.Current.Resources["PictureInPictureProperties"];
 
-                    if (scene.AvailableElements.Count > 0 && scene.AvailableElements[^1].ElementType != ElementType.Overlay
+                    if (scene.AvailableElements.Count > 0 && scene.AvailableElements[^1].ElementType != ElementType.PiP
                             || pictureInPictureProperties.EnableCamera2 || pictureInPictureProperties.CameraMode != CameraModeType.PictureInPicture)
                     {
                         // The dialog is shown on the main window's dispatcher so it can be raised
@@ -64,16 +66,16 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
                 {
                     SceneCanvas sceneCanvas = (SceneCanvas)Application.Current.Resources["SceneCanvas"];
 
-                    if (sceneCanvas.Camera1 is { } camera1)
+                    if (sceneCanvas.Camera1 is PictureInPictureElement camera1)
                     {
                         camera1.Format = value;
                     }
 
-                    if (sceneCanvas.Camera2 is { } camera2)
+                    if (sceneCanvas.Camera2 is PictureInPictureElement camera2)
                     {
                         // The second camera is always set to 1080p60 regardless of the chosen
                         // format.
-                        camera2.Format = VideoFormatType._1080P_60;
+                        camera2.Format = VideoFormatType.Hd1920x1080;
                     }
                 }
             }
@@ -85,7 +87,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
     /// </summary>
     public void Receive(ProductTypeChangedMessage message)
     {
-        DefaultFramesPerSecond = FramesPerSecondType.Rate30;
+        DefaultFramesPerSecond = FramesPerSecondType.Thirty;
         FramesPerSecond = null;
         RaisePropertyChanged(nameof(FramesPerSecond));
     }

@@ -71,7 +71,7 @@ namespace ZenveTec
 							var sceneCanvas = (SceneCanvas)System.Windows.Application.Current.Resources["SceneCanvas"];
 							// An unfinished crop on a picture-in-picture element is cancelled when
 							// leaving that view, so it is not left open in another view.
-							if (activeView == ViewType.PictureInPicture && sceneCanvas.SelectedElement != null && sceneCanvas.SelectedElement.ElementType == Settings.ElementType.PictureInPicture && ((PictureInPictureElement)sceneCanvas.SelectedElement).IsCropping)
+							if (activeView == ViewType.PictureInPicture && sceneCanvas.SelectedElement != null && sceneCanvas.SelectedElement.ElementType == Settings.ElementType.PiP && ((PictureInPictureElement)sceneCanvas.SelectedElement).IsCropping)
 							{
 								((PictureInPictureElement)sceneCanvas.SelectedElement).CancelCrop.Execute(null);
 							}
@@ -87,9 +87,9 @@ namespace ZenveTec
 									if (item.Parameter.Parameter != null)
 									{
 											var parameter = (SystemInformationParameterSourceType)item.Parameter.Parameter;
-											if (parameter == SystemInformationParameterSourceType.HasUnsavedData ||
-												 parameter == SystemInformationParameterSourceType.RecordingTime ||
-												 parameter == SystemInformationParameterSourceType.RecordingSize)
+											if (parameter == SystemInformationParameterSourceType.LoggingActiveFlag ||
+												 parameter == SystemInformationParameterSourceType.MediaAvailableFlag ||
+												 parameter == SystemInformationParameterSourceType.FreeSpaceBytes)
 											{
 												item.InvalidateVisual();
 											}
@@ -228,7 +228,7 @@ namespace ZenveTec
                 // from Fit goes to 100.
                 var vals = Enum.GetValues(typeof(ZoomLevelType))
                     .Cast<ZoomLevelType>()
-                    .Select(z => z == ZoomLevelType.Fit ? (z, sc.ZoomToFitScale) : (z, (int)z)).ToList();
+                    .Select(z => z == ZoomLevelType.FitToScreen ? (z, sc.ZoomToFitScale) : (z, (int)z)).ToList();
                 vals.Sort((a, b) => a.Item2.CompareTo(b.Item2));
                 // Throws when the current level is missing from the enum values.
                 var currentZoom = vals.First(z => z.Item1 == sc.ZoomLevel);
@@ -264,7 +264,7 @@ namespace ZenveTec
         /// </summary>
         private void BluetoothPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (string.Equals(e.PropertyName, nameof(BlueTooth.IsHeartRateMonitorEnabled)))
+            if (string.Equals(e.PropertyName, nameof(BluetoothSettings.IsHeartRateMonitorEnabled)))
             {
                 HeartRateMonitorEnabledChanged = true;
             }
@@ -368,13 +368,13 @@ namespace ZenveTec
                 {
                     cs.CanInputSource = getSourceTypeBefore;
                 }
-                if (UserSettings.SelectedProduct != ProductType.TDog)
+                if (UserSettings.SelectedProduct != ProductType.HD2)
                 {
                     // The index moves on only when nothing is removed, so consecutive OBD signals
                     // are all removed.
                     for (int i = 0; i < cs.Signals.Count;)
                     {
-                        if (cs.Signals[i].Source == CanOrBluetoothSourceType.Obd)
+                        if (cs.Signals[i].Source == CanOrBluetoothSourceType.BluetoothObd)
                         {
                             cs.Signals.RemoveAt(i);
                         }

@@ -36,7 +36,7 @@ namespace ZenveTec
             // min(0.5, 0.5)*100 = 50. The int cast truncates, so 0.499 becomes 49.
             sc.ZoomToFitScale = (int)(Math.Min(actualWidth / canvasSize.Width, actualHeight / canvasSize.Height) * 100d);
 
-            if (level != ZoomLevelType.ZoomToFit)
+            if (level != ZoomLevelType.FitToScreen)
             {
                 // Fixed zoom levels are stored as percentages in the enum value. For example, a
                 // value of 200 gives 2.0.

@@ -46,7 +46,7 @@ namespace ZenveTec
             {
                 // Any of clipboard content, undo or redo makes the menu worth showing; with none
                 // of them it stays hidden even when the field is true.
-                return this.contextMenuVisible && (this.SceneCanvas.ClipBoardElements.Count > 0 || this.Undo.CanRedo || this.Undo.CanUndo);
+                return this.contextMenuVisible && (this.SceneCanvas.ClipBoardElements.Count > 0 || Undo.CanRedo || Undo.CanUndo);
             }
 
             set
@@ -393,7 +393,7 @@ namespace ZenveTec
             switch (sceneCanvas.SceneLeftMouseButtonAction)
             {
                 case SceneLeftMouseButtonActionType.Select:
-                    sceneCanvas.CheckForTemporaryGroup();
+                    sceneCanvas.CheckForTemporaryGroup(null, null);
                     break;
                 case SceneLeftMouseButtonActionType.Scroll:
                     this.StartScrolling(sender, e);

@@ -26,9 +26,9 @@ namespace ZenveTec
 
         public void Receive(Settings.ProductTypeChangedMessage message)
         {
-            // Geofencing is allowed only for the RLAN product and only when the feature is
+            // Geofencing is allowed only for the HD2 product and only when the feature is
             // registered.
-            UpdateAllowGeoFencing(message.Value == ProductType.RLAN && RegisteredFunctions.IsRegistered(Racelogic.Permissions.RegisteredFunction.GeoFencing));
+            UpdateAllowGeoFencing(message.Value == ProductType.HD2 && RegisteredFunctions.IsRegistered(Racelogic.Permissions.RegisteredFunction.GeoFencing));
             this.Reset();
         }
 

@@ -4341,6 +4341,12 @@ namespace ZenveTec.Properties {
             }
         }
         
+        public static string SplitType_StartFinish {
+            get {
+                return ResourceManager.GetString("SplitType_StartFinish", resourceCulture);
+            }
+        }
+        
         public static string StartBit {
             get {
                 return ResourceManager.GetString("StartBit", resourceCulture);

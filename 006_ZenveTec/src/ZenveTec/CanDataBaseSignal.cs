@@ -5,6 +5,7 @@ using Racelogic.Utilities.Win;
 
 
 using ZenveTec.Settings;
+using ZenveTec.Settings.Properties;
 
 
 namespace ZenveTec
@@ -90,5 +91,17 @@ namespace ZenveTec
         /// Gets source type
         /// </summary>
         public CanOrBluetoothSourceType Source { get; private set; }
+
+        /// <summary>
+        /// A signal with a name, an identifier and a length; the fix-signal window accepts no less.
+        /// </summary>
+        public bool IsSignalValid => !string.IsNullOrWhiteSpace(Signal.Name) && Signal.Identifier != 0 && Signal.Length != 0;
+
+        public string NotValidError => IsSignalValid ? null : Hd2Resources.CanSignalError;
+
+        /// <summary>
+        /// A copy with a signal of its own, so edits to the copy leave this one unchanged.
+        /// </summary>
+        public CanDataBaseSignal Clone() => new CanDataBaseSignal((CanFullSignal)Signal.Clone(), Source, SourceFile, log) { MultiplexorSignal = MultiplexorSignal };
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the outside library's Racelogic.DataSource.SplitPoint (not served by any registry).
 // A lap-timing gate: its kind, name, position and a point just before it (which gives the crossing direction).
+using System;
+
 namespace Racelogic.DataSource
 {
     public class SplitPoint
@@ -36,6 +38,17 @@ namespace Racelogic.DataSource
         public LongitudeMinutes LongitudeMinutesMinus10 { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>
+        /// The same kind of gate at the same place, both points compared to the given number of decimal places.
+        /// </summary>
+        public bool Equals(SplitPoint other, int decimalPlaces)
+        {
+            bool Same(double a, double b) => Math.Round(a, decimalPlaces) == Math.Round(b, decimalPlaces);
+            return other != null && Type == other.Type &&
+                Same((double)LatitudeMinutes, (double)other.LatitudeMinutes) && Same((double)LongitudeMinutes, (double)other.LongitudeMinutes) &&
+                Same((double)LatitudeMinutesMinus10, (double)other.LatitudeMinutesMinus10) && Same((double)LongitudeMinutesMinus10, (double)other.LongitudeMinutesMinus10);
+        }
 
         public override string ToString()
         {
