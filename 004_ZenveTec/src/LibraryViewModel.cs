@@ -11,9 +11,11 @@ namespace ZenveTec
     using Racelogic.CanPackage;
     using Racelogic.Core;
     using Racelogic.FileRoutines;
+    using Racelogic.Utilities.Conversions;
     using Racelogic.WPF.Controls;
 
     using ZenveTec.Settings;
+    using ZenveTec.VideoCore;
 
     using Path = System.IO.Path;
 }
