@@ -334,11 +334,15 @@ namespace ZenveTec.Settings
                         }
                         return signal.Signal.Identifier;
                     }
+                    // The names Load.LoadHd1VciChannels reads: "None", "Standard" for a multiplexor,
+                    // and "M<value>,<value>" for a multiplexed signal.
                     string mplex()
                     {
-                        if (signal.Signal.MultiplexorType != Racelogic.DataSource.MultiplexorType.None)
-                            return $"{(int)signal.Signal.MultiplexorType},{signal.Signal.Multiplexor}";
-                        return $"{(int)signal.Signal.MultiplexorType}";
+                        if (signal.Signal.MultiplexorType == Racelogic.DataSource.MultiplexorType.Multiplexor)
+                            return "Standard";
+                        if (signal.Signal.MultiplexorType == Racelogic.DataSource.MultiplexorType.Multiplexed)
+                            return $"M{(int)signal.Signal.Multiplexor.GetValueOrDefault()},{signal.Signal.Multiplexor}";
+                        return "None";
                     }
 
                     writer.WriteStartElement("channel");
@@ -360,12 +364,7 @@ namespace ZenveTec.Settings
                         writer.WriteAttributeString("id", id().ToString());
                         writer.WriteAttributeString("dlc", $"{signal.Signal.DataLengthCode}");
                     }
-                    // Multiplexor signals have no mplex attribute; other signals give the type
-                    // number, followed by the multiplexor value when multiplexed.
-                    if (signal.Signal.MultiplexorType != Racelogic.DataSource.MultiplexorType.Multiplexor)
-                    {
-                        writer.WriteAttributeString("mplex", mplex());
-                    }
+                    writer.WriteAttributeString("mplex", mplex());
                     writer.WriteAttributeString("signal", Helper.GetSignalAttributesAsString(signal.Signal, ProductType.HD1));
                     
                     writer.WriteAttributeString("source", signal.SignalSource);

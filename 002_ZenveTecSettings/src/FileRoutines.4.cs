@@ -284,7 +284,7 @@ namespace ZenveTec.Settings
                 return enabled;
             }
 
-            private static List<ObdSignal> GetLoggedObdChannels(XElement value, XElement dataLogger, ObdSettings obdSettings)
+            internal static List<ObdSignal> GetLoggedObdChannels(XElement value, XElement dataLogger, ObdSettings obdSettings)
             {
                 byte pid;
                 var loggedObdChannels = new List<ObdSignal>();
@@ -294,7 +294,7 @@ namespace ZenveTec.Settings
                 // unchanged.
                 if(obdChildren != null && obdChildren.HasElements)
                 {
-                    XElement vbo = dataLogger.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, "vbo"));
+                    XElement vbo = dataLogger?.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, "vbo"));
 
                     foreach(XElement channel in obdChildren.Elements().Where(c => string.Equals(c.Name.LocalName, "channel")))
                     {

@@ -471,10 +471,11 @@ namespace ZenveTec.Settings
                                 }
                             }
 
-                            // Channel children are read after the attributes. A channel missing
-                            // gain or line_level resets that side to high sensitivity, 0 dB, mic
-                            // level, rather than keeping its previous values.
-                            foreach (var channel in element.Elements().Where(e => string.Equals(e.Name.LocalName, "channel")))
+                            // Channel children (output_channel, as Save writes them, or channel)
+                            // are read after the attributes. A channel missing gain or line_level
+                            // resets that side to high sensitivity, 0 dB, mic level, rather than
+                            // keeping its previous values.
+                            foreach (var channel in element.Elements().Where(e => string.Equals(e.Name.LocalName, "channel") || string.Equals(e.Name.LocalName, "output_channel")))
                             {
                                 LoadAudioChannel(channel, generalSettings.Audio);
                             }
@@ -549,7 +550,7 @@ namespace ZenveTec.Settings
             /// gain and line_level in the element does not matter. A missing or unknown id ("l" and
             /// "r" only) discards the whole channel.
             /// </summary>
-            private static void LoadAudioChannel(XElement channel, AudioSettings audioSettings)
+            internal static void LoadAudioChannel(XElement channel, AudioSettings audioSettings)
             {
                 bool lineLevel = false;
                 AlcSensitivityType alcSensitivity = AlcSensitivityType.high;
@@ -677,7 +678,7 @@ namespace ZenveTec.Settings
             /// <summary>
             /// Load the HDMI settings
             /// </summary>
-            private static void LoadHdmiSettings(XElement element, GeneralSettings gs)
+            internal static void LoadHdmiSettings(XElement element, GeneralSettings gs)
             {
                 // When the model has no HDMI settings object, the whole element is skipped and
                 // produces no warning.
@@ -699,9 +700,10 @@ namespace ZenveTec.Settings
 
                                 break;
                             case "audio":
-                                // Only the exact "off" disables HDMI audio. Any other value leaves
-                                // the current setting, so audio is never re-enabled from the file.
-                                if (string.Equals(attribute.Value, "off"))
+                                // Only the exact "off" (HD2) or "false" (HD1) disables HDMI audio.
+                                // Any other value leaves the current setting, so audio is never
+                                // re-enabled from the file.
+                                if (string.Equals(attribute.Value, "off") || string.Equals(attribute.Value, "false"))
                                 {
                                     gs.Hdmi.IsAudioEnabled = false;
                                 }
@@ -787,9 +789,8 @@ namespace ZenveTec.Settings
                         case "hdmi_mode":
                             LoadHdmiSettings(element, generalSettings);
                             break;
-                        // Audio is accepted but not applied here, so it produces no warning and
-                        // changes nothing.
                         case "audio":
+                            LoadHd1AudioSettings(element, generalSettings);
                             break;
                         default:
                             warnings.Add("unitcfg->recorder element not recognised - " + element.Name.LocalName);
@@ -798,7 +799,7 @@ namespace ZenveTec.Settings
                 }
             }
 
-            private static void LoadHd1AudioSettings(XElement audioElement, GeneralSettings gs)
+            internal static void LoadHd1AudioSettings(XElement audioElement, GeneralSettings gs)
             {
                 void LoadHd1AudioInputSettings(XElement input)
                 {

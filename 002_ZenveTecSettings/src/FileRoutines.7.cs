@@ -50,7 +50,9 @@ namespace ZenveTec.Settings
                         if (mirrorElement != null)
                         {
                             VideoImageFlip? flipVertical = LoadImageFlip(mirrorElement, "vertical");
-                            VideoImageFlip? flipHorizontal = LoadImageFlip(mirrorElement, "horizontal");
+                            // Save.SaveHd1CamSettings leaves horizontal out when vertical is ON (a
+                            // flip of both), so a missing horizontal takes the vertical value.
+                            VideoImageFlip? flipHorizontal = LoadImageFlip(mirrorElement, "horizontal") ?? flipVertical;
 
                             if (flipVertical.HasValue)
                             {
@@ -65,8 +67,6 @@ namespace ZenveTec.Settings
                                     return;
                                 }
 
-                                // Without a horizontal value, a non-Auto vertical value leaves
-                                // ImageFlip unchanged.
                                 if (flipHorizontal.HasValue)
                                 {
                                     // Searches every ImageFlipOption for one whose flip pair

@@ -25,9 +25,10 @@ public static partial class FileRoutines
                 switch (vbControllerSubElement.Name.LocalName)
                 {
                     case "logging":
-                        // A missing name attribute leaves the current logging mode untouched, and
-                        // so does a name that matches no case below.
-                        var modeName = vbControllerSubElement.Attributes().FirstOrDefault(x => x.Name.LocalName == "name");
+                        // A missing name (or mode, as Save.VbController writes it) attribute leaves
+                        // the current logging mode untouched, and so does a name that matches no
+                        // case below.
+                        var modeName = vbControllerSubElement.Attributes().FirstOrDefault(x => x.Name.LocalName == "name" || x.Name.LocalName == "mode");
                         if (modeName != null)
                         {
                             switch (modeName.Value)
@@ -174,12 +175,14 @@ public static partial class FileRoutines
                                 case "drives":
                                     foreach (XElement xElement in loggingElement.Elements().Where(r => string.Equals(r.Name.LocalName, "drive")))
                                     {
-                                        var type = xElement.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "type"));
-                                        // Only drives of type "10" are considered. If several
-                                        // match, the last usb or card label read wins.
+                                        // Save.VbController writes priority and drive_type where
+                                        // older files have type and label.
+                                        var type = xElement.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "type") || string.Equals(a.Name.LocalName, "priority"));
+                                        // Only drives of type (priority) "10" are considered. If
+                                        // several match, the last usb or card label read wins.
                                         if (type != null && type.Value == "10")
                                         {
-                                            var label = xElement.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "label"));
+                                            var label = xElement.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "label") || string.Equals(a.Name.LocalName, "drive_type"));
                                             if (label != null)
                                             {
                                                 //if a drive named card or usb, then set log to teh card or USB drive
@@ -288,8 +291,8 @@ public static partial class FileRoutines
                         }
                         break;
                     case "system":
-                        //Load System Settings
-                        var systemSubElementElement = vbControllerSubElement.Elements().FirstOrDefault(x => x.Name.LocalName == "sysopts");
+                        //Load System Settings (options, as Save.VbController writes them, or sysopts)
+                        var systemSubElementElement = vbControllerSubElement.Elements().FirstOrDefault(x => x.Name.LocalName == "sysopts" || x.Name.LocalName == "options");
                         if (systemSubElementElement != null)
                         {
                             foreach (XAttribute attribute in systemSubElementElement.Attributes())
@@ -307,6 +310,9 @@ public static partial class FileRoutines
                                                 break;
                                             case "can_vbox":
                                                 loggingSettings.VbController.VBoxSource = VboxSourceType.VBox;
+                                                break;
+                                            case "gnss_std":
+                                                loggingSettings.VbController.VBoxSource = VboxSourceType.GNSS;
                                                 break;
                                         }
                                         break;
@@ -359,15 +365,16 @@ public static partial class FileRoutines
                             }
                         }
 
-                        //Load BT Settings
-                        var btSubElementElement = vbControllerSubElement.Elements().FirstOrDefault(x => x.Name.LocalName == "bluetooth");
+                        //Load BT Settings (buttons and bt_btn1, as Save.VbController writes them, or
+                        // bluetooth and button_mode)
+                        var btSubElementElement = vbControllerSubElement.Elements().FirstOrDefault(x => x.Name.LocalName == "bluetooth" || x.Name.LocalName == "buttons");
                         // The "continue" calls jump to the next controller child. They skip the
                         // rest of the Bluetooth handling, but the system options above have
                         // already been applied.
                         if (btSubElementElement == null)
                             continue;
 
-                        var buttonModeSetting = btSubElementElement.Attributes().FirstOrDefault(x => x.Name.LocalName == "button_mode");
+                        var buttonModeSetting = btSubElementElement.Attributes().FirstOrDefault(x => x.Name.LocalName == "button_mode" || x.Name.LocalName == "bt_btn1");
                         if (buttonModeSetting == null)
                             continue;
 
@@ -417,13 +424,13 @@ public static partial class FileRoutines
                         LoadVBoxSettings(vboxSubElement, sceneSettings);
                         break;
                     case "laptiming":
-                        splitPoints = LoadLapTiming(vboxSubElement, sceneSettings, warnings);
+                        splitPoints = LoadLapTiming(vboxSubElement, sceneSettings.LapTimingSettings, warnings);
                         // A copy of the raw lap timing element is kept on the scene, detached from
                         // the source document.
                         sceneSettings.LoadedLapTimingElement = new XElement(vboxSubElement);
                         break;
                     case "geofencing":
-                        LoadGeoFencing(vboxSubElement, sceneSettings);
+                        LoadGeoFencing(vboxSubElement, sceneSettings.GeneralSettings.VBox);
                         break;
                     case "static_targets":
                         LoadStaticTargets(vboxSubElement, sceneSettings);
@@ -561,9 +568,8 @@ public static partial class FileRoutines
         /// Reads the satellite timeout and the named regions. Each region is appended to the
         /// existing Regions list, which is not cleared first.
         /// </summary>
-        private static void LoadGeoFencing(XElement element, ISceneSettings sceneSettings)
+        internal static void LoadGeoFencing(XElement element, VBoxSettings vBox)
         {
-            var generalSettings = sceneSettings.GeneralSettings;
             if (element.HasAttributes)
             {
                 var satsTimeout = element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "sats_timeout"));
@@ -571,7 +577,7 @@ public static partial class FileRoutines
                 {
                     if (uint.TryParse(satsTimeout.Value, out uint timeout))
                     {
-                        generalSettings.VBox.GeoFencing.SatelliteTimeout = timeout;
+                        vBox.GeoFencing.SatelliteTimeout = timeout;
                     }
                 }
             }
@@ -580,8 +586,7 @@ public static partial class FileRoutines
             {
                 string[] splitString;
                 // Region text is split on "(" and ")," so that "(1,2,3),(4,5,6)" gives "1,2,3" and
-                // "4,5,6)". The last piece keeps its ")", which makes its third number fail to
-                // parse, so that point is dropped.
+                // "4,5,6)"; the last piece's ")" is trimmed before its numbers are read.
                 string[] separator = new[] { "(", ")," };
                 char[] values = new char[] { ',' };
                 double latitude;
@@ -612,7 +617,7 @@ public static partial class FileRoutines
                                     coordinates = new List<Tuple<LatitudeMinutes, LongitudeMinutes, DistanceMetres>>(splitString.Length);
                                     foreach (string s in splitString)
                                     {
-                                        var vals = s.Split(values);
+                                        var vals = s.TrimEnd(')').Split(values);
                                         // A point is kept only when it has exactly three numbers
                                         // and all three parse. Any other point is silently
                                         // dropped.
@@ -634,7 +639,7 @@ public static partial class FileRoutines
                             {
                                 // The same coordinates list instance is passed to KmlData, and a
                                 // new list is made for the next named region.
-                                generalSettings.VBox.GeoFencing.Regions.Add(new KmlData(name.Value, coordinates));
+                                vBox.GeoFencing.Regions.Add(new KmlData(name.Value, coordinates));
                             }
                         }
                     }

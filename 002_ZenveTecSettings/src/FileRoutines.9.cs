@@ -20,9 +20,8 @@ namespace ZenveTec.Settings
         {
             #region Lap Timing
 
-            private static List<SplitPoint> LoadLapTiming(XElement lapTimingElement, ISceneSettings sceneSettings, List<string> warnings)
+            internal static List<SplitPoint> LoadLapTiming(XElement lapTimingElement, LapTimingSettings settings, List<string> warnings)
             {
-                LapTimingSettings settings = sceneSettings.LapTimingSettings;
 
                 List<SplitPoint> finishLineData = new List<SplitPoint>();
 
@@ -41,7 +40,8 @@ namespace ZenveTec.Settings
                                 switch (child.Name.LocalName)
                                 {
                                     case "_software":
-                                        XAttribute softwareAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "simple_tt"));
+                                        // Save.VBox writes the flag under its own name.
+                                        XAttribute softwareAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "simple_tt") || string.Equals(a.Name.LocalName, "Bravarex_use_split_as_start_line_enabled"));
                                         if (softwareAttribute != null)
                                         {
                                             // simple_tt is only honoured when it is exactly
@@ -59,12 +59,13 @@ namespace ZenveTec.Settings
                                         }
                                         break;
                                     case "ignore_gates":
-                                        XAttribute ignoreGatesAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "start_dist_m"));
+                                        // Save.VBox writes the counts as start_finish and finish.
+                                        XAttribute ignoreGatesAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "start_dist_m") || string.Equals(a.Name.LocalName, "start_finish"));
                                         if (ignoreGatesAttribute != null && int.TryParse(ignoreGatesAttribute.Value, out intValue))
                                         {
                                             settings.IgnoreStartLineCount = intValue;
                                         }
-                                        ignoreGatesAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "fin_dist_m"));
+                                        ignoreGatesAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "fin_dist_m") || string.Equals(a.Name.LocalName, "finish"));
                                         if (ignoreGatesAttribute != null && int.TryParse(ignoreGatesAttribute.Value, out intValue))
                                         {
                                             settings.IgnoreFinishLineCount = intValue;
@@ -88,7 +89,8 @@ namespace ZenveTec.Settings
                         // GATES element defines lines
                         case "gates":
                             // Load start/finsh line type
-                            XAttribute attribute = element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "show"));
+                            // Save.VBox writes altstartfinish where older files have show.
+                            XAttribute attribute = element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "show") || string.Equals(a.Name.LocalName, "altstartfinish"));
                             if (attribute != null)
                             {
                                 // Only the value "all" enables multiple lines. Any other value
@@ -137,6 +139,9 @@ namespace ZenveTec.Settings
                     }
                 }
 
+                // The splits go in first, as the editor's settings take the second start line from
+                // them when the flag is set.
+                settings.SplitsList = finishLineData;
                 settings.UseSplitAsSecondStartLine = useSecondStartLine;
 
                 return finishLineData;

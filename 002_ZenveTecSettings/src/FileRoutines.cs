@@ -169,7 +169,8 @@ namespace ZenveTec.Settings
                 // The channel index is the signal's position in the supplied list, so the list
                 // must be the same ordered list written to the config; a signal not in the list
                 // gives index -1.
-                return $"obd.channel[{signals.IndexOf(signal)}].value scaling={signal.Units.Item2}";
+                // The scale is written with the invariant culture, as the loader reads it back.
+                return $"obd.channel[{signals.IndexOf(signal)}].value scaling={signal.Units.Item2.ToString(CultureInfo.InvariantCulture)}";
             }
 
             /// <summary>

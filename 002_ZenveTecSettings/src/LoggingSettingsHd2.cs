@@ -139,21 +139,20 @@ namespace ZenveTec.Settings
             {
                 if (trueAction == LogAction.Stop && falseAction == LogAction.Start)
                 {
-                    // Numbers are formatted with the current culture here while parsing uses the
-                    // invariant culture, so the output is only read back correctly where the
-                    // decimal separator is '.'.
-                    return string.Format("!{0}({1},{2})", condition, minimum, maximum);
+                    // Numbers are formatted with the invariant culture, as ParseEvalFunction reads
+                    // them, whatever the decimal separator of the machine.
+                    return string.Format(CultureInfo.InvariantCulture, "!{0}({1},{2})", condition, minimum, maximum);
                 }
                 else
                 {
-                    return string.Format("{0}({1},{2})", condition, minimum, maximum);
+                    return string.Format(CultureInfo.InvariantCulture, "{0}({1},{2})", condition, minimum, maximum);
                 }
             }
             else
             {
-                // For single-value conditions the maximum is dropped, e.g. greater with 30 gives
-                // "greater(30)".
-                return string.Format("{0}({1})", condition, minimum);
+                // For single-value conditions the maximum is dropped, e.g. above with 30 gives
+                // "above(30)".
+                return string.Format(CultureInfo.InvariantCulture, "{0}({1})", condition, minimum);
             }
         }
 

@@ -79,8 +79,8 @@ namespace ZenveTec.Settings
 			// Each factor converts from the base pressure unit into the listed unit. The base unit
 			// itself uses a factor of 1.
 			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureBar, PressureConstants.DefaultPsiToBar / PressureConstants.DefaultPsiToKiloPascal));
-			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressurePsi, 1000 * PressureConstants.DefaultPsiToBar / PressureConstants.DefaultPsiToKiloPascal));
-			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureKiloPascal, 1 / PressureConstants.DefaultPsiToKiloPascal));
+			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressurePsi, 1 / PressureConstants.DefaultPsiToKiloPascal));
+			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureKiloPascal, 1));
 			// One byte times 3, so the maximum is 255 * 3 = 765.
 			allValues.Add(new ObdSignal(ObdSignalDescription.ManifoldPressure, 3, convertOptions.ToArray(), 0x0A, 1, 255 * 3, 0x0, "A*3"));
 
@@ -95,8 +95,8 @@ namespace ZenveTec.Settings
 			convertOptions.Clear();
 			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.Pressure, 1));
 			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureBar, PressureConstants.DefaultPsiToBar / PressureConstants.DefaultPsiToKiloPascal));
-			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressurePsi, 1000 * PressureConstants.DefaultPsiToBar / PressureConstants.DefaultPsiToKiloPascal));
-			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureKiloPascal, 1 / PressureConstants.DefaultPsiToKiloPascal));
+			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressurePsi, 1 / PressureConstants.DefaultPsiToKiloPascal));
+			convertOptions.Add(new Tuple<ObdUnitTypes, double>(ObdUnitTypes.PressureKiloPascal, 1));
 			// The raw byte is used as is, so the range is 0 to 255.
 			allValues.Add(new ObdSignal(ObdSignalDescription.FuelRailPressure, 3, convertOptions.ToArray(), 0x0B, 1, 0xFFu, 0x0, "A"));
 

@@ -143,7 +143,7 @@ namespace ZenveTec.Settings
             /// </summary>
             /// <param name="writer">XML output stream</param>
             /// <param name="vBox">VBox settings</param>
-            private static void SaveGeoFencing(XmlWriter writer, VBoxSettings vBox)
+            internal static void SaveGeoFencing(XmlWriter writer, VBoxSettings vBox)
             {
                 writer.WriteStartElement("geofencing");
                 // With no regions, an empty geofencing element is still written, without a
@@ -174,7 +174,7 @@ namespace ZenveTec.Settings
             /// </summary>
             /// <param name="writer">XML output stream</param>
             /// <param name="lapTiming">Lap Timing settings</param>
-            private static void SaveLapTiming(XmlWriter writer, LapTimingSettings lapTiming)
+            internal static void SaveLapTiming(XmlWriter writer, LapTimingSettings lapTiming)
             {
                 writer.WriteStartElement("laptiming");
                 writer.WriteStartElement("settings");

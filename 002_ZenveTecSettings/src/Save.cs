@@ -273,7 +273,7 @@ namespace ZenveTec.Settings
 
             /// <summary>
             /// Same rule as Graphics: the recorder element is always written, with HD1 recording,
-            /// video and HDMI settings only when the list is null.
+            /// video, audio and HDMI settings only when the list is null.
             /// </summary>
             internal static void Recorder(XmlWriter writer, ISceneSettings sceneSettings, List<CanSignal> elementOrGroupCanSignals)
             {
@@ -282,13 +282,14 @@ namespace ZenveTec.Settings
                 if (elementOrGroupCanSignals == null)
                 {
                     SaveRecordingSettings(writer, sceneSettings, ProductType.HD1);
-                    SaveHd1VideoSettings(writer, sceneSettings);                    
+                    SaveHd1VideoSettings(writer, sceneSettings);
+                    SaveHd1AudioSettings(writer, sceneSettings.GeneralSettings);
                     SaveHdmiSettings(writer, sceneSettings, ProductType.HD1);
                 }
                 writer.WriteEndElement();
             }
 
-            private static void SaveAudioChannel(XmlWriter writer, AudioChannel audioChannel, bool lineLevel, string id)
+            internal static void SaveAudioChannel(XmlWriter writer, AudioChannel audioChannel, bool lineLevel, string id)
             {
                 writer.WriteStartElement("output_channel");
                 writer.WriteAttributeString("id", id);
@@ -447,7 +448,7 @@ namespace ZenveTec.Settings
             /// Writes the HD1 audio element: internal input, external input, then output, in that
             /// order.
             /// </summary>
-            private static void SaveHd1AudioSettings(XmlWriter writer, ISceneSettings sceneSettings)
+            internal static void SaveHd1AudioSettings(XmlWriter writer, GeneralSettings generalSettings)
             {
                 void SaveHd1AudioInput(AudioChannel channel, bool isInternal, AudioChannelsType output)
                 {
@@ -483,11 +484,11 @@ namespace ZenveTec.Settings
                 {
                     writer.WriteStartElement("output");
 
-                    writer.WriteAttributeString("mixing", Mixing(sceneSettings.GeneralSettings.Audio.Channels));
+                    writer.WriteAttributeString("mixing", Mixing(generalSettings.Audio.Channels));
                     // Rates are held in kilo units and written as truncated integers, for example
                     // 44.1 saves as 44100.
-                    writer.WriteAttributeString("bit_rate", ((int)(sceneSettings.GeneralSettings.Audio.BitRateKb * 1000)).ToString());
-                    writer.WriteAttributeString("sample_rate", ((int)(sceneSettings.GeneralSettings.Audio.SampleRateKb * 1000)).ToString());
+                    writer.WriteAttributeString("bit_rate", ((int)(generalSettings.Audio.BitRateKb * 1000)).ToString());
+                    writer.WriteAttributeString("sample_rate", ((int)(generalSettings.Audio.SampleRateKb * 1000)).ToString());
 
                     writer.WriteEndElement();
                 }
@@ -501,8 +502,8 @@ namespace ZenveTec.Settings
                 }
 
                 writer.WriteStartElement("audio");
-                SaveHd1AudioInput(sceneSettings.GeneralSettings.Audio.Internal, true, sceneSettings.GeneralSettings.Audio.Channels);
-                SaveHd1AudioInput(sceneSettings.GeneralSettings.Audio.External, false, sceneSettings.GeneralSettings.Audio.Channels);
+                SaveHd1AudioInput(generalSettings.Audio.Internal, true, generalSettings.Audio.Channels);
+                SaveHd1AudioInput(generalSettings.Audio.External, false, generalSettings.Audio.Channels);
                 SaveHd1AudioOutput();
                 writer.WriteEndElement();
             }

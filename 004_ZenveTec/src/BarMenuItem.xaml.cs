@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ZenveTec
@@ -7,12 +8,18 @@ namespace ZenveTec
 	/// </summary>
 	public partial class BarMenuItem : MenuItem
 	{
-		/// <summary>
-		/// Only loads the menu item's XAML; there is no code-behind logic to keep.
-		/// </summary>
 		public BarMenuItem()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Makes Bar the active button, so the main menu shows its sub-menu; a second click
+		/// clears it.
+		/// </summary>
+		private void root_Click(object sender, RoutedEventArgs e)
+		{
+			((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Bar);
 		}
 	}
 }

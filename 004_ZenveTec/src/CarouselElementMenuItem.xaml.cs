@@ -10,12 +10,18 @@ namespace ZenveTec
 	/// </summary>
 	public partial class CarouselMenuItem : MenuItem
 	{
-		/// <summary>
-		/// Only loads the menu item's XAML; there is no code-behind logic beyond that.
-		/// </summary>
 		public CarouselMenuItem()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Makes Carousel the active button, so the main menu shows its sub-menu; a second click
+		/// clears it.
+		/// </summary>
+		private void root_Click(object sender, RoutedEventArgs e)
+		{
+			((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Carousel);
 		}
 	}
 }

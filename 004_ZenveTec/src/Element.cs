@@ -1882,7 +1882,7 @@ namespace ZenveTec
                     {
                         LibraryElement.FolderLocation,
                         LibraryElement.VideoFormatFolder,
-                        Racelogic.Core.Extensions.LocalisedString(ElementType),
+                        Racelogic.Core.Extensions.LocalisedString(ElementType, false),
                         "User",
                         SaveName 
                     });
@@ -1968,7 +1968,7 @@ namespace ZenveTec
 
         private void ExecuteDeleteFromLibrary(object param)
         {
-            string fileName = Path.Combine(LibraryElement.FolderLocation, LibraryElement.VideoFormatFolder, Racelogic.Core.Extensions.LocalisedString(ElementType), "User", SaveName) + VVBHD.ElementFileExtension(UserSettings.SelectedProduct);
+            string fileName = Path.Combine(LibraryElement.FolderLocation, LibraryElement.VideoFormatFolder, Racelogic.Core.Extensions.LocalisedString(ElementType, false), "User", SaveName) + VVBHD.ElementFileExtension(UserSettings.SelectedProduct);
             ((SavedLibrary)Application.Current.Resources["Library"]).RemoveElement(fileName);
         }
 

@@ -8,12 +8,18 @@ namespace ZenveTec
 	/// </summary>
 	public partial class FileMenuItem : MenuItem
 	{
-		/// <summary>
-		/// Only loads the menu item's XAML; there is no code-behind logic to keep.
-		/// </summary>
 		public FileMenuItem()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Makes File the active button, so the main menu shows its sub-menu; a second click
+		/// clears it.
+		/// </summary>
+		private void root_Click(object sender, RoutedEventArgs e)
+		{
+			((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.File);
 		}
 	}
 }

@@ -8,13 +8,18 @@ namespace ZenveTec
     /// </summary>
     public partial class GraphMenuItem : MenuItem
     {
-        /// <summary>
-        /// Builds the element tree declared in GraphMenuItem.xaml; the markup only names the item
-        /// and adds no children.
-        /// </summary>
         public GraphMenuItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Makes Graph the active button; a second click clears it. The main menu keeps this button
+        /// collapsed (GraphElementVisibility) and shows no sub-menu for it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Graph);
         }
     }
 }

@@ -8,13 +8,18 @@ namespace ZenveTec
     /// </summary>
     public partial class GroupMenuItem : MenuItem
     {
-        /// <summary>
-        /// Builds the element tree declared in GroupMenuItem.xaml; the markup only names the item
-        /// and adds no children.
-        /// </summary>
         public GroupMenuItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Makes Group the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Group);
         }
     }
 }

@@ -8,11 +8,17 @@ namespace ZenveTec;
 /// </summary>
 public partial class HelpMenuItem : MenuItem
 {
-    /// <summary>
-    /// Builds the element tree declared in HelpMenuItem.xaml; the markup adds no children.
-    /// </summary>
     public HelpMenuItem()
     {
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// Makes Help the active button, so the main menu shows its sub-menu; a second click
+    /// clears it.
+    /// </summary>
+    private void root_Click(object sender, RoutedEventArgs e)
+    {
+        ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Help);
     }
 }

@@ -13,4 +13,13 @@ public partial class HelpSubMenuItem
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// Shows the About box, as the system menu's About item does; showing it clears the active
+    /// button, so the sub-menu closes.
+    /// </summary>
+    private void aboutMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+        ((About)Application.Current.Resources["About"]).IsVisible = true;
+    }
 }

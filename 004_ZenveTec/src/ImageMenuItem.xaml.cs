@@ -8,12 +8,18 @@ namespace ZenveTec
     /// </summary>
     public partial class ImageMenuItem : MenuItem
     {
-        /// <summary>
-        /// Builds the element tree declared in ImageMenuItem.xaml; the markup adds no children.
-        /// </summary>
         public ImageMenuItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Makes Image the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Image);
         }
     }
 }

@@ -10,11 +10,17 @@ namespace ZenveTec;
 /// </summary>
 public partial class LapTimingMenuItem : MenuItem
 {
-    /// <summary>
-    /// Builds the element tree declared in LapTimingMenuItem.xaml; the markup adds no children.
-    /// </summary>
     public LapTimingMenuItem()
     {
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// Opens the lap timing view: the scene canvas selects the track element, and
+    /// LapTimingProperties shows the track when the scene has none yet.
+    /// </summary>
+    private void root_Click(object sender, RoutedEventArgs e)
+    {
+        ((ViewProperties)Application.Current.Resources["ViewProperties"]).ActiveView = ViewType.LapTiming;
     }
 }

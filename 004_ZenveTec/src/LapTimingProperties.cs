@@ -234,8 +234,11 @@ namespace ZenveTec
 
     internal void SetSplits(List<SplitPoint> splits)
     {
-      // Empty file name; the list is taken as if it were loaded from a file.
+      // Empty file name; the list is taken as if it were loaded from a file, except that the
+      // choice of a split as second start line (read with a scene) is kept.
+      bool useSplitAsSecondStartLine = this.UseSplitAsSecondStartLine;
       this.SplitFileLoaded(new Racelogic.FileRoutines.SplitFile.LoadCompleteEventArgs(splits, ""));
+      this.UseSplitAsSecondStartLine = useSplitAsSecondStartLine;
     }
 
     private bool CanAddSplits(object param) => true;

@@ -8,12 +8,17 @@ namespace ZenveTec
     /// </summary>
     public partial class PiPMenuItem : MenuItem
     {
-        /// <summary>
-        /// Builds the element tree declared in PiPMenuItem.xaml; the markup adds no children.
-        /// </summary>
         public PiPMenuItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Opens the picture-in-picture view; the scene canvas selects the first camera element.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ActiveView = ViewType.PictureInPicture;
         }
     }
 }

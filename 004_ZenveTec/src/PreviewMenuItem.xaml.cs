@@ -9,11 +9,17 @@ namespace ZenveTec;
 /// </summary>
 public partial class PreviewMenuItem : MenuItem
 {
-    /// <summary>
-    /// Builds the element tree declared in PreviewMenuItem.xaml; the markup adds no children.
-    /// </summary>
     public PreviewMenuItem()
     {
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// Makes Preview the active button, so the main menu shows its sub-menu; a second click
+    /// clears it.
+    /// </summary>
+    private void root_Click(object sender, RoutedEventArgs e)
+    {
+        ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Preview);
     }
 }

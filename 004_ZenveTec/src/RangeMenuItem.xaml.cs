@@ -8,12 +8,18 @@ namespace ZenveTec
     /// </summary>
     public partial class RangeMenuItem : MenuItem
     {
-        /// <summary>
-        /// Builds the element tree declared in RangeMenuItem.xaml; the markup adds no children.
-        /// </summary>
         public RangeMenuItem()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Makes Range the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Range);
         }
     }
 }

@@ -15,6 +15,15 @@ namespace ZenveTec
         public SettingsMenuItem() { InitializeComponent(); }
 
         #endregion Constructor
+
+        /// <summary>
+        /// Makes Settings the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Settings);
+        }
     }
 
     public partial class SettingsSubMenuItem : UserControl
@@ -35,6 +44,15 @@ namespace ZenveTec
         public ShapeMenuItem() { InitializeComponent(); }
         #endregion Constructor
 
+        /// <summary>
+        /// Makes Shape the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.Shape);
+        }
+
     }
 
     public partial class ShapeSubMenuItem : UserControl
@@ -54,6 +72,15 @@ namespace ZenveTec
         }
 
         #endregion Constructor
+
+        /// <summary>
+        /// Makes SoftwareOptions the active button, so the main menu shows its sub-menu; a second click
+        /// clears it.
+        /// </summary>
+        private void root_Click(object sender, RoutedEventArgs e)
+        {
+            ((ViewProperties)Application.Current.Resources["ViewProperties"]).ToggleActiveButton(ActiveButtonType.SoftwareOptions);
+        }
     }
 
     public partial class SoftwareOptionsSubMenuItem : UserControl

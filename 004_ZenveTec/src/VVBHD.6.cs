@@ -68,6 +68,7 @@ namespace ZenveTec
 			var members = group?.Select(w => w.Target as Element).Where(e => e != null).ToList();
 			var showTrack = ((LapTimingProperties)Application.Current.Resources["LapTimingProperties"]).ShowTrack;
 
+			var groupsMet = new List<List<WeakReference>>();
 			writer.WriteStartElement("graphics");
 			foreach (Element element2 in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.ToList())
 			{
@@ -80,6 +81,12 @@ namespace ZenveTec
 				{
 					continue;
 				}
+
+				// The "_group" the writers add, none for a single element. Groups are numbered in the
+				// order they are met, as loading makes a new group when a higher number comes.
+				var savedGroup = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).Groups.FirstOrDefault(g => element2.IsInGroup(g));
+				if (savedGroup != null && !groupsMet.Contains(savedGroup)) groupsMet.Add(savedGroup);
+				element2.GroupIndex = element == null && savedGroup != null ? groupsMet.IndexOf(savedGroup) : null;
 
 				switch (element2)
 				{
@@ -407,6 +414,28 @@ namespace ZenveTec
 				}
 
 				return true;
+			}
+
+			/// <summary>
+			/// An element or group file holds the maths channels its elements use where a scene has
+			/// its data logger; they are staged as a scene's logged ones are, for
+			/// PopulateMathsChannelEquations to add, so LoadMathsSource finds them.
+			/// </summary>
+			public override void OnDataLoggerMissing(XElement unitConfigElement)
+			{
+				var loadedMathsChannels = ((ISceneSettings)Application.Current.Resources["SceneCanvas"]).LoadedMathsChannels;
+				foreach (var channel in unitConfigElement.Elements("mathsChannels").Elements("channel"))
+				{
+					var source = (string)channel.Attribute("datasource");
+					if (source != null && source.StartsWith("maths.eqn{"))
+					{
+						loadedMathsChannels.Add(new Settings.Maths.MathsChannelEquationBase((string)channel.Attribute("header"), Settings.Helper.GetMathsEquation(source.Remove(0, 6)))
+						{
+							Units = (string)channel.Attribute("units"),
+							ElementsUsed = Settings.Helper.ParseMathsDataSources(source.Remove(0, 6)).ToList().AsReadOnly()
+						});
+					}
+				}
 			}
 
 			public override void OnUnrecognizedElement(string elementName)

@@ -236,7 +236,7 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Writes to TempSaveFolder, packages there, then moves every file to the target folder;
+        /// Writes to TempSaveFolder, packages there, then moves the package to the target folder;
         /// returns false when the target is read-only or packaging fails.
         /// </summary>
         internal static bool SaveOnBackgroundThread(string newName, Element element, List<WeakReference> group, bool isExport, bool createBackup, bool onlineSceneCreatorImagesRequired)
@@ -385,7 +385,9 @@ namespace ZenveTec
 
                 viewProperties.Busy.BusyText = String.Format(Resources.SavingFile, Path.GetFileNameWithoutExtension(NewEncryptedFileName));
 
-                string[] files = Directory.GetFiles(TempSaveFolder);
+                // Only the packaged file is moved: the XML, images and tar it holds are deleted
+                // with the folder. An export is packaged straight to the card, so none is found.
+                string[] files = Directory.GetFiles(TempSaveFolder, Path.GetFileName(NewEncryptedFileName));
                 for (int i = 0; i < files.Length; i++)
                 {
                     // Existing files at the target are deleted first because File.Move does not

@@ -59,6 +59,15 @@ namespace ZenveTec
             }
         }
 
+        /// <summary>
+        /// Called by the action bar buttons: selects the button, or clears it when it is already
+        /// selected, so a second click closes its sub-menu.
+        /// </summary>
+        internal void ToggleActiveButton(ActiveButtonType button)
+        {
+            ActiveButton = ActiveButton == button ? ActiveButtonType.None : button;
+        }
+
         public ViewType ActiveView
         {
             get => activeView;

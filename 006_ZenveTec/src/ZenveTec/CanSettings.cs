@@ -149,6 +149,8 @@ namespace ZenveTec
             Messenger.Default.Register<CanSettings, VerifyIsSignalNameOkRequestMessage>(this, (r, m) => r.VerifyIsNameOk(m));
             Messenger.Default.Register<CanSettings, ValidateSignalNamePropertyMessage>(this, (r, m) => r.ValidateSignalNameProperty(m));
             Messenger.Default.Register<CanSettings, UpdateCanBusTextMessage>(this, (r, m) => r.UpdateText(m));
+            // The signal the user put right in FixSignalWindow replaces the incomplete one.
+            Messenger.Default.Register<CanSettings, FixCanSignalMessage>(this, (r, m) => { if (m.FixedSignal != null) { m.OriginalSignal.Signal.Copy(m.FixedSignal.Signal); } });
         }
 
         private void MelmevoCanOutput_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -1800,6 +1802,19 @@ namespace ZenveTec
         private void ExecuteLogDataBaseSignal(object param)
         {
             CanDataBaseSignal signal = param as CanDataBaseSignal;
+            // An incomplete signal (no name, identifier or length) is put right first: MainWindow
+            // opens FixSignalWindow on CanDataBaseSignalMessage and sends the fixed signal back in
+            // a FixCanSignalMessage. One still incomplete (the user cancelled) is not logged.
+            if (signal.Log && !signal.IsSignalValid)
+            {
+                Messenger.Default.Send(CanDataBaseSignalMessage.Create(signal));
+                if (!signal.IsSignalValid)
+                {
+                    signal.Log = false;
+                    return;
+                }
+            }
+
             // If the signal is already logged from the same source, it is only selected. Otherwise
             // it is added, and it is only auto-selected when no scene is loading.
             if (signal.Log)

@@ -58,6 +58,10 @@ namespace Racelogic.Compression
                     }
                 }
 
+                // Folders are entries too, so an empty one (such as a scene's images folder) survives.
+                foreach (string directory in Directory.GetDirectories(folder, "*", SearchOption.AllDirectories))
+                    writer.WriteEntry(new PaxTarEntry(TarEntryType.Directory, Path.GetRelativePath(folder, directory).Replace('\\', '/') + "/"));
+
                 foreach (string name in names)
                     writer.WriteEntry(Path.Combine(folder, name), name);
             }
