@@ -115,6 +115,7 @@ namespace ZenveTec
 
             if (IsParentElement)
             {
+                ContextMenu = new ElementContextMenu();
                 double zoomScale = sc.CurrentZoomScale;
 
                 SetLocation(new Point(sc.ScrollViewerOffset.X / zoomScale, sc.ScrollViewerOffset.Y / zoomScale));
