@@ -14,7 +14,7 @@ namespace ZenveTec
         /// </summary>
         public MarkerControl()
         {
-            // Loads the markup layout, which holds no content of its own.
+            // Loads the markup layout.
             InitializeComponent();
         }
     }

@@ -8,7 +8,7 @@ namespace ZenveTec
 	public partial class RangeMinMaxControl : UserControl
 	{
 		/// <summary>
-		/// Builds the empty range min/max panel from its XAML.
+		/// Builds the range min/max panel from its XAML.
 		/// </summary>
 		public RangeMinMaxControl()
 		{
