@@ -465,6 +465,7 @@ namespace ZenveTec
             this.RaisePropertyChanged("SignalsAvailable");
             this.RaisePropertyChanged("Signals");
             this.RaisePropertyChanged("LogAllChecked");
+            this.RaisePropertyChanged("AvailableSignals");
         }
         /// <summary>
         /// Gets the has changed identifier.

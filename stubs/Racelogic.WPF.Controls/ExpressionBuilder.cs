@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -21,6 +22,10 @@ namespace Racelogic.WPF.Controls
         public static readonly DependencyProperty AdditionalChannelsProperty = DependencyProperty.Register(
             nameof(AdditionalChannels), typeof(ChannelSelections), typeof(ExpressionBuilder), new PropertyMetadata(null, OnChannelsChanged));
 
+        public static readonly DependencyProperty ErrorProperty = DependencyProperty.Register(
+            nameof(Error), typeof(string), typeof(ExpressionBuilder),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
         private readonly TextBox editor;
 
         public ExpressionBuilder()
@@ -28,6 +33,13 @@ namespace Racelogic.WPF.Controls
             editor = new TextBox { AcceptsReturn = false, TextWrapping = TextWrapping.Wrap };
             editor.TextChanged += (s, e) => Text = editor.Text;
             Content = editor;
+        }
+
+        /// <summary>Why the expression cannot be evaluated, or null when it can (each channel it uses taken as 1).</summary>
+        public string Error
+        {
+            get => (string)GetValue(ErrorProperty);
+            set => SetValue(ErrorProperty, value);
         }
 
         /// <summary>The expression, e.g. "std_Speed * 2 + add_Oil_temp".</summary>
@@ -97,6 +109,8 @@ namespace Racelogic.WPF.Controls
                 builder.editor.Text = text;
             }
 
+            // The bound expression takes the new text before it is checked, so the check's verdict is the last word.
+            builder.GetBindingExpression(TextProperty)?.UpdateSource();
             builder.FindElementsUsed();
         }
 
@@ -112,6 +126,15 @@ namespace Racelogic.WPF.Controls
             AddUsed(used, text, StandardChannels, ExpressionElementType.CanSignalStandard);
             AddUsed(used, text, AdditionalChannels, ExpressionElementType.CanSignalAdditional);
             ElementsUsed = new ReadOnlyCollection<ExpressionElement>(used);
+            try
+            {
+                new Racelogic.MathsChannel.ExpressionEvaluator(text, true).Evaluate(used.ToDictionary(u => u.InsertText, u => (object)1.0));
+                Error = null;
+            }
+            catch (Exception e)
+            {
+                Error = e.Message;
+            }
         }
 
         private static void AddUsed(List<ExpressionElement> used, string text, ChannelSelections channels, ExpressionElementType type)
