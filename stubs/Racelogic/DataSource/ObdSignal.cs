@@ -6,7 +6,7 @@ using Racelogic.Core;
 
 namespace Racelogic.DataSource
 {
-    public class ObdSignal : ICloneable
+    public class ObdSignal : ICloneable, IComparable
     {
         private byte priority;
         private Tuple<ObdUnitTypes, double> units;
@@ -113,6 +113,14 @@ namespace Racelogic.DataSource
         public override string ToString()
         {
             return Description.LocalisedString();
+        }
+
+        /// <summary>
+        /// Signals sort by the name they are shown under.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            return string.Compare(ToString(), ((ObdSignal)obj).ToString(), StringComparison.CurrentCultureIgnoreCase);
         }
 
         private void Set<T>(ref T field, T value)
