@@ -1,6 +1,7 @@
 namespace ZenveTec
 {
     using System;
+    using System.Linq;
     using System.Resources;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -15,6 +16,9 @@ namespace ZenveTec
         public MathsChannelFunctionsView()
         {
             InitializeComponent();
+            // Every function of the maths engine, then every operator.
+            functionsListBox.ItemsSource = Enum.GetValues<MathFunction>().Select(f => new MathsChannelFunction(f))
+                .Concat(Enum.GetValues<Operators>().Select(o => new MathsChannelFunction(o))).ToList();
         }
 
         /// <summary>
