@@ -7,10 +7,10 @@ using System.Threading.Tasks;
 
 namespace Racelogic.Core.Updater
 {
-    /// <summary>A newer version of a program (or plug-in) that can be installed.</summary>
-    public class SoftwareAndPluginInstallationEntity
+    /// <summary>One entry of the update catalogue: what it is, its version and where it is downloaded from.</summary>
+    public abstract class InstallationEntity
     {
-        internal SoftwareAndPluginInstallationEntity(string name, Version version, string url)
+        protected InstallationEntity(string name, Version version, string url)
         {
             Name = name;
             Version = version;
@@ -21,42 +21,32 @@ namespace Racelogic.Core.Updater
 
         public Version Version { get; }
 
-        /// <summary>Where the installer is downloaded from.</summary>
+        /// <summary>Where the entry is downloaded from.</summary>
         public string Url { get; }
+    }
+
+    /// <summary>A newer version of a program (or plug-in) that can be installed.</summary>
+    public class SoftwareAndPluginInstallationEntity : InstallationEntity
+    {
+        internal SoftwareAndPluginInstallationEntity(string name, Version version, string url) : base(name, version, url)
+        {
+        }
     }
 
     /// <summary>A newer settings file of a plug-in.</summary>
-    public class PluginSettingInstallationEntity
+    public class PluginSettingInstallationEntity : InstallationEntity
     {
-        internal PluginSettingInstallationEntity(string name, Version version, string url)
+        internal PluginSettingInstallationEntity(string name, Version version, string url) : base(name, version, url)
         {
-            Name = name;
-            Version = version;
-            Url = url;
         }
-
-        public string Name { get; }
-
-        public Version Version { get; }
-
-        public string Url { get; }
     }
 
     /// <summary>A document of the offline help, downloaded without asking the user.</summary>
-    public class OfflineHelpContentInstallationEntity
+    public class OfflineHelpContentInstallationEntity : InstallationEntity
     {
-        internal OfflineHelpContentInstallationEntity(string name, Version version, string url)
+        internal OfflineHelpContentInstallationEntity(string name, Version version, string url) : base(name, version, url)
         {
-            Name = name;
-            Version = version;
-            Url = url;
         }
-
-        public string Name { get; }
-
-        public Version Version { get; }
-
-        public string Url { get; }
 
         /// <summary>True once a download was tried (whether or not it succeeded), so it is not tried again.</summary>
         public bool CheckedForDownload { get; private set; }
