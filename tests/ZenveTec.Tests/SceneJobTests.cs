@@ -119,7 +119,9 @@ namespace ZenveTec.Tests
             }
 
             string wrong = Path.Combine(root, "asHd2");
-            Assert.ThrowsAny<CryptographicException>(() => FileRoutines.Load.UnpackageSceneFile(sceneFile, ProductType.HD2, wrong));
+            // A wrong key fails at the padding, or, when the garbage ends in valid padding, at the gzip read.
+            Exception error = Record.Exception(() => FileRoutines.Load.UnpackageSceneFile(sceneFile, ProductType.HD2, wrong));
+            Assert.True(error is CryptographicException || error is InvalidDataException, error?.ToString());
             Assert.False(File.Exists(Path.Combine(wrong, "VBOXHD.TAR")));
         }
 
