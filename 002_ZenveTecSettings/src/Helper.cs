@@ -623,6 +623,12 @@ namespace ZenveTec.Settings
             }
         }
 
+        // The manual update check tells "up to date" from "no connection" by whether any network is up.
+        public static bool CheckForInternetConnection()
+        {
+            return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+        }
+
         public static bool GetImageSize(string fileName, out double width, out double height)
         {
             width = 0;

@@ -202,7 +202,7 @@ namespace ZenveTec
 
                 if (wasManualCheck)
                 {
-                    Application.Current.Dispatcher.Invoke(() => ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, (System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? ZenveTec.Properties.NotTranslated.ApplicationIsUpToDate : ZenveTec.Properties.NotTranslated.UnableToConnectToInternet + Environment.NewLine + ZenveTec.Properties.NotTranslated.PleaseCheckYourConnection), ZenveTec.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information));
+                    Application.Current.Dispatcher.Invoke(() => ActiproSoftware.Windows.Controls.ThemedMessageBox.Show(Application.Current.MainWindow, (Helper.CheckForInternetConnection() ? ZenveTec.Properties.NotTranslated.ApplicationIsUpToDate : ZenveTec.Properties.NotTranslated.UnableToConnectToInternet + Environment.NewLine + ZenveTec.Properties.NotTranslated.PleaseCheckYourConnection), ZenveTec.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information));
                 }
             }
         }
