@@ -6,11 +6,9 @@ namespace Racelogic.Permissions
     {
         None,
         BAC,
-        BluetoothCarkit,
         CanExportDbc,
         CanExportMessages,
         CanOutputUsesPlt,
-        DataWorksVideo,
         DodgeHemiDemon,
         Ethernet,
         Flags,
@@ -30,7 +28,6 @@ namespace Racelogic.Permissions
         VBVHD_StopWatch,
         VBV_MaxChannels,
         VboxVideoConfiguration,
-        VideoStaticInformation,
         ZenveTecSelrozoGr,
         ZenveTec_RangeElementLinearRange,
     }
