@@ -65,23 +65,12 @@ namespace ZenveTec
 		{
 			var isSnapShot = images == null;
 			var callbacks = new WpfSaveCallbacks();
-			var members = group?.Select(w => w.Target as Element).Where(e => e != null).ToList();
 			var showTrack = ((LapTimingProperties)Application.Current.Resources["LapTimingProperties"]).ShowTrack;
 
 			var groupsMet = new List<List<WeakReference>>();
 			writer.WriteStartElement("graphics");
-			foreach (Element element2 in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.ToList())
+			foreach (Element element2 in SavedElements(element, group))
 			{
-				if (members != null && !members.Contains(element2))
-				{
-					continue;
-				}
-
-				if (element != null && element2 != element)
-				{
-					continue;
-				}
-
 				// The "_group" the writers add, none for a single element. Groups are numbered in the
 				// order they are met, as loading makes a new group when a higher number comes.
 				var savedGroup = ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).Groups.FirstOrDefault(g => element2.IsInGroup(g));
@@ -176,12 +165,29 @@ namespace ZenveTec
 		}
 
 		/// <summary>
+		/// The live members of the group being saved; null when no group is saved.
+		/// </summary>
+		private static List<Element> GroupMembers(List<WeakReference> group)
+		{
+			return group?.Select(w => w.Target as Element).Where(e => e != null).ToList();
+		}
+
+		/// <summary>
+		/// The scene's elements a save writes: all of them, the one element, or the group's members.
+		/// </summary>
+		private static IEnumerable<Element> SavedElements(Element element, List<WeakReference> group)
+		{
+			var members = GroupMembers(group);
+			return ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.ToList()
+				.Where(e => (members == null || members.Contains(e)) && (element == null || e == element));
+		}
+
+		/// <summary>
 		/// Writes the layout section: where each saved element is placed.
 		/// </summary>
 		private static void SaveLayout(XmlWriter writer, Element element, List<WeakReference> group, Dictionary<string, ImageLink> images)
 		{
-			var members = group?.Select(w => w.Target as Element).Where(e => e != null).Cast<ISceneElement>().ToList();
-			Settings.FileRoutines.Save.SceneLayout(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"], element, members, images);
+			Settings.FileRoutines.Save.SceneLayout(writer, (SceneCanvas)Application.Current.Resources["SceneCanvas"], element, GroupMembers(group)?.Cast<ISceneElement>().ToList(), images);
 		}
 
 		/// <summary>
@@ -190,15 +196,9 @@ namespace ZenveTec
 		/// </summary>
 		private static List<Tuple<string, bool, Settings.TypeFaceOptions>> RequiredFonts(Element element, List<WeakReference> group)
 		{
-			var members = group?.Select(w => w.Target as Element).Where(e => e != null).ToList();
 			var fonts = new List<Tuple<string, bool, Settings.TypeFaceOptions>>();
-			foreach (TextElement text in ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).AvailableElements.OfType<TextElement>())
+			foreach (TextElement text in SavedElements(element, group).OfType<TextElement>())
 			{
-				if ((members != null && !members.Contains(text)) || (element != null && text != element))
-				{
-					continue;
-				}
-
 				// Static labels are saved as images and need no font.
 				if (text.Parameter.ParameterSource == ParameterSourceType.None)
 				{
@@ -313,7 +313,7 @@ namespace ZenveTec
 		{
 			Application.Current.Dispatcher.Invoke(() =>
 			{
-				var members = group.Select(w => w.Target as Element).Where(e => e != null).ToList();
+				var members = GroupMembers(group);
 				if (members.Count == 0)
 				{
 					return;
