@@ -76,7 +76,7 @@ namespace ZenveTec.Settings
                             if (bool.TryParse(attribute.Value, out bool reverseLatitude))
                             {
                                 // A true latitude reversal fills right to left. A true longitude
-                                // reversal fills bottom to top.
+                                // reversal fills top to bottom, as Save.GBall writes it.
                                 gBallResult.XDirection = reverseLatitude ? FillDirectionType.RightToLeft : FillDirectionType.LeftToRight;
                             }
 
@@ -84,7 +84,7 @@ namespace ZenveTec.Settings
                         case "_reverselng":
                             if (bool.TryParse(attribute.Value, out bool reverseLongitude))
                             {
-                                gBallResult.YDirection = reverseLongitude ? FillDirectionType.BottomToTop : FillDirectionType.TopToBottom;
+                                gBallResult.YDirection = reverseLongitude ? FillDirectionType.TopToBottom : FillDirectionType.BottomToTop;
                             }
 
                             break;

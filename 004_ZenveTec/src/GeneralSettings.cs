@@ -137,9 +137,9 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
     {
         get
         {
-            // HD1 has no Bluetooth section, so it cannot use the heart-rate
+            // Every product has the Bluetooth section, so every product can use the heart-rate
             // monitor.
-            return UserSettings.SelectedProduct != ProductType.HD1;
+            return UserSettings.SelectedProduct != ProductType.None;
         }
     }
 
@@ -269,9 +269,9 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
     {
         var availableSections = new List<GeneralSettingSection>();
 
-        // Sections are added in alphabetical order of their names, and only a product other than
-        // HD1 gets Audio and Bluetooth.
-        if (SelectedProduct != ProductType.HD1)
+        // Sections are added in alphabetical order of their names, and every product (HD1 and
+        // HD2) gets Audio and Bluetooth.
+        if (SelectedProduct != ProductType.None)
         {
             availableSections.Add(GeneralSettingSection.Audio);
             availableSections.Add(GeneralSettingSection.Bluetooth);
@@ -318,7 +318,7 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
             availableSections.Add(GeneralSettingSection.StaticTarget);
         }
 
-        if (SelectedProduct != ProductType.HD1 && (VbController.IsDataSourceEditable || showSatellites))
+        if (SelectedProduct != ProductType.None && (VbController.IsDataSourceEditable || showSatellites))
         {
             availableSections.Add(GeneralSettingSection.VbController);
         }

@@ -93,10 +93,11 @@ namespace ZenveTec
             List<VciBin> results = LoadSceneFile(vboxhdXml, out var isNoPermissionForScene, ref errorMessage, product);
             List<String> elementsInScene = null;
 
-            // Save names are recorded before the scene file loads. Groups are left out, so they
-            // are never deleted by the removal below.
+            // Save names are recorded before the scene file loads. Groups and the cameras (saved as
+            // video mappings, not graphics) are left out, so they are never deleted by the removal
+            // below.
             List<String> oldList = new List<string>(sc.AvailableElements.Count);
-            foreach (Element element in sc.AvailableElements.Where(elm => elm.ElementType != ElementType.Group))
+            foreach (Element element in sc.AvailableElements.Where(elm => elm.ElementType != ElementType.Group && elm.ElementType != ElementType.PiP))
             {
                 oldList.Add(element.SaveName);
             }
