@@ -1396,7 +1396,7 @@ namespace ZenveTec
         {
             // Selecting an item by keyboard only works when the search narrows the list to one
             // signal.
-            return AvailableCanDataBaseSignals.Count == 1;
+            return AvailableCanDataBaseSignals?.Count == 1;
         }
 
         private bool CheckForLogAllChecked()
@@ -1815,6 +1815,9 @@ namespace ZenveTec
                 }
             }
 
+            // Sent before the signal is added, so MainWindow sees whether it is the bus's first.
+            Messenger.Default.Send(CanSignalLogStateChangedMessage.Create(signal, signal.Log));
+
             // If the signal is already logged from the same source, it is only selected. Otherwise
             // it is added, and it is only auto-selected when no scene is loading.
             if (signal.Log)
@@ -1977,6 +1980,7 @@ namespace ZenveTec
         private void ExecuteSelectAvailableItem(object param)
         {
             AvailableCanDataBaseSignals[0].Log = !AvailableCanDataBaseSignals[0].Log;
+            LogDataBaseSignal.Execute(AvailableCanDataBaseSignals[0]);
         }
 
         private void LidarDbc_LoadComplete(object sender, Racelogic.FileRoutines.CanDataBase.LoadCompleteEventArgs e)

@@ -1,8 +1,10 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Messenger = CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger;
 using VBoxVideo.Shared.Messages;
+using ZenveTec.Settings;
 
 namespace ZenveTec
 {
@@ -18,6 +20,11 @@ namespace ZenveTec
         public CanView()
         {
             InitializeComponent();
+            // Only HD1 logs a second bus (the file routines write bus 2 for HD1 alone), so only HD1
+            // is offered the choice of bus.
+            var product = RequestProductMessage.Create();
+            Messenger.Default.Send(product);
+            busChoice.Visibility = product.HasReceivedResponse && product.Response == ProductType.HD1 ? Visibility.Visible : Visibility.Collapsed;
             var cs = (CanSettings)canSignalsListBox.DataContext;
             cs.PropertyChanged += (s, e1) =>
             {
@@ -28,6 +35,17 @@ namespace ZenveTec
                     canSignalsListBox.SelectedItem = null;
                 }
             };
+        }
+
+        /// <summary>
+        /// SceneCanvas takes the bus chosen as its SelectedCanSettings, which this view shows.
+        /// </summary>
+        private void busChoice_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (busChoice.SelectedItem is CanSettings bus)
+            {
+                Messenger.Default.Send(CanBusChangedMessage.Create(bus));
+            }
         }
 
         /// <summary>
