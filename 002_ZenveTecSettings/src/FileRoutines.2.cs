@@ -30,14 +30,13 @@ namespace ZenveTec.Settings
                     int canId = 0;
                     VciBin vciBin = null;
 
-                    if (sceneSettings.GeneralSettings.Logging.IncludeDriverInfoFromCan)
+                    if (sceneSettings.GeneralSettings.Logging.IncludeDriverInfoFromCan && canSettings.DriverInfoSignal != null)
                     {
                         // Setting the top bit marks an extended (29-bit) identifier within a
                         // 32-bit id.
                         canId = canSettings.DriverInfoSignal!.Signal.IsExtended ? (int)(canSettings.DriverInfoSignal.Signal.Identifier | 0x80000000) : (int)canSettings.DriverInfoSignal.Signal.Identifier;
-                        // The bin is looked up from the first bus's driver-info signal even when
-                        // bus 1 is being saved.
-                        vciBin = Helper.GetVciBin(bus, sceneSettings.CanSettings.DriverInfoSignal, vciBins, product);
+                        // The bin is looked up from this bus's own driver-info signal.
+                        vciBin = Helper.GetVciBin(bus, canSettings.DriverInfoSignal, vciBins, product);
                         if (vciBin != null)
                         {
                             SaveChannel(writer, canSettings.DriverInfoSignal.Name, canSettings.DriverInfoSignal.Name, canSettings.DriverInfoSignal.Signal.Units, $"UINT32: %0{canSettings.DriverInfoDigitLength}u", $"can.bin[{vciBins.IndexOf(vciBin)}].channel({canSettings.DriverInfoSignal.Signal.Name})");
@@ -172,10 +171,9 @@ namespace ZenveTec.Settings
                 {
                     foreach (var signal in canSettings.Signals.Where(s => s.IsValid && s.Signal.MultiplexorType != default))
                     {
-                        // This compares the signal wrappers, while SaveChannels compares the inner
-                        // Signal, so the two can disagree on what counts as the driver-info
-                        // signal.
-                        if (canSettings.DriverInfoSignal == null || !signal.Equals(canSettings.DriverInfoSignal))
+                        // This compares the inner Signal, as SaveChannels does, so the two agree
+                        // on what counts as the driver-info signal.
+                        if (canSettings.DriverInfoSignal == null || !signal.Signal.Equals(canSettings.DriverInfoSignal.Signal))
                         {
                             // 8 characters per raw CAN value, 13 per float value.
                             len += signal.LogRawCan ? 8 : 13; // var[]=float | var[]=hex32 where var is CAN signal name or canid in hex
