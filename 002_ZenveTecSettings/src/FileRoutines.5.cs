@@ -513,7 +513,7 @@ namespace ZenveTec.Settings
                 if (attributes.Contains(','))
                 {
                     string[] vals = attributes.Split(',');
-                    if (vals.Length == 7 && int.TryParse(vals[1], out int parsedInt) && int.TryParse(vals[2], out parsedInt) && double.TryParse(vals[3], out double parsedDouble) && double.TryParse(vals[4], out parsedDouble) && double.TryParse(vals[5], out parsedDouble) && double.TryParse(vals[6], out parsedDouble) && vals[0].StartsWith("0x") && int.TryParse(vals[0].Remove(0, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int mode))
+                    if (vals.Length == 7 && int.TryParse(vals[1], out int parsedInt) && int.TryParse(vals[2], out parsedInt) && double.TryParse(vals[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double parsedDouble) && double.TryParse(vals[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && double.TryParse(vals[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && double.TryParse(vals[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && vals[0].StartsWith("0x") && int.TryParse(vals[0].Remove(0, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int mode))
                     {
                         parseError = true;
                         // Mode bits are: 0x80 for MSB byte order, 0x40 Signed, 0x20
