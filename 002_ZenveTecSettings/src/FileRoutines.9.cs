@@ -53,7 +53,7 @@ namespace ZenveTec.Settings
                                     case "check_gates":
                                         XAttribute checkGatesAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "dist_m"));
                                         double checkGatesValue;
-                                        if ((checkGatesAttribute != null) && double.TryParse(checkGatesAttribute.Value, out checkGatesValue))
+                                        if ((checkGatesAttribute != null) && double.TryParse(checkGatesAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out checkGatesValue))
                                         {
                                             settings.GateWidthMetres = checkGatesValue;
                                         }
