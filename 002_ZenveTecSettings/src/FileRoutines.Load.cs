@@ -431,6 +431,7 @@ namespace ZenveTec.Settings
                             callbacks.OnUnresolvedVciSignal(canChannel, busSourceText, canSettings, product);
                         }
 
+                        canSettings.BaudRate = baudRate;
                         continue;
                     }
 
@@ -733,8 +734,9 @@ namespace ZenveTec.Settings
                 double x, y;
                 // The font string is expected to carry its colour after a '#'; the colour starts
                 // from that part and a later "_colour" attribute replaces it. If the font has no
-                // '#', IndexOf returns -1 and Substring throws.
-                var colour = Helper.LoadColour(font.Substring(font.IndexOf('#')), TypeFaceOptions.DefaultColour);
+                // '#', the default colour is used.
+                var colourIndex = font?.IndexOf('#') ?? -1;
+                var colour = colourIndex >= 0 ? Helper.LoadColour(font!.Substring(colourIndex), TypeFaceOptions.DefaultColour) : TypeFaceOptions.DefaultColour;
                 foreach (var displayRangeChildAttribute in displayRangeChild.Attributes())
                 {
                     switch (displayRangeChildAttribute.Name.LocalName)
