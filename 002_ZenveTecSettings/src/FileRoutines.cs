@@ -323,8 +323,8 @@ namespace ZenveTec.Settings
                 if (Regex.Match(expression, @"\b" + constant + @"\b", RegexOptions.IgnoreCase).Success)
                 {
                     // The doubled braces write literal braces; G gives " const:G{9.80665}". The
-                    // value is formatted with the current culture.
-                    mathsConstant = $" const:{constant}{{{value}}}";
+                    // value is formatted with the invariant culture.
+                    mathsConstant = $" const:{constant}{{{value.ToString(CultureInfo.InvariantCulture)}}}";
                 }
                 return mathsConstant;
             }
@@ -587,11 +587,10 @@ namespace ZenveTec.Settings
                     //Pull apart the function into its two sizes
                     while (true)
                     {
-                        // The argument separator is the first character of the current culture's
-                        // list separator, not a literal comma, so the expression is expected in
-                        // that form; only a separator at nesting depth zero splits the two
+                        // The argument separator is a comma, as in the English-formatted
+                        // expression; only a separator at nesting depth zero splits the two
                         // arguments.
-                        if (expressionToReplace[responseIndex] == CultureInfo.CurrentCulture.TextInfo.ListSeparator.First() && numOpenParen == 0)
+                        if (expressionToReplace[responseIndex] == ',' && numOpenParen == 0)
                         {
                             responseIndex += 1;
                             closed = true; break;
