@@ -622,7 +622,7 @@ namespace ZenveTec.Settings
                         }
                         var widthAttribute = element.Attributes().FirstOrDefault(a => String.Equals(a.Name.LocalName, "width"));
                         double width = 0.0;
-                        if (widthAttribute != null && double.TryParse(widthAttribute.Value, out width))
+                        if (widthAttribute != null && double.TryParse(widthAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out width))
                         {
                             gateWidth = width;
                         }
@@ -637,7 +637,7 @@ namespace ZenveTec.Settings
                 point = default(Point);
                 var gpsSplit = Helper.GetValuesFromParenthesis(data, 3);
                 // Three values are required, but only the first two are used.
-                if (gpsSplit != null && double.TryParse(gpsSplit[0], out var x) && double.TryParse(gpsSplit[1], out var y))
+                if (gpsSplit != null && double.TryParse(gpsSplit[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var x) && double.TryParse(gpsSplit[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var y))
                 {
                     // Don't bother processing the last parameter 
                     point = new Point(x * 60, y * 60);
