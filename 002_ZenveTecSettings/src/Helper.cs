@@ -207,9 +207,9 @@ namespace ZenveTec.Settings
 
                     if (loggingRawCan)
                     {
-                        // "E" is left out of this string; it is already included through
-                        // Properties.Hd2Resources.East only if that text contains it.
-                        sb.Append("ABCDF"); // Raw CAN
+                        // "E" comes with Properties.Hd2Resources.East when that text holds it, so
+                        // it is added here only when it does not.
+                        sb.Append(Properties.Hd2Resources.East.Contains('E') ? "ABCDF" : "ABCDEF"); // Raw CAN
                     }
                 }
 
@@ -921,9 +921,9 @@ namespace ZenveTec.Settings
             // The accumulation is done in its native unit and later scaled as after accumulation
             if (resultScale != 1)
             {
-                double result = double.Parse(distanceScaling);
+                double result = double.Parse(distanceScaling, CultureInfo.InvariantCulture);
                 result /= resultScale;
-                distanceScaling = result.ToString();
+                distanceScaling = result.ToString(CultureInfo.InvariantCulture);
             }
 
             return distanceScaling;
