@@ -602,9 +602,9 @@ namespace ZenveTec.Settings
                     case "heartrate":
                         int index2 = 1;
 
-                        // The prefix matches heart rate element save names as well, so those
-                        // entries also count toward the index and can match by size.
-                        foreach (KeyValuePair<string, ImageLink> image in images.Where((i) => i.Key.StartsWith("HeartRate_")))
+                        // The prefix differs from heart rate element save names, so only shared
+                        // heart rate backgrounds count toward the index and can match by size.
+                        foreach (KeyValuePair<string, ImageLink> image in images.Where((i) => i.Key.StartsWith("HeartRateBackground_")))
                         {
                             index2++;
 
@@ -617,7 +617,7 @@ namespace ZenveTec.Settings
 
                         if (!exists)
                         {
-                            imageName = $"HeartRate_{index2}";
+                            imageName = $"HeartRateBackground_{index2}";
                             images.Add(imageName, new ImageLink("heartrate.png", size));
                         }
 

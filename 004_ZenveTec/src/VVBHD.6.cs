@@ -99,7 +99,7 @@ namespace ZenveTec
 							vciBins, isSnapShot, bar.Bars.IndexOf(bar.SelectedBar), callbacks);
 						break;
 					case HeartRateElement heartRate:
-						Settings.FileRoutines.Save.HeartRate(writer, heartRate, isSnapShot ? string.Empty : GetImageKey(images, heartRate, "VVBHD.SaveGraphics - heart rate image is not present in image dictionary", "HeartRate_"),
+						Settings.FileRoutines.Save.HeartRate(writer, heartRate, isSnapShot ? string.Empty : GetImageKey(images, heartRate, "VVBHD.SaveGraphics - heart rate image is not present in image dictionary", "HeartRateBackground_"),
 							vciBins, isSnapShot, callbacks);
 						break;
 					case TextElement text:
