@@ -529,7 +529,7 @@ namespace ZenveTec.Settings
 						break;
 					case LatLongFormatType.DegMin:
 						formatFunction = "loc_dm";
-						formatString.Append("%+04d°0%08.5f'");
+						formatString.Append("%+04d°%08.5f'");
 						break;
 					case LatLongFormatType.DegMinHem:
 						formatFunction = "loc_dmh_" + formatFunction;

@@ -164,6 +164,10 @@ namespace ZenveTec.Tests
             text = FileRoutines.Load.ParseDynamicText(Text(speed, new Format { DisplayInvalidDataAsZero = true, DecimalPlaces = 0 }), null, null);
             Assert.Equal(0x00, text.Flags);
             Assert.DoesNotContain(".", text.FormatString);
+
+            var latitude = new Source { ParameterSource = ParameterSourceType.Gnss, Parameter = GpsParameterSourceType.Latitude };
+            text = FileRoutines.Load.ParseDynamicText(Text(latitude, new Format { LatLongFormat = LatLongFormatType.DegMin }), null, null);
+            Assert.Equal(("loc_dm", "%+04d°%08.5f'"), (text.FormatFunction, text.FormatString));
         }
 
         [Fact]
