@@ -655,7 +655,7 @@ namespace ZenveTec.Settings
                         vciBins.Remove(vciBin);
                         // The new bin keeps only the current signal's source. Sources collected
                         // earlier for this bin are dropped.
-                        vciBins.Add(new VciBin(bus, (int)item.Signal.Identifier, -1, item.SignalSource));
+                        vciBins.Add(new VciBin(bus, vciBin.Identifier, -1, item.SignalSource, vciBin.MultiplexorSignalAttributes, vciBin.MultiplexorValue, vciBin.MultiplexorName));
                     }
                     else
                     {
