@@ -127,12 +127,12 @@ namespace ZenveTec.Settings
                     writer.WriteAttributeString("name", split.Name);
                     // Positions are held in minutes and written in degrees, so 3000 minutes
                     // becomes 50. The third field is always 0.
-                    writer.WriteAttributeString("gate_location", $"({(double)split.LatitudeMinutes / 60},{(double)split.LongitudeMinutes / 60},0)");
+                    writer.WriteAttributeString("gate_location", FormattableString.Invariant($"({(double)split.LatitudeMinutes / 60},{(double)split.LongitudeMinutes / 60},0)"));
                     // The earlier point is written along with the gate, presumably so the device
                     // can work out the crossing direction.
-                    writer.WriteAttributeString("prev_location", $"({(double)split.LatitudeMinutesMinus10 / 60},{(double)split.LongitudeMinutesMinus10 / 60},0)");
+                    writer.WriteAttributeString("prev_location", FormattableString.Invariant($"({(double)split.LatitudeMinutesMinus10 / 60},{(double)split.LongitudeMinutesMinus10 / 60},0)"));
 
-                    writer.WriteAttributeString("width", gateWidth.ToString());
+                    writer.WriteAttributeString("width", gateWidth.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     writer.WriteAttributeString("source", "scene");
                     writer.WriteEndElement();
                 }
@@ -158,7 +158,7 @@ namespace ZenveTec.Settings
                         writer.WriteAttributeString("name", data.Name);
                         for (int i = 0; i < data.Data.Count; i++)
                         {
-                            coordinates[i] = $"({(double)data.Data[i].Item1},{(double)data.Data[i].Item2},{(double)data.Data[i].Item3})";
+                            coordinates[i] = FormattableString.Invariant($"({(double)data.Data[i].Item1},{(double)data.Data[i].Item2},{(double)data.Data[i].Item3})");
                         }
                         // Coordinates go in the element text as comma-joined triples, for example
                         // "(1,2,0),(3,4,0)".
@@ -282,10 +282,10 @@ namespace ZenveTec.Settings
                 // case the element is empty.
                 if (vBox.IsStaticTargetEnabled && vBox.StaticTarget.IsValid)
                 {
-                    writer.WriteAttributeString("reference_location", $"({vBox.StaticTarget.LatitudeDegrees},{vBox.StaticTarget.LongitudeDegrees},{vBox.StaticTarget.ElevationMetres})");
+                    writer.WriteAttributeString("reference_location", FormattableString.Invariant($"({vBox.StaticTarget.LatitudeDegrees},{vBox.StaticTarget.LongitudeDegrees},{vBox.StaticTarget.ElevationMetres})"));
                     writer.WriteStartElement("target");
                     writer.WriteAttributeString("name", "target_0");
-                    writer.WriteAttributeString("location", $"({vBox.StaticTarget.LatitudeDegrees},{vBox.StaticTarget.LongitudeDegrees},{vBox.StaticTarget.ElevationMetres})");
+                    writer.WriteAttributeString("location", FormattableString.Invariant($"({vBox.StaticTarget.LatitudeDegrees},{vBox.StaticTarget.LongitudeDegrees},{vBox.StaticTarget.ElevationMetres})"));
                     writer.WriteEndElement();
                 }
 
