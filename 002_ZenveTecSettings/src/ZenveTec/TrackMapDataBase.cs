@@ -202,6 +202,17 @@ namespace ZenveTec
 
                         splits = new List<SplitPoint>();
 
+                        reader.MoveToElement();
+                        if (reader.IsEmptyElement)
+                        {
+                          if (!string.IsNullOrEmpty(circuitName) && !isCombo)
+                          {
+                            circuits.Add(new Circuit(circuitName, length, splits));
+                          }
+
+                          continue;
+                        }
+
                         while (reader.Read())
                         {
                           if (reader.NodeType == XmlNodeType.EndElement && string.Equals(reader.Name, "circuit"))
@@ -215,7 +226,7 @@ namespace ZenveTec
                             break;
                           }
 
-                          if (reader.NodeType == XmlNodeType.Element && reader.Name == "splitinfo")
+                          if (reader.NodeType == XmlNodeType.Element && reader.Name == "splitinfo" && !reader.IsEmptyElement)
                           {
                             while (reader.Read())
                             {
@@ -287,24 +298,23 @@ namespace ZenveTec
 
       if (reader.MoveToAttribute("lat"))
       {
-        // Parsed with the current culture, which the constructor sets to invariant; calling
-        // ReadDataBaseFile directly skips that.
-        latitude = (LatitudeMinutes)double.Parse(reader.Value);
+        // Parsed with the invariant culture.
+        latitude = (LatitudeMinutes)double.Parse(reader.Value, CultureInfo.InvariantCulture);
       }
 
       if (reader.MoveToAttribute("long"))
       {
-        longitude = (LongitudeMinutes)double.Parse(reader.Value);
+        longitude = (LongitudeMinutes)double.Parse(reader.Value, CultureInfo.InvariantCulture);
       }
 
       if (reader.MoveToAttribute("oldlat"))
       {
-        oldLatitude = (LatitudeMinutes)double.Parse(reader.Value);
+        oldLatitude = (LatitudeMinutes)double.Parse(reader.Value, CultureInfo.InvariantCulture);
       }
 
       if (reader.MoveToAttribute("oldlong"))
       {
-        oldLongitude = (LongitudeMinutes)double.Parse(reader.Value);
+        oldLongitude = (LongitudeMinutes)double.Parse(reader.Value, CultureInfo.InvariantCulture);
       }
 
       return new SplitPoint(splitType, name, longitude, latitude, oldLongitude, oldLatitude, null);
