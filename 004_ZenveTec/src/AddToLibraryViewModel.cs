@@ -56,6 +56,7 @@ namespace ZenveTec
         {
             Title = AddToLibrary;
             Cancel = new RacelogicCommand(ExecuteCancel, CanCancel);
+            UpgradeUnit = new RacelogicCommand(ExecuteUpgradeUnit, CanUpgradeUnit);
             Save = new RacelogicCommand(ExecuteSave, CanSave);
             SaveScene = new RacelogicCommand(ExecuteSaveScene, CanSaveScene);
             SceneCanvas = (SceneCanvas)(App.Current.Resources[nameof(SceneCanvas)]);
