@@ -667,15 +667,24 @@ namespace ZenveTec
                 //Store the bar graphics to create.
                 BarHelpers = new List<BarGraphicHelper>(bars);
                 // When a size is given, the bars from the constructor are removed so that only the
-                // bars from the helpers remain. The removal loop ends when RemoveBar leaves
-                // SelectedBar null. The helpers are applied on the next layout update.
+                // bars from the helpers remain. The removal loop ends when no bar is left to
+                // select. The helpers are applied on the next layout update.
                 if (size is not null)
                 {
                     SelectedBar = this.bars.Count > 0 ? Bars[Bars.Count - 1] : null;
 
                     while (SelectedBar is not null)
                     {
+                        BarGraphic barToRemove = SelectedBar;
                         RemoveBar.Execute(null);
+                        if (SelectedBar == barToRemove)
+                        {
+                            // The bar has no adorner yet, so it is removed from the list directly.
+                            barToRemove.PropertyChanged -= BarPropertyChanged;
+                            barToRemove.Range.PropertyChanged -= BarRange_PropertyChanged;
+                            Bars.Remove(barToRemove);
+                            SelectedBar = Bars.Count > 0 ? Bars[Bars.Count - 1] : null;
+                        }
                     }
 
                     this.RequiredBarForSelection = selectedBar;
