@@ -370,9 +370,9 @@ namespace ZenveTec
 
                         if (fillValue != 0)
                         {
-                            // Anchored to the bottom edge, so the top of the rectangle moves down
+                            // Anchored to the top edge, so the bottom of the rectangle moves up
                             // as fillValue shrinks.
-                            drawingContext.DrawRectangle(fillBrush, myPen, new Rect(0, this.ActualHeight * (1 - fillValue), this.ActualWidth, this.ActualHeight * fillValue));
+                            drawingContext.DrawRectangle(fillBrush, myPen, new Rect(0, 0, this.ActualWidth, this.ActualHeight * fillValue));
                         }
 
                         break;
@@ -389,9 +389,9 @@ namespace ZenveTec
                                 fillValue = 1 - fillValue;
                             }
 
-                            // Anchored to the top edge; the filled height is 1 - fillValue of the
+                            // Anchored to the bottom edge; the filled height is 1 - fillValue of the
                             // control.
-                            drawingContext.DrawRectangle(fillBrush, myPen, new Rect(0, 0, this.ActualWidth, this.ActualHeight * (1 - fillValue)));
+                            drawingContext.DrawRectangle(fillBrush, myPen, new Rect(0, this.ActualHeight * fillValue, this.ActualWidth, this.ActualHeight * (1 - fillValue)));
                         }
 
                         break;
