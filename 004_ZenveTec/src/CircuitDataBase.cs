@@ -166,6 +166,7 @@ namespace ZenveTec
                                                    {
                                                    _isCombo            = false;
                                                    _circuitName        = string.Empty;
+                                                   bool _isEmptyCircuit = reader.IsEmptyElement;
 
                                                    if (reader.MoveToAttribute("name"))
                                                       {
@@ -200,7 +201,11 @@ namespace ZenveTec
                                                    // Each circuit gets a fresh list, so no two circuits
                                                    // share split points.
                                                    _splits             = new List<SplitPoint>();
-                                                   while (reader.Read())
+                                                   if (_isEmptyCircuit && !string.IsNullOrEmpty(_circuitName) && !_isCombo)
+                                                      {
+                                                      _circuits.Add(new Circuit(_circuitName, _length, _splits));
+                                                      }
+                                                   while (!_isEmptyCircuit && reader.Read())
                                                       {
                                                       // At the circuit's end element, only named circuits
                                                       // that are not combos are added.
@@ -212,7 +217,7 @@ namespace ZenveTec
                                                             }
                                                          break;
                                                          }
-                                                      if (reader.NodeType == XmlNodeType.Element && reader.Name == "splitinfo")
+                                                      if (reader.NodeType == XmlNodeType.Element && reader.Name == "splitinfo" && !reader.IsEmptyElement)
                                                          {
                                                            // Reads up to the closing splitinfo. A child element
                                                            // becomes a split point only when its name matches a
