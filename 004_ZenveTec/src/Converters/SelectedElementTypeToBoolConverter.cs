@@ -11,7 +11,7 @@ namespace ZenveTec.Converters
         {
             // Returns false for a non-Element value or a parameter that is not a defined
             // ElementType, such as null or a mismatched type, rather than throwing.
-            return value is Element element && Enum.IsDefined(typeof(ElementType), parameter) && element.ElementType == (ElementType)parameter;
+            return value is Element element && parameter is ElementType type && Enum.IsDefined(typeof(ElementType), type) && element.ElementType == type;
         }
 
         /// <summary>
