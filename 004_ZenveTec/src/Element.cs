@@ -1527,8 +1527,8 @@ namespace ZenveTec
         /// <summary>
         /// Clamps a requested position to the canvas and applies it. When the element belongs to
         /// the temporary group or a saved group, every member is moved by the same offset, and that
-        /// offset is shrunk until no member leaves the canvas. The returned point is the requested
-        /// one unless the group branch ran.
+        /// offset is shrunk until no member leaves the canvas. The returned point is the position
+        /// applied.
         /// </summary>
         internal static Point CheckNewLocationIsOk(FrameworkElement element, double x, double y)
         {
@@ -1622,7 +1622,8 @@ namespace ZenveTec
                 {
                     y = yMax - ((Element)element).Size.Height;
                 }
-                ((Element)element).SetLocation(new Point(x, y));
+                newLocation = new Point(x, y);
+                ((Element)element).SetLocation(newLocation);
             }
             return newLocation;
         }
