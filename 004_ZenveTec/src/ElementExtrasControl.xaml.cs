@@ -37,7 +37,14 @@ namespace ZenveTec
 
                     // The count can include this element itself, so reselecting the same value
                     // still changes its suffix.
-                    elm.SaveName = e.AddedItems[0].ToString() + (numberOfSimilarNames > 0 ? "_" + numberOfSimilarNames : "");
+                    string saveName = e.AddedItems[0].ToString() + (numberOfSimilarNames > 0 ? "_" + numberOfSimilarNames : "");
+                    // A name already held by another element is skipped by raising the suffix.
+                    while (sc.AvailableElements.Any(x => x != elm && x.SaveName == saveName))
+                    {
+                        numberOfSimilarNames++;
+                        saveName = propertyValue + "_" + numberOfSimilarNames;
+                    }
+                    elm.SaveName = saveName;
                 }
             }
         }
