@@ -478,7 +478,7 @@ namespace ZenveTec
                 }
                 else
                 {
-                    if (yAxis.IncreaseDirection == FillDirectionType.TopToBottom)
+                    if (yAxis.IncreaseDirection == FillDirectionType.BottomToTop)
                     {
                         positionIndicator.SetLocation(new Point(Size.Width - (x + positionIndicator.Size.Width / 2), y - positionIndicator.Size.Height / 2));
                     }
