@@ -179,7 +179,8 @@ public class GeneralSettings : Settings.GeneralSettings, IRecipient<RequestIsDem
                    Serial.HasChanged ||
                    VBox.HasChanged ||
                    Video.HasChanged ||
-                   (Hdmi?.HasChanged ?? false);
+                   (Hdmi?.HasChanged ?? false) ||
+                   (Ethernet?.HasChanged ?? false);
         }
         private set
         {
