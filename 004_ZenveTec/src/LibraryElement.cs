@@ -631,9 +631,10 @@ namespace ZenveTec
                     {
                         // Unlike the listing, this comparison is case-sensitive, so an old
                         // extension with different casing is left unrenamed.
-                        if (string.Equals(Path.GetExtension(files[j]), oldExtension))
+                        if (string.Equals(Path.GetExtension(files[j]), oldExtension) && !File.Exists(Path.ChangeExtension(files[j], newExtension)))
                         {
-                            // File.Move throws if a file with the new name already exists.
+                            // A file whose new name is already taken is left as it is, as
+                            // File.Move would throw.
                             File.Move(files[j], Path.ChangeExtension(files[j], newExtension));
                         }
                     }
