@@ -35,9 +35,15 @@ namespace ZenveTec
             var desciptor = DependencyPropertyDescriptor
                 .FromProperty(IsDropDownOpenProperty, typeof(LivePreviewComboBox));
 
-            // The handler is registered once per instance and never removed, so the descriptor
-            // keeps a reference to this combo box.
+            // The handler is removed while the combo box is unloaded and registered again when it
+            // is loaded, so the descriptor does not keep this combo box alive after it is closed.
             desciptor.AddValueChanged(this, OnDropDownOpenChanged);
+            Loaded += (s, e) =>
+            {
+                desciptor.RemoveValueChanged(this, OnDropDownOpenChanged);
+                desciptor.AddValueChanged(this, OnDropDownOpenChanged);
+            };
+            Unloaded += (s, e) => desciptor.RemoveValueChanged(this, OnDropDownOpenChanged);
         }
 
         /// <summary>
