@@ -243,6 +243,17 @@ namespace ZenveTec
             {
                 base.GetThumbnailImage(ctx, addDynamicLayer, out width, out height, location);
             }
+            else if (!userImage)
+            {
+                width = ActualWidth;
+                height = ActualHeight;
+                SolidColorBrush brush = new SolidColorBrush(Colour);
+                ctx.DrawEllipse(brush, new Pen(brush, 1), new Point(location.X + width / 2, location.Y + height / 2), width / 2, height / 2);
+                if (addDynamicLayer)
+                {
+                    GetDynamicLayerImage(ctx, location);
+                }
+            }
             else
             {
                 // With no loaded source, the stored path is drawn directly through the private
