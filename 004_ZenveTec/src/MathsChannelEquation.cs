@@ -165,9 +165,8 @@ namespace ZenveTec
                 {
                     base.Expression = value;
                     HasChanged = true;
-                    // Assigning the expression text to ExpressionError makes a changed expression
-                    // show as an error until something else clears it.
-                    ExpressionError = Expression;
+                    // A changed expression clears any earlier error, keeping the too-long check.
+                    ExpressionError = FormattedLengthError ? Properties.NotTranslated.MathsChannelIsTooLong : null;
                 }
             }
         }
@@ -414,9 +413,8 @@ namespace ZenveTec
         {
             if (selectedEquation != null && !string.IsNullOrEmpty(selectedEquation.Name))
             {
-                // Only spaces are replaced here, unlike ContainsMathsChannel which also replaces
-                // hyphens.
-                var results = equations.Where(e => e == selectedEquation || e.Expression.Contains("add_" + selectedEquation.Name.Replace(' ', '_')));
+                // Spaces and hyphens are replaced here, as in ContainsMathsChannel.
+                var results = equations.Where(e => e == selectedEquation || e.Expression.Contains("add_" + selectedEquation.Name.Replace(' ', '_').Replace('-', '_')));
                 foreach (var r in results)
                 {
                     if (!referencedEquations.Contains(r))
