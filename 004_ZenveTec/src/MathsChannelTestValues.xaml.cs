@@ -28,6 +28,8 @@ namespace ZenveTec
 
         MathsChannelSettings mcs { get; set; }
 
+        private readonly HashSet<string> expandingChannels = new HashSet<string>();
+
         public MathsChannelTestValues()
         {
             InitializeComponent();
@@ -74,14 +76,15 @@ namespace ZenveTec
                 if (element.InsertText.StartsWith("add_"))
                 {
                     bool found = false;
-                    // There is no cycle guard; two formulas that reference each other recurse
-                    // without end.
+                    // A channel already being expanded is skipped, so formulas that reference
+                    // each other do not recurse without end.
                     foreach (MathsChannelEquation equation in mcs.Equations.Where(m => string.Equals(element.InsertText, "add_" + m.Name.Replace(" ", "_").Replace("-", "_"))))
                     {
                         found = true;
-                        if (equation.ElementsUsed != null && equation.ElementsUsed.Count > 0)
+                        if (equation.ElementsUsed != null && equation.ElementsUsed.Count > 0 && expandingChannels.Add(element.InsertText))
                         {
                             GetTestParameters(equation.ElementsUsed, testParameters);
+                            expandingChannels.Remove(element.InsertText);
                         }
                     }
                     if (found == false)
