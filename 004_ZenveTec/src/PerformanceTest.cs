@@ -143,6 +143,11 @@ namespace ZenveTec
             get => base.IsUserDefined;
             set
             {
+                if (value == this.isUserDefined)
+                {
+                    return;
+                }
+
                 this.isUserDefined = value;
                 // SetUpTest rewrites the fields, so changes are suppressed to keep them from
                 // marking the test as changed.
@@ -150,6 +155,7 @@ namespace ZenveTec
                 this.SetUpTest();
                 this.SupressOnChanged = false;
                 this.RaisePropertyChanged("IsUserDefined");
+                this.HasChanged = true;
             }
         }
 
@@ -204,6 +210,7 @@ namespace ZenveTec
                 this.SetUpTest();
                 this.SupressOnChanged = false;
                 this.RaisePropertyChanged("TestType");
+                this.HasChanged = true;
             }
         }
 
