@@ -181,6 +181,7 @@ namespace ZenveTec
             colour = parent?.TypeFaceOptions?.Colour ?? TypeFaceOptions.DefaultColour;
             IsCarousel = parent != null && parent.ElementType == ElementType.Carousel;
             Range = new MinMax(0, 1);
+            Range.PropertyChanged += RangePropertyChanged;
             IsDefaultRange = isDefaultRange;
             SetBackgroundImage = new Racelogic.Core.Win.RacelogicCommand(ExecuteSetImage, CanSetImage);
 
