@@ -320,8 +320,8 @@ namespace ZenveTec
 
                     // Looking the match up in AvailableRanges keeps selection going through the
                     // same list the designer binds to; for a carousel with no default range, an
-                    // unmatched value gives IndexOf of null, which is -1.
-                    SelectedRange = AvailableRanges[AvailableRanges.IndexOf(newRange)];
+                    // unmatched value clears the selection.
+                    SelectedRange = newRange == null ? null : AvailableRanges[AvailableRanges.IndexOf(newRange)];
                     InvalidateVisual();
                 }
             }
@@ -355,12 +355,11 @@ namespace ZenveTec
                 {
                     foreach (RangeChildElement range in AvailableRanges.Where(i => !i.IsOkToSave))
                     {
-                        // For a carousel only the first entry may fail the check. Because of the
-                        // break, a failing first entry also ends the loop before later entries are
-                        // looked at.
+                        // For a carousel only the first entry may fail the check. A failing first
+                        // entry is skipped and later entries are still looked at.
                         if (ElementType == ElementType.Carousel && range == AvailableRanges.First())
                         {
-                            break;
+                            continue;
                         }
 
                         allFine = false;
@@ -878,7 +877,7 @@ namespace ZenveTec
             // again right away.
             if (ElementType == ElementType.Carousel && string.IsNullOrWhiteSpace(Ranges.Last().BackgroundImage))
             {
-                ExecuteRemoveRange(null);
+                ExecuteRemoveRange(Ranges.Last());
             }
             else
             {
