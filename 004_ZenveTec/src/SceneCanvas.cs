@@ -520,6 +520,7 @@ namespace ZenveTec
                 if (hasChanged ||
                     ((GeneralSettings)Application.Current.Resources["GeneralSettings"]).HasChanged ||
                     ((CanSettings)Application.Current.Resources["CanSettings"]).HasChanged ||
+                    ((ObdSettings)Application.Current.Resources["ObdSettings"]).HasChanged ||
                     ((LapTimingProperties)Application.Current.Resources["LapTimingProperties"]).HasChanged ||
                     ((MathsChannelSettings)Application.Current.Resources["MathsChannelSettings"]).HasChanged ||
                     ((PerformanceTestSetup)Application.Current.Resources["PerformanceTestSettings"]).HasChanged ||
@@ -1397,7 +1398,7 @@ namespace ZenveTec
             {
                 isAvailableElement = true;
                 AvailableElements.Remove(elementControl);
-                if (SelectedElement == elementControl)
+                if (GetSelectedElement() == elementControl)
                 {
                     SelectedElement = null;
                 }
