@@ -96,14 +96,13 @@ namespace ZenveTec
 
                         break;
                     case ParameterSourceType.PerformanceTest:
-                        // The cast is unchecked, so values[2] must hold a
-                        // PerformanceTestDisplayType whenever the source is PerformanceTest, or
-                        // this throws.
-                        if ((PerformanceTestDisplayType)values[2] == PerformanceTestDisplayType.HHMMSS)
+                        // The type check leaves the element collapsed while values[2] does not yet
+                        // hold a PerformanceTestDisplayType.
+                        if (values[2] is PerformanceTestDisplayType && (PerformanceTestDisplayType)values[2] == PerformanceTestDisplayType.HHMMSS)
                         {
                             visibility = controlName == "SignedDecimalOptions" ? Visibility.Visible : Visibility.Collapsed;
                         }
-                        else
+                        else if (values[2] is PerformanceTestDisplayType)
                         {
                             visibility = controlName == "DecimalOptions" ? Visibility.Visible : Visibility.Collapsed;
                         }
@@ -122,9 +121,8 @@ namespace ZenveTec
 
                         break;
                     case ParameterSourceType.SystemInformation:
-                        // Only null is guarded here. A non-null value of another enum type is cast
-                        // without a check.
-                        if (values[1] != null)
+                        // The type check keeps a value of another type from being cast.
+                        if (values[1] != null && (values[1] is SystemInformationParameterSourceType))
                         {
                             switch ((SystemInformationParameterSourceType)values[1])
                             {
@@ -146,10 +144,10 @@ namespace ZenveTec
 
                         break;
                     case ParameterSourceType.LapTiming:
-                        if (values[1] != null)
+                        if (values[1] != null && (values[1] is LapTimingParameterSourceType))
                         {
-                            // The same unchecked cast as SystemInformation. The sub-parameter must
-                            // already be a LapTimingParameterSourceType.
+                            // The same checked cast as SystemInformation. The sub-parameter is
+                            // already a LapTimingParameterSourceType.
                             switch ((LapTimingParameterSourceType)values[1])
                             {
                                 case LapTimingParameterSourceType.Rate:
