@@ -80,14 +80,13 @@ namespace ZenveTec
 			double scaleX = previewSize / TrackSizeInMetres.X;
 			double scaleY = previewSize / TrackSizeInMetres.Y;
 
-			// These checks reset the scale to 0.00001 whenever it is above zero within the 1e-11
-			// tolerance, which is the usual case after dividing a positive preview size by a
-			// positive track size.
-			if (Maths.Compare(scaleX, 0, 0.00000000001) == ValueIs.Bigger)
+			// These checks reset the scale to 0.00001 whenever it is not above zero within the
+			// 1e-11 tolerance, so only a zero or negative scale is replaced.
+			if (Maths.Compare(scaleX, 0, 0.00000000001) != ValueIs.Bigger)
 			{
 				scaleX = 0.00001;
 			}
-			if (Maths.Compare(scaleY, 0, 0.00000000001) == ValueIs.Bigger)
+			if (Maths.Compare(scaleY, 0, 0.00000000001) != ValueIs.Bigger)
 			{
 				scaleY = 0.00001;
 			}
