@@ -556,12 +556,13 @@ namespace ZenveTec
             {
                 if (value != this.isUserTrack)
                 {
-                    // The user track flag changes without marking the scene modified. Loading a
+                    // The user track flag change marks the scene modified. Loading a
                     // scene sets this flag without opening the file dialog.
                     this.isUserTrack = value;
                     this.SetTrackSize();
                     this.RaisePropertyChanged();
-                    this.ClearHasChanged();
+                    this.HasChanged = true;
+                    this.RaiseOnHasChanged();
 
                     if (value && !((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene)
                     {
