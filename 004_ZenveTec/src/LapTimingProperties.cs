@@ -189,7 +189,7 @@ namespace ZenveTec
             ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).SelectedElement = element;
           // SelectedElement is cast to TrackElement, so it relies on the new or existing track
           // being selected here.
-          WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?(((TrackElement) ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).SelectedElement).AutoDetect)));
+          WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?(((TrackElement) ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).GetSelectedElement()).AutoDetect)));
         }
         else if (element != null)
         {

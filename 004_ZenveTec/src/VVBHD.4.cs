@@ -543,10 +543,10 @@ namespace ZenveTec
                 case Settings.FileRoutines.Load.TrackMapType.Fixed:
                     BasePoint.Clear();
                     ltsp.ShowTrack = true;
-                    // The GPS track element is taken from the canvas selection rather than looked
-                    // up by type. It is removed from the available elements so that it is handed
+                    // The GPS track element is looked up by type among the canvas elements. It is
+                    // removed from the available elements so that it is handed
                     // back once, through sceneElements, when SetAvailableElements runs.
-                    TrackElement newTrack = (TrackElement)sc.SelectedElement;
+                    TrackElement newTrack = (TrackElement)sc.AvailableElements.First(elm => elm.ElementType == ElementType.Track);
                     // The removal runs through the dispatcher because AvailableElements belongs to
                     // the canvas and is bound to the UI thread.
                     Application.Current.Dispatcher.Invoke(() => sc.AvailableElements.Remove(newTrack));
