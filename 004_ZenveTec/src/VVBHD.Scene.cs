@@ -192,7 +192,7 @@ namespace ZenveTec
 			}
 
 			// The sum of all the flags is the combination with every feature on, and it bounds the
-			// loop. With single-bit flags 1, 2, 4 and 8 it is 15, so values 1 to 14 are rendered.
+			// loop. With single-bit flags 1, 2, 4 and 8 it is 15, so values 1 to 15 are rendered.
 			int maxValue = 0;
 			foreach (SceneCreatorOptions option in options)
 			{
@@ -208,9 +208,9 @@ namespace ZenveTec
 			GenerateOnlineSceneCreatorThumbnailImage(newName, rootDir, SceneCreatorOptions.None, GetRequiredElements(SceneCreatorOptions.None, kmh, mph), kmh, mph, isKmhRequired);
 
 			// Incrementing the enum walks every integer in the range, which covers each subset of
-			// the flags. Because the test is strict less-than, the all-flags value itself is never
+			// the flags. Because the test is less-than-or-equal, the all-flags value itself is also
 			// rendered.
-			for (SceneCreatorOptions option = next; (int)option < maxValue; option++)
+			for (SceneCreatorOptions option = next; (int)option <= maxValue; option++)
 			{
 				// The busy text is updated only every 32 combinations to keep dispatcher traffic
 				// down. BeginInvoke does not wait, so rendering keeps going.
