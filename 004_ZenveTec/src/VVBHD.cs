@@ -488,6 +488,7 @@ namespace ZenveTec
                 hasError = true;
                 // Remove leftover extracted xml data on failure to avoid stale files interfering with next load.
                 DeleteExtractedSceneXml();
+                ((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene = false;
                 ((ViewProperties)Application.Current.Resources["ViewProperties"]).Busy.IsBusy = false;
                 ((ILoadUserNotification)Application.Current.Resources["LoadUserNotification"]).Show(Properties.Resources.ErrorOccurredLoadingScene, Properties.Resources.Information);
             }
