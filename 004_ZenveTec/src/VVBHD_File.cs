@@ -243,6 +243,7 @@ namespace ZenveTec
         {
 
             var currentLocalThreadCulture = new System.Globalization.CultureInfo(System.Threading.Thread.CurrentThread.CurrentCulture.Name);
+            var currentLocalThreadUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; // Non-localised
             // UI culture is restored once the folder names are built, but CurrentCulture stays
             // invariant until the XML files are written.
@@ -283,7 +284,7 @@ namespace ZenveTec
                 catch
                 {
                 }
-            System.Threading.Thread.CurrentThread.CurrentUICulture = currentLocalThreadCulture; // Culture back to local user...
+            System.Threading.Thread.CurrentThread.CurrentUICulture = currentLocalThreadUICulture; // Culture back to local user...
 
             if (!Directory.Exists(requiredFolder))
             {
@@ -425,6 +426,7 @@ namespace ZenveTec
             {
                 IsAutoElementUpdateRequired();
                 RunFixForAdornerLayerBug(false);
+                CloseOnSave = false;
             }
 
             if (saveResult)
@@ -538,9 +540,8 @@ namespace ZenveTec
                 }
                 else
                 {
-                    // File.Copy without overwrite throws if a file of that name is already on the
-                    // drive.
-                    File.Copy(fileName, Path.Combine(canGatewayFolder, Path.GetFileName(fileName)));
+                    // File.Copy overwrites any file of that name already on the drive.
+                    File.Copy(fileName, Path.Combine(canGatewayFolder, Path.GetFileName(fileName)), true);
                     Directory.Delete(tempFolder, true);
                 }
 
