@@ -76,8 +76,10 @@ public partial class VideoImageFlipControl : UserControl
         }
         else
         {
-            // Direct assignment without clearing animations; a value still held by an earlier
-            // animation may take precedence over it.
+            // Animations are cleared first so a value held by an earlier animation does not
+            // take precedence over the direct assignment.
+            imageScaleTransform.BeginAnimation(ScaleTransform.ScaleXProperty, null);
+            imageScaleTransform.BeginAnimation(ScaleTransform.ScaleYProperty, null);
             imageScaleTransform.ScaleX = targetScaleX;
             imageScaleTransform.ScaleY = targetScaleY;
         }
