@@ -204,6 +204,7 @@ namespace ZenveTec
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => SetCurrentContent(activeView)), DispatcherPriority.ApplicationIdle);
             // Weak registration, so the messenger does not keep this object alive.
             WeakReferenceMessenger.Default.RegisterAll(this);
+            ((GeneralSettings)System.Windows.Application.Current.Resources["GeneralSettings"]).BlueTooth.SubscribeToPropertyChanged(BluetoothPropertyChanged);
         }
 
         private bool HeartRateMonitorEnabledChanged { get; set; }
@@ -269,7 +270,7 @@ namespace ZenveTec
         }
 
         /// <summary>
-        /// Nothing shown here subscribes this handler.
+        /// Subscribed in the constructor to the Bluetooth settings.
         /// </summary>
         private void BluetoothPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
