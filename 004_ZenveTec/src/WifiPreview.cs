@@ -194,6 +194,7 @@ namespace ZenveTec
           BitmapImage bitmapImage = new BitmapImage();
           bitmapImage.BeginInit();
           webEye.GetCurrentFrame().Save(memory, ImageFormat.Png);
+          memory.Position = 0;
           bitmapImage.StreamSource = memory;
           bitmapImage.EndInit();
           VBoxVideoPreviewImage = bitmapImage;
