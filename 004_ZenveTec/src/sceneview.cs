@@ -406,9 +406,9 @@ namespace ZenveTec
             this.scrollViewer.Cursor = System.Windows.Input.Cursors.Arrow;
             ((System.Windows.UIElement)this.scrollViewer).ReleaseMouseCapture();
             this.ScrollLastDragPoint = null;
-            // The click actions below apply only when no element is selected, so a click that
-            // selected an element does not also zoom or end a scroll.
-            if (this.SceneCanvas.SelectedElement == null)
+            // The zoom actions below apply only when no element is selected, so a click that
+            // selected an element does not also zoom; a scroll always ends here.
+            if (this.SceneCanvas.SelectedElement == null || this.SceneCanvas.SceneLeftMouseButtonAction == SceneLeftMouseButtonActionType.Scroll)
             {
                 switch (this.SceneCanvas.SceneLeftMouseButtonAction)
                 {
