@@ -355,14 +355,14 @@ namespace ZenveTec
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Bar, match.Scale, 0));
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.MilliBar, (1000) * match.Scale, 0));
                                 // Example: for bar, the kPa scale equals the bar scale times
-                                // PsiToBar divided by PsiToKiloPascal.
-                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.KiloPascal, (PressureConstants.PsiToBar * match.Scale) / PressureConstants.PsiToKiloPascal, 0));
+                                // PsiToKiloPascal divided by PsiToBar.
+                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.KiloPascal, (PressureConstants.PsiToKiloPascal * match.Scale) / PressureConstants.PsiToBar, 0));
                                 break;
                             case "mbar":
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Psi, match.Scale / (1000 * PressureConstants.PsiToBar), 0));
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.MilliBar, match.Scale, 0));
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Bar, match.Scale / 1000, 0));
-                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.KiloPascal, match.Scale * PressureConstants.PsiToBar / PressureConstants.PsiToKiloPascal / 1000, 0));
+                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.KiloPascal, match.Scale * PressureConstants.PsiToKiloPascal / PressureConstants.PsiToBar / 1000, 0));
                                 break;
                             case "kPa":
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Psi, match.Scale / PressureConstants.PsiToKiloPascal, 0));
@@ -397,9 +397,9 @@ namespace ZenveTec
                             case "°C":
                                 unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Celsius, match.Scale, 0));
                                 // Fahrenheit scale is the Celsius scale times 9/5, stored with
-                                // offset -32. Example: with a match scale of 1, Fahrenheit gets
+                                // offset +32. Example: with a match scale of 1, Fahrenheit gets
                                 // scale 1.8.
-                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Fahrenheit, match.Scale * 9.0 / 5.0, -32));
+                                unitsList.Add(new Tuple<ObdUnitTypes, double, double>(ObdUnitTypes.Fahrenheit, match.Scale * 9.0 / 5.0, 32));
                                 break;
 
                             default:
