@@ -29,6 +29,7 @@ namespace ZenveTec
             if (Children.Count == 0)
             {
                 RowCount = 0;
+                RaisePropertyChanged(nameof(RowCount));
                 return;
             }
 
@@ -71,6 +72,7 @@ namespace ZenveTec
                     }
                 }
             }
+            RaisePropertyChanged(nameof(RowCount));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
