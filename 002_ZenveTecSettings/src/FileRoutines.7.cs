@@ -74,13 +74,8 @@ namespace ZenveTec.Settings
                                     // left as it was.
                                     foreach (ImageFlipOption imageFlipOption in Enum.GetValues(typeof(ImageFlipOption)).Cast<ImageFlipOption>())
                                     {
-                                        (VideoImageFlip vertical, VideoImageFlip horizontal) = imageFlipOption.GetImageFlip();
-                                        // The comparison is crossed: the option's vertical
-                                        // component is matched against the stored horizontal
-                                        // attribute and its horizontal component against the
-                                        // stored vertical one. Changing either side alone changes
-                                        // which option is chosen.
-                                        if (vertical == flipHorizontal && horizontal == flipVertical)
+                                        (VideoImageFlip horizontal, VideoImageFlip vertical) = imageFlipOption.GetImageFlip();
+                                        if (horizontal == flipHorizontal && vertical == flipVertical)
                                         {
                                             camera.ImageFlip = imageFlipOption;
                                             return;

@@ -5,7 +5,7 @@ namespace ZenveTec.Settings
 {
 	public static class ImageFlipOptionExtensionMethods
 	{
-		public static (VideoImageFlip VerticalFlip, VideoImageFlip HorizontalFlip) GetImageFlip(this ImageFlipOption imageFlipOption)
+		public static (VideoImageFlip HorizontalFlip, VideoImageFlip VerticalFlip) GetImageFlip(this ImageFlipOption imageFlipOption)
 		{
 			// Looks up the attribute on the enum field that has the same name as the value, using
 			// reflection on every call. Each enum member must carry ImageFlipOptionAttribute.
