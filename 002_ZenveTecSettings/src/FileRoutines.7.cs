@@ -38,8 +38,8 @@ namespace ZenveTec.Settings
                             // Only an fps value that is an integer and a defined
                             // FramesPerSecondType member is applied; anything else keeps the
                             // current frame rate.
-                            XAttribute remoteProtocol = format.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "fps"));
-                            if (remoteProtocol != null && int.TryParse(remoteProtocol.Value, out int fps) &&
+                            XAttribute fpsAttribute = format.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "fps"));
+                            if (fpsAttribute != null && int.TryParse(fpsAttribute.Value, out int fps) &&
                                 Enum.IsDefined(typeof(FramesPerSecondType), fps))
                             {
                                 camera.FramesPerSecond = (FramesPerSecondType)fps;
