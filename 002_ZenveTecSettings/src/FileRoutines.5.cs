@@ -346,9 +346,9 @@ namespace ZenveTec.Settings
                 string multiplexorName = "";
                 foreach (XElement binElement in from e in binsElement.Elements() where string.Equals(e.Name.LocalName, "bin") select e)
                 {
-                    // parseError holds true while the bin is usable. Any unparsable bus, id or dlc
-                    // sets it false, and only bins still true are added.
-                    bool parseError = true;
+                    // binIsUsable holds true while the bin is usable. Any unparsable bus, id or
+                    // dlc sets it false, and only bins still true are added.
+                    bool binIsUsable = true;
                     // -1 marks an id or dlc that is absent. Later code checks Dlc against -1
                     // before using it.
                     identifier = -1;
@@ -364,7 +364,7 @@ namespace ZenveTec.Settings
                             case "bus":
                                 if (!int.TryParse(attribute.Value, out bus))
                                 {
-                                    parseError = false;
+                                    binIsUsable = false;
                                 }
                                 break;
                             case "id":
@@ -376,12 +376,12 @@ namespace ZenveTec.Settings
                                 {
                                     continue;
                                 }
-                                parseError = false;
+                                binIsUsable = false;
                                 break;
                             case "dlc":
                                 if (!int.TryParse(attribute.Value, out dlc))
                                 {
-                                    parseError = false;
+                                    binIsUsable = false;
                                 }
                                 break;
                             case "function":
@@ -423,7 +423,7 @@ namespace ZenveTec.Settings
                             }
                         }
                     }
-                    if (parseError)
+                    if (binIsUsable)
                     {
                         vciBins.Add(new VciBin(bus, identifier, dlc, source, enumeratedSignalName, enumeration, multiplexorName));
                     }
@@ -509,13 +509,13 @@ namespace ZenveTec.Settings
             /// </summary>
             public static bool LoadSignalAttributesFromString(string attributes, VciBin vciBin, ref CanFdFullSignal canChannel, ProductType product)
             {
-                bool parseError = false;
+                bool parsed = false;
                 if (attributes.Contains(','))
                 {
                     string[] vals = attributes.Split(',');
                     if (vals.Length == 7 && int.TryParse(vals[1], out int parsedInt) && int.TryParse(vals[2], out parsedInt) && double.TryParse(vals[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double parsedDouble) && double.TryParse(vals[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && double.TryParse(vals[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && double.TryParse(vals[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedDouble) && vals[0].StartsWith("0x") && int.TryParse(vals[0].Remove(0, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int mode))
                     {
-                        parseError = true;
+                        parsed = true;
                         // Mode bits are: 0x80 for MSB byte order, 0x40 Signed, 0x20
                         // OnesComplement, 0x02 Double, 0x01 Float, and 0x04 encrypted. Later tests
                         // override earlier ones, so 0x41 gives Float. With none of the format bits
@@ -604,14 +604,14 @@ namespace ZenveTec.Settings
                                 canChannel.DataLengthCode = (byte)vciBin.Dlc;
                             }
                         }
-                        parseError = true;
+                        parsed = true;
                     }
                     catch (FormatException)
                     {
                     }
                 }
 
-                return parseError;
+                return parsed;
             }
         }
     }
