@@ -48,17 +48,17 @@ namespace ZenveTec.Settings
         /// <param name="id">The can id.</param>
         /// <param name="dlc">The data length code.</param>
         /// <param name="source">The source.</param>
-        /// <param name="multiplexorSsignalAttributesAsString">The multiplexor signal attributes.</param>
+        /// <param name="multiplexorSignalAttributesAsString">The multiplexor signal attributes.</param>
         /// <param name="multiplexorValue">The multiplexor value.</param>
         /// <param name="multiplexorName">The multiplexor name.</param>
-        public VciBin(int bus, int id, int dlc, string source, string multiplexorSsignalAttributesAsString, float multiplexorValue, string multiplexorName)
+        public VciBin(int bus, int id, int dlc, string source, string multiplexorSignalAttributesAsString, float multiplexorValue, string multiplexorName)
         {
             // Values are stored as given, with no range checks on bus, identifier or length code.
             Bus = bus;
             Identifier = id;
             Dlc = dlc;
             Source = source;
-            MultiplexorSignalAttributes = multiplexorSsignalAttributesAsString;
+            MultiplexorSignalAttributes = multiplexorSignalAttributesAsString;
             MultiplexorName = multiplexorName;
             MultiplexorValue = multiplexorValue;
         }
