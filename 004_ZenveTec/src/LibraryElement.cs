@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ZenveTec.Settings;
 using CommunityToolkit.Mvvm.Messaging;
-using MelmevoCommand = Racelogic.Core.Win.RacelogicCommand;
 using CoreCommand = Racelogic.Core.RacelogicCommand;
 
 namespace ZenveTec
@@ -134,11 +133,11 @@ namespace ZenveTec
         {
             ElementType = elementType;
 
-            ClearSearch = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteClearSearch), new CoreCommand.ICommandOnCanExecute(CanClearSearch));
-            newElement = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteNewElement), new CoreCommand.ICommandOnCanExecute(CanExecuteNewElement));
-            LoadLibraryElement = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteLoadLibraryElement), new CoreCommand.ICommandOnCanExecute(CanLoadLibraryElement));
-            OpenLibrary = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteOpenLibrary), new CoreCommand.ICommandOnCanExecute(CanOpenLibrary));
-            SelectAvailableItem = new MelmevoCommand(new CoreCommand.ICommandOnExecute(ExecuteSelectAvailableItem), new CoreCommand.ICommandOnCanExecute(CanSelectAvailableItem));
+            ClearSearch = new RacelogicCommand(new CoreCommand.ICommandOnExecute(ExecuteClearSearch), new CoreCommand.ICommandOnCanExecute(CanClearSearch));
+            newElement = new RacelogicCommand(new CoreCommand.ICommandOnExecute(ExecuteNewElement), new CoreCommand.ICommandOnCanExecute(CanExecuteNewElement));
+            LoadLibraryElement = new RacelogicCommand(new CoreCommand.ICommandOnExecute(ExecuteLoadLibraryElement), new CoreCommand.ICommandOnCanExecute(CanLoadLibraryElement));
+            OpenLibrary = new RacelogicCommand(new CoreCommand.ICommandOnExecute(ExecuteOpenLibrary), new CoreCommand.ICommandOnCanExecute(CanOpenLibrary));
+            SelectAvailableItem = new RacelogicCommand(new CoreCommand.ICommandOnExecute(ExecuteSelectAvailableItem), new CoreCommand.ICommandOnCanExecute(CanSelectAvailableItem));
 
             // Every type gets a folder under both resolutions.
             {
