@@ -43,7 +43,7 @@ public class RemoteConfiguration : BasePropertyChanged
     /// (ZENVETEC_LOGGER_PORT and ZENVETEC_LOGGER_ADDRESS point it elsewhere, e.g. at a stand-in)
     /// </summary>
     private static readonly int ServerPort = int.Parse(Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_PORT") ?? "5717");
-    private static readonly IPAddress SocketUrl = IPAddress.Parse(Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_ADDRESS") ?? "192.168.0.1");
+    private static readonly IPAddress ServerAddress = IPAddress.Parse(Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_ADDRESS") ?? "192.168.0.1");
 
     private Socket Client
     {
@@ -131,9 +131,9 @@ public class RemoteConfiguration : BasePropertyChanged
             IsBusy = true;
 
             // Create a TCP/IP socket.
-            Client = new Socket(SocketUrl.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            Client = new Socket(ServerAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
-            IPEndPoint endPoint = new IPEndPoint(SocketUrl, ServerPort);
+            IPEndPoint endPoint = new IPEndPoint(ServerAddress, ServerPort);
 
             // Set before BeginConnect: a refused connect can run ConnectCallback before BeginConnect
             // returns, and setting it afterwards would then keep the loop below waiting for ever.
@@ -302,7 +302,7 @@ public class RemoteConfiguration : BasePropertyChanged
             Socket client = (Socket)ar.AsyncState;
 
             // Complete sending the data to the remote device.
-            int bytesSent = client.EndSend(ar);
+            client.EndSend(ar);
 
             // Signal that all bytes have been sent.
             this.SendDone.Set();

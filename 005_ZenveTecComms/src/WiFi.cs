@@ -954,7 +954,7 @@ namespace ZenveTec.Comms
         /// Gets a snap shot from the network.
         /// </summary>
         /// <returns>An asynchronous task for the snapshot.</returns>
-        private async Task GetVideotreamSnapShot()
+        private async Task GetVideoStreamSnapShot()
         {
             string tempPath = Path.Combine(Path.GetTempPath(), "VvhWifiManager", $"snap_{Guid.NewGuid():N}.png");
             Directory.CreateDirectory(Path.GetDirectoryName(tempPath)!);
@@ -1006,7 +1006,7 @@ namespace ZenveTec.Comms
                 if (Status == WiFiStatus.Connected)
                 {
                     Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get VLC snap shot");
-                    await GetVideotreamSnapShot();
+                    await GetVideoStreamSnapShot();
                 }
                 else
                 {
