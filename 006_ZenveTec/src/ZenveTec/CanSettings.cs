@@ -155,7 +155,6 @@ namespace ZenveTec
 
         private void MelmevoCanOutput_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            MelmevoCanOutput canOutput = (MelmevoCanOutput)sender;
             if (string.Equals(e.PropertyName, "IsEnabled"))
             {
                 GetAvailableModes();
@@ -1822,18 +1821,18 @@ namespace ZenveTec
             // it is added, and it is only auto-selected when no scene is loading.
             if (signal.Log)
             {
-                bool nowAvailable = false;
+                bool alreadyLogged = false;
                 foreach (Settings.CanSignal available in Signals)
                 {
                     if (available.Source == signal.Source && available.Signal.Equals(signal.Signal))
                     {
                         SelectedSignal = available as CanSignal;
-                        nowAvailable = true;
+                        alreadyLogged = true;
                         break;
                     }
                 }
 
-                if (!nowAvailable)
+                if (!alreadyLogged)
                 {
                     IsLoadingSceneRequestMessage request = IsLoadingSceneRequestMessage.Create();
                     Messenger.Default.Send(request);
@@ -1921,7 +1920,7 @@ namespace ZenveTec
                 Messenger.Default.Send(request);
                 // These are the signals that use the old signal as their multiplexor. They are
                 // repointed to newSignal after the replacement.
-                List<CanSignal> mutiplexorSignals = new List<CanSignal>(Signals.Where(s => s.MultiplexorSignal != null
+                List<CanSignal> multiplexedSignals = new List<CanSignal>(Signals.Where(s => s.MultiplexorSignal != null
                     && s.MultiplexorSignal.Equals(SelectedSignal.Signal)).Select(s => s as CanSignal));
                 Signals.RemoveAt(index);
                 // A signal turned into a multiplexor is not put back into Signals. It moves into
@@ -1963,7 +1962,7 @@ namespace ZenveTec
                 }
 
                 Messenger.Default.Send(new CanSignalReplacedMessage(newSignal, request.DependantElements));
-                foreach (CanSignal multiplexed in mutiplexorSignals)
+                foreach (CanSignal multiplexed in multiplexedSignals)
                 {
                     multiplexed.MultiplexorSignal = newSignal;
                 }

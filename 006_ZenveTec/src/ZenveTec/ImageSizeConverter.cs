@@ -23,19 +23,19 @@ namespace ZenveTec
             if ((values.Length == 2) && (values[0] != DependencyProperty.UnsetValue) && (values[1] != DependencyProperty.UnsetValue))
             {
                 double winWidth = (double)values[0];
-                ReadOnlyCollection<Tuple<string, ImageSource, string>> canSource = values[1] as ReadOnlyCollection<Tuple<string, ImageSource, string>>;
+                ReadOnlyCollection<Tuple<string, ImageSource, string>> images = values[1] as ReadOnlyCollection<Tuple<string, ImageSource, string>>;
 
-                if ((winWidth != 0) && (canSource != null) && (canSource.Count > 0))
+                if ((winWidth != 0) && (images != null) && (images.Count > 0))
                 {
                     // Takes 15 per thumbnail for scrollbar and margins, for example 1000 wide with
                     // 4 thumbnails gives (1000 - 60) / 4 = 235.
-                    winWidth -= 15 * canSource.Count; // Removing scrollbar width and margins
+                    winWidth -= 15 * images.Count; // Removing scrollbar width and margins
 
                     // If the margins use up the whole width, the default of 250 is kept rather
                     // than a zero or negative width.
                     if (winWidth > 0)
                     {
-                        width = winWidth / canSource.Count;
+                        width = winWidth / images.Count;
                     }
                 }
             }

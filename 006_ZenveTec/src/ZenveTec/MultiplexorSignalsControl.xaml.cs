@@ -32,7 +32,7 @@ namespace ZenveTec
                 // multiplexor signals in use.
                 if (string.Equals(e1.PropertyName, "SelectedSignal") && !cs.MultiplexorSignalsInUse.Contains((ZenveTec.Settings.CanSignal)cs.SelectedSignal))
                 {
-                    muliplexedSignals.SelectedItem = null;
+                    multiplexorSignalsList.SelectedItem = null;
                 }
             };
         }

@@ -250,19 +250,19 @@ namespace ZenveTec
                     RaisePropertyChanged(nameof(Signals));
 
                     //Add in the multiplexors that are being logged but are not part of the CAN database selected
-                    bool logged = false;
+                    bool multiplexorFound = false;
                     // Keeps the multiplexors of logged multiplexed signals from other models.
                     // Without this, SetMultiplexors would drop them.
                     foreach (var signal in _canSettings.Signals.Where(s => s.MultiplexorType == Racelogic.DataSource.MultiplexorType.Multiplexed))
                     {
-                        logged = false;
+                        multiplexorFound = false;
                         foreach (var multiplexor in multiplexors.Where(m => signal.MultiplexorSignal != null && m.Signal.Equals(signal.MultiplexorSignal.Signal)))
                         {
-                            logged = true;
+                            multiplexorFound = true;
                             break;
                         }
 
-                        if (!logged && signal.MultiplexorSignal != null)
+                        if (!multiplexorFound && signal.MultiplexorSignal != null)
                         {
                             multiplexors.Add(new CanSignal((ZenveTec.Settings.CanSignal)signal.MultiplexorSignal?.Clone()));
                         }
@@ -271,14 +271,14 @@ namespace ZenveTec
                     //Keep multiplexors in CANSettings if not part of the DBC signal list
                     for (int i = _canSettings.MultiplexorSignals.Count - 1; i >= 0; i--)
                     {
-                        logged = false;
+                        multiplexorFound = false;
                         foreach (var multiplexor in multiplexors.Where(m => m.Signal.Equals(_canSettings.MultiplexorSignals[i].Signal)))
                         {
-                            logged = true;
+                            multiplexorFound = true;
                             break;
                         }
 
-                        if (!logged)
+                        if (!multiplexorFound)
                         {
                             multiplexors.Insert(0, _canSettings.MultiplexorSignals[i]);
                         }
