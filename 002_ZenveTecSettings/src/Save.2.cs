@@ -33,14 +33,14 @@ namespace ZenveTec.Settings
             {
                 Size? pipBorderSize = null;
 
-                bool isCameraVisible = pipProperties.IsCameraVisible(1);
+                bool isCamera1Visible = pipProperties.IsCameraVisible(1);
                 bool isCamera2Visible = pipProperties.IsCameraVisible(2);
 
                 // When neither camera is visible, no image element or file is produced and null is
                 // returned.
-                if (isCameraVisible || isCamera2Visible)
+                if (isCamera1Visible || isCamera2Visible)
                 {
-                    bool fullScreenSize = false;
+                    bool isCroppedToCamera2 = false;
 
                     // In picture-in-picture mode only camera 2 gets a border image. If camera 2 is hidden the
                     // size stays null and nothing is written, even when camera 1 is visible.
@@ -57,7 +57,7 @@ namespace ZenveTec.Settings
                             pipBorderSize = new Size(pipProperties.PictureInPictureElements[1].CameraWidth + 2 * pipProperties.BorderThickness - xOffset, pipProperties.PictureInPictureElements[1].CameraHeight + 2 * pipProperties.BorderThickness - yOffset);
                             // Marks the bitmap as cropped to camera 2. Camera 1's border is then
                             // skipped and camera 2's lines are drawn in local coordinates.
-                            fullScreenSize = true;
+                            isCroppedToCamera2 = true;
                         }
                     }
                     else
@@ -81,14 +81,14 @@ namespace ZenveTec.Settings
                         {
                             // This uses the non-short-circuit &. Both operands are plain bools, so
                             // the result is the same as with &&.
-                            if (!fullScreenSize & isCameraVisible)
+                            if (!isCroppedToCamera2 & isCamera1Visible)
                             {
                                 GetPipBorder(dc, pipProperties.PictureInPictureElements[0], canvasSize, pipProperties.BorderThickness, pipProperties.BorderColour);
                             }
 
                             if (isCamera2Visible)
                             {
-                                GetPipBorder(dc, pipProperties.PictureInPictureElements[1], canvasSize, pipProperties.BorderThickness, pipProperties.BorderColour, fullScreenSize);
+                                GetPipBorder(dc, pipProperties.PictureInPictureElements[1], canvasSize, pipProperties.BorderThickness, pipProperties.BorderColour, isCroppedToCamera2);
                             }
                         }
 
@@ -127,60 +127,59 @@ namespace ZenveTec.Settings
             /// </summary>
             private static void GetPipBorder(DrawingContext dc, IPictureInPicture pip, Size canvasSize, int borderThickness, Color borderColour, bool crop = false)
             {
-                Pen olderBorderPen = new Pen(new SolidColorBrush(borderColour), borderThickness * 2);
+                Pen borderPen = new Pen(new SolidColorBrush(borderColour), borderThickness * 2);
 
-                // GetHorizontalBorder returns the top and bottom edge endpoints, even though the
-                // out names say Vertical. GetVerticalBorder below does the opposite. The draw
-                // calls rely on this pairing as it stands.
-                Helper.GetHorizontalBorder(pip, canvasSize, borderThickness, out Point? topLeftVertical, out Point? topRightVertical, out Point? bottomLeftVertical, out Point? bottomRightVertical);
+                // GetHorizontalBorder returns the top and bottom edge endpoints and
+                // GetVerticalBorder below the left and right ones.
+                Helper.GetHorizontalBorder(pip, canvasSize, borderThickness, out Point? topLeftHorizontal, out Point? topRightHorizontal, out Point? bottomLeftHorizontal, out Point? bottomRightHorizontal);
 
-                if (topLeftVertical.HasValue && topRightVertical.HasValue)
+                if (topLeftHorizontal.HasValue && topRightHorizontal.HasValue)
                 {
                     if (crop)
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topLeftVertical.Value.X + borderThickness, topLeftVertical.Value.Y + borderThickness), new Point(topRightVertical.Value.X + borderThickness, topRightVertical.Value.Y + borderThickness));
+                        dc.DrawLine(borderPen, new Point(topLeftHorizontal.Value.X + borderThickness, topLeftHorizontal.Value.Y + borderThickness), new Point(topRightHorizontal.Value.X + borderThickness, topRightHorizontal.Value.Y + borderThickness));
                     }
                     else
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topLeftVertical.Value.X + pip.Location.X, topLeftVertical.Value.Y + pip.Location.Y), new Point(topRightVertical.Value.X + pip.Location.X, topRightVertical.Value.Y + pip.Location.Y));
+                        dc.DrawLine(borderPen, new Point(topLeftHorizontal.Value.X + pip.Location.X, topLeftHorizontal.Value.Y + pip.Location.Y), new Point(topRightHorizontal.Value.X + pip.Location.X, topRightHorizontal.Value.Y + pip.Location.Y));
                     }
                 }
 
-                if (bottomLeftVertical.HasValue && bottomRightVertical.HasValue)
+                if (bottomLeftHorizontal.HasValue && bottomRightHorizontal.HasValue)
                 {
                     if (crop)
                     {
-                        dc.DrawLine(olderBorderPen, new Point(bottomLeftVertical.Value.X + borderThickness, bottomLeftVertical.Value.Y + borderThickness), new Point(bottomRightVertical.Value.X + borderThickness, bottomRightVertical.Value.Y + borderThickness));
+                        dc.DrawLine(borderPen, new Point(bottomLeftHorizontal.Value.X + borderThickness, bottomLeftHorizontal.Value.Y + borderThickness), new Point(bottomRightHorizontal.Value.X + borderThickness, bottomRightHorizontal.Value.Y + borderThickness));
                     }
                     else
                     {
-                        dc.DrawLine(olderBorderPen, new Point(bottomLeftVertical.Value.X + pip.Location.X, bottomLeftVertical.Value.Y + pip.Location.Y), new Point(bottomRightVertical.Value.X + pip.Location.X, bottomRightVertical.Value.Y + pip.Location.Y));
+                        dc.DrawLine(borderPen, new Point(bottomLeftHorizontal.Value.X + pip.Location.X, bottomLeftHorizontal.Value.Y + pip.Location.Y), new Point(bottomRightHorizontal.Value.X + pip.Location.X, bottomRightHorizontal.Value.Y + pip.Location.Y));
                     }
                 }
 
-                Helper.GetVerticalBorder(pip, canvasSize, borderThickness, out Point? topLeftHoriziontal, out Point? bottomLeftHoriziontal, out Point? topRightHoriziontal, out Point? bottomRightHoriziontal);
+                Helper.GetVerticalBorder(pip, canvasSize, borderThickness, out Point? topLeftVertical, out Point? bottomLeftVertical, out Point? topRightVertical, out Point? bottomRightVertical);
 
-                if (topLeftHoriziontal.HasValue && bottomLeftHoriziontal.HasValue)
+                if (topLeftVertical.HasValue && bottomLeftVertical.HasValue)
                 {
                     if (crop)
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topLeftHoriziontal.Value.X + borderThickness, topLeftHoriziontal.Value.Y + borderThickness), new Point(bottomLeftHoriziontal.Value.X + borderThickness, bottomLeftHoriziontal.Value.Y + borderThickness));
+                        dc.DrawLine(borderPen, new Point(topLeftVertical.Value.X + borderThickness, topLeftVertical.Value.Y + borderThickness), new Point(bottomLeftVertical.Value.X + borderThickness, bottomLeftVertical.Value.Y + borderThickness));
                     }
                     else
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topLeftHoriziontal.Value.X + pip.Location.X, topLeftHoriziontal.Value.Y + pip.Location.Y), new Point(bottomLeftHoriziontal.Value.X + pip.Location.X, bottomLeftHoriziontal.Value.Y + pip.Location.Y));
+                        dc.DrawLine(borderPen, new Point(topLeftVertical.Value.X + pip.Location.X, topLeftVertical.Value.Y + pip.Location.Y), new Point(bottomLeftVertical.Value.X + pip.Location.X, bottomLeftVertical.Value.Y + pip.Location.Y));
                     }
                 }
 
-                if (topRightHoriziontal.HasValue && bottomRightHoriziontal.HasValue)
+                if (topRightVertical.HasValue && bottomRightVertical.HasValue)
                 {
                     if (crop)
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topRightHoriziontal.Value.X + borderThickness, topRightHoriziontal.Value.Y + borderThickness), new Point(bottomRightHoriziontal.Value.X + borderThickness, bottomRightHoriziontal.Value.Y + borderThickness));
+                        dc.DrawLine(borderPen, new Point(topRightVertical.Value.X + borderThickness, topRightVertical.Value.Y + borderThickness), new Point(bottomRightVertical.Value.X + borderThickness, bottomRightVertical.Value.Y + borderThickness));
                     }
                     else
                     {
-                        dc.DrawLine(olderBorderPen, new Point(topRightHoriziontal.Value.X + pip.Location.X, topRightHoriziontal.Value.Y + pip.Location.Y), new Point(bottomRightHoriziontal.Value.X + pip.Location.X, bottomRightHoriziontal.Value.Y + pip.Location.Y));
+                        dc.DrawLine(borderPen, new Point(topRightVertical.Value.X + pip.Location.X, topRightVertical.Value.Y + pip.Location.Y), new Point(bottomRightVertical.Value.X + pip.Location.X, bottomRightVertical.Value.Y + pip.Location.Y));
                     }
                 }
             }
@@ -285,9 +284,9 @@ namespace ZenveTec.Settings
                             // The background falls back to camera 2's own size when no border
                             // image was produced. More than one index 2 PiP with an existing file
                             // would add the same key twice.
-                            Size rampSize = pipBorderSize ?? new Size(pip.CameraWidth, pip.CameraHeight);
-                            PiPBackgroundImage(writer, imageFolder, pip.PiPBackgroundImage, Helper.PiPBackgroundImageName, rampSize);
-                            images.Add(Helper.PiPBackgroundImageName, new ImageLink(Helper.PiPBackgroundImageName, rampSize));
+                            Size backgroundSize = pipBorderSize ?? new Size(pip.CameraWidth, pip.CameraHeight);
+                            PiPBackgroundImage(writer, imageFolder, pip.PiPBackgroundImage, Helper.PiPBackgroundImageName, backgroundSize);
+                            images.Add(Helper.PiPBackgroundImageName, new ImageLink(Helper.PiPBackgroundImageName, backgroundSize));
                         }
                     }
                 }
