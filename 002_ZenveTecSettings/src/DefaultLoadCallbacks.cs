@@ -193,15 +193,15 @@ namespace ZenveTec.Settings
 
                         // For example, "Maker->Model", without the "VehicleDatabase" prefix.
                         var sourceFile = manufacturerName + "->" + modelName;
-                        var create = this.CreateCanSignal(CanOrBluetoothSourceType.VehicleDatabase, sourceFile, cfs);
+                        var canSignal = this.CreateCanSignal(CanOrBluetoothSourceType.VehicleDatabase, sourceFile, cfs);
                         // An extended multiplexed signal needs its basic multiplexor; this may be
                         // null when none is found.
                         if (databaseChannel.MultiplexorType == MultiplexorType.Extended)
                         {
-                            create.MultiplexorSignal = this.FindMultiplexorSignalForVehicleDatabase(mod, cfs, sourceFile);
+                            canSignal.MultiplexorSignal = this.FindMultiplexorSignalForVehicleDatabase(mod, cfs, sourceFile);
                         }
 
-                        canSettings.Signals.Add(create);
+                        canSettings.Signals.Add(canSignal);
                         return true;
                     }
                 }

@@ -48,17 +48,17 @@ namespace ZenveTec.Settings
     public static bool RequiredPermissionAvailable(this Object value, int[] supportedFunctions)
     {
       // Values without the attribute, or with no required function, are always available.
-      DisplayTypeAttribute attibute = value.GetAttribute<DisplayTypeAttribute>();
+      DisplayTypeAttribute attribute = value.GetAttribute<DisplayTypeAttribute>();
 
-      if (attibute != null)
+      if (attribute != null)
       {
-        if (attibute.RequiresPermissionFile)
+        if (attribute.RequiresPermissionFile)
         {
           // A null list means no licensed functions, so any value that needs one is unavailable.
           if (supportedFunctions == null)
             return false;
           else
-            return supportedFunctions.Contains((int)attibute.RequiredFunction);
+            return supportedFunctions.Contains((int)attribute.RequiredFunction);
         }
         else
           return true;

@@ -428,12 +428,12 @@ namespace ZenveTec.Settings
             /// <summary>
             /// Ensures that the character image generation always happens on a UI thread
             /// </summary>
-            private static void GenerateFontImage(bool genrateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, Dispatcher uiDispatcher, TextWriter logFile)
+            private static void GenerateFontImage(bool generateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, Dispatcher uiDispatcher, TextWriter logFile)
             {
                 if (uiDispatcher is null)
                 {
                     WriteToLogFile(logFile, "Create dispatcher");
-                    GenerateFontImageOnNewUiThread(genrateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
+                    GenerateFontImageOnNewUiThread(generateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
                 }
                 else
                 {
@@ -442,14 +442,14 @@ namespace ZenveTec.Settings
                     uiDispatcher.Invoke(() =>
                     {
                         WriteToLogFile(logFile, "Generating font on UI dispatcher");
-                        GenerateFontImage(genrateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
+                        GenerateFontImage(generateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
                     });
                 }
             }
 
             private static void GenerateCharacterSet(List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, StackPanel sp, ref double width, ref double height, string value, CanSettings canSettings, TextWriter logFile)
             {
-                uint cummulativeOffset = 0;
+                uint cumulativeOffset = 0;
                 Helper.Font.GetFixedCharacterWidths(typeFaceOptions, typeFaceOptions.Size, canSettings, out uint monoSpacedWidth, out uint signMonoWidth);
                 bool loggingRawCan = false;
 
@@ -468,11 +468,11 @@ namespace ZenveTec.Settings
                     // 'W' always uses its own measured width rather than the monospace cell; in
                     // GetCharacterImage the monospace cell still applies to it only when raw CAN
                     // is logged.
-                    sp.Children.Add(GetCharacterImage(typeFaceOptions, characterOffset, c, ref width, ref height, ref cummulativeOffset, c == 'W' ? GetCharacterWidth(typeFaceOptions, c) : monoSpacedWidth, signMonoWidth, loggingRawCan, logFile));
+                    sp.Children.Add(GetCharacterImage(typeFaceOptions, characterOffset, c, ref width, ref height, ref cumulativeOffset, c == 'W' ? GetCharacterWidth(typeFaceOptions, c) : monoSpacedWidth, signMonoWidth, loggingRawCan, logFile));
                 }
             }
 
-            private static void GenerateFontImage(bool genrateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, TextWriter logFile)
+            private static void GenerateFontImage(bool generateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, TextWriter logFile)
             {
                 // Measure each image and use the width and height of the tallest.
                 StackPanel sp = new StackPanel();
@@ -482,7 +482,7 @@ namespace ZenveTec.Settings
                 // width and height are built up over every glyph: width is the sum of the cell
                 // widths and height is the tallest cell. The panel and bitmap below are sized from
                 // them.
-                GenerateCharacterSet(characterOffset, typeFaceOptions, sp, ref width, ref height, Helper.Font.GetRequiredCharacters(genrateFullCharacterSet, canSettings), canSettings, logFile);
+                GenerateCharacterSet(characterOffset, typeFaceOptions, sp, ref width, ref height, Helper.Font.GetRequiredCharacters(generateFullCharacterSet, canSettings), canSettings, logFile);
 
                 // Measure and Arrange must run before Render, because an element that has not been
                 // laid out renders empty.
@@ -506,13 +506,13 @@ namespace ZenveTec.Settings
                 }
             }
 
-            private static void GenerateFontImageOnNewUiThread(bool genrateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, TextWriter logFile)
+            private static void GenerateFontImageOnNewUiThread(bool generateFullCharacterSet, List<Tuple<char, uint>> characterOffset, TypeFaceOptions typeFaceOptions, string imageName, CanSettings canSettings, TextWriter logFile)
             {
                 WriteToLogFile(logFile, "Creating UI thread");
 
                 var thread = new Thread(() =>
                 {
-                    GenerateFontImage(genrateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
+                    GenerateFontImage(generateFullCharacterSet, characterOffset, typeFaceOptions, imageName, canSettings, logFile);
                 });
                 // WPF visuals need an STA thread, so the rendering gets its own STA thread when no
                 // UI dispatcher is supplied.

@@ -29,7 +29,7 @@ namespace ZenveTec.Settings
             {
                 // Writes one msg entry for an output slot; null or disabled outputs write nothing,
                 // so msgid numbers can have gaps.
-                void WriteMelmevoCanOuput(int i, MelmevoCanOutput output) 
+                void WriteMelmevoCanOutput(int i, MelmevoCanOutput output) 
                 {
                     if (output?.IsEnabled == true)
                     {
@@ -75,24 +75,24 @@ namespace ZenveTec.Settings
                     {
                         writer.WriteAttributeString("enabled", "true");
 
-                        WriteMelmevoCanOuput(0, canSettings.MelmevoCanOutput0x301);
-                        WriteMelmevoCanOuput(1, canSettings.MelmevoCanOutput0x302);
-                        WriteMelmevoCanOuput(2, canSettings.MelmevoCanOutput0x303);
-                        WriteMelmevoCanOuput(3, canSettings.MelmevoCanOutput0x304);
-                        WriteMelmevoCanOuput(4, canSettings.MelmevoCanOutput0x305);
+                        WriteMelmevoCanOutput(0, canSettings.MelmevoCanOutput0x301);
+                        WriteMelmevoCanOutput(1, canSettings.MelmevoCanOutput0x302);
+                        WriteMelmevoCanOutput(2, canSettings.MelmevoCanOutput0x303);
+                        WriteMelmevoCanOutput(3, canSettings.MelmevoCanOutput0x304);
+                        WriteMelmevoCanOutput(4, canSettings.MelmevoCanOutput0x305);
 
-                        WriteMelmevoCanOuput(5, canSettings.PltOverCan);
-                        WriteMelmevoCanOuput(6, canSettings.LapTimingOverCan);
-                        WriteMelmevoCanOuput(7, canSettings.LapBeaconOverCan);
+                        WriteMelmevoCanOutput(5, canSettings.PltOverCan);
+                        WriteMelmevoCanOutput(6, canSettings.LapTimingOverCan);
+                        WriteMelmevoCanOutput(7, canSettings.LapBeaconOverCan);
                         
-                        WriteMelmevoCanOuput(8, canSettings.VideoOverCan);
-                        WriteMelmevoCanOuput(9, canSettings.MotecOverCan);
+                        WriteMelmevoCanOutput(8, canSettings.VideoOverCan);
+                        WriteMelmevoCanOutput(9, canSettings.MotecOverCan);
                         // Slot 10 is written only when OLED over CAN is supported; slots 0 to 9
                         // are always attempted, and each is skipped if its output is null or
                         // disabled.
                         if (canSettings.IsOledCanSupported)
                         {
-                            WriteMelmevoCanOuput(10, canSettings.OledOverCan);
+                            WriteMelmevoCanOutput(10, canSettings.OledOverCan);
                         }
                     }
                     writer.WriteEndElement();

@@ -449,7 +449,7 @@ namespace ZenveTec.Settings
             /// Maps an exact bit-per-second string to a DataRate. For example "2000000" gives
             /// BaudRate2Mbps. Any other string returns false and leaves FactoryBaud.
             /// </summary>
-            private static bool IntToDateRateTryParse(string value, out DataRate dataRate)
+            private static bool TryParseDataRate(string value, out DataRate dataRate)
             {
                 bool returnValue = true;
                 dataRate = DataRate.FactoryBaud;

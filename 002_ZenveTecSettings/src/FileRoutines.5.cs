@@ -94,7 +94,7 @@ namespace ZenveTec.Settings
                                             canSettings.IsFdEnabled = flag;
                                         }
                                         XAttribute sysDataRate = element.Attributes().FirstOrDefault(p => p.Name.LocalName == "datarate");
-                                        if (sysDataRate != null && IntToDateRateTryParse(sysDataRate.Value, out DataRate dataRate))
+                                        if (sysDataRate != null && TryParseDataRate(sysDataRate.Value, out DataRate dataRate))
                                         {
                                             canSettings.DataRate = dataRate;
                                         }
@@ -341,8 +341,8 @@ namespace ZenveTec.Settings
                 // source is not reset for each bin. A value set by "_source" or a "lidar_"
                 // function carries over to every following bin until another bin changes it.
                 string source = CanOrBluetoothSourceType.CanDatabase.ToString();
-                string enumeratedSignalName = "";
-                float enumeration = 0;
+                string multiplexorSignalAttributes = "";
+                float multiplexorValue = 0;
                 string multiplexorName = "";
                 foreach (XElement binElement in from e in binsElement.Elements() where string.Equals(e.Name.LocalName, "bin") select e)
                 {
@@ -353,8 +353,8 @@ namespace ZenveTec.Settings
                     // before using it.
                     identifier = -1;
                     dlc = -1;
-                    enumeratedSignalName = "";
-                    enumeration = 0;
+                    multiplexorSignalAttributes = "";
+                    multiplexorValue = 0;
                     multiplexorName = "";
                     int bus = 0;
                     foreach (XAttribute attribute in binElement.Attributes())
@@ -409,14 +409,14 @@ namespace ZenveTec.Settings
                                 switch (attribute.Name.LocalName)
                                 {
                                     case "signal":
-                                        enumeratedSignalName = attribute.Value;
+                                        multiplexorSignalAttributes = attribute.Value;
                                         break;
                                     case "match":
                                         // match is parsed with the current culture. If it fails to
-                                        // parse, enumeration stays 0.
+                                        // parse, multiplexorValue stays 0.
                                         if (float.TryParse(attribute.Value, out float parsed))
                                         {
-                                            enumeration = parsed;
+                                            multiplexorValue = parsed;
                                         }
                                         break;
                                 }
@@ -425,7 +425,7 @@ namespace ZenveTec.Settings
                     }
                     if (binIsUsable)
                     {
-                        vciBins.Add(new VciBin(bus, identifier, dlc, source, enumeratedSignalName, enumeration, multiplexorName));
+                        vciBins.Add(new VciBin(bus, identifier, dlc, source, multiplexorSignalAttributes, multiplexorValue, multiplexorName));
                     }
                 }
             }

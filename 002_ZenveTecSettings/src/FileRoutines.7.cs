@@ -90,13 +90,13 @@ namespace ZenveTec.Settings
                 // Converts the zoom text as an S7.8 fixed-point value to a ushort and maps it onto
                 // FieldOfView; a parse failure or a value that is not a defined member falls back
                 // to Medium.
-                FieldOfView DecimalToFieldOfView(string @as)
+                FieldOfView DecimalToFieldOfView(string zoomText)
                 {
                     try
                     {
                         // Any exception from the conversion is swallowed below so one bad zoom
                         // value cannot abort loading the rest of the layout.
-                        ushort zoomUshort = Helper.FixedPointConverter.StringS7_8ToUInt16(@as);
+                        ushort zoomUshort = Helper.FixedPointConverter.StringS7_8ToUInt16(zoomText);
                         if (Enum.IsDefined(typeof(FieldOfView), zoomUshort))
                         {
                             return (FieldOfView)zoomUshort;
@@ -234,9 +234,9 @@ namespace ZenveTec.Settings
                             }
                         case "thickness":
                             {
-                                if (int.TryParse(attribute.Value, out int height))
+                                if (int.TryParse(attribute.Value, out int lineThickness))
                                 {
-                                    result.LineThickness = height;
+                                    result.LineThickness = lineThickness;
                                 }
                                 break;
                             }

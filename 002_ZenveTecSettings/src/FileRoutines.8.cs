@@ -18,7 +18,7 @@ public static partial class FileRoutines
         /// </summary>
         public static void VbController(XElement vbControllerElement, ISceneSettings sceneSettings, List<string> warnings)
         {
-            var loggingSettings = sceneSettings.GeneralSettings;
+            var generalSettings = sceneSettings.GeneralSettings;
 
             foreach (XElement vbControllerSubElement in vbControllerElement.Elements())
             {
@@ -34,24 +34,24 @@ public static partial class FileRoutines
                             switch (modeName.Value)
                             {
                                 case "video_vbox":
-                                    loggingSettings.Logging.Mode = LogModeType.OnlyWhenMoving;
+                                    generalSettings.Logging.Mode = LogModeType.OnlyWhenMoving;
                                     break;
                                 case "continuous":
-                                    loggingSettings.Logging.Mode = LogModeType.Continuous;
+                                    generalSettings.Logging.Mode = LogModeType.Continuous;
                                     break;
                                 case "buttons_only":
-                                    loggingSettings.Logging.Mode = LogModeType.Manual;
+                                    generalSettings.Logging.Mode = LogModeType.Manual;
                                     break;
                                 case "data":
-                                    loggingSettings.Logging.Mode = LogModeType.Advanced;
+                                    generalSettings.Logging.Mode = LogModeType.Advanced;
                                     break;
                                 // "moving" and "speed" both map to only-when-moving logging and
                                 // also turn off manual override, while "video_vbox" gives the same
                                 // mode but leaves DisableManualOverride as it was.
                                 case "moving":
                                 case "speed":
-                                    loggingSettings.Logging.Mode = LogModeType.OnlyWhenMoving;
-                                    loggingSettings.Logging.DisableManualOverride = true;
+                                    generalSettings.Logging.Mode = LogModeType.OnlyWhenMoving;
+                                    generalSettings.Logging.DisableManualOverride = true;
                                     break;
                             }
                         }
@@ -67,17 +67,17 @@ public static partial class FileRoutines
                                             case "no_cam_no_video":
                                                 // Only the exact, case-sensitive text "true" counts
                                                 // as true here, so "True" or "1" read as false.
-                                                loggingSettings.Video.NoCameraNoVideo = string.Equals(option.Value, "true");
+                                                generalSettings.Video.NoCameraNoVideo = string.Equals(option.Value, "true");
                                                 break;
                                             case "disable_datalogging":
-                                                loggingSettings.Logging.DisableDataLogging = string.Equals(option.Value, "true");
+                                                generalSettings.Logging.DisableDataLogging = string.Equals(option.Value, "true");
                                                 break;
                                             case "disable_log_warn_beep":
                                                 // The file stores a "disable" flag but the setting
                                                 // is an "enabled" flag, hence the negation: "true"
                                                 // turns the beep off, and any other value turns it
                                                 // on.
-                                                loggingSettings.Logging.IsWarningBeepEnabled = !string.Equals(option.Value, "true");
+                                                generalSettings.Logging.IsWarningBeepEnabled = !string.Equals(option.Value, "true");
                                                 break;
                                             case "hwlog":
                                                 // The value must carry a "0x" prefix and at least
@@ -90,7 +90,7 @@ public static partial class FileRoutines
                                                         // The cast is not expected to throw, so this
                                                         // assignment is the one that can fail; any failure
                                                         // is swallowed and the previous flags are kept.
-                                                        loggingSettings.Logging.HardwareLog = (HardwareLogFlags)hardwareLogFlags;
+                                                        generalSettings.Logging.HardwareLog = (HardwareLogFlags)hardwareLogFlags;
                                                     }
                                                     catch { }
                                                 }
@@ -104,21 +104,21 @@ public static partial class FileRoutines
                                                     // The file holds milliseconds and the setting holds
                                                     // whole seconds. Integer division truncates, so 2500
                                                     // becomes 2 and anything under 1000 becomes 0.
-                                                    loggingSettings.Logging.StopLogDelay = logStopDelay / 1000;
+                                                    generalSettings.Logging.StopLogDelay = logStopDelay / 1000;
                                                 }
                                                 break;
                                             case "sats_lost_delay":
                                                 if (uint.TryParse(option.Value, out uint satsLostDelay))
                                                 {
                                                     //Set whether to enable based on whether delay is set to max value.
-                                                    loggingSettings.Logging.SatsLostDelayEnabled = satsLostDelay != uint.MaxValue;
+                                                    generalSettings.Logging.SatsLostDelayEnabled = satsLostDelay != uint.MaxValue;
                                                     // A value of uint.MaxValue marks the delay as
                                                     // disabled, and the stored seconds are then left
                                                     // unchanged. Otherwise the milliseconds are
                                                     // truncated to seconds, so 15000 becomes 15.
-                                                    if (loggingSettings.Logging.SatsLostDelayEnabled)
+                                                    if (generalSettings.Logging.SatsLostDelayEnabled)
                                                     {
-                                                        loggingSettings.Logging.SatsLostDelaySeconds = satsLostDelay / 1000;
+                                                        generalSettings.Logging.SatsLostDelaySeconds = satsLostDelay / 1000;
                                                     }
                                                 }
                                                 break;
@@ -133,13 +133,13 @@ public static partial class FileRoutines
                                             case "minimum":
                                                 if (int.TryParse(attribute.Value, out int freespaceMinimum))
                                                 {
-                                                    loggingSettings.Logging.FreespaceMinimum = freespaceMinimum;
+                                                    generalSettings.Logging.FreespaceMinimum = freespaceMinimum;
                                                 }
                                                 break;
                                             case "warning":
                                                 if (int.TryParse(attribute.Value, out int freespaceWarning))
                                                 {
-                                                    loggingSettings.Logging.FreespaceWarning = freespaceWarning;
+                                                    generalSettings.Logging.FreespaceWarning = freespaceWarning;
                                                 }
                                                 break;
                                         }
@@ -149,7 +149,7 @@ public static partial class FileRoutines
                                     // Cyclic logging is only applied when the logging settings
                                     // support it. If they do, the mere presence of this element
                                     // enables it.
-                                    if (loggingSettings.Logging is ICyclicLogging cyclicLogging && cyclicLogging.CyclicLogging != null)
+                                    if (generalSettings.Logging is ICyclicLogging cyclicLogging && cyclicLogging.CyclicLogging != null)
                                     {
                                         cyclicLogging.CyclicLogging.IsEnabled = true;
                                         foreach (XAttribute attribute in loggingElement.Attributes())
@@ -188,11 +188,11 @@ public static partial class FileRoutines
                                                 //if a drive named card or usb, then set log to teh card or USB drive
                                                 if (string.Equals(label.Value, "usb"))
                                                 {
-                                                    loggingSettings.Logging.LogTo = LogToType.UsbDrive;
+                                                    generalSettings.Logging.LogTo = LogToType.UsbDrive;
                                                 }
                                                 else if (string.Equals(label.Value, "card"))
                                                 {
-                                                    loggingSettings.Logging.LogTo = LogToType.SdCard;
+                                                    generalSettings.Logging.LogTo = LogToType.SdCard;
                                                 }
                                             }
                                         }
@@ -208,24 +208,24 @@ public static partial class FileRoutines
                                             // on the attribute order in the file. If it comes
                                             // later, the previous separator value is used instead.
                                             case "_formatseparator":
-                                                loggingSettings.Logging.FormatSeparator = attribute.Value;
+                                                generalSettings.Logging.FormatSeparator = attribute.Value;
                                                 break;
                                             case "userbasename":
                                                 // A trailing separator is stripped from the base
                                                 // name. With separator "_", "run_" becomes "run".
-                                                if (!string.IsNullOrEmpty(loggingSettings.Logging.FormatSeparator) && attribute.Value.EndsWith(loggingSettings.Logging.FormatSeparator))
+                                                if (!string.IsNullOrEmpty(generalSettings.Logging.FormatSeparator) && attribute.Value.EndsWith(generalSettings.Logging.FormatSeparator))
                                                 {
-                                                    loggingSettings.Logging.BaseFileName = attribute.Value.Remove(attribute.Value.Length - loggingSettings.Logging.FormatSeparator.Length);
+                                                    generalSettings.Logging.BaseFileName = attribute.Value.Remove(attribute.Value.Length - generalSettings.Logging.FormatSeparator.Length);
                                                 }
                                                 else
                                                 {
-                                                    loggingSettings.Logging.BaseFileName = attribute.Value;
+                                                    generalSettings.Logging.BaseFileName = attribute.Value;
                                                 }
                                                 break;
                                             case "datetimefmt":
-                                                loggingSettings.Logging.IncludeTimeStamp = !string.IsNullOrEmpty(attribute.Value);
+                                                generalSettings.Logging.IncludeTimeStamp = !string.IsNullOrEmpty(attribute.Value);
                                                 int timeAndDateFormat = 0;
-                                                if (loggingSettings.Logging.IncludeTimeStamp)
+                                                if (generalSettings.Logging.IncludeTimeStamp)
                                                 {
                                                     var unparsedString = attribute.Value;
                                                     // The date part is taken as three fields with a
@@ -233,27 +233,27 @@ public static partial class FileRoutines
                                                     // separator "_". The removal length is 6 characters
                                                     // plus 3 separators. A separator of null would throw
                                                     // here and be left uncaught.
-                                                    if (unparsedString.StartsWith($"%Y{loggingSettings.Logging.FormatSeparator}") || unparsedString.StartsWith($"%y{loggingSettings.Logging.FormatSeparator}"))
+                                                    if (unparsedString.StartsWith($"%Y{generalSettings.Logging.FormatSeparator}") || unparsedString.StartsWith($"%y{generalSettings.Logging.FormatSeparator}"))
                                                     {
                                                         timeAndDateFormat |= 1;
-                                                        loggingSettings.Logging.CurrentDateFormat = attribute.Value.StartsWith($"%Y{loggingSettings.Logging.FormatSeparator}") ? TimeStampDateFormat.YearMonthDay : TimeStampDateFormat.ShortYearMonthDay;
-                                                        unparsedString = unparsedString.Remove(0, 6 + (3 * loggingSettings.Logging.FormatSeparator.Length));
+                                                        generalSettings.Logging.CurrentDateFormat = attribute.Value.StartsWith($"%Y{generalSettings.Logging.FormatSeparator}") ? TimeStampDateFormat.YearMonthDay : TimeStampDateFormat.ShortYearMonthDay;
+                                                        unparsedString = unparsedString.Remove(0, 6 + (3 * generalSettings.Logging.FormatSeparator.Length));
                                                     }
-                                                    else if (unparsedString.StartsWith($"%m{loggingSettings.Logging.FormatSeparator}"))
+                                                    else if (unparsedString.StartsWith($"%m{generalSettings.Logging.FormatSeparator}"))
                                                     {
                                                         timeAndDateFormat |= 1;
-                                                        loggingSettings.Logging.CurrentDateFormat = TimeStampDateFormat.MonthDay;
+                                                        generalSettings.Logging.CurrentDateFormat = TimeStampDateFormat.MonthDay;
                                                         // A month-first date has only two fields, so it
                                                         // removes 4 characters plus 2 separators. For
                                                         // example "%m_%d_" is removed with separator "_".
-                                                        unparsedString = unparsedString.Remove(0, 4 + (2 * loggingSettings.Logging.FormatSeparator.Length));
+                                                        unparsedString = unparsedString.Remove(0, 4 + (2 * generalSettings.Logging.FormatSeparator.Length));
                                                     }
                                                     // After the date is removed, a time section ending
                                                     // in minutes gives hh:mm and one ending in seconds
                                                     // gives hh:mm:ss.
-                                                    if (unparsedString.EndsWith($"%M{loggingSettings.Logging.FormatSeparator}") || unparsedString.EndsWith($"%S{loggingSettings.Logging.FormatSeparator}"))
+                                                    if (unparsedString.EndsWith($"%M{generalSettings.Logging.FormatSeparator}") || unparsedString.EndsWith($"%S{generalSettings.Logging.FormatSeparator}"))
                                                     {
-                                                        loggingSettings.Logging.CurrentTimeFormat = unparsedString.EndsWith($"%M{loggingSettings.Logging.FormatSeparator}") ? TimeStampTimeFormat.HourMinute : TimeStampTimeFormat.HourMinuteSecond;
+                                                        generalSettings.Logging.CurrentTimeFormat = unparsedString.EndsWith($"%M{generalSettings.Logging.FormatSeparator}") ? TimeStampTimeFormat.HourMinute : TimeStampTimeFormat.HourMinuteSecond;
                                                         timeAndDateFormat |= 2;
                                                     }
                                                 }
@@ -265,21 +265,21 @@ public static partial class FileRoutines
                                                 switch (timeAndDateFormat)
                                                 {
                                                     case 1:
-                                                        loggingSettings.Logging.TimeStampFormat = TimeStampFormat.Date;
+                                                        generalSettings.Logging.TimeStampFormat = TimeStampFormat.Date;
                                                         break;
                                                     case 2:
-                                                        loggingSettings.Logging.TimeStampFormat = TimeStampFormat.Time;
+                                                        generalSettings.Logging.TimeStampFormat = TimeStampFormat.Time;
                                                         break;
                                                     default:
-                                                        loggingSettings.Logging.TimeStampFormat = TimeStampFormat.TimeAndDate;
+                                                        generalSettings.Logging.TimeStampFormat = TimeStampFormat.TimeAndDate;
                                                         break;
                                                 }
                                                 break;
                                             case "serialfmt":
-                                                loggingSettings.Logging.IncludeSerialNumber = !string.IsNullOrEmpty(attribute.Value);
+                                                generalSettings.Logging.IncludeSerialNumber = !string.IsNullOrEmpty(attribute.Value);
                                                 break;
                                             case "datasrcfmt":
-                                                loggingSettings.Logging.IncludeDriverInfoFromCan = !string.IsNullOrEmpty(attribute.Value);
+                                                generalSettings.Logging.IncludeDriverInfoFromCan = !string.IsNullOrEmpty(attribute.Value);
                                                 break;
                                         }
                                     }
@@ -306,20 +306,20 @@ public static partial class FileRoutines
                                         switch(attribute.Value)
                                         {
                                             case "can_fia":
-                                                loggingSettings.VbController.VBoxSource = VboxSourceType.Fia;
+                                                generalSettings.VbController.VBoxSource = VboxSourceType.Fia;
                                                 break;
                                             case "can_vbox":
-                                                loggingSettings.VbController.VBoxSource = VboxSourceType.VBox;
+                                                generalSettings.VbController.VBoxSource = VboxSourceType.VBox;
                                                 break;
                                             case "gnss_std":
-                                                loggingSettings.VbController.VBoxSource = VboxSourceType.GNSS;
+                                                generalSettings.VbController.VBoxSource = VboxSourceType.GNSS;
                                                 break;
                                         }
                                         break;
                                     case "vboxsrc_sad":
                                         // Auto-detect stays on unless the value is exactly
                                         // "disable".
-                                        loggingSettings.VbController.AutoDetectVboxSigma = !string.Equals(attribute.Value, "disable");
+                                        generalSettings.VbController.AutoDetectVboxSigma = !string.Equals(attribute.Value, "disable");
                                         break;
                                     case "tank_period":
                                         // The single "tank_period" value sets both the log and
@@ -327,20 +327,20 @@ public static partial class FileRoutines
                                         // it in the file overrides the matching one.
                                         if (int.TryParse(attribute.Value, out int tankPeriod))
                                         {
-                                            loggingSettings.VbController.TankPeriodLog = tankPeriod;
-                                            loggingSettings.VbController.TankPeriodIdle = tankPeriod;
+                                            generalSettings.VbController.TankPeriodLog = tankPeriod;
+                                            generalSettings.VbController.TankPeriodIdle = tankPeriod;
                                         }
                                         break;
                                     case "tank_period_idle":
                                         if (int.TryParse(attribute.Value, out int tankPeriodIdle))
                                         {
-                                            loggingSettings.VbController.TankPeriodIdle = tankPeriodIdle;
+                                            generalSettings.VbController.TankPeriodIdle = tankPeriodIdle;
                                         }
                                         break;
                                     case "tank_period_log":
                                         if (int.TryParse(attribute.Value, out int tankPeriodLog))
                                         {
-                                            loggingSettings.VbController.TankPeriodLog = tankPeriodLog;
+                                            generalSettings.VbController.TankPeriodLog = tankPeriodLog;
                                         }
                                         break;
                                     case "tank_period_sync":
@@ -352,12 +352,12 @@ public static partial class FileRoutines
                                             // numbers.
                                             if (tankPeriodSync == uint.MaxValue)
                                             {
-                                                loggingSettings.VbController.TankPeriodSyncAuto = true;
+                                                generalSettings.VbController.TankPeriodSyncAuto = true;
                                             }
                                             else
                                             {
-                                                loggingSettings.VbController.TankPeriodSyncAuto = false;
-                                                loggingSettings.VbController.TankPeriodSync = (int)tankPeriodSync;
+                                                generalSettings.VbController.TankPeriodSyncAuto = false;
+                                                generalSettings.VbController.TankPeriodSync = (int)tankPeriodSync;
                                             }
                                         }
                                         break;
@@ -395,10 +395,10 @@ public static partial class FileRoutines
                         // A button mode the device does not offer is ignored. An unrecognised
                         // value maps to None and is applied only if None is in the list of
                         // available modes.
-                        if (!loggingSettings.BlueTooth.AvailableButton1Modes.Contains(selectedMode))
+                        if (!generalSettings.BlueTooth.AvailableButton1Modes.Contains(selectedMode))
                             continue;
 
-                        loggingSettings.BlueTooth.Button1Mode = selectedMode;
+                        generalSettings.BlueTooth.Button1Mode = selectedMode;
 
                         break;
                     default:
@@ -454,8 +454,8 @@ public static partial class FileRoutines
             var generalSettings = sceneSettings.GeneralSettings;
 
             // These two locals are reused as parse targets by every case below.
-            uint remSecUint;
-            double remSecDouble;
+            uint parsedUint;
+            double parsedDouble;
             foreach (XElement vboxSubElement in vboxSettings.Elements())
             {
                 switch (vboxSubElement.Name.LocalName)
@@ -466,9 +466,9 @@ public static partial class FileRoutines
                             switch (attribute.Name.LocalName)
                             {
                                 case "heading":
-                                    if (double.TryParse(attribute.Value, out remSecDouble))
+                                    if (double.TryParse(attribute.Value, out parsedDouble))
                                     {
-                                        generalSettings.Gnss.HeadingLockSpeed = remSecDouble;
+                                        generalSettings.Gnss.HeadingLockSpeed = parsedDouble;
                                     }
                                     break;
                             }
@@ -494,27 +494,27 @@ public static partial class FileRoutines
                             switch (attribute.Name.LocalName)
                             {
                                 case "speed":
-                                    if (uint.TryParse(attribute.Value, out remSecUint))
+                                    if (uint.TryParse(attribute.Value, out parsedUint))
                                     {
-                                        generalSettings.VBox.SmoothingSpeed = remSecUint;
+                                        generalSettings.VBox.SmoothingSpeed = parsedUint;
                                     }
                                     break;
                                 case "latacc":
-                                    if (uint.TryParse(attribute.Value, out remSecUint))
+                                    if (uint.TryParse(attribute.Value, out parsedUint))
                                     {
-                                        generalSettings.VBox.SmoothingLateralAcceleration = remSecUint;
+                                        generalSettings.VBox.SmoothingLateralAcceleration = parsedUint;
                                     }
                                     break;
                                 case "lngacc":
-                                    if (uint.TryParse(attribute.Value, out remSecUint))
+                                    if (uint.TryParse(attribute.Value, out parsedUint))
                                     {
-                                        generalSettings.VBox.SmoothingLongitudinalAcceleration = remSecUint;
+                                        generalSettings.VBox.SmoothingLongitudinalAcceleration = parsedUint;
                                     }
                                     break;
                                 case "turn_radius":
-                                    if (uint.TryParse(attribute.Value, out remSecUint))
+                                    if (uint.TryParse(attribute.Value, out parsedUint))
                                     {
-                                        generalSettings.VBox.SmoothingRadiusOfTurn = remSecUint;
+                                        generalSettings.VBox.SmoothingRadiusOfTurn = parsedUint;
                                     }
                                     break;
                             }

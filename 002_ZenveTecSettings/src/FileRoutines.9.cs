@@ -23,7 +23,7 @@ namespace ZenveTec.Settings
             internal static List<SplitPoint> LoadLapTiming(XElement lapTimingElement, LapTimingSettings settings, List<string> warnings)
             {
 
-                List<SplitPoint> finishLineData = new List<SplitPoint>();
+                List<SplitPoint> splitPoints = new List<SplitPoint>();
 
                 int intValue;
                 bool useSecondStartLine = false;
@@ -108,7 +108,7 @@ namespace ZenveTec.Settings
                                 // read wins, replacing any dist_m set in settings.
                                 if (FileRoutines.Load.CheckLocalName(gateElement, "start", out splitPoint, out width))
                                 {
-                                    finishLineData.Add(splitPoint);
+                                    splitPoints.Add(splitPoint);
                                     settings.GateWidthMetres = width;
                                     // Once a start-only gate is found this flag is never cleared,
                                     // even if a start_finish gate follows.
@@ -116,16 +116,16 @@ namespace ZenveTec.Settings
                                 }
                                 else if (FileRoutines.Load.CheckLocalName(gateElement, "start_finish", out splitPoint, out width))
                                 {
-                                    finishLineData.Add(splitPoint);
+                                    splitPoints.Add(splitPoint);
                                     settings.GateWidthMetres = width;
                                 }
                                 else if (FileRoutines.Load.CheckLocalName(gateElement, "finish", out splitPoint, out width))
                                 {
-                                    finishLineData.Add(splitPoint);
+                                    splitPoints.Add(splitPoint);
                                 }
                                 else if (FileRoutines.Load.CheckLocalName(gateElement, "split", out splitPoint, out width))
                                 {
-                                    finishLineData.Add(splitPoint);
+                                    splitPoints.Add(splitPoint);
                                 }
                             }
 
@@ -141,10 +141,10 @@ namespace ZenveTec.Settings
 
                 // The splits go in first, as the editor's settings take the second start line from
                 // them when the flag is set.
-                settings.SplitsList = finishLineData;
+                settings.SplitsList = splitPoints;
                 settings.UseSplitAsSecondStartLine = useSecondStartLine;
 
-                return finishLineData;
+                return splitPoints;
             }
 
             #endregion Lap Timing

@@ -357,11 +357,11 @@ namespace ZenveTec.Settings
                                     break;
                                 }
 
-                                var multiplexorTest = channelAttribute.Value.Split(',');
+                                var mplexParts = channelAttribute.Value.Split(',');
                                 // The local function is declared further down but captures
                                 // canChannel, so it writes the type straight into the channel
                                 // being built.
-                                if (multiplexorTest.Length == 2 && ParseMultiplexorType(multiplexorTest[0]) && float.TryParse(multiplexorTest[1], out var value))
+                                if (mplexParts.Length == 2 && ParseMultiplexorType(mplexParts[0]) && float.TryParse(mplexParts[1], out var value))
                                 {
                                     multiplexorValue = value;
                                 }
@@ -455,17 +455,17 @@ namespace ZenveTec.Settings
                                     signals.Add(callbacks.CreateCanSignal(canType, string.Empty, canChannel));
                                     break;
                                 case MultiplexorType.Multiplexed:
-                                    var availableMultiplexors = multiplexorsByBus.TryGetValue(vciBusIndex, out var busMultiplexors) ? GetMultiplexor(busMultiplexors, canChannel) : null;
+                                    var multiplexor = multiplexorsByBus.TryGetValue(vciBusIndex, out var busMultiplexors) ? GetMultiplexor(busMultiplexors, canChannel) : null;
                                     // A multiplexed channel with no matching multiplexor on its
                                     // bus is dropped without any notice.
-                                    if (availableMultiplexors == null)
+                                    if (multiplexor == null)
                                     {
                                         break;
                                     }
 
                                     canChannel.Multiplexor = multiplexorValue;
                                     vciMultiplexedSignal = callbacks.CreateCanSignal(canType, string.Empty, canChannel);
-                                    vciMultiplexedSignal.MultiplexorSignal = availableMultiplexors;
+                                    vciMultiplexedSignal.MultiplexorSignal = multiplexor;
                                     signals.Add(vciMultiplexedSignal);
                                     break;
                             }

@@ -62,11 +62,11 @@ namespace ZenveTec.Settings
                 if (canElement != null)
                 {
                     string warning = null;
-                    Dictionary<int, List<CanSignal>> multiplexerReceiveCan;
+                    Dictionary<int, List<CanSignal>> newMultiplexorsByBus;
                     // CAN must be loaded first, because vciBins is passed on to the vbox and
                     // graphics handlers below. When there is no can element, vciBins stays null
                     // and is returned as null.
-                    Can(canElement, sceneSettings, out vciBins, out multiplexerReceiveCan, ref warning, product, callbacks);
+                    Can(canElement, sceneSettings, out vciBins, out newMultiplexorsByBus, ref warning, product, callbacks);
 
                     if (!String.IsNullOrEmpty(warning))
                     {
@@ -74,7 +74,7 @@ namespace ZenveTec.Settings
                     }
 
                     // Allow platform code to post-process the CAN import
-                    callbacks.AfterCan(canElement, vciBins, multiplexerReceiveCan, sceneSettings, product);
+                    callbacks.AfterCan(canElement, vciBins, newMultiplexorsByBus, sceneSettings, product);
 
                     // Datalogger
                     XElement dataloggerElement = unitConfigElement.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, "datalogger"));
@@ -229,11 +229,11 @@ namespace ZenveTec.Settings
                     var mappings = new List<VideoMappingData>();
                     foreach (var mapping in videoMappings.Elements().Where(e => String.Equals("video_mapping", e.Name.LocalName)))
                     {
-                        var sm = ParseVideoMapping(mapping);
-                        if (sm != null)
+                        var mappingData = ParseVideoMapping(mapping);
+                        if (mappingData != null)
                         {
-                            ApplyVideoMapping(sm, sceneSettings);
-                            mappings.Add(sm);
+                            ApplyVideoMapping(mappingData, sceneSettings);
+                            mappings.Add(mappingData);
                         }
                     }
                     return mappings;

@@ -165,7 +165,7 @@ namespace ZenveTec.Settings
                 }
             }
 
-            public static string GetRequiredCharacters(bool genrateFullCharacterSet, CanSettings canSettings)
+            public static string GetRequiredCharacters(bool generateFullCharacterSet, CanSettings canSettings)
             {
                 // Has Logging Raw Can
                 var loggingRawCan = false;
@@ -182,7 +182,7 @@ namespace ZenveTec.Settings
                 sb.Append("/° ':;");
                 sb.Append("\"");
 
-                if (genrateFullCharacterSet)
+                if (generateFullCharacterSet)
                 {
                     for (var c = 'a'; c <= 'z'; c++)
                     {
@@ -288,9 +288,9 @@ namespace ZenveTec.Settings
             public static ushort StringS7_8ToUInt16(string value)
             {
                 // double.TryParse already handles 1000's separators and decimal point correctly (for the local)
-                if (double.TryParse(value, out var foo))
+                if (double.TryParse(value, out var parsedValue))
                 {
-                    return S7_8ToUInt16(foo);
+                    return S7_8ToUInt16(parsedValue);
                 }
                 throw new FormatException("The string is not in a correct format to convert to S7.8 fixed point.");
             }

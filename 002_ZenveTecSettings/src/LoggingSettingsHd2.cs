@@ -306,9 +306,9 @@ namespace ZenveTec.Settings
         public virtual string GetEvalFunction(AdvancedLoggingEvent logEvent)
         {
             LogCondition condition = GetLogCondition(logEvent);
-            var dmm = GetMinMax(logEvent);
-            double minimum = dmm.Item1;
-            double maximum = dmm.Item2;
+            var minMax = GetMinMax(logEvent);
+            double minimum = minMax.Item1;
+            double maximum = minMax.Item2;
             // The shared TrueAction and FalseAction decide whether a between condition is written
             // with "!".
             return AdvancedLoggingComputed.FormatEvalFunction(condition, minimum, maximum, TrueAction, FalseAction);

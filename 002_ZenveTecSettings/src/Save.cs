@@ -625,11 +625,11 @@ namespace ZenveTec.Settings
             /// <summary>
             /// Writes a 32-bit mask as a dotted quad, most significant byte first.
             /// </summary>
-            private static void SaveIpv4(XmlWriter writer, string name, uint netMask)
+            private static void SaveIpv4(XmlWriter writer, string name, uint address)
             {
                 Union union = new Union
                 {
-                    utemp = netMask
+                    utemp = address
                 };
                 writer.WriteAttributeString(name, $"{union.b3_MSB}.{union.b2}.{union.b1}.{union.b0_LSB}");
             }

@@ -26,16 +26,16 @@ namespace ZenveTec.Settings
     /// </summary>
     static SystemFonts()
     {
-      var arrFontNames = new List<FontFamily>();
+      var fontFamilies = new List<FontFamily>();
 
       foreach (var fontFamily in Fonts.SystemFontFamilies)
       {
-        arrFontNames.Add(fontFamily);
+        fontFamilies.Add(fontFamily);
       }
 
-      arrFontNames.Sort(new Comparison<FontFamily>(
+      fontFamilies.Sort(new Comparison<FontFamily>(
           (font1, font2) => string.Compare(font1.ToString(), font2.ToString())));
-      SystemFonts.AvailableFonts = new ReadOnlyCollection<FontFamily>(arrFontNames);
+      SystemFonts.AvailableFonts = new ReadOnlyCollection<FontFamily>(fontFamilies);
     }
 
   #endregion Constructors
