@@ -72,7 +72,7 @@ namespace ZenveTec
         public static double Interval_ms = 1000d / 30d; //30Hz
         private readonly object IsActiveLock = new object();
 
-        internal static Random InitalTestValueGenerator = new Random();
+        internal static Random InitialTestValueGenerator = new Random();
         private static Random RandomDelay = new Random();
 
         private readonly List<MinMaxTestValue> Ranges;

@@ -538,7 +538,7 @@ namespace ZenveTec
                 BarHelpers = null;
 
                 GetRange(out double min, out double max);
-                double randomNumber = AutoTestValue.InitalTestValueGenerator.NextDouble();
+                double randomNumber = AutoTestValue.InitialTestValueGenerator.NextDouble();
                 // Without a saved value, the preview starts at a random point in the combined
                 // range. For example, a random 0.25 over a range of 0 to 200 gives 50.
                 TestValue = double.IsNaN(RequiredTestValue) ? Maths.FindExactValue(inMin: 0, inMax: 1, randomNumber, outMin: (float)min, outMax: (float)max) : RequiredTestValue;

@@ -32,18 +32,18 @@ namespace ZenveTec
         {
             // The descriptor is needed because ComboBox exposes no dedicated event for
             // IsDropDownOpen changes.
-            var desciptor = DependencyPropertyDescriptor
+            var descriptor = DependencyPropertyDescriptor
                 .FromProperty(IsDropDownOpenProperty, typeof(LivePreviewComboBox));
 
             // The handler is removed while the combo box is unloaded and registered again when it
             // is loaded, so the descriptor does not keep this combo box alive after it is closed.
-            desciptor.AddValueChanged(this, OnDropDownOpenChanged);
+            descriptor.AddValueChanged(this, OnDropDownOpenChanged);
             Loaded += (s, e) =>
             {
-                desciptor.RemoveValueChanged(this, OnDropDownOpenChanged);
-                desciptor.AddValueChanged(this, OnDropDownOpenChanged);
+                descriptor.RemoveValueChanged(this, OnDropDownOpenChanged);
+                descriptor.AddValueChanged(this, OnDropDownOpenChanged);
             };
-            Unloaded += (s, e) => desciptor.RemoveValueChanged(this, OnDropDownOpenChanged);
+            Unloaded += (s, e) => descriptor.RemoveValueChanged(this, OnDropDownOpenChanged);
         }
 
         /// <summary>
@@ -99,10 +99,10 @@ namespace ZenveTec
 
             if (container is ComboBoxItem item)
             {
-                var desciptor = DependencyPropertyDescriptor
+                var descriptor = DependencyPropertyDescriptor
                     .FromProperty(ComboBoxItem.IsHighlightedProperty, typeof(ComboBoxItem));
 
-                desciptor.AddValueChanged(item, OnItemHighlighted);
+                descriptor.AddValueChanged(item, OnItemHighlighted);
             }
 
             return container;

@@ -589,7 +589,7 @@ namespace ZenveTec
         public void Receive(VerifyIsSignalNameOkRequestMessage message)
         {
             bool returnValue = true;
-            foreach (MathsChannelEquation equatino in Equations.Where(m => string.Equals(m.Name, message.Name)))
+            foreach (MathsChannelEquation equation in Equations.Where(m => string.Equals(m.Name, message.Name)))
             {
                 returnValue = false;
                 break;

@@ -80,16 +80,16 @@ namespace ZenveTec
         {
             get
             {
-                bool notChecked = true;
+                bool allLogged = true;
                 // True only when no available signal is left unlogged; an empty available list
                 // also yields true.
                 foreach (ObdSignal availableSignal in this.AvailableSignals.Where(s => !s.Log))
                 {
-                    notChecked = false;
+                    allLogged = false;
                     break;
                 }
 
-                return notChecked;
+                return allLogged;
             }
         }
 

@@ -92,7 +92,7 @@ namespace ZenveTec
             };
 
             this.SetPiPBackgroundImage = new RacelogicCommand(this.ExecuteSetPiPBackgroundImage, this.CanSetPiPBackgroundImage);
-            this.ClearPiPBackgroundImage = new RacelogicCommand(this.ExecuteclearPiPBackgroundImage, this.CanClearPiPBackgroundImage);
+            this.ClearPiPBackgroundImage = new RacelogicCommand(this.ExecuteClearPiPBackgroundImage, this.CanClearPiPBackgroundImage);
             // The HDMI state comes only through the messenger, and the notification is raised by
             // hand because the setter is an auto-property.
             WeakReferenceMessenger.Default.Register<HdmiEnabledMessage>(this, (r, m) =>
@@ -950,7 +950,7 @@ namespace ZenveTec
         /// Clears the background image.
         /// </summary>
         /// <param name="param">unused.</param>
-        private void ExecuteclearPiPBackgroundImage(object param)
+        private void ExecuteClearPiPBackgroundImage(object param)
         {
             this.PiPBackgroundImage = string.Empty;
         }
@@ -1034,7 +1034,7 @@ namespace ZenveTec
         /// Moves the element if the location changes (with UI thread safety).
         /// </summary>
         /// <param name="newLocation">New location.</param>
-        private void UpdateLoaction(Point newLocation)
+        private void UpdateLocation(Point newLocation)
         {
             Application.Current.Dispatcher.Invoke(
                 () =>
@@ -1179,7 +1179,7 @@ namespace ZenveTec
 
                         // Moving to the origin is queued at background priority, so it runs after
                         // the size change above has been laid out.
-                        Task.Run(() => this.UpdateLoaction(new Point(0, 0)));
+                        Task.Run(() => this.UpdateLocation(new Point(0, 0)));
                     }
 
                     break;

@@ -17,15 +17,15 @@ namespace ZenveTec
             Point value = new Point(1, 1);
             if (values[0] != DependencyProperty.UnsetValue && values[1] != DependencyProperty.UnsetValue)
             {
-                bool dontSnapToToGrid = false;
+                bool snapToGrid = false;
                 if (values[0] is bool b)
                 {
-                    dontSnapToToGrid = b;
+                    snapToGrid = b;
                 }
 
                 // When the flag is true and a grid spacing is bound, arrow keys step by the
                 // spacing's integer value on both axes.
-                if (dontSnapToToGrid && values[1] is GridSpacingType type)
+                if (snapToGrid && values[1] is GridSpacingType type)
                 {
                     GridSpacingType gridSpacingType = type;
                     value = new Point((int)gridSpacingType, (int)gridSpacingType);

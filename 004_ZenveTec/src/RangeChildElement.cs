@@ -56,7 +56,7 @@ namespace ZenveTec
 
                 Settings.Helper.GetImageSize(path, out tempWidth, out tempHeight);
 
-                bool shouldEnd = true;
+                bool imageFits = true;
 
                 string newLine = Environment.NewLine;
 
@@ -77,10 +77,10 @@ namespace ZenveTec
                     }
 
                     ThemedMessageBox.Show(Application.Current.MainWindow, $"{UnableToSetImage()}{newLine}{newLine}{ImageTooBig()}{newLine}{ResizeImageOrSelectNew()}");
-                    shouldEnd = false;
+                    imageFits = false;
                 }
 
-                if (shouldEnd)
+                if (imageFits)
                 {
                     BackgroundImage = path;
                     OriginalSize = new Size(tempWidth, tempHeight);

@@ -414,22 +414,22 @@ namespace ZenveTec
             var adornerElement = AdornedElement as Element;
             if (adornerElement.ElementType == ElementType.Shape)
             {
-                var desiredHeight = Math.Max((int)cornerThumb.DesiredSize.Width, ((ShapeElement)AdornedElement).LineThickness);
-                var desidedWidth = Math.Max((int)cornerThumb.DesiredSize.Height, ((ShapeElement)AdornedElement).LineThickness);
+                var minimumWidth = Math.Max((int)cornerThumb.DesiredSize.Width, ((ShapeElement)AdornedElement).LineThickness);
+                var minimumHeight = Math.Max((int)cornerThumb.DesiredSize.Height, ((ShapeElement)AdornedElement).LineThickness);
 
                 // For a line, whichever side is shorter may shrink to the line thickness while the
                 // other keeps the larger floor.
                 if (adornedElement.Width + args.HorizontalChange < adornedElement.Height + args.VerticalChange &&
-                   (adornedElement.Height + args.VerticalChange >= desidedWidth || adornedElement.Width < desiredHeight))
+                   (adornedElement.Height + args.VerticalChange >= minimumHeight || adornedElement.Width < minimumWidth))
                 {
-                    desiredHeight = ((ShapeElement)AdornedElement).LineThickness;
+                    minimumWidth = ((ShapeElement)AdornedElement).LineThickness;
                 }
                 else if (adornedElement.Height + args.VerticalChange < adornedElement.Width + args.HorizontalChange &&
-                        (adornedElement.Width + args.HorizontalChange >= desiredHeight || adornedElement.Height < desidedWidth))
+                        (adornedElement.Width + args.HorizontalChange >= minimumWidth || adornedElement.Height < minimumHeight))
                 {
-                    desidedWidth = ((ShapeElement)AdornedElement).LineThickness;
+                    minimumHeight = ((ShapeElement)AdornedElement).LineThickness;
                 }
-                SetWidthAndHeight((Element)AdornedElement, Math.Max(adornedElement.Width + args.HorizontalChange, desiredHeight), Math.Max(adornedElement.Height + args.VerticalChange, desidedWidth));
+                SetWidthAndHeight((Element)AdornedElement, Math.Max(adornedElement.Width + args.HorizontalChange, minimumWidth), Math.Max(adornedElement.Height + args.VerticalChange, minimumHeight));
             }
             else
             {

@@ -1144,18 +1144,18 @@ namespace ZenveTec
             // A child element is resolved to its parent through a weak reference, so the target is
             // assumed to still be alive.
             Element parentElement = element.IsParentElement ? element : (Element)element.ParentElement.Target;
-            bool freakingHateNamingVariables = false;
+            bool alreadyInGroup = false;
             foreach (WeakReference weakRef in TemporaryGroup.Where(a => (Element)a.Target == parentElement))
             {
-                freakingHateNamingVariables = true;
+                alreadyInGroup = true;
                 break;
             }
 
-            if (freakingHateNamingVariables == false)
+            if (alreadyInGroup == false)
             {
                 TemporaryGroup.Add(new WeakReference(parentElement));
             }
-            return !freakingHateNamingVariables;
+            return !alreadyInGroup;
         }
 
         /// <summary>
@@ -1874,12 +1874,12 @@ namespace ZenveTec
 
             // Lap-timing and picture-in-picture elements are filtered out, so they never end up in
             // a saved group.
-            List<WeakReference> tempGouprem = new List<WeakReference>(TemporaryGroup.Where(a =>
+            List<WeakReference> newGroup = new List<WeakReference>(TemporaryGroup.Where(a =>
             {
                 Element e = a.Target as Element;
                 return e == null || e.ElementType != ElementType.Track && e.ElementType != ElementType.PiP;
             }));
-            Groups.Add(tempGouprem);
+            Groups.Add(newGroup);
             // The selection is cleared and re-evaluated before the new group is highlighted and a
             // new undo state is saved.
             TemporaryGroup.Clear();

@@ -490,9 +490,9 @@ namespace ZenveTec
             }
 
             //Construct a Geometry to hold the triangle.
-            StreamGeometry triangGeometry = new StreamGeometry();
+            StreamGeometry triangleGeometry = new StreamGeometry();
 
-            using (StreamGeometryContext context = triangGeometry.Open())
+            using (StreamGeometryContext context = triangleGeometry.Open())
             {
                 //Pass the points in the correct order.
                 context.BeginFigure(new Point(location.X + point1.X, location.Y + point1.Y), true /* is filled */, true /* is closed */);
@@ -506,7 +506,7 @@ namespace ZenveTec
                 context.PolyLineTo(points, true /* is stroked */, true /* is smoothed */);
             }
 
-            return triangGeometry;
+            return triangleGeometry;
         }
     }
 }

@@ -129,35 +129,35 @@ namespace ZenveTec
 			int positionCounter = 0;
 
 			//satelite id might not always be present - so just check the size against the lat
-			int numberSatelites;
+			int sampleCount;
 			if(cirData.Data.Satellites != null)
 			{
-				numberSatelites = cirData.Data.Satellites.Count;
+				sampleCount = cirData.Data.Satellites.Count;
 			}
 			else
 			{
-				numberSatelites = cirData.Data.LatitudeMinutes.Count;
+				sampleCount = cirData.Data.LatitudeMinutes.Count;
 			}
-			for (int dataPoint = 0; dataPoint < numberSatelites; dataPoint++)
+			for (int dataPoint = 0; dataPoint < sampleCount; dataPoint++)
 			{
 				// This negates the parsed data in place, so a second call on the same ParsedData
 				// would flip the sign back.
 				cirData.Data.LatitudeMinutes[dataPoint] *= -1;
 				
-				bool doEnoughSateliteIDs;
+				bool hasEnoughSatellites;
 				if(cirData.Data.Satellites != null)
 				{
 					// Fixes from fewer than four satellites are left out of both the bounds and
 					// the outline.
-					doEnoughSateliteIDs = ((int)cirData.Data.Satellites[dataPoint]) >= 4;
+					hasEnoughSatellites = ((int)cirData.Data.Satellites[dataPoint]) >= 4;
 				}
 				else
 				{
 					//no Satellites channel available - so presume they are all enough to fix
-					doEnoughSateliteIDs = true;
+					hasEnoughSatellites = true;
 				}
 
-				if (doEnoughSateliteIDs)
+				if (hasEnoughSatellites)
 				{
 					positionCounter++;
 					minimumValues.X = Math.Min(minimumValues.X, (double)cirData.Data.LongitudeMinutes[dataPoint]);
@@ -185,21 +185,21 @@ namespace ZenveTec
 				// slot per kept position.
 				coordinatesInMetres = new Point[positionCounter];
 				positionCounter = 0;
-				for (int dataPoint = 0; dataPoint < numberSatelites; dataPoint++)
+				for (int dataPoint = 0; dataPoint < sampleCount; dataPoint++)
 				{
 					
-					bool doEnoughSateliteIDs;
+					bool hasEnoughSatellites;
 					if (cirData.Data.Satellites != null)
 					{
-						doEnoughSateliteIDs = ((int)cirData.Data.Satellites[dataPoint]) >= 4;
+						hasEnoughSatellites = ((int)cirData.Data.Satellites[dataPoint]) >= 4;
 					}
 					else
 					{
 						//no Satellites channel available - so presume they are all enough to fix
-						doEnoughSateliteIDs = true;
+						hasEnoughSatellites = true;
 					}					
 					
-					if (doEnoughSateliteIDs)
+					if (hasEnoughSatellites)
 					{
 						coordinatesInMetres[positionCounter].X = Math.Abs(((double)BasePoint.Longitude - (double)cirData.Data.LongitudeMinutes[dataPoint]) * BasePoint.Ratio * 1853.0);
 						// BasePoint.Latitude is negated because it was calculated from

@@ -184,12 +184,12 @@ namespace ZenveTec
             // rebuild only the layer they affect.
             this.PropertyChanged += (s, e) =>
             {
-                bool invaidateVissual = true;
+                bool invalidateVisual = true;
                 switch (e.PropertyName)
                 {
                     case "Size":
                     case "Location":
-                        invaidateVissual = false;
+                        invalidateVisual = false;
                         break;
 
                     case "IsFilled":
@@ -200,7 +200,7 @@ namespace ZenveTec
                     case "OutlineColour":
                     case "OutlineWidth":
                     case "IsOutlineVisible":
-                        this.TrackDetails.GetOutine(this.Size, this.TrackPositionInMetres, this.IsOutlineVisible, this.OutlineColour, this.OutlineWidth);
+                        this.TrackDetails.GetOutline(this.Size, this.TrackPositionInMetres, this.IsOutlineVisible, this.OutlineColour, this.OutlineWidth);
                         break;
 
                     case "ShowSplits":
@@ -208,7 +208,7 @@ namespace ZenveTec
                         break;
                 }
 
-                if (invaidateVissual)
+                if (invalidateVisual)
                 {
                     this.InvalidateVisual();
                 }
@@ -1480,7 +1480,7 @@ namespace ZenveTec
                 this.Height = elementSize.Height;
                 this.OldSize = new Size(this.Width, this.Height);
 
-                this.TrackDetails.GetOutine(elementSize, this.TrackPositionInMetres, this.isOutlineVisible, this.outlineColour, this.outlineWidth);
+                this.TrackDetails.GetOutline(elementSize, this.TrackPositionInMetres, this.isOutlineVisible, this.outlineColour, this.outlineWidth);
                 this.TrackDetails.GetTrack(elementSize, this.TrackPositionInMetres, this.colour, this.isFilled);
                 this.TrackDetails.GetSplits(elementSize, this.ShowSplits);
                 this.TrackDetails.SetGridSize(elementSize);
@@ -1649,7 +1649,7 @@ namespace ZenveTec
                 // this rounded size, so drawing matches the bitmap size exactly.
                 Size size = new Size((int)(this.AdjustedTrackSizeInMetres.X * scale), (int)(this.AdjustedTrackSizeInMetres.Y * scale));
                 // Offsets and scale depend on the adjusted size set just above. GetTrack,
-                // GetOutine and GetSplits all read them, so GetElementSize must run before those.
+                // GetOutline and GetSplits all read them, so GetElementSize must run before those.
                 this.GetScale(size, trackSizeInMetres, this.AdjustedTrackSizeInMetres);
 
                 return size;
@@ -1688,14 +1688,14 @@ namespace ZenveTec
                 // The capacity assumes at least two points. An array of length 1 or 0 gives a
                 // negative capacity, and trackPositionInMetres[0] below needs at least one point.
                 List<LineSegment> segments = new List<LineSegment>(trackPositionInMetres.Length - 2);
-                double trackLenghtM = 0;
+                double trackLengthM = 0;
 
                 for (int i = 1; i < trackPositionInMetres.Length; i++)
                 {
                     segments.Add(new LineSegment(new Point(trackPositionInMetres[i].X * this.ScaleX + this.XPixelOffset, trackPositionInMetres[i].Y * this.ScaleY + this.YPixelOffset), true));
                     // The path length in metres is summed from the same points, so the marker
                     // speed is independent of the pixel scale.
-                    trackLenghtM += Math.Sqrt(((trackPositionInMetres[i].X - trackPositionInMetres[i - 1].X) * (trackPositionInMetres[i].X - trackPositionInMetres[i - 1].X)) + ((trackPositionInMetres[i].Y - trackPositionInMetres[i - 1].Y) * (trackPositionInMetres[i].Y - trackPositionInMetres[i - 1].Y)));
+                    trackLengthM += Math.Sqrt(((trackPositionInMetres[i].X - trackPositionInMetres[i - 1].X) * (trackPositionInMetres[i].X - trackPositionInMetres[i - 1].X)) + ((trackPositionInMetres[i].Y - trackPositionInMetres[i - 1].Y) * (trackPositionInMetres[i].Y - trackPositionInMetres[i - 1].Y)));
                 }
 
                 // The figure is closed, so the animated marker returns from the last point to the
@@ -1704,7 +1704,7 @@ namespace ZenveTec
                 // The marker runs at a fixed 500 m/s in track metres. For example, a 5000 m lap
                 // loops every 10 seconds.
                 double speedMps = 500;
-                double durationSeconds = trackLenghtM / speedMps;
+                double durationSeconds = trackLengthM / speedMps;
                 this.AnimateLeft = new DoubleAnimationUsingPath() { Source = PathAnimationSource.X, RepeatBehavior = RepeatBehavior.Forever, Duration = new Duration(TimeSpan.FromSeconds(durationSeconds)), PathGeometry = geometry };
                 this.AnimateTop = new DoubleAnimationUsingPath() { Source = PathAnimationSource.Y, RepeatBehavior = RepeatBehavior.Forever, Duration = new Duration(TimeSpan.FromSeconds(durationSeconds)), PathGeometry = geometry };
 
@@ -1820,7 +1820,7 @@ namespace ZenveTec
             /// <param name="isVisible">is it visible</param>
             /// <param name="colour">the colour of outline</param>
             /// <param name="width">the width of outine</param>
-            internal void GetOutine(Size elementSize, Point[] trackPositionInMetres, bool isVisible, Color colour, int width)
+            internal void GetOutline(Size elementSize, Point[] trackPositionInMetres, bool isVisible, Color colour, int width)
             {
                 if (isVisible)
                 {
@@ -2095,29 +2095,29 @@ namespace ZenveTec
                     for (; i < data.Length; i++)
                     {
                         point = data[i];
-                        double distanceCurrentBase, distanceCurrent;
-                        double dxc = point.X - startPoint.X;
-                        distanceCurrent = point.Y - startPoint.Y;
+                        double chordLength, chordDy;
+                        double chordDx = point.X - startPoint.X;
+                        chordDy = point.Y - startPoint.Y;
 
                         // Intermediate points are checked every tenth index going backwards from
                         // i-1, not every point, to cut the cost on long tracks.
                         for (curr = i - 1; curr > prev; curr -= 10)
                         {
                             currentPoint = data[curr];
-                            double distanceBase, distance;
-                            distanceBase = currentPoint.X - startPoint.X;
-                            distance = currentPoint.Y - startPoint.Y;
+                            double pointDx, pointDy;
+                            pointDx = currentPoint.X - startPoint.X;
+                            pointDy = currentPoint.Y - startPoint.Y;
 
                             // The magnitude of the 2D cross product divided by the chord length
                             // gives the perpendicular distance from the candidate point to the
                             // line from the anchor to data[i]. For example, a chord along X of
                             // length 10 with a point 2 m to one side gives |10*2|/10 = 2.
-                            double crossProductZElement = (dxc * distance) - (distanceCurrent * distanceBase);
-                            double squaredDoubleArea = Math.Sqrt(crossProductZElement * crossProductZElement);
+                            double crossProductZElement = (chordDx * pointDy) - (chordDy * pointDx);
+                            double doubleArea = Math.Sqrt(crossProductZElement * crossProductZElement);
                             // This is zero when data[i] equals the anchor, which makes error NaN
                             // or infinite. NaN never exceeds the tolerance.
-                            distanceCurrentBase = Math.Sqrt((dxc * dxc) + (distanceCurrent * distanceCurrent));
-                            double error = squaredDoubleArea / distanceCurrentBase;
+                            chordLength = Math.Sqrt((chordDx * chordDx) + (chordDy * chordDy));
+                            double error = doubleArea / chordLength;
 
                             if (error > tolerance)
                             {

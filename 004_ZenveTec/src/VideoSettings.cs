@@ -27,7 +27,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
             {
                 VideoFormatType oldFormat = Format;
 
-                bool configuration = true;
+                bool formatChangeAccepted = true;
 
                 if (SceneCanvas.IsCreated)
                 {
@@ -47,7 +47,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
                         }
                         else
                         {
-                            configuration = false;
+                            formatChangeAccepted = false;
                         }
                     }
                 }
@@ -56,7 +56,7 @@ public class VideoSettings : Settings.VideoSettings, IRecipient<ProductTypeChang
                 // afterwards.
                 base.Format = value;
 
-                if (!configuration)
+                if (!formatChangeAccepted)
                 {
                     // Restoring runs later via the dispatcher so it happens after this setter has
                     // returned and bindings see the change.
