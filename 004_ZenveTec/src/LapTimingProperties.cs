@@ -28,9 +28,9 @@ namespace ZenveTec
     {
       this.ViewPropertiesPropertyChangedSubscribed = false;
       this.SplitsList = new List<SplitPoint>();
-      this.AddSplits = (ICommand) new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteAddSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanAddSplits));
-      this.ClearSplits = (ICommand) new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteClearSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanClearSplits));
-      this.SaveSplits = (ICommand) new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteSaveSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanSaveSplits));
+      this.AddSplits = new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteAddSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanAddSplits));
+      this.ClearSplits = new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteClearSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanClearSplits));
+      this.SaveSplits = new RacelogicCommand(new Racelogic.Core.RacelogicCommand.ICommandOnExecute(this.ExecuteSaveSplits), new Racelogic.Core.RacelogicCommand.ICommandOnCanExecute(this.CanSaveSplits));
       // Must be set before the call below, because Reset reads UseSplitAsSecondStartLine, which
       // depends on this field.
       this.canUseSplitAsSecondStartLine_Bravarex = true;
@@ -55,7 +55,7 @@ namespace ZenveTec
 
     public override bool UseSplitAsSecondStartLine
     {
-      // Available only when the field allows it and at least one split of type 3 exists.
+      // Available only when the field allows it and at least one SplitTime split exists.
       get => !this.CanUseSplitAsSecondStartLine_Bravarex ? false : base.UseSplitAsSecondStartLine;
       set
       {
@@ -64,8 +64,8 @@ namespace ZenveTec
         base.UseSplitAsSecondStartLine = value;
         this.RaisePropertyChanged(nameof (UseSplitAsSecondStartLine));
         this.HasChanged = true;
-        // First throws if no type 3 split exists; the guard above ensures at least one does.
-        this.SecondStartLine = value ? this.Splits.First<SplitPoint>((Func<SplitPoint, bool>) (s => s.Type == (SplitType) 3)) : (SplitPoint) null;
+        // First throws if no SplitTime split exists; the guard above ensures at least one does.
+        this.SecondStartLine = value ? this.Splits.First<SplitPoint>(s => s.Type == SplitType.SplitTime) : null;
         WeakReferenceMessenger.Default.Send<LapTimingPropertyChangedMessage>(LapTimingPropertyChangedMessage.Create(nameof (UseSplitAsSecondStartLine)));
       }
     }
@@ -74,10 +74,10 @@ namespace ZenveTec
     {
       // The second start line exists only while the split option is on; turning it off hides any
       // stored value.
-      get => !this.UseSplitAsSecondStartLine ? (SplitPoint) null : base.SecondStartLine;
+      get => !this.UseSplitAsSecondStartLine ? null : base.SecondStartLine;
       set
       {
-        base.SecondStartLine = this.UseSplitAsSecondStartLine ? value : (SplitPoint) null;
+        base.SecondStartLine = this.UseSplitAsSecondStartLine ? value : null;
         this.RaisePropertyChanged(nameof (SecondStartLine));
         this.HasChanged = true;
       }
@@ -89,7 +89,7 @@ namespace ZenveTec
     {
       get
       {
-        Element element = ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).AvailableElements.FirstOrDefault<Element>((Func<Element, bool>) (e => e.ElementType == Settings.ElementType.Track));
+        Element element = ((SceneCanvas) Application.Current.Resources["SceneCanvas"]).AvailableElements.FirstOrDefault<Element>(e => e.ElementType == Settings.ElementType.Track);
         // A user-drawn track forces automatic detection off, whatever value was last set.
         return element != null && ((TrackElement) element).IsUserTrack ? false : this.autoDetect;
       }
@@ -174,30 +174,30 @@ namespace ZenveTec
         // Skipped in the designer, where the application resources below are not available.
         if ((bool) DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof (DependencyObject)).DefaultValue)
           return;
-        SceneCanvas sceneCanvas = (SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"];
-        Element element = sceneCanvas == null || sceneCanvas.AvailableElements == null ? (Element) null : sceneCanvas.AvailableElements.FirstOrDefault<Element>((Func<Element, bool>) (e => e.ElementType == Settings.ElementType.Track));
+        SceneCanvas sceneCanvas = (SceneCanvas) Application.Current.Resources["SceneCanvas"];
+        Element element = sceneCanvas == null || sceneCanvas.AvailableElements == null ? null : sceneCanvas.AvailableElements.FirstOrDefault<Element>(e => e.ElementType == Settings.ElementType.Track);
         if (value)
         {
           // No track element yet: create one, which is assumed to be appended last, and listen for
           // its IsUserTrack changes.
           if (element == null)
           {
-            ((SavedLibrary) Application.Current.Resources[(object) "Library"]).Track.NewElement.Execute((object) null);
-            ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).AvailableElements[((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).AvailableElements.Count - 1].PropertyChanged += new PropertyChangedEventHandler(this.LapTimingProperties_PropertyChanged);
+            ((SavedLibrary) Application.Current.Resources["Library"]).Track.NewElement.Execute(null);
+            ((SceneCanvas) Application.Current.Resources["SceneCanvas"]).AvailableElements[((SceneCanvas) Application.Current.Resources["SceneCanvas"]).AvailableElements.Count - 1].PropertyChanged += this.LapTimingProperties_PropertyChanged;
           }
           else
-            ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).SelectedElement = element;
+            ((SceneCanvas) Application.Current.Resources["SceneCanvas"]).SelectedElement = element;
           // SelectedElement is cast to TrackElement, so it relies on the new or existing track
           // being selected here.
-          WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?(((TrackElement) ((SceneCanvas) Application.Current.Resources[(object) "SceneCanvas"]).GetSelectedElement()).AutoDetect)));
+          WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?(((TrackElement) ((SceneCanvas) Application.Current.Resources["SceneCanvas"]).GetSelectedElement()).AutoDetect)));
         }
         else if (element != null)
         {
-          element.PropertyChanged -= new PropertyChangedEventHandler(this.LapTimingProperties_PropertyChanged);
+          element.PropertyChanged -= this.LapTimingProperties_PropertyChanged;
           element.IsSelected = false;
           // The handler is detached before deletion so the removed element no longer raises
           // AutoDetectSplits.
-          element.DeleteElement.Execute((object) true);
+          element.DeleteElement.Execute(true);
           // An empty value tells listeners that no track mode applies.
           WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?()));
         }
@@ -212,7 +212,7 @@ namespace ZenveTec
     internal void Reset()
     {
       // Setters below mark HasChanged, so it is cleared again at the end.
-      this.ClearSplits.Execute((object) null);
+      this.ClearSplits.Execute(null);
       this.GateWidthMetres = Settings.LapTimingSettings.DefaultGateWidthMetres;
       this.IgnoreFinishLineCount = 0;
       this.IgnoreStartLineCount = 0;
@@ -226,7 +226,7 @@ namespace ZenveTec
       if (!this.ViewPropertiesPropertyChangedSubscribed)
       {
         this.ViewPropertiesPropertyChangedSubscribed = true;
-        ((ViewProperties) Application.Current.Resources[(object) "ViewProperties"]).PropertyChanged += new PropertyChangedEventHandler(this.ViewPropertiesPropertyChanged);
+        ((ViewProperties) Application.Current.Resources["ViewProperties"]).PropertyChanged += this.ViewPropertiesPropertyChanged;
       }
       WeakReferenceMessenger.Default.Send<ZenveTec.Settings.Messages.LapTimingModeChangedMessage>(ZenveTec.Settings.Messages.LapTimingModeChangedMessage.Create(new bool?()));
       this.ClearHasChanged();
@@ -249,7 +249,7 @@ namespace ZenveTec
 
     private void ExecuteAddSplits(object param)
     {
-      SplitFile.Load(new Action<Racelogic.FileRoutines.SplitFile.LoadCompleteEventArgs>(this.SplitFileLoaded));
+      SplitFile.Load(this.SplitFileLoaded);
     }
 
     private void ExecuteClearSplits(object param)
@@ -259,7 +259,7 @@ namespace ZenveTec
       CommandManager.InvalidateRequerySuggested();
     }
 
-    private void ExecuteSaveSplits(object param) => SplitFile.Save((IList<SplitPoint>) this.SplitsList);
+    private void ExecuteSaveSplits(object param) => SplitFile.Save(this.SplitsList);
 
     private void LapTimingProperties_PropertyChanged(
       object sender,
@@ -275,7 +275,7 @@ namespace ZenveTec
       if (e.SplitPoints == null)
         return;
       // A copy is taken so later changes to the loaded list do not affect these settings.
-      this.SplitsList = new List<SplitPoint>((IEnumerable<SplitPoint>) e.SplitPoints);
+      this.SplitsList = new List<SplitPoint>(e.SplitPoints);
       this.RaisePropertyChanged("Splits");
       this.RaisePropertyChanged("CanUseSplitAsSecondStartLine_Bravarex");
       // Any second start line chosen from the old splits is dropped with them.
@@ -289,16 +289,16 @@ namespace ZenveTec
     {
       get
       {
-        return this.Splits.Sum<SplitPoint>((Func<SplitPoint, int>) (s => s.Type == (SplitType) 3 ? 1 : 0)) > 0;
+        return this.Splits.Sum<SplitPoint>(s => s.Type == SplitType.SplitTime ? 1 : 0) > 0;
       }
     }
 
     private void ViewPropertiesPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       // Reacts only when the lap timing view becomes active, then shows the track once.
-      if (!string.Equals(e.PropertyName, "ActiveView") || ((ViewProperties) Application.Current.Resources[(object) "ViewProperties"]).ActiveView != ViewType.LapTiming)
+      if (!string.Equals(e.PropertyName, "ActiveView") || ((ViewProperties) Application.Current.Resources["ViewProperties"]).ActiveView != ViewType.LapTiming)
         return;
-      ((ViewProperties) Application.Current.Resources[(object) "ViewProperties"]).PropertyChanged -= new PropertyChangedEventHandler(this.ViewPropertiesPropertyChanged);
+      ((ViewProperties) Application.Current.Resources["ViewProperties"]).PropertyChanged -= this.ViewPropertiesPropertyChanged;
       this.ViewPropertiesPropertyChangedSubscribed = false;
       this.ShowTrack = true;
     }

@@ -10,7 +10,7 @@ namespace Racelogic.DataSource
         /// <summary>A gate that the track view shows like a start.</summary>
         InOut = 2,
 
-        /// <summary>An intermediate split; its value is 3, as callers compare with (SplitType)3.</summary>
+        /// <summary>An intermediate split; its value is 3.</summary>
         SplitTime = 3,
 
         /// <summary>A gate that the track view shows like a finish.</summary>
