@@ -92,7 +92,7 @@ namespace ZenveTec.Settings
                 // Longitude uses a negative scale, which flips its sign compared with latitude.
                 SaveChannel(writer, "longitude", "long", "rlstdchnl", "FLOAT64: %+014.8f", "vbox.lng_degE7 scaling=-0.000006");
                 // Scaling by 3.6 converts m/s to km/h, for example 10 m/s becomes 36 km/h.
-                SaveChannel(writer, "velocity kmh", "velocity", "rlstdchnl", "FLOAT64: %07.3f", "vbox.speed_gnd_mps scaling=3.6");
+                SaveChannel(writer, "velocity kmh", "velocity", "rlstdchnl", "FLOAT64: %07.3f", "vbox.speed_gnd_mps scaling=" + Helper.KmhScaling);
                 SaveChannel(writer, "heading", "heading", "rlstdchnl", "FLOAT64: %07.3f", "vbox.heading_deg");
                 SaveChannel(writer, "height", "height", "rlstdchnl", "FLOAT64: %+09.2f", "vbox.alt_msl_m");
                 SaveChannel(writer, "vertical velocity m/s", "vert-vel", "rlstdchnl", "FLOAT64: %+08.2f", "vbox.speed_d_mps scaling=-1.0");
@@ -120,7 +120,7 @@ namespace ZenveTec.Settings
                 if (sceneSettings.ComboGRequired)
                 {
                     // 0.1019716213 is 1/9.80665, which converts m/s² to g.
-                    SaveChannel(writer, "ComboAcc", "ComboAcc", "G", "FLOAT64: %+.6E", "vbox.combo_acc_smth_mps2 scaling=0.1019716213");
+                    SaveChannel(writer, "ComboAcc", "ComboAcc", "G", "FLOAT64: %+.6E", "vbox.combo_acc_smth_mps2 scaling=" + Helper.GScaling);
                 }
 
                 if (sceneSettings.HrmBpmRequired)

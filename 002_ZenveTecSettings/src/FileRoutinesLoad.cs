@@ -484,7 +484,7 @@ namespace ZenveTec.Settings
                 public bool IsCarousel { get; set; }
                 public string Font { get; set; } = "";
                 public bool IsTransparent { get; set; }
-                public int CarouselChangeTime { get; set; } = 5;
+                public int CarouselChangeTime { get; set; } = Save.DefaultCarouselChangeTimeSeconds;
                 public List<LoadDisplayRangeChildResult> Children { get; set; } = new List<LoadDisplayRangeChildResult>();
             }
 

@@ -382,7 +382,7 @@ namespace ZenveTec.Settings
                 {
                     // The border is 5% of the longer track side. For a 2000 m by 800 m track, this
                     // is 2000 / 100 * 5 = 100 m, added on every edge.
-                    var border = System.Math.Max(track.TrackSizeInMetres.X, track.TrackSizeInMetres.Y) / 100 * 5;  // add on a 5% border around the track
+                    var border = System.Math.Max(track.TrackSizeInMetres.X, track.TrackSizeInMetres.Y) / 100 * TrackPercentageOffset;  // add on a 5% border around the track
                     var latLong = BasePoint.ConvertMetresToLatLong(border, -border);
                     topLeftLongCoord = latLong.X;
                     topLeftLatCoord = latLong.Y;

@@ -324,7 +324,7 @@ namespace ZenveTec.Settings
                 if (framesPerSecond.HasValue)
                     writer.WriteAttributeString(name, $"({size})@{(int)framesPerSecond.Value}");
                 else
-                    writer.WriteAttributeString(name, $"({size})@{30}");
+                    writer.WriteAttributeString(name, $"({size})@{(int)FramesPerSecondType.Thirty}");
             }
 
             /// <summary>

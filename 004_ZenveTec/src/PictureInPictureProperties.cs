@@ -51,7 +51,7 @@ namespace ZenveTec
             // Restores the default picture-in-picture settings: picture-in-picture mode, only camera 1
             // enabled, camera 1 top left and camera 2 top right.
             BorderColour = DefaultBorderColour;
-            BorderThickness = 1;
+            BorderThickness = DefaultBorderThickness;
             CameraMode = CameraModeType.PictureInPicture;
             EnableCamera1 = true;
             EnableCamera2 = false;

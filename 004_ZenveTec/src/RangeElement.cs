@@ -33,7 +33,7 @@ namespace ZenveTec
         internal static int Count;
         internal static int CarouselCount;
         private AutoTestValue automaticTestValue;
-        private int carouselChangeTimeSeconds = 5;
+        private int carouselChangeTimeSeconds = FileRoutines.Save.DefaultCarouselChangeTimeSeconds;
         internal Point DefaultChildLocation = new Point(0, 0);
         private bool IncreaseTestValue = true;
         private bool isLinearRange;
@@ -555,7 +555,7 @@ namespace ZenveTec
 
         internal void Initialise(Point location, bool isTransparent, string background, XAttribute group,
             string dataSource, string font, List<RangeChildElement> ranges,
-            List<VciBin> vciBins, Size? size = null, int? selectedRange = null, int carouselChangeTime = 5, string obdPid = null)
+            List<VciBin> vciBins, Size? size = null, int? selectedRange = null, int carouselChangeTime = FileRoutines.Save.DefaultCarouselChangeTimeSeconds, string obdPid = null)
         {
             Application.Current.Dispatcher.Invoke(() =>
             {

@@ -1475,7 +1475,7 @@ namespace ZenveTec
             // render.
             if (this.Width != this.OldSize.Width || this.Height != this.OldSize.Height)
             {
-                Size elementSize = this.TrackDetails.GetElementSize(this.Size, this.TrackSizeInMetres, 5);
+                Size elementSize = this.TrackDetails.GetElementSize(this.Size, this.TrackSizeInMetres, FileRoutines.Save.TrackPercentageOffset);
                 this.Width = elementSize.Width;
                 this.Height = elementSize.Height;
                 this.OldSize = new Size(this.Width, this.Height);
