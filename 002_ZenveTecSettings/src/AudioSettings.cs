@@ -15,10 +15,6 @@ namespace ZenveTec.Settings
     /// <seealso cref="IRecipient{ProductTypeChangedMessage}" />
     public class AudioSettings : BasePropertyChanged, IRecipient<ProductTypeChangedMessage>
     {
-        /// <summary>
-        /// These two constants are not read in the shown code; DefaultAudioChannelsType repeats the
-        /// same mixed and mono choice inline.
-        /// </summary>
         private const AudioChannelsType DefaultHd1AudioChannelsType = AudioChannelsType.mixed;
         private const AudioChannelsType DefaultHd2AudioChannelsType = AudioChannelsType.mono;
         private const double DefaultBitRateKb = 256.0;
@@ -195,8 +191,8 @@ namespace ZenveTec.Settings
         #endregion
 
         private AudioChannelsType DefaultAudioChannelsType => this.SelectedProduct == ProductType.HD1
-                                                                  ? AudioChannelsType.mixed
-                                                                  : AudioChannelsType.mono;
+                                                                  ? DefaultHd1AudioChannelsType
+                                                                  : DefaultHd2AudioChannelsType;
 
         private ProductType SelectedProduct
         {

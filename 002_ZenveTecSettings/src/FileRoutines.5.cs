@@ -540,7 +540,7 @@ namespace ZenveTec.Settings
                         canChannel.IsEncrypted = (mode & 0x04) == 0x04;
                         // The length must fit in a byte, or byte.Parse throws. The earlier int
                         // check does not limit it to 255.
-                        canChannel.Length = (uint)byte.Parse(vals[1]);
+                        canChannel.Length = byte.Parse(vals[1]);
                         canChannel.StartBit = uint.Parse(vals[2]);
                         canChannel.Scale = double.Parse(vals[3], CultureInfo.InvariantCulture);
                         canChannel.Offset = double.Parse(vals[4], CultureInfo.InvariantCulture);

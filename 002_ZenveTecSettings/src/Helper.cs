@@ -449,7 +449,7 @@ namespace ZenveTec.Settings
             if ((ft.Width % 1) != 0)
             {
                 // Rounds up to a whole pixel, so a width of 7.3 becomes 8.
-                width = (uint)ft.Width + (uint)1;
+                width = (uint)ft.Width + 1;
             }
             else
             {
@@ -998,7 +998,7 @@ namespace ZenveTec.Settings
                 }
             }
 
-            GetCanChannelMaxMinValues(signal, (double)signal.Maximum, (double)signal.Minimum, out double maximum, out double minimum);
+            GetCanChannelMaxMinValues(signal, signal.Maximum, signal.Minimum, out double maximum, out double minimum);
 
             // The lookup in GetVciBin compares this text with a stored string, so the field order
             // and formatting must stay exactly as they are. Scale, offset and the limits are

@@ -387,8 +387,8 @@ namespace ZenveTec.Settings
                     topLeftLongCoord = latLong.X;
                     topLeftLatCoord = latLong.Y;
                     latLong = BasePoint.ConvertMetresToLatLong(0, 0);
-                    // Only the last ConvertMetresToLatLong result is kept. The calls at lines 340
-                    // and 341 overwrite latLong without it being read.
+                    // Only the last ConvertMetresToLatLong result is kept. The two calls before it
+                    // overwrite latLong without it being read.
                     latLong = BasePoint.ConvertMetresToLatLong(-track.TrackSizeInMetres.Y, track.TrackSizeInMetres.X);
                     latLong = BasePoint.ConvertMetresToLatLong(-track.TrackSizeInMetres.Y - border, track.TrackSizeInMetres.X + border);
                     bottomRightLongCoord = latLong.X;
@@ -647,10 +647,10 @@ namespace ZenveTec.Settings
                         var multiplexorName = item.MultiplexorType == MultiplexorType.Extended ? item.MultiplexorSignal.Name : "";
                         // Extended identifiers get bit 31 set so they stay separate from standard
                         // identifiers with the same number.
-                        var identifier = ((Racelogic.DataSource.CanSignal)item.Signal).IsExtended ? item.Signal.Identifier | 0x80000000 : item.Signal.Identifier;
+                        var identifier = item.Signal.IsExtended ? item.Signal.Identifier | 0x80000000 : item.Signal.Identifier;
                         vciBins.Add(new VciBin(bus, (int)identifier, (int)item.Signal.DataLengthCode, item.SignalSource, multiplexorAttributes, multiplexorValue, multiplexorName));
                     }
-                    else if (vciBin.Dlc != (long)item.Signal.DataLengthCode && vciBin.Dlc != -1)
+                    else if (vciBin.Dlc != item.Signal.DataLengthCode && vciBin.Dlc != -1)
                     {
                         vciBins.Remove(vciBin);
                         // The new bin keeps only the current signal's source. Sources collected

@@ -119,7 +119,7 @@ namespace ZenveTec
                             VVBHD.IsAutoElementUpdateRequired();
 
                             //Adorner bug fix:
-                            //Must be done on a background thread as the dialog is not yet closed (this is an issue on XP) (AA::272)
+                            //Must be done on a background thread as the dialog is not yet closed (this is an issue on XP)
                             //Still have to do it twice to make sure it gets disposed (on windows 7)
                             VVBHD.RunFixForAdornerLayerBug(false);
                         });

@@ -172,7 +172,7 @@ namespace ZenveTec
 			if (positionCounter > 0)
 			{
 				BasePoint.Clear();
-				BasePoint.Calculate((double)-minimumValues.Y, (double)minimumValues.X);
+				BasePoint.Calculate(-minimumValues.Y, minimumValues.X);
 				// One minute of arc is taken as 1853 m, and longitude is scaled by BasePoint.Ratio
 				// to narrow it with latitude. For example, 0.5 minutes of longitude with a ratio
 				// of 0.6 gives 0.5 × 0.6 × 1853 ≈ 556 m.
