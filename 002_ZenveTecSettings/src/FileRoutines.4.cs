@@ -269,10 +269,10 @@ namespace ZenveTec.Settings
                 return loggedOBDChannels;
             }
 
-            private static bool GetBluetoothEnabled(XElement bluetoothElement, string value)
+            private static bool GetBluetoothEnabled(XElement bluetoothElement, string deviceElementName)
             {
                 bool enabled = false;
-                XElement child = bluetoothElement.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, value));
+                XElement child = bluetoothElement.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, deviceElementName));
                 if(child != null)
                 {
                     XAttribute enableAttribute = child.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, "enable"));
@@ -284,11 +284,11 @@ namespace ZenveTec.Settings
                 return enabled;
             }
 
-            internal static List<ObdSignal> GetLoggedObdChannels(XElement value, XElement dataLogger, ObdSettings obdSettings)
+            internal static List<ObdSignal> GetLoggedObdChannels(XElement bluetoothElement, XElement dataLogger, ObdSettings obdSettings)
             {
                 byte pid;
                 var loggedObdChannels = new List<ObdSignal>();
-                XElement obdChildren = value.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, "obd"));
+                XElement obdChildren = bluetoothElement.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, "obd"));
                 // Returns an empty list when there is no "obd" element or it has no children. A
                 // missing "vbo" element is allowed and leaves the default units and decimal places
                 // unchanged.
@@ -321,13 +321,10 @@ namespace ZenveTec.Settings
                                 byte priority = obdChannel.Priority;
 
                                 XAttribute priorityAttribute = channel.Attributes().FirstOrDefault(pa => string.Equals(pa.Name.LocalName, "priority"));
-                                // The pid variable is reused here as scratch space for the
-                                // priority. This is harmless only because pid is not read again
-                                // after this point in the loop body.
                                 if(    (priorityAttribute != null)
-                                    && byte.TryParse(priorityAttribute.Value, out pid))
+                                    && byte.TryParse(priorityAttribute.Value, out byte parsedPriority))
                                 {
-                                    priority = pid;
+                                    priority = parsedPriority;
                                 }
 
                                 XAttribute slotAttribute = channel.Attributes().FirstOrDefault(pa => string.Equals(pa.Name.LocalName, "slot"));

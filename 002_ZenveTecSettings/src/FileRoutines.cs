@@ -555,7 +555,7 @@ namespace ZenveTec.Settings
                     // The last occurrence is taken so that an inner call is rewritten before the
                     // call that contains it; "Max(Max(a,b),c)" becomes "(a#+b)" first, then
                     // "((a#+b)#+c)".
-                    int responseIndex = expression.LastIndexOf(functionToReplace) + functionToReplace.Length;
+                    int charIndex = expression.LastIndexOf(functionToReplace) + functionToReplace.Length;
 
                     //Create a string of the entire expression
                     while (numOpenParen > 0)
@@ -563,7 +563,7 @@ namespace ZenveTec.Settings
                         // The caller guarantees a matching ')' exists; an unbalanced call such as
                         // "Pow(2,3" runs past the end of the string and throws
                         // IndexOutOfRangeException.
-                        char character = expression[responseIndex++];
+                        char character = expression[charIndex++];
                         expressionToReplaceBuilder.Append(character);
 
                         if (character == '(')
@@ -579,10 +579,10 @@ namespace ZenveTec.Settings
                     string expressionToReplace = expressionToReplaceBuilder.ToString();
                     expressionToReplaceBuilder.Clear();
                     numOpenParen = 0;
-                    string numerator;
-                    string denominator;
+                    string firstArgument;
+                    string secondArgument;
                     bool closed = false;
-                    responseIndex = functionToReplace.Length;
+                    charIndex = functionToReplace.Length;
 
                     //Pull apart the function into its two sizes
                     while (true)
@@ -590,25 +590,25 @@ namespace ZenveTec.Settings
                         // The argument separator is a comma, as in the English-formatted
                         // expression; only a separator at nesting depth zero splits the two
                         // arguments.
-                        if (expressionToReplace[responseIndex] == ',' && numOpenParen == 0)
+                        if (expressionToReplace[charIndex] == ',' && numOpenParen == 0)
                         {
-                            responseIndex += 1;
+                            charIndex += 1;
                             closed = true; break;
                         }
-                        if (expressionToReplace[responseIndex] == ')' && numOpenParen == 0)
+                        if (expressionToReplace[charIndex] == ')' && numOpenParen == 0)
                         { break; }
-                        expressionToReplaceBuilder.Append(expressionToReplace[responseIndex]);
-                        if (expressionToReplace[responseIndex] == '(')
+                        expressionToReplaceBuilder.Append(expressionToReplace[charIndex]);
+                        if (expressionToReplace[charIndex] == '(')
                         {
                             numOpenParen++;
                         }
-                        else if (expressionToReplace[responseIndex] == ')')
+                        else if (expressionToReplace[charIndex] == ')')
                         {
                             numOpenParen--;
                         }
-                        responseIndex += 1;
+                        charIndex += 1;
                     }
-                    numerator = expressionToReplaceBuilder.ToString();
+                    firstArgument = expressionToReplaceBuilder.ToString();
                     expressionToReplaceBuilder.Clear();
                     if (closed)
                     {
@@ -616,31 +616,31 @@ namespace ZenveTec.Settings
                         {
                             // The second argument runs up to the final character, which is the
                             // call's own closing ')', so it is excluded; "Pow(a,(b+1))" yields
-                            // numerator "a" and denominator "(b+1)".
-                            if (responseIndex == expressionToReplace.Length - 1 && numOpenParen == 0)
+                            // firstArgument "a" and secondArgument "(b+1)".
+                            if (charIndex == expressionToReplace.Length - 1 && numOpenParen == 0)
                             { break; }
-                            expressionToReplaceBuilder.Append(expressionToReplace[responseIndex]);
-                            if (expressionToReplace[responseIndex] == '(')
+                            expressionToReplaceBuilder.Append(expressionToReplace[charIndex]);
+                            if (expressionToReplace[charIndex] == '(')
                             {
                                 numOpenParen++;
                             }
-                            else if (expressionToReplace[responseIndex] == ')')
+                            else if (expressionToReplace[charIndex] == ')')
                             {
                                 numOpenParen--;
                             }
-                            responseIndex++;
+                            charIndex++;
                         }
-                        denominator = expressionToReplaceBuilder.ToString();
+                        secondArgument = expressionToReplaceBuilder.ToString();
                     }
                     else
                     {
                         // A single-argument call gets "0" as its second operand; "Round(x)"
                         // becomes "(x#0)".
-                        denominator = "0";
+                        secondArgument = "0";
                     }
 
                     //Replace the function with the specified function
-                    expression = expression.Replace(expressionToReplace, "(" + numerator + replaceWith + denominator + ")");
+                    expression = expression.Replace(expressionToReplace, "(" + firstArgument + replaceWith + secondArgument + ")");
                 }
 
                 return expression;

@@ -1242,16 +1242,16 @@ namespace ZenveTec.Settings
         /// Replaces calls to mathematical functions between Vbox and Maths engine.
         /// </summary>
         /// <param name="expression">The expression to have its format modified.</param>
-        /// <param name="replaceWith">The string to replace the function name with.</param>
-        /// <param name="operandSeparator">The separator to place between operand parameters.</param>
+        /// <param name="functionName">The function name to put back in front of the bracket.</param>
+        /// <param name="operatorText">The operator that stands for the function between its operands.</param>
         /// <returns>The expression in maths engine format.</returns>
-        private static string ReplaceMathsFunction(string expression, string replaceWith, string operandSeparator)
+        private static string ReplaceMathsFunction(string expression, string functionName, string operatorText)
         {
             // Works from the last operator backwards so that nested uses are rewritten from the
             // inside out; the loop runs until no operator remains.
-            while (expression.Contains(operandSeparator))
+            while (expression.Contains(operatorText))
             {
-                int opLocation = expression.LastIndexOf(operandSeparator);
+                int opLocation = expression.LastIndexOf(operatorText);
                 int openBrackets = 1; // Work backwards for opening bracket
                 int closeBrackets = 1; // Work forwards for closing bracket
                 int firstOpenBracketPos = opLocation;
@@ -1288,9 +1288,9 @@ namespace ZenveTec.Settings
 
                 // The name goes in before the bracket, which shifts the operator along, so its
                 // position is found again before it is swapped for a comma.
-                expression = expression.Insert(firstOpenBracketPos, replaceWith);
-                opLocation = expression.LastIndexOf(operandSeparator);
-                expression = expression.Remove(opLocation, operandSeparator.Length).Insert(opLocation, ",");
+                expression = expression.Insert(firstOpenBracketPos, functionName);
+                opLocation = expression.LastIndexOf(operatorText);
+                expression = expression.Remove(opLocation, operatorText.Length).Insert(opLocation, ",");
             }
 
             return expression;

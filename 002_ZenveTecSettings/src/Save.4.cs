@@ -64,12 +64,12 @@ namespace ZenveTec.Settings
                                     break;
                                 default:
                                     // Speed, GradientPercentage and VBoxSolutionType are formatted
-                                    // without a decimal point. VBoxSolutionType also passes false
-                                    // for the third flag.
-                                    var containsDecimalPoint = gnssParameterSourceType != GpsParameterSourceType.Speed &&
+                                    // without a sign. VBoxSolutionType also passes false for
+                                    // decimals.
+                                    var allowSign = gnssParameterSourceType != GpsParameterSourceType.Speed &&
                                                                gnssParameterSourceType != GpsParameterSourceType.GradientPercentage &&
                                                                gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType;
-                                    GetDefaultFormatString(formatOptions, containsDecimalPoint, gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType, out formatFunction, out formatString, requiredFormatFunction);
+                                    GetDefaultFormatString(formatOptions, allowSign, gnssParameterSourceType != GpsParameterSourceType.VBoxSolutionType, out formatFunction, out formatString, requiredFormatFunction);
                                     break;
                             }
                         }
