@@ -9,9 +9,9 @@ namespace SceneReaderFramework
             if (args != null && args.Length == 2)
             {
                 string openFileName = args[0];
-                string folderBrowserDialog = args[1];
+                string outputFolder = args[1];
                 SceneExtractor extractFile = new SceneExtractor();
-                extractFile.SceneFileExtractor(openFileName, folderBrowserDialog);
+                extractFile.SceneFileExtractor(openFileName, outputFolder);
             }
         }
     }

@@ -6,11 +6,11 @@ namespace SceneReaderFramework
 {
     class SceneExtractor
     {
-        public void SceneFileExtractor(string openFile, string folderBrowser)
+        public void SceneFileExtractor(string openFile, string outputFolder)
         {
             // The decrypted archive is written into the output folder itself, so a file of this
             // name there is overwritten and then removed.
-            string tempFile = Path.Combine(folderBrowser, "VBOXHD.TEMP");
+            string tempFile = Path.Combine(outputFolder, "VBOXHD.TEMP");
 
             try
             {
@@ -18,7 +18,7 @@ namespace SceneReaderFramework
                 decrypt.Decrypt(openFile, tempFile);
                 // Extraction reads the temporary file, so it must follow decryption; any failure
                 // in either step is printed and not rethrown.
-                Tar.Extract(tempFile, folderBrowser, TarCompressionMode.Compressed);
+                Tar.Extract(tempFile, outputFolder, TarCompressionMode.Compressed);
                 System.Console.WriteLine("File has been extracted");
             }
             catch (System.Exception ex)
@@ -30,7 +30,7 @@ namespace SceneReaderFramework
                 DeleteFile(tempFile);
                 // Runs even after a failure, so a leftover file of this name in the output folder
                 // is always removed.
-                DeleteFile(Path.Combine(folderBrowser, "VBOXHD.XML"));
+                DeleteFile(Path.Combine(outputFolder, "VBOXHD.XML"));
             }
         }
 
