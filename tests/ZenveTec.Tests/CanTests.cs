@@ -10,7 +10,7 @@ using ZenveTec.Settings.Properties;
 
 namespace ZenveTec.Tests
 {
-    // 006's rules on the paths that touch no WPF type. The CAN signal asks the rest of the program
+    // VBoxVideo.Can's rules on the paths that touch no WPF type. The CAN signal asks the rest of the program
     // through the shared WeakReferenceMessenger, so each test answers there as App, the maths
     // channels or a second bus would. CanSettings itself cannot be built here: its constructor takes
     // the WPF Dispatcher; nor can a vehicle database signal, whose unit lookup may show a MessageBox.
