@@ -230,7 +230,7 @@ namespace ZenveTec
                 {
                     bool bSetBackgroundImage = true;
 
-                    if (!Helper.GetImageSize(value, out double lNewSize_px, out double tNewSize_px))
+                    if (!Helper.GetImageSize(value, out double newWidth, out double newHeight))
                     {
                         ThemedMessageBox.Show(Application.Current.MainWindow, ZenveTec.Properties.Resources.ErrorOccuredReadingFile + Environment.NewLine + ZenveTec.Properties.Resources.UnableToSetAsBackgroundImage);
                         return;
@@ -242,7 +242,7 @@ namespace ZenveTec
                     // its image would now be rejected.
                     if (!IsInitialising)
                     {
-                        if (lNewSize_px > MaximumImageSize.Width || tNewSize_px > MaximumImageSize.Height)
+                        if (newWidth > MaximumImageSize.Width || newHeight > MaximumImageSize.Height)
                         {
                             DisplayImageTooLargeErrorMessage();
                             bSetBackgroundImage = false;
@@ -256,12 +256,12 @@ namespace ZenveTec
                             minImageSize.Height = Math.Max(minImageSize.Height, bar.Size.Height);
                         }
 
-                        if (lNewSize_px < minImageSize.Width || tNewSize_px < minImageSize.Height)
+                        if (newWidth < minImageSize.Width || newHeight < minImageSize.Height)
                         {
                             ThemedMessageBox.Show(Application.Current.MainWindow, ZenveTec.Properties.Resources.ImageTooSmall);
                             bSetBackgroundImage = false;
                         }
-                        else if (lNewSize_px < MinimumImageSize.Width || tNewSize_px < MinimumImageSize.Height)
+                        else if (newWidth < MinimumImageSize.Width || newHeight < MinimumImageSize.Height)
                         {
                             resizeBars = true;
                         }
@@ -272,8 +272,8 @@ namespace ZenveTec
                     {
                         backgroundImage = value;
                         RaisePropertyChanged(nameof(BackgroundImage));
-                        Size = new Size(lNewSize_px, tNewSize_px);
-                        OriginalSize = new Size(lNewSize_px, tNewSize_px);
+                        Size = new Size(newWidth, newHeight);
+                        OriginalSize = new Size(newWidth, newHeight);
                         BackgroundImageSource = Element.GetImageSource(backgroundImage, IsBackgroundTransparent);
 
                         if (resizeBars)
@@ -282,15 +282,15 @@ namespace ZenveTec
                             {
                                 bool resized = false;
                                 Point newLocation = new(bar.Location.X, bar.Location.Y);
-                                if (bar.Location.X + bar.Size.Width > lNewSize_px)
+                                if (bar.Location.X + bar.Size.Width > newWidth)
                                 {
                                     resized = true;
-                                    newLocation.X = lNewSize_px - bar.Size.Width;
+                                    newLocation.X = newWidth - bar.Size.Width;
                                 }
-                                if (bar.Location.Y + bar.Size.Height > tNewSize_px)
+                                if (bar.Location.Y + bar.Size.Height > newHeight)
                                 {
                                     resized = true;
-                                    newLocation.Y = tNewSize_px - bar.Size.Height;
+                                    newLocation.Y = newHeight - bar.Size.Height;
                                 }
                                 if (resized)
                                 {

@@ -301,9 +301,9 @@ namespace ZenveTec
         private void CalculateStopValues()
         {
             // One percent of the range, e.g. 0..200 gives 2, placing stops at 80 and 160.
-            double pixelValue = (this.range.Maximum - this.range.Minimum) / 100;
-            this.Stop1Value = (pixelValue * DefaultStop1Percent) + this.range.Minimum;
-            this.Stop2Value = (pixelValue * DefaultStop2Percent) + this.range.Minimum;
+            double onePercent = (this.range.Maximum - this.range.Minimum) / 100;
+            this.Stop1Value = (onePercent * DefaultStop1Percent) + this.range.Minimum;
+            this.Stop2Value = (onePercent * DefaultStop2Percent) + this.range.Minimum;
             this.InvalidateVisual();
 
             // Stop value setters do not raise the has-changed event, so it is raised here once for
@@ -382,9 +382,9 @@ namespace ZenveTec
             });
 
             // A zero-width pen adds no outline beyond the filled rectangle.
-            Pen colourpen = new Pen(brush, 0);
+            Pen colourPen = new Pen(brush, 0);
 
-            drawingContext.DrawRectangle(brush, colourpen, new Rect(location.X, location.Y, this.ActualWidth, this.ActualHeight));
+            drawingContext.DrawRectangle(brush, colourPen, new Rect(location.X, location.Y, this.ActualWidth, this.ActualHeight));
             brush = null;
             #endregion
         }

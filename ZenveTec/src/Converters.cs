@@ -29,7 +29,7 @@ public class GridLinesBrushConverter : IMultiValueConverter
         {
             // The enum value is used directly as the spacing in device-independent pixels; a value
             // of zero would make the line loops below never advance.
-            var spacing = (uint)(int)(GridSpacingType)values[1];
+            var spacing = (uint)(GridSpacingType)values[1];
             var renderedSize = (Size)values[2];
 
             brush = new VisualBrush();

@@ -2130,7 +2130,7 @@ namespace ZenveTec
 
             sc.SelectedElement = this;
 
-            bool groupToUse = false;
+            bool foundInGroup = false;
             if (currentSelectedElement != null)
             {
                 if (sc.AddToTemporaryGroup(currentSelectedElement))
@@ -2139,14 +2139,14 @@ namespace ZenveTec
                     {
                         foreach (WeakReference search in grp.Where(i => (Element)i.Target == currentSelectedElement))
                         {
-                            groupToUse = true;
+                            foundInGroup = true;
                             foreach (WeakReference add in grp.Where(i => (Element)i.Target != currentSelectedElement))
                             {
                                 sc.AddToTemporaryGroup(add);
                             }
                             break;
                         }
-                        if (groupToUse)
+                        if (foundInGroup)
                         {
                             break;
                         }
@@ -2158,14 +2158,14 @@ namespace ZenveTec
                     {
                         foreach (WeakReference search in grp.Where(i => (Element)i.Target == this))
                         {
-                            groupToUse = true;
+                            foundInGroup = true;
                             foreach (WeakReference add in grp.Where(i => (Element)i.Target != this))
                             {
                                 sc.AddToTemporaryGroup(add);
                             }
                             break;
                         }
-                        if (groupToUse)
+                        if (foundInGroup)
                         {
                             break;
                         }
@@ -2305,9 +2305,9 @@ namespace ZenveTec
         /// </summary>
         public static bool SetSupressIHasChanged(Element element)
         {
-            bool currentState = !element.SupressIHasChanged;
+            bool turnedOn = !element.SupressIHasChanged;
             element.SupressIHasChanged = true;
-            return currentState;
+            return turnedOn;
         }
 
         public static void ClearSupressIHasChanged(Element element)

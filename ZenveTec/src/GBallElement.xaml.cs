@@ -355,10 +355,9 @@ namespace ZenveTec
             // elsewhere.
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                Size pisSize;
                 // The marker is initialised first because the default location below depends on
                 // its original size.
-                PositionIndicator.Initialise(markerImage, markerColour, out pisSize, positionIndicatorSize);
+                PositionIndicator.Initialise(markerImage, markerColour, out _, positionIndicatorSize);
 
                 // NaN in both coordinates means no location was given. The element is then placed
                 // half the marker's size plus one from the origin, rounded up; for example, a

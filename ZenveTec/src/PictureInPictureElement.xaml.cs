@@ -213,7 +213,7 @@ namespace ZenveTec
         /// </summary>
         internal override void ClearHasChanged()
         {
-            this.OldFiledOfView = this.FieldOfView;
+            this.OldFieldOfView = this.FieldOfView;
             this.OldImageFlip = this.imageFlip;
 
             this.WasCropped = this.IsCropped;
@@ -309,7 +309,7 @@ namespace ZenveTec
         /// <summary>
         /// Gets or sets the old field of view value, used to undo changes before a user saves them.
         /// </summary>
-        public FieldOfView? OldFiledOfView { get; set; }
+        public FieldOfView? OldFieldOfView { get; set; }
 
         /// <summary>
         /// Gets a value indicating whether is cropped.
@@ -479,7 +479,7 @@ namespace ZenveTec
                     // Same rule as ImageFlip: a loaded value becomes the undo baseline.
                     if (((SceneCanvas)Application.Current.Resources["SceneCanvas"]).IsLoadingScene)
                     {
-                        this.OldFiledOfView = value;
+                        this.OldFieldOfView = value;
                     }
 
                     this.RaisePropertyChanged(nameof(this.FieldOfView));

@@ -537,10 +537,10 @@ namespace ZenveTec
                 return;
             }
 
-            FormattedText character = GetFormattedText(textElement, out width, out height, textElement.IsEditable);
+            FormattedText formattedText = GetFormattedText(textElement, out width, out height, textElement.IsEditable);
             if (IsDataSourceInvalid(textElement))
-                character.SetForegroundBrush(Brushes.Red);
-            drawingContext.DrawText(character, location ?? new Point(0, 0));
+                formattedText.SetForegroundBrush(Brushes.Red);
+            drawingContext.DrawText(formattedText, location ?? new Point(0, 0));
         }
 
         #endregion Internal functions

@@ -372,11 +372,11 @@ namespace ZenveTec
             {
                 // Kept so the user's source choice survives the refresh whenever that source is
                 // still offered.
-                CanInputSourceType getSourceTypeBefore = cs.CanInputSource;
+                CanInputSourceType sourceTypeBefore = cs.CanInputSource;
                 cs.GetAvailableCanSource();
-                if (cs.SelectedSignal != null && cs.AvailableCanInputSource.Contains(getSourceTypeBefore))
+                if (cs.SelectedSignal != null && cs.AvailableCanInputSource.Contains(sourceTypeBefore))
                 {
-                    cs.CanInputSource = getSourceTypeBefore;
+                    cs.CanInputSource = sourceTypeBefore;
                 }
                 if (UserSettings.SelectedProduct != ProductType.HD2)
                 {
