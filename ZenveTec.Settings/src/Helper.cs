@@ -378,7 +378,7 @@ namespace ZenveTec.Settings
         {
             FormattedText ft = null;
             var width = 0d;
-            var pos = 0d;
+            var characterWidth = 0d;
             foreach (var c in charactersToCheck)
             {
                 GetFormattedCharWidth(typeFace, sizeOfFont, c, ref width, ref ft);
@@ -406,7 +406,7 @@ namespace ZenveTec.Settings
             }
 
             width = 0d;
-            pos = 0d;
+            characterWidth = 0d;
             foreach (var c in textToDisplay)
             {
                 if (typeFace.IsMonospaced && ((c >= '0' && c <= '9') || c == ' '))
@@ -424,8 +424,8 @@ namespace ZenveTec.Settings
                 else
                 {
                     // Every other character is measured on its own and rounded up, then added.
-                    GetFormattedCharWidth(typeFace, sizeOfFont, c, ref pos, ref ft);
-                    width += pos;
+                    GetFormattedCharWidth(typeFace, sizeOfFont, c, ref characterWidth, ref ft);
+                    width += characterWidth;
                 }
             }
 

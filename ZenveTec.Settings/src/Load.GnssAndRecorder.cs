@@ -138,7 +138,7 @@ namespace ZenveTec.Settings
                     // Only "hemisphere" selects the 20 Hz receiver. Every other engine name, here
                     // "ublox", selects the 10 Hz one.
                     generalSettings.Gnss.VideoVBox = string.Equals("hemisphere", engine) ? VideoVBoxType.Vvb20Hz_Hemisphere : VideoVBoxType.Vvb10Hz_UBlox;
-                    var gnssSettings = generalSettings.Gnss.SatelliteSettings;
+                    var satelliteSettings = generalSettings.Gnss.SatelliteSettings;
                     // These locals are shared scratch for every uint parse below. They carry no
                     // meaning between cases.
                     uint minimumValue = 0;
@@ -184,14 +184,14 @@ namespace ZenveTec.Settings
                                     case "reserved":
                                         if (uint.TryParse(attribute.Value, out minimumValue))
                                         {
-                                            gnssSettings.GpsTrackingReserved = minimumValue;
+                                            satelliteSettings.GpsTrackingReserved = minimumValue;
                                         }
 
                                         break;
                                     case "maximum":
                                         if (uint.TryParse(attribute.Value, out maximumValue))
                                         {
-                                            gnssSettings.GpsTrackingMaximum = maximumValue;
+                                            satelliteSettings.GpsTrackingMaximum = maximumValue;
                                         }
 
                                         break;
@@ -209,14 +209,14 @@ namespace ZenveTec.Settings
                                     case "reserved":
                                         if (uint.TryParse(attribute.Value, out minimumValue))
                                         {
-                                            gnssSettings.SbasTrackingReserved = minimumValue;
+                                            satelliteSettings.SbasTrackingReserved = minimumValue;
                                         }
 
                                         break;
                                     case "maximum":
                                         if (uint.TryParse(attribute.Value, out maximumValue))
                                         {
-                                            gnssSettings.SbasTrackingMaximum = maximumValue;
+                                            satelliteSettings.SbasTrackingMaximum = maximumValue;
                                         }
 
                                         break;
@@ -241,8 +241,8 @@ namespace ZenveTec.Settings
                                         // untouched. The order min versus max is not checked.
                                         if (uint.TryParse(minMax[0], out minimumValue) && uint.TryParse(minMax[1], out maximumValue))
                                         {
-                                            gnssSettings.Maximum = maximumValue;
-                                            gnssSettings.Minimum = minimumValue;
+                                            satelliteSettings.Maximum = maximumValue;
+                                            satelliteSettings.Minimum = minimumValue;
                                         }
                                     }
 
@@ -250,14 +250,14 @@ namespace ZenveTec.Settings
                                 case "period":
                                     if (uint.TryParse(attribute.Value, out minimumValue))
                                     {
-                                        gnssSettings.NavigationPeriod = minimumValue;
+                                        satelliteSettings.NavigationPeriod = minimumValue;
                                     }
 
                                     break;
                                 case "min_elevation":
                                     if (uint.TryParse(attribute.Value, out minimumValue))
                                     {
-                                        gnssSettings.MinimumElevation = minimumValue;
+                                        satelliteSettings.MinimumElevation = minimumValue;
                                     }
 
                                     break;
@@ -265,9 +265,9 @@ namespace ZenveTec.Settings
                                     // A dynamic mode is accepted only if it is one of the model's
                                     // available modes, compared as an exact string. Other values
                                     // are ignored silently.
-                                    if (gnssSettings.AvailableDynamicModes.Contains(attribute.Value))
+                                    if (satelliteSettings.AvailableDynamicModes.Contains(attribute.Value))
                                     {
-                                        gnssSettings.DynamicMode = attribute.Value;
+                                        satelliteSettings.DynamicMode = attribute.Value;
                                     }
 
                                     break;
@@ -291,7 +291,7 @@ namespace ZenveTec.Settings
                                         string hexValue = attribute.Value.Remove(0, 2);
                                         if (uint.TryParse(hexValue, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out minimumValue))
                                         {
-                                            gnssSettings.SbasEnabled = minimumValue != 0;
+                                            satelliteSettings.SbasEnabled = minimumValue != 0;
                                         }
                                     }
 
@@ -305,7 +305,7 @@ namespace ZenveTec.Settings
                                             // The raw hex value is cast without checking that it
                                             // is defined, so bits that are not named in
                                             // SbasUsageType are kept as they are.
-                                            gnssSettings.SbasUsage = (SbasUsageType)minimumValue;
+                                            satelliteSettings.SbasUsage = (SbasUsageType)minimumValue;
                                         }
                                     }
 

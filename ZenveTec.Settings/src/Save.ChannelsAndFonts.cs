@@ -387,11 +387,11 @@ namespace ZenveTec.Settings
                         writer.WriteAttributeString("glyphs", "fonts/Font_" + font.Item1 + ".png");
 
                         WriteToLogFile(logFile, "character offset count " + characterOffset.Count);
-                        List<byte> offsets = new List<byte>(characterOffset.Count);
+                        List<byte> characterCodes = new List<byte>(characterOffset.Count);
                         foreach (var ch in characterOffset)
                         {
                             WriteToLogFile(logFile, "offset " + (byte)ch.Item1);
-                            offsets.Add((byte)ch.Item1);
+                            characterCodes.Add((byte)ch.Item1);
                         }
 
                         StringBuilder sb = new StringBuilder();
@@ -407,13 +407,13 @@ namespace ZenveTec.Settings
                         }
 
                         WriteToLogFile(logFile, "sort characters");
-                        // offsets is sorted only to find the lowest and highest character code for
-                        // char_range. The text written below keeps glyph order, which follows the
-                        // order of the glyphs in the PNG.
-                        offsets.Sort();
+                        // characterCodes is sorted only to find the lowest and highest character
+                        // code for char_range. The text written below keeps glyph order, which
+                        // follows the order of the glyphs in the PNG.
+                        characterCodes.Sort();
                         WriteToLogFile(logFile, "write char_range");
-                        // Throws if characterOffset is empty, because offsets[0] would not exist.
-                        writer.WriteAttributeString("char_range", string.Format("(0x{0},0x{1})", offsets[0].ToString("X2"), offsets[offsets.Count - 1].ToString("X2")));
+                        // Throws if characterOffset is empty, because characterCodes[0] would not exist.
+                        writer.WriteAttributeString("char_range", string.Format("(0x{0},0x{1})", characterCodes[0].ToString("X2"), characterCodes[characterCodes.Count - 1].ToString("X2")));
                         WriteToLogFile(logFile, "write sorted characters");
                         writer.WriteString(sb.ToString());
                         WriteToLogFile(logFile, "write end element");

@@ -217,9 +217,9 @@ namespace ZenveTec.Settings
                     }
                     // When a split is used as the second start line, only that one sector is
                     // written; otherwise every sector becomes a split gate.
-                    foreach (var Split in lapTiming.Splits.Where(s => s.Type == SplitType.SplitTime && (!lapTiming.UseSplitAsSecondStartLine || ReferenceEquals(s, lapTiming.SecondStartLine))))
+                    foreach (var split in lapTiming.Splits.Where(s => s.Type == SplitType.SplitTime && (!lapTiming.UseSplitAsSecondStartLine || ReferenceEquals(s, lapTiming.SecondStartLine))))
                     {
-                        SaveGate(writer, "split", Split, lapTiming.GateWidthMetres);
+                        SaveGate(writer, "split", split, lapTiming.GateWidthMetres);
                     }
                     writer.WriteEndElement();
                 }
