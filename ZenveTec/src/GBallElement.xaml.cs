@@ -281,10 +281,8 @@ namespace ZenveTec
             }
             else //default image, draws a ball
             {
-                var brush = new SolidColorBrush(PositionIndicator.Colour);
-                // The default ball is an ellipse centred in the marker's actual size, with the
-                // fill colour also used for the outline.
-                ctx.DrawEllipse(brush, new Pen(brush, 1), new Point(PositionIndicator.Location.X + PositionIndicator.ActualWidth / 2 + location.X, PositionIndicator.Location.Y + PositionIndicator.ActualHeight / 2 + location.Y), PositionIndicator.ActualWidth / 2, PositionIndicator.ActualHeight / 2);
+                // The default ball is the marker's own dot, shifted by the layer location.
+                PositionIndicator.DrawDot(ctx, new Point(PositionIndicator.Location.X + location.X, PositionIndicator.Location.Y + location.Y));
             }
         }
 

@@ -247,8 +247,7 @@ namespace ZenveTec
             {
                 width = ActualWidth;
                 height = ActualHeight;
-                SolidColorBrush brush = new SolidColorBrush(Colour);
-                ctx.DrawEllipse(brush, new Pen(brush, 1), new Point(location.X + width / 2, location.Y + height / 2), width / 2, height / 2);
+                DrawDot(ctx, location);
                 if (addDynamicLayer)
                 {
                     GetDynamicLayerImage(ctx, location);
@@ -296,14 +295,19 @@ namespace ZenveTec
             }
             else
             {
-                {
-                    SolidColorBrush brush = new SolidColorBrush(Colour);
-                    Point location = new Point();
-                    // The ellipse fills the actual layout size, so the dot follows any resize; the
-                    // pen uses the same brush so the edge matches the fill.
-                    drawingContext.DrawEllipse(brush, new Pen(brush, 1), new Point(location.X + ActualWidth / 2, location.Y + ActualHeight / 2), ActualWidth / 2, ActualHeight / 2);
-                }
+                DrawDot(drawingContext, new Point());
             }
+        }
+
+        /// <summary>
+        /// Draws the marker's dot with its top left corner at location. The ellipse fills the
+        /// actual layout size, so the dot follows any resize; the pen uses the same brush so the
+        /// edge matches the fill.
+        /// </summary>
+        internal void DrawDot(DrawingContext drawingContext, Point location)
+        {
+            SolidColorBrush brush = new SolidColorBrush(Colour);
+            drawingContext.DrawEllipse(brush, new Pen(brush, 1), new Point(location.X + ActualWidth / 2, location.Y + ActualHeight / 2), ActualWidth / 2, ActualHeight / 2);
         }
 
         /// <summary>
