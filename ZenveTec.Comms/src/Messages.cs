@@ -7,6 +7,7 @@ using System.Net;
 using System.Text;
 using System.ComponentModel;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace ZenveTec.Comms;
 
@@ -239,10 +240,9 @@ public class RemoteConfiguration : BasePropertyChanged
                 // There might be more data, so store the data received so far.
                 state.sb.Append(Encoding.UTF8.GetString(state.Buffer, 0, bytesRead));
 
-                // A read that fills the whole 256-byte buffer is taken to mean more data follows,
-                // so another receive is queued; a reply of exactly 256 bytes (or a multiple)
-                // therefore waits for a further read until the peer sends more or closes.
-                if (bytesRead == StateObject.BufferSize)
+                // The reply is one JSON object that may come in several reads, so another
+                // receive is queued until the text read so far holds the whole object.
+                if (!IsWholeReply(state.sb.ToString()))
                 {
                     endReceived = false;
                     // Get the rest of the data.
@@ -275,6 +275,26 @@ public class RemoteConfiguration : BasePropertyChanged
             Console.WriteLine(ex.ToString());
             this.action?.Invoke(ex.ToString());
             this.ReceiveDone.Set();
+        }
+    }
+
+    private static bool IsWholeReply(string reply)
+    {
+        // Text that is not a JSON object or array is taken as it came.
+        string text = reply.TrimStart();
+        if (!text.StartsWith('{') && !text.StartsWith('['))
+        {
+            return true;
+        }
+
+        try
+        {
+            JToken.Parse(text);
+            return true;
+        }
+        catch (JsonReaderException)
+        {
+            return false;
         }
     }
 
@@ -332,6 +352,8 @@ public class RemoteConfiguration : BasePropertyChanged
         {
             IsBusy = true;
             ResponseReceived = false;
+            // Clears the signal of a reply that came after an earlier call had timed out.
+            this.ReceiveDone.Reset();
 
             // A command is serialized through RemoteConfigCommand as {"command":"<description>"};
             // raw data is sent only when the command is None.
@@ -353,8 +375,8 @@ public class RemoteConfiguration : BasePropertyChanged
             this.Receive(Client);
 
             // After this wait times out a receive may still be pending; it can later set
-            // ResponseReceived and ReceiveDone, and the ReceiveDone.Reset in the next call clears
-            // that late signal.
+            // ResponseReceived and ReceiveDone, and the ReceiveDone.Reset at the start of the next
+            // call clears that late signal.
             this.ReceiveDone.WaitOne(responseTimeoutMilliseconds);
             this.ReceiveDone.Reset();
 
