@@ -623,10 +623,9 @@ public static partial class FileRoutines
                                         // dropped.
                                         if (vals.Length == 3)
                                         {
-                                            // The default double.TryParse uses the current
-                                            // culture. On a machine where the comma is the decimal
-                                            // mark, parsing can differ from the invariant format.
-                                            if (double.TryParse(vals[0], out latitude) && double.TryParse(vals[1], out longitude) && double.TryParse(vals[2], out radius))
+                                            // The numbers are written in the invariant format,
+                                            // so they are read the same on any machine.
+                                            if (double.TryParse(vals[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude) && double.TryParse(vals[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude) && double.TryParse(vals[2], NumberStyles.Float, CultureInfo.InvariantCulture, out radius))
                                             {
                                                 coordinates.Add(new Tuple<LatitudeMinutes, LongitudeMinutes, DistanceMetres>((LatitudeMinutes)latitude, (LongitudeMinutes)longitude, (DistanceMetres)radius));
                                             }
@@ -677,9 +676,9 @@ public static partial class FileRoutines
                                     double elevation = 0;
                                     if (values.Length == 3)
                                     {
-                                        if (double.TryParse(values[0], out latitude)
-                                            && double.TryParse(values[1], out longitude)
-                                            && double.TryParse(values[2], out elevation))
+                                        if (double.TryParse(values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude)
+                                            && double.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude)
+                                            && double.TryParse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture, out elevation))
                                         {
                                             generalSettings.VBox.IsStaticTargetEnabled = true;
                                             generalSettings.VBox.StaticTarget.LatitudeDegrees = latitude;

@@ -58,6 +58,20 @@ namespace ZenveTec.Tests
             Assert.Equal("pits", region.Name);
             Assert.Equal(saved.GeoFencing.Regions[0].Data, region.Data);
             Assert.Equal(3000u, loaded.GeoFencing.SatelliteTimeout);
+
+            // The file is read the same on a machine whose decimal mark is a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+                loaded = new VBoxSettings(true, false, false);
+                FileRoutines.Load.LoadGeoFencing(Write(w => FileRoutines.Save.SaveGeoFencing(w, saved)), loaded);
+                Assert.Equal(saved.GeoFencing.Regions[0].Data, Assert.Single(loaded.GeoFencing.Regions).Data);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
