@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -128,8 +129,7 @@ namespace ZenveTec.Settings
                     CanSignal? multiplexSignal = null;
                     var success = false;
                     // The bin's source lists candidates separated by commas, and they are tried in
-                    // order until one succeeds. A resolved plain signal does not set success, so
-                    // later candidates still run after it.
+                    // order until one succeeds.
                     foreach (var source in vciBins[i].Source.Split(','))
                     {
                         if (success)
@@ -150,6 +150,7 @@ namespace ZenveTec.Settings
                             if (string.IsNullOrEmpty(vciBins[i].MultiplexorSignalAttributes))
                             {
                                 signals.Add(callbacks.CreateCanSignal(canType, string.Empty, wtCanChannel));
+                                success = true;
                             }
                             else
                             {
@@ -526,10 +527,10 @@ namespace ZenveTec.Settings
                             break;
 
                         case "size":
-                            // The size is read as two numbers in parentheses, and the attribute is
-                            // ignored if either one fails to parse.
+                            // The size is read as two invariant numbers in parentheses, and the
+                            // attribute is ignored if either one fails to parse.
                             var parenthesisValues = Helper.GetValuesFromParenthesis(attribute.Value, 2);
-                            if (parenthesisValues == null || !double.TryParse(parenthesisValues[0], out var x) || !double.TryParse(parenthesisValues[1], out var y))
+                            if (parenthesisValues == null || !double.TryParse(parenthesisValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x) || !double.TryParse(parenthesisValues[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
                             {
                                 break;
                             }
@@ -537,7 +538,7 @@ namespace ZenveTec.Settings
                             break;
 
                         case "range_min":
-                            if (!double.TryParse(attribute.Value, out var rangeMinimum))
+                            if (!double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var rangeMinimum))
                             {
                                 break;
                             }
@@ -551,7 +552,7 @@ namespace ZenveTec.Settings
                             break;
 
                         case "range_stop_1":
-                            if (!double.TryParse(attribute.Value, out var rangeStop1Value))
+                            if (!double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var rangeStop1Value))
                             {
                                 break;
                             }
@@ -563,7 +564,7 @@ namespace ZenveTec.Settings
                             break;
 
                         case "range_stop_2":
-                            if (!double.TryParse(attribute.Value, out var rangeStop2Value))
+                            if (!double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var rangeStop2Value))
                             {
                                 break;
                             }
@@ -575,7 +576,7 @@ namespace ZenveTec.Settings
                             break;
 
                         case "range_max":
-                            if (!double.TryParse(attribute.Value, out var rangeMax))
+                            if (!double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var rangeMax))
                             {
                                 break;
                             }

@@ -776,17 +776,17 @@ namespace ZenveTec.Settings
                 callbacks.WriteGroupAttribute(writer, colourBlock);
                 callbacks.WriteDataSource(writer, colourBlock.Parameter, vciBins, isSnapshot);
                 writer.WriteAttributeString("background", String.IsNullOrEmpty(backgroundImage) ? colourBlock.BackgroundImage : backgroundImage);
-                writer.WriteAttributeString("size", $"({colourBlock.Size})");
+                writer.WriteAttributeString("size", $"({colourBlock.Size.ToString(CultureInfo.InvariantCulture)})");
                 writer.WriteAttributeString("offset", "(0,0)");
-                // Range and stop values use the current culture's ToString, so the decimal
-                // separator depends on the machine.
-                writer.WriteAttributeString("range_min", colourBlock.RangeMinimum.ToString());
+                // Size, range and stop values are written in the invariant format, whatever the
+                // machine's decimal separator.
+                writer.WriteAttributeString("range_min", colourBlock.RangeMinimum.ToString(CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("colour_min", Colour(colourBlock.StartColour));
-                writer.WriteAttributeString("range_stop_1", colourBlock.Stop1Value.ToString());
+                writer.WriteAttributeString("range_stop_1", colourBlock.Stop1Value.ToString(CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("colour_stop_1", Colour(colourBlock.Stop1Colour));
-                writer.WriteAttributeString("range_stop_2", colourBlock.Stop2Value.ToString());
+                writer.WriteAttributeString("range_stop_2", colourBlock.Stop2Value.ToString(CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("colour_stop_2", Colour(colourBlock.Stop2Colour));
-                writer.WriteAttributeString("range_max", colourBlock.RangeMaximum.ToString());
+                writer.WriteAttributeString("range_max", colourBlock.RangeMaximum.ToString(CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("colour_max", Colour(colourBlock.EndColour));
                 writer.WriteAttributeString("_transparent", colourBlock.IsBackgroundTransparent ? "true" : "false");
                 writer.WriteAttributeString("_autoCalcStopValues", colourBlock.AutoCalculateStopValues ? "true" : "false");
