@@ -95,8 +95,8 @@ namespace ZenveTec.Settings
                     width -= width % 16;
                     height -= height % 2;
 
-                    // The region is written as left, top, then inclusive width and height, so each
-                    // dimension has 1 subtracted.
+                    // The input region's Size holds its right and bottom edges, so 1 is subtracted to
+                    // write the inclusive corner, as in output_region.
                     writer.WriteAttributeString("input_region", $"({pip.InputRegion.Left},{pip.InputRegion.Top},{Convert.ToInt32(pip.InputRegion.Width - 1)},{Convert.ToInt32(pip.InputRegion.Height - 1)})");
                     // The corners are inclusive: at (0,0), a 1920x1080 region ends at (1919,1079).
                     writer.WriteAttributeString("output_region", $"({pip.Location.X},{pip.Location.Y},{(pip.Location.X + width) - 1},{(pip.Location.Y + height) - 1})");
