@@ -66,7 +66,9 @@ namespace ZenveTec
             CultureInfo _originalCulture = new CultureInfo(Thread.CurrentThread.CurrentCulture.Name);
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-            folder = Path.Combine(folder, string.Format("{0}{1}.xml", UndoFileName, Files.Count));
+            // Numbered by the count left after the trimming below (Index + 1), as AddFile(string)
+            // numbers its files, so no file still in use is overwritten.
+            folder = Path.Combine(folder, string.Format("{0}{1}.xml", UndoFileName, Index + 1));
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             settings.IndentChars = "  ";

@@ -261,8 +261,7 @@ namespace ZenveTec
                     case ParameterSourceType.MathsChannel:
                         return mathsChannelIntegerPlaces;
                     case ParameterSourceType.SystemInformation:
-                        // A null Parameter gives 0 here, while the setter below casts without
-                        // checking for null.
+                        // A null Parameter gives 0 here, and the setter below then stores nothing.
                         if (Parameter.Parameter is not null)
                         {
                             // FreeSpacePercent uses its own width (default 3) and every other system value
@@ -304,8 +303,11 @@ namespace ZenveTec
                             DefaultMathsChannelIntegerPlaces = value;
                             break;
                         case ParameterSourceType.SystemInformation:
-                            // Casting a null Parameter here throws, which differs from the
-                            // getter's null check.
+                            if (Parameter.Parameter is null)
+                            {
+                                break;
+                            }
+
                             if ((SystemInformationParameterSourceType)Parameter.Parameter == SystemInformationParameterSourceType.FreeSpacePercent)
                             {
                                 systemInfoIntegerPlaces = value;                             

@@ -458,7 +458,8 @@ namespace ZenveTec
                 case "splits.previous_min_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitMinimumSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
                 case "splits.previous.max_speed_mps":
                 case "splits.previous_max_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitMaximumSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
-                case "splits.previous.avg_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitAverageSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
+                case "splits.previous.avg_speed_mps":
+                case "splits.previous_avg_speed_mps": { newParameterProperties.Parameter = LapTimingParameterSourceType.LastSplitAverageSpeed; newParameterProperties.SpeedUnits = GetSpeedUnits(source); break; }
                 case "lap_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentLapDistance; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
                 case "split_distance_m": { newParameterProperties.Parameter = LapTimingParameterSourceType.CurrentSplitDistance; newParameterProperties.DistanceUnits = GetDistanceUnits(source); break; }
                 // An unknown lap field returns null, which lets LoadDataSource fall through to the

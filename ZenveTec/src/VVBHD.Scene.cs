@@ -592,8 +592,7 @@ namespace ZenveTec
 				}
 				case (LapTimingParameterSourceType.LastSplitBestSplitTime):
 				{
-					// Note the "lapresult" prefix here, unlike "lapresults" in the other entries.
-					attributeValue = "lapresult.splits.previous_best_time_ms";
+					attributeValue = "lapresults.splits.previous_best_time_ms";
 					break;
 				}
 				case (LapTimingParameterSourceType.LastSplitMinimumSpeed):
