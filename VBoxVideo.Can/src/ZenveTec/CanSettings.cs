@@ -178,10 +178,11 @@ namespace ZenveTec
             AvailableModes = new ReadOnlyCollection<CanModeType>(availableModes);
             availableModes = null;
             RaisePropertyChanged("AvailableModes");
-            // If the current mode has been withdrawn, it falls back to Normal.
+            // If the current mode has been withdrawn, it falls back to Normal, or to VCI mode
+            // (always offered) when Normal is withdrawn too.
             if (!AvailableModes.Contains(Mode))
             {
-                Mode = CanModeType.Vci;
+                Mode = AvailableModes.Contains(CanModeType.Vci) ? CanModeType.Vci : CanModeType.RacelogicAndVci;
             }
         }
 
@@ -1476,7 +1477,7 @@ namespace ZenveTec
                         Hd2Resources.ChangeNowQuery,
                     Hd2Resources.Confirmation, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    Mode = CanModeType.Vci;
+                    Mode = CanModeType.RacelogicAndVci;
                 }
             }
         }

@@ -221,8 +221,10 @@ namespace ZenveTec
                             }
                         }
 
-                        // Look to see if this signal is already being logged by a CAN Vehicle option
-                        foreach (var signalsMatch in _canSettings.Signals.Where(s => s.Source == CanOrBluetoothSourceType.VehicleDatabase &&
+                        // Look to see if this signal is already being logged by a CAN Vehicle option;
+                        // a multiplexor has no entry in data to mark
+                        foreach (var signalsMatch in _canSettings.Signals.Where(s => item.MultiplexorType != Racelogic.DataSource.MultiplexorType.Multiplexor &&
+                            s.Source == CanOrBluetoothSourceType.VehicleDatabase &&
                             string.Equals(s.SourceFile, SelectedManufacturer.Name + "->" + SelectedModel.Name) &&
                             string.Equals(s.Name, CanSettings.RemoveInvalidXmlCharacters(item.Type, false)))) // check for match and mark database entry for logging
                         {
