@@ -32,6 +32,7 @@ namespace ZenveTec.Comms
         private const int MaxConnectivityProbeAttempts = 20;
         private const int MaxPlayRetryAttempts = 3;
         private const int ProbeTimeoutMs = 2000;
+        private const int ProbeRetryDelayMs = 1000;
         private static readonly string RtspHost = Environment.GetEnvironmentVariable("ZENVETEC_LOGGER_ADDRESS") ?? "192.168.0.1";
         private const string RtspPort = "8554";
         private static readonly string VideoUrl = $"rtsp://{RtspHost}:{RtspPort}/VBoxVideo";
@@ -672,7 +673,7 @@ namespace ZenveTec.Comms
                     "<encryption>TKIP</encryption>" +
                     "<useOneX>false</useOneX>" +
                     "</authEncryption>" +
-                    "<sharedKey><keyType>passPhrase</keyType><protected>true</protected>" +
+                    "<sharedKey><keyType>passPhrase</keyType><protected>false</protected>" +
                     $"<keyMaterial>{key}</keyMaterial></sharedKey>" +
                     "</security></MSM>" +
                     "</WLANProfile>",
@@ -825,7 +826,8 @@ namespace ZenveTec.Comms
 
             if (_videoRetryCount > MaxPlayRetryAttempts)
             {
-                VideoStreamStop();
+                // The player is stopped off its own event thread, which it must not be stopped from.
+                await Task.Run(VideoStreamStop);
                 return;
             }
 
@@ -945,6 +947,9 @@ namespace ZenveTec.Comms
                 {
                     return true;
                 }
+
+                // A refused connection fails at once, so each probe waits before the next.
+                await Task.Delay(ProbeRetryDelayMs, ct);
             }
 
             return false;
@@ -1003,7 +1008,7 @@ namespace ZenveTec.Comms
             Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get Snap Shot");
             try
             {
-                if (Status == WiFiStatus.Connected)
+                if (IsStreaming)
                 {
                     Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Get VLC snap shot");
                     await GetVideoStreamSnapShot();
@@ -1128,10 +1133,10 @@ namespace ZenveTec.Comms
 
         /// <summary>
         /// Grabs a single frame from the RTSP stream:
-        /// 1. connect to RTSP network
+        /// 1. connect to RTSP network, unless already connected
         /// 2. Wait for camera to initialise
         /// 3. Capture one frame from RTSP using ffmpeg.exe
-        /// 4. Disconnect from camera RTSP network
+        /// 4. Disconnect from camera RTSP network, if step 1 connected to it
         /// </summary>
         /// <returns>Task for the operation.</returns>
         private async Task GetQuickSnapShot()
@@ -1140,13 +1145,19 @@ namespace ZenveTec.Comms
             if (network == null) return;
             if (IsConnecting) return;
 
+            // A network that is already connected is used as it is, and stays connected.
+            bool wasConnected = ConnectedNetwork != null;
             using var cts = new CancellationTokenSource(TimeSpan.FromMinutes(2));
             try
             {
                 try
                 {
-                    await ConnectToNetworkAsync();
-                    if (Status == WiFiStatus.Connected)
+                    if (!wasConnected)
+                    {
+                        await ConnectToNetworkAsync();
+                    }
+
+                    if (ConnectedNetwork != null)
                     {
                         var reachable = await WaitForRtspConnectivityAsync(cts.Token);
                         if (!reachable)
@@ -1181,8 +1192,11 @@ namespace ZenveTec.Comms
             }
             finally
             {
-                Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Disconnect");
-                await DisconnectFromNetworkAsync();
+                if (!wasConnected)
+                {
+                    Racelogic.Utilities.RLLogger.GetLogger().LogShortMessage("Disconnect");
+                    await DisconnectFromNetworkAsync();
+                }
             }
         }
 
