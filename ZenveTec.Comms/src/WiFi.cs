@@ -949,7 +949,10 @@ namespace ZenveTec.Comms
                 }
 
                 // A refused connection fails at once, so each probe waits before the next.
-                await Task.Delay(ProbeRetryDelayMs, ct);
+                if (attempt < MaxConnectivityProbeAttempts)
+                {
+                    await Task.Delay(ProbeRetryDelayMs, ct);
+                }
             }
 
             return false;
