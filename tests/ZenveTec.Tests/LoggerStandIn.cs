@@ -48,12 +48,11 @@ namespace ZenveTec.Tests
                 received.Append(request);
                 await Task.Delay(delay, timeout.Token);
                 byte[] answer = Encoding.UTF8.GetBytes(reply(request.ToString()));
-                for (int start = 0; start < answer.Length; start += pieceSize)
+                int size = pieceSize == 0 ? answer.Length : pieceSize;
+                for (int start = 0; start < answer.Length; start += size)
                 {
-                    int length = pieceSize == 0 ? answer.Length : Math.Min(pieceSize, answer.Length - start);
-                    await stream.WriteAsync(answer.AsMemory(start, length), timeout.Token);
-                    if (pieceSize == 0) break;
-                    await Task.Delay(100, timeout.Token);
+                    if (start > 0) await Task.Delay(100, timeout.Token);
+                    await stream.WriteAsync(answer.AsMemory(start, Math.Min(size, answer.Length - start)), timeout.Token);
                 }
             }
 
